@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Character : MonoBehaviour {
+
+	void Start () 
+	{
+	
+	}
+
+	void Update () 
+	{
+	
+	}
+}

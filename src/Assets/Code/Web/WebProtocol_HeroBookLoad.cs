@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[PosLogProtocol]
+public class WebProtocol_HeroBookLoad : WebProtocol
+{
+	public WebProtocol_HeroBookLoad()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using SimpleJSON;
+
+public class WebProtocol_NoticeGetInfo : WebProtocol
+{
+}

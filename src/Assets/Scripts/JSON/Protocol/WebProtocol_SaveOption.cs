@@ -1,0 +1,10 @@
+using UnityEngine;
+using SimpleJSON;
+
+public class WebProtocol_SaveOption : WebProtocol
+{
+	public WebProtocol_SaveOption()
+	{
+		
+	}
+}

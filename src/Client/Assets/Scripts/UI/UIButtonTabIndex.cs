@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIButtonTabIndex : MonoBehaviour {
+	[SerializeField]
+	public int TabIndex;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIButton_InMap : MonoBehaviour {
+	[SerializeField]
+	public int MapIndex;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WebProtocol_PromotionInfo : WebProtocol
+{
+    public WebProtocol_PromotionInfo()
+    {
+    }
+}

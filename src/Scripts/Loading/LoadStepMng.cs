@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LoadStepMng : MonoBehaviour
+{
+    public GameObject[] GOs;
+
+    public LoadStepMng(){}
+}

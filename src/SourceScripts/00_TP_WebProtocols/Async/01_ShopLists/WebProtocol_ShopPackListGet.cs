@@ -1,0 +1,8 @@
+public class WebProtocol_ShopPackListGet : WebProtocol
+{
+	public
+	WebProtocol_ShopPackListGet()
+	{
+		
+	}
+}
