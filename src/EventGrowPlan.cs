@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JsonFx.Json;
 using System;
 
 public class EventGrowPlan : MonoBehaviour

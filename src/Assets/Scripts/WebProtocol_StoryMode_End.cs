@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
-using JsonFx.Json;
 
 public class WebProtocol_StoryMode_End : WebProtocol {
 	private enum FailedReason {

@@ -1,5 +1,4 @@
 using System.Text;
-using Common.Protocols;
 using UnityEngine;
 using Utility;
 

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using MiniJSON;
 using UnityEngine;
-using ClientCommonUtils;
 
 public class PlayerController_Arena7 : PlayerController
 {

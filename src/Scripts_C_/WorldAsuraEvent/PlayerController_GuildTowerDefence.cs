@@ -1,7 +1,5 @@
-using ClientCommonUtils;
 using System.Collections.Generic;
 using System;
-using MiniJSON;
 using UnityEngine;
 
 public class PlayerController_GuildTowerDefence : PlayerController

@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using JsonFx.Json;
 using SimpleJSON;
 
 public class WebProtocol_HeroResurrect : WebProtocol

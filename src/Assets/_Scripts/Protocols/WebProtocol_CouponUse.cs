@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using SimpleJSON;
 using System.Collections.Generic;
 

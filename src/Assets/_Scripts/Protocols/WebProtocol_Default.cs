@@ -1,4 +1,3 @@
-using JsonFx.Json;
 
 public class WebProtocol_Default : WebProtocol
 {

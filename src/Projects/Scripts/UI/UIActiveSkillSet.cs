@@ -2,10 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using GameEnums;
-using GameInterface;
-using GameUtils;
-using UI;
 
 
 public class UIActiveSkillSet : MonoBehaviour

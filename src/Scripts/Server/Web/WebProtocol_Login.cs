@@ -1,5 +1,4 @@
 using UnityEngine;
-using JsonFx.Json;
 
 public class WebProtocol_Login : WebProtocol
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Text;
 using System.Collections.Generic;
-using JsonFx.Json;
 
 public class WebProtocol_MessageLoad : WebProtocol
 {

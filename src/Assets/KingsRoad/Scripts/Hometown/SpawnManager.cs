@@ -1,4 +1,3 @@
-using Mecanim;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Mecanim;
 
 [Serializable]
 public class SpawnPoint : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
-using Facebook.MiniJSON;
 
 #if TargetPlatform_Kakao
 public class WebProtocol_RefreshFacebookFriends : WebProtocol

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 
 public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>

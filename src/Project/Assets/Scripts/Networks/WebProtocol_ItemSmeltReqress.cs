@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Zalsatec.Json;
 
 using UnityEngine;
 

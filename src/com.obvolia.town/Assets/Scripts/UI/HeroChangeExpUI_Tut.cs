@@ -1,6 +1,3 @@
-using ProtocolID;
-using STATE;
-using UILib;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using STATE;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ClientCommon;
 using System.Text;
 
 public class FriendMng_GameUI : MonoBehaviour {

@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using JsonFx.Json;
-using KakaoFriends;
 using UnityEngine;
 
 public class UIBattleMsg_BattleHero : MonoBehaviour, IUIBattleResult

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JMiniJSON;
 
 public class TwitterHandler : Singleton<TwitterHandler> {
     private bool bLinkLogin = false;

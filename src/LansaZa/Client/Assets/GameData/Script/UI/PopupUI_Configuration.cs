@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Schema;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public class PopupUI_Configuration : Singleton_PrefabUI<PopupUI_Configuration> {
     private int SelectedLanguage = 0;

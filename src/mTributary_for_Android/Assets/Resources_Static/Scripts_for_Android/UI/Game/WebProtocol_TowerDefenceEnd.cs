@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Global;
-using JsonFx.Json;
 using SimpleJSON;
 using UnityEngine;
 using Nettention.Proud;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Global;
-using JsonFx.Json;
 using UnityEngine;
 using Nettention.Proud;
 
