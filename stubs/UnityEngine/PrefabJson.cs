@@ -1,0 +1,143 @@
+// Stand-in for Unity's engine: reads a prefab shipped as a data file (Resources, asset bundles) into a GameObject.
+//
+// The format, one JSON object per GameObject (every key optional):
+//   {
+//     "name": "Root",                 the object's name (default: the name the caller gives)
+//     "active": true, "tag": "Untagged", "layer": 0,
+//     "components": [
+//       { "type": "ClassName", "enabled": true, "fields": { "FieldName": value, ... } }
+//     ],
+//     "children": [ { ...the same form... } ]
+//   }
+// "type" is a script class's name (or full name). "fields" fill the component's serialized fields as
+// Unity's serializer does: public fields and [SerializeField] ones, not [NonSerialized]; values are numbers,
+// strings, enums by name or number, arrays, List<T> and nested [Serializable] classes (their public and
+// [SerializeField] fields). References to other objects are left out; unknown fields are ignored.
+// The result is an asset (outside the scene, no messages until instantiated) and not a placeholder:
+// it holds exactly what the file describes.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+	public static class PrefabJson
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFieldsResolver() });
+
+		// The prefab described by the JSON text; name is used when the text names none.
+		public static GameObject Read(string json, string name)
+		{
+			return Build(JObject.Parse(json), name, null);
+		}
+
+		static GameObject Build(JObject node, string defaultName, Transform parent)
+		{
+			GameObject go = new GameObject((string)node["name"] ?? defaultName, true, false);
+			if (node["tag"] != null)
+				go.tag = (string)node["tag"];
+			if (node["layer"] != null)
+				go.layer = (int)node["layer"];
+			if (node["active"] != null)
+				go.SetActiveRaw((bool)node["active"]);
+			if ((object)parent != null)
+			{
+				go.transform.m_Parent = parent;
+				parent.m_Children.Add(go.transform);
+			}
+			JArray components = node["components"] as JArray;
+			if (components != null)
+				foreach (JObject c in components)
+					AddComponent(go, c);
+			JArray children = node["children"] as JArray;
+			if (children != null)
+				foreach (JObject child in children)
+					Build(child, "GameObject", go.transform);
+			return go;
+		}
+
+		static void AddComponent(GameObject go, JObject node)
+		{
+			string typeName = (string)node["type"];
+			Type type = typeName == null ? null : GameObject.FindType(typeName);
+			if ((object)type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
+			{
+				Debug.LogWarning("The referenced script (" + typeName + ") on '" + go.name + "' is missing!");
+				return;
+			}
+			Component c = go.GetExisting(type) ?? PlayerLoop.CreateComponent(go, type);
+			if (node["enabled"] != null && c is Behaviour)
+				((Behaviour)c).m_EnabledRaw = (bool)node["enabled"];
+			JObject fields = node["fields"] as JObject;
+			if (fields == null)
+				return;
+			foreach (JProperty p in fields.Properties())
+			{
+				FieldInfo f = SerializedField(type, p.Name);
+				if ((object)f == null || RefersToObjects(f.FieldType))
+					continue;
+				try
+				{
+					f.SetValue(c, p.Value.ToObject(f.FieldType, s_Serializer));
+				}
+				catch (Exception e)
+				{
+					Debug.LogError("Prefab '" + go.name + "': " + type.Name + "." + p.Name + ": " + e.Message);
+				}
+			}
+		}
+
+		static FieldInfo SerializedField(Type type, string name)
+		{
+			for (Type t = type; (object)t != null && t != typeof(Object); t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, Fields);
+				if ((object)f != null)
+					return IsSerialized(f) ? f : null;
+			}
+			return null;
+		}
+
+		static bool IsSerialized(FieldInfo f)
+		{
+			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
+				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+		}
+
+		static bool RefersToObjects(Type t)
+		{
+			if (t.IsArray)
+				return RefersToObjects(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				return RefersToObjects(t.GetGenericArguments()[0]);
+			return typeof(Object).IsAssignableFrom(t);
+		}
+
+		// Nested [Serializable] classes: their serialized fields only, as Unity reads them; object references left out.
+		sealed class UnityFieldsResolver : DefaultContractResolver
+		{
+			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+			{
+				List<MemberInfo> members = new List<MemberInfo>();
+				for (Type t = objectType; (object)t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Fields))
+						if (IsSerialized(f) && !RefersToObjects(f.FieldType))
+							members.Add(f);
+				return members;
+			}
+
+			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+			{
+				JsonProperty p = base.CreateProperty(member, memberSerialization);
+				p.Readable = true;
+				p.Writable = true;
+				return p;
+			}
+		}
+	}
+}

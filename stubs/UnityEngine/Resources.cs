@@ -1,0 +1,142 @@
+// Stand-in for Unity's engine: Resources (assets by path) and TextAsset. A path reads its shipped data file
+// (<root>/<path>.json: a prefab, see PrefabJson; <root>/<path>.txt or .bytes: a TextAsset); a path that
+// ships no data gives a blank object of the asked type (a placeholder GameObject, an empty TextAsset, ...).
+// The roots: the UNITY_RESOURCES setting (folders separated by ':'), else src/Assets/Resources found
+// by walking up from the current folder and from the program's folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public sealed class Resources
+	{
+		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		static string[] s_Roots;
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		// The asset at the path, loaded once and then handed out again.
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = systemTypeInstance.FullName + "|" + path;
+			Object asset;
+			if (s_Loaded.TryGetValue(key, out asset) && asset != null)
+				return asset;
+			asset = Read(path, systemTypeInstance);
+			if ((object)asset != null)
+				s_Loaded[key] = asset;
+			return asset;
+		}
+
+		// The loader lets go of what it loaded; the next Load reads the asset again.
+		public static void UnloadUnusedAssets()
+		{
+			s_Loaded.Clear();
+		}
+
+		internal static void Reset()
+		{
+			s_Loaded.Clear();
+			s_Roots = null;
+		}
+
+		static Object Read(string path, Type type)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			bool wantsPrefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+			bool wantsText = type == typeof(Object) || type == typeof(TextAsset);
+			string file;
+			if (wantsPrefab && (file = DataFile(path, ".json")) != null)
+				return Pick(PrefabJson.Read(File.ReadAllText(file), name), type);
+			if (wantsText && ((file = DataFile(path, ".txt")) != null || (file = DataFile(path, ".bytes")) != null
+				|| (type == typeof(TextAsset) && (file = DataFile(path, ".json")) != null)))
+				return new TextAsset(File.ReadAllBytes(file)) { name = name };
+			if (wantsPrefab)
+				return Pick(new GameObject(name, true, true), type);
+			if (type == typeof(TextAsset))
+				return new TextAsset(new byte[0]) { name = name };
+			if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
+				return null;
+			Object blank = (Object)Activator.CreateInstance(type, true);
+			blank.name = name;
+			return blank;
+		}
+
+		// A prefab asked for as one of its components hands out that component.
+		static Object Pick(GameObject prefab, Type type)
+		{
+			return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
+		}
+
+		static string DataFile(string path, string extension)
+		{
+			foreach (string root in Roots())
+			{
+				string file = Path.Combine(root, path + extension);
+				if (File.Exists(file))
+					return file;
+			}
+			return null;
+		}
+
+		static string[] Roots()
+		{
+			if (s_Roots != null)
+				return s_Roots;
+			List<string> roots = new List<string>();
+			string setting = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
+			if (!string.IsNullOrEmpty(setting))
+			{
+				foreach (string dir in setting.Split(':'))
+					if (dir.Length > 0)
+						roots.Add(dir);
+			}
+			else
+			{
+				foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+					for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+					{
+						string candidate = Path.Combine(dir.FullName, "src", "Assets", "Resources");
+						if (Directory.Exists(candidate))
+						{
+							if (!roots.Contains(candidate))
+								roots.Add(candidate);
+							break;
+						}
+					}
+			}
+			return s_Roots = roots.ToArray();
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		readonly byte[] m_Bytes;
+
+		public TextAsset() : this(new byte[0]) { }
+
+		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+
+		public byte[] bytes { get { return m_Bytes; } }
+
+		// The bytes as UTF-8 text (without a byte order mark).
+		public string text
+		{
+			get
+			{
+				int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
+			}
+		}
+	}
+}
