@@ -213,7 +213,7 @@ namespace UnityEngine
 		{
 			degrees %= 360f;
 			if (degrees < 0f) degrees += 360f;
-			if (degrees >= 359.9999f) degrees = 0f;
+			if (degrees >= 359.9999f || degrees == 0f) degrees = 0f;
 			return degrees;
 		}
 
