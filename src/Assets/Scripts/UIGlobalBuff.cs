@@ -89,7 +89,7 @@ public class UIGlobalBuff : MonoBehaviour
 	{
 		if (this.gBuff != null)
 		{
-			ENUM_BUFF_SLOT_TYPE slot = this.gBuff.slot;
+			ENUM_BUFF_SLOT_TYPE slot = (ENUM_BUFF_SLOT_TYPE)this.gBuff.slot;
 			if (slot != ENUM_BUFF_SLOT_TYPE.BST_BUFF1)
 			{
 				if (slot != ENUM_BUFF_SLOT_TYPE.BST_BUFF2)

@@ -125,7 +125,7 @@ public class PlayerController_Arena7 : PlayerController
                     continue;
 
                 ResGlobalBuff globalBuff = ResouceManager.instance.GetResGlobalBuff(int.Parse(Singleton<AccountInfo>.instance.gBuffArray[ii].BuffIndex));
-                if ((Defines.GlobalBuffType)globalBuff.BuffType == Defines.GlobalBuffType.Speed && Singleton<AccountInfo>.instance.CheckGlobalBuffCool(ii))
+                if (globalBuff.BuffType == ResGlobalBuff.EBuffType.BattleSpeedUp && Singleton<AccountInfo>.instance.CheckGlobalBuffCool(ii))
                 {
                     SpeedCashUser = "1";
                 }

@@ -86,7 +86,7 @@ public class UIBattleMsg_Normal : MonoBehaviour, IUIBattleResult
 		UnitResult.InitUI();
 
 		//유닛정보 UI에 초기화
-		Utility.DeckInfo xDeckInfo = Singleton<AccountInfo>.instance.GetDeckInfo(Singleton<AccountInfo>.instance.currentDeckIndex);
+		DeckInfo xDeckInfo = Singleton<AccountInfo>.instance.GetDeckInfo(Singleton<AccountInfo>.instance.currentDeckIndex);
 		for (int x=0;x<xDeckInfo.Length;++x)
 		{
 			string xCharIndex = xDeckInfo.GetSlot(x);

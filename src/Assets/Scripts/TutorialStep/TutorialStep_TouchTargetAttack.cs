@@ -48,7 +48,7 @@ public class TutorialStep_TouchTargetAttack : TutorialStep
 			if(ResNPC != null)
 			{
 				LbNPCName.text = ResNPC.Name;
-				if(Msg.IconSide == ESpeakerSide.Left)
+				if(Msg.IconSide == SNPCMessage.EIconSide.LEFT)
 				{
 					if(SpRightIcon.gameObject.activeSelf == true)
 						SpRightIcon.gameObject.SetActive(false);

@@ -27,7 +27,7 @@ public class TutorialStep_WaitTimeActive : TutorialStep
 			if(ResNPC != null)
 			{
 				LbNPCName.text = ResNPC.Name;
-				if(Msg.IconSide == ESpeakerSide.Left)
+				if(Msg.IconSide == SNPCMessage.EIconSide.LEFT)
 				{
 					if(SpRightIcon.gameObject.activeSelf == true)
 						SpRightIcon.gameObject.SetActive(false);
@@ -78,7 +78,7 @@ public class TutorialStep_WaitTimeActive : TutorialStep
 			if(ResNPC != null)
 			{
 				LbNPCName.text = ResNPC.Name;
-				if(Msg.IconSide == ESpeakerSide.Left)
+				if(Msg.IconSide == SNPCMessage.EIconSide.LEFT)
 				{
 					if(SpRightIcon.gameObject.activeSelf == true)
 						SpRightIcon.gameObject.SetActive(false);

@@ -53,7 +53,7 @@ public class PopupMessageBox_FriendBattle : Singleton_PrefabUI<PopupMessageBox_F
 			HeroInfo info = Singleton<AccountInfo>.instance.GetHero( 4, i );	// 아레나
 			if( info == null )
 			{
-				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(PopupMessageBox.MessageBoxType.MBT_Confirm,
+				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm,
 				                                                        Localization.Get("ErrorArenaHeroNum"), null, null, null, null,
 				                                                        TextAlignment.Center,
 				                                                        "Sound_Ui_lobby_button_click");

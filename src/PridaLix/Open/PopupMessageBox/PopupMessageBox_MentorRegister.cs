@@ -33,7 +33,7 @@ public class PopupMessageBox_MentorRegister : Singleton_PrefabUI<PopupMessageBox
 			// 본인인지
 			if(string.Compare(LbMentorNickName.text, Singleton<AccountInfo>.instance.Account.NickName) == 0)
 			{
-				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(PopupMessageBox.MessageBoxType.MBT_Confirm,
+				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm,
 				                                                        Localization.Get("ErrorNoRegisterMentorMyself"), null, null, null, null,
 				                                                        TextAlignment.Center,
 				                                                        "Sound_Ui_lobby_button_click");
@@ -41,7 +41,7 @@ public class PopupMessageBox_MentorRegister : Singleton_PrefabUI<PopupMessageBox
 			}
 			Utility.Game.stringBuilder.Length = 0;
 			Utility.Game.stringBuilder.AppendFormat(Localization.Get("ReallyMentorRegisterMsg"), LbMentorNickName.text);
-			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(PopupMessageBox.MessageBoxType.MBT_Both,
+			Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Both,
 			                                                        Utility.Game.stringBuilder.ToString(),
 			                                                        OnMessageBox_ReallyRegisterMentor, null, null, null,
 			                                                        TextAlignment.Center,

@@ -278,8 +278,8 @@ public class PopupUI_Configuration : Singleton_PrefabUI<PopupUI_Configuration> {
     }
 
     public void OnClick_Close() {
-        if(ResultCallback != null) {
-            ResultCallback(true);
+        if(um != null) {
+            um(true);
         }
 
         if(gameObject.activeSelf) {
