@@ -50,9 +50,6 @@ public class Singleton_PrefabUI<T> : MonoBehaviour where T : Singleton_PrefabUI<
                     s_Instance = window;
 
                 s_Instance.Init();
-
-                if (s_Instance.gameObject.activeSelf)
-                    s_Instance.gameObject.SetActive(false);
             }
 
             return s_Instance;
