@@ -188,6 +188,16 @@ public class ResSkill
 		Stay,
 		Auto,
 		Race_Stay,
+		Boss,
+	};
+
+	// ResCreature.GetSkill 의 칸
+	public enum eSlotTypes
+	{
+		Passive,
+		Passive_Race,
+		Active01,
+		Active02,
 	};
 	
 	public enum eBuffType
@@ -275,6 +285,7 @@ public class ResCreature
 {
 	public enum eClassType
 	{
+		None = -1,
 		Melee_Raid = 0,
 		Melee_Deal = 1,
 		Defense = 2,

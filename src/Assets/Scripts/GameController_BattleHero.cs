@@ -237,7 +237,7 @@ public class GameController_BattleHero : GameController
                 Enemies.Add(controller);
 
                 SUnitInfo.EType Type;
-                if (controller.ClassType == ResCreature.eClassType.Melee_Deal || controller.ClassType == ResCreature.eClassType.Melee_Debuff)
+                if (controller.ClassType == ResCreature.eClassType.Melee_Deal || controller.ClassType == ResCreature.eClassType.Melee_Raid)
                 {
                     Type = SUnitInfo.EType.Attacker;
                 }
@@ -320,7 +320,7 @@ public class GameController_BattleHero : GameController
             MyUnits.Add(controller);
 
             SUnitInfo.EType Type;
-            if (controller.ClassType == ResCreature.eClassType.Melee_Deal || controller.ClassType == ResCreature.eClassType.Melee_Debuff)
+            if (controller.ClassType == ResCreature.eClassType.Melee_Deal || controller.ClassType == ResCreature.eClassType.Melee_Raid)
             {
                 Type = SUnitInfo.EType.Attacker;
             }

@@ -120,7 +120,7 @@ public class GachaUI : MainUIParent {
                     
                     if (tab == 0)
                     {
-                        if (ResShopList[i].BuyType == ResShop.EBuyType.Cash)
+                        if (ResShopList[i].BuyType == ResShop.EBuyType.Hero)
                             ActiveShopList.Add(ResShopList[i]);
                     }
                     else if (tab == 1)

@@ -115,14 +115,14 @@ public class UIActiveSkillSet : MonoBehaviour
 		{
 			for (int i = 0; i < InOwner.AutoSkills.Count; ++i )
 			{
-				if (InOwner.AutoSkills[i].Res_Skill.Type == ResSkill.SkillType.Boss)
+				if (InOwner.AutoSkills[i].Res_Skill.Type == ResSkill.eActionType.Boss)
 				{
 					SkillPtrList.Add( InOwner.AutoSkills[i] );
 				}
 			}
 			for (int i = 0; i < InOwner.ActiveSkills.Count; ++i)
 			{
-				if (InOwner.ActiveSkills[i].Res_Skill.Type == ResSkill.SkillType.Boss)
+				if (InOwner.ActiveSkills[i].Res_Skill.Type == ResSkill.eActionType.Boss)
 				{
 					SkillPtrList.Add( InOwner.ActiveSkills[i] );
 				}

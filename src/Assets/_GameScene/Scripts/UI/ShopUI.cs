@@ -124,7 +124,7 @@ public class ShopUI : MainUIParent
 		
 		for(int i = 0 ; i < Temp.Count ; ++i)
 		{
-			if(Temp[i].BuyType == ResShop.EBuyType.Cash || Temp[i].BuyType == ResShop.EBuyType.Item)
+			if(Temp[i].BuyType == ResShop.EBuyType.Hero || Temp[i].BuyType == ResShop.EBuyType.Item)
 				continue;
 
 			if(Temp[i].bIsSell && Temp[i].Category == TapType && Temp[i].bCanBuy)

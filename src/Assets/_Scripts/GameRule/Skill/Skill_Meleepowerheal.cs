@@ -36,7 +36,7 @@ public class Skill_Meleepowerheal : Skill
 				continue;
 			}
 
-			if( ut.Res_Creature.Class != ResCreature.eClassType.Melee_Attack &&
+			if( ut.Res_Creature.Class != ResCreature.eClassType.Melee_Raid &&
 				ut.Res_Creature.Class != ResCreature.eClassType.Melee_Deal )
 			{
 				continue;

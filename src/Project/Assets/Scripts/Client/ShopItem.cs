@@ -87,7 +87,7 @@ public class ShopItem : MonoBehaviour
 
         UpdateCost();
 
-		if ( shop.BuyType == ResShop.EBuyType.InviteHero || shop.BuyType == ResShop.EBuyType.Item )
+		if ( shop.BuyType == ResShop.EBuyType.Hero || shop.BuyType == ResShop.EBuyType.Item )
 		{
 			Transform labelTransform = transform.FindChild("BtOpen/Label");
 			if ( labelTransform != null )
@@ -95,7 +95,7 @@ public class ShopItem : MonoBehaviour
 				UILabel label = labelTransform.GetComponent<UILabel>();
 
 				string open = string.Empty;
-				if ( shop.BuyType == ResShop.EBuyType.InviteHero )
+				if ( shop.BuyType == ResShop.EBuyType.Hero )
 				{
 					open = "InviteHeroCount";
 				}

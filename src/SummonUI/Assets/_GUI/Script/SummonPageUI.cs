@@ -223,7 +223,7 @@ public class SummonPageUI : MainUIParent
 
             foreach (KeyValuePair<int, ResCreature> Kvp in HeroDic)
             {
-                 if ((Kvp.Value.Area <= 0) || (Kvp.Value.Grade < MinHeroGrade) || (Kvp.Value.CharType != ResCreature.eCharType.Hero))
+                 if ((Kvp.Value.Area <= 0) || (Kvp.Value.Grade < MinHeroGrade) || (Kvp.Value.CharType != ResCreature.eCharacterType.Character))
                  {
                    continue;
                  }
@@ -307,7 +307,7 @@ public class SummonPageUI : MainUIParent
 
     public bool AddHero(ResCreature InHero)
     {
-        if ((InHero.Area <= 0) || (InHero.Grade < MinHeroGrade) || (InHero.CharType != ResCreature.eCharType.Hero))
+        if ((InHero.Area <= 0) || (InHero.Grade < MinHeroGrade) || (InHero.CharType != ResCreature.eCharacterType.Character))
         {
             return false;
         }
