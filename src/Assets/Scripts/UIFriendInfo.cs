@@ -86,7 +86,7 @@ public class UIFriendInfo : MonoBehaviour
 		this.fInfo = InInfo;
 		this.SetLastLoginNRecvTime(this.fInfo.LastLoginTime, this.fInfo.LastHeartToSendTime);
 		this.SetHeroFace(this.fInfo.HeroResIdx);
-		if (this.fInfo.Type == FriendInfo.SourceType.Game)
+		if (this.fInfo.Type == FriendInfo.FriendType.Game)
 		{
 			if (this.Buttons != null)
 			{

@@ -258,7 +258,7 @@ public class PopupUI_MakeGuild : Singleton_PrefabUI<PopupUI_MakeGuild>
 			this.GuildMarkList.SetActive(false);
 			this.InputGuildName.SetActive(false);
 			this.BT_MakeGuild.gameObject.SetActive(false);
-			if (Singleton<AccountInfo>.instance.Account.Guild_MyGrade == AccountInfo.GradeInfo.GuildMaster)
+			if (Singleton<AccountInfo>.instance.Account.Guild_MyGrade == GuildUserInfo.EGrade.Master)
 			{
 				this.IpNoticeIMessage.enabled = true;
 				this.SoAutoJoinFlag.enabled = true;
@@ -280,7 +280,7 @@ public class PopupUI_MakeGuild : Singleton_PrefabUI<PopupUI_MakeGuild>
 
 	public void SaveGuildInfo()
 	{
-		if (this.GuildUIType == PopupUI_MakeGuild.EUIType.GuildManage && Singleton<AccountInfo>.instance.Account.Guild_MyGrade == AccountInfo.GradeInfo.GuildMaster)
+		if (this.GuildUIType == PopupUI_MakeGuild.EUIType.GuildManage && Singleton<AccountInfo>.instance.Account.Guild_MyGrade == GuildUserInfo.EGrade.Master)
 		{
 			this.OnClickSaveGuildInfo();
 		}
@@ -402,7 +402,7 @@ public class PopupUI_MakeGuild : Singleton_PrefabUI<PopupUI_MakeGuild>
 	{
 		if (bResult)
 		{
-			if (Singleton<AccountInfo>.instance.Account.Guild_MyGrade != AccountInfo.GradeInfo.GuildMaster)
+			if (Singleton<AccountInfo>.instance.Account.Guild_MyGrade != GuildUserInfo.EGrade.Master)
 			{
 				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, Localization.Get("ErrorGuildGrade"), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
 			}

@@ -17,6 +17,12 @@ public class AccountInfo : Singleton<AccountInfo>
 		EMail				= 4
 	}
 
+	// ArrayDeckInfo 의 칸: 0 ~ 3 은 일반 부대, 4 는 아레나(영웅전) 부대
+	public enum EPartyIndex
+	{
+		Arena				= 4
+	}
+
 	Account								account							= new Account();
 	GuildInfo							guild						    = new GuildInfo();
 	public static EAuthType				AuthType						= EAuthType.Guest;
@@ -710,7 +716,7 @@ public class AccountInfo : Singleton<AccountInfo>
 	}
 
 	#region Heroes Book
-	public void AddHeroBookItem(int Index, bool bMaster)
+	public void AddHeroBookItem(int Index, bool bMaster = false)
 	{
 		if(HeroBooks.ContainsKey(Index) == false)
 		{

@@ -469,7 +469,7 @@ public class PopupUI_MessageBox : Singleton_PrefabUI<PopupUI_MessageBox>
 		int CheckMessageCount = 0;
 		
 		for(int i=0; i<MsgList.Count; ++i)
-			if(MsgList[i].ObjType == MessageInfo.EObjectType.Normal)
+			if(MsgList[i].ObjType == MessageInfo.EObjectType.None)
 				CheckMessageCount++;
 		
 		if( CheckMessageCount <= 0)
@@ -540,7 +540,7 @@ public class PopupUI_MessageBox : Singleton_PrefabUI<PopupUI_MessageBox>
 				List<MessageInfo> deleteList = new List<MessageInfo>();
 				foreach(MessageInfo item in MsgPtc.msgList)
 				{
-					if(item.ObjType == MessageInfo.EObjectType.Normal)
+					if(item.ObjType == MessageInfo.EObjectType.None)
 						deleteList.Add(item);
 				}
 				foreach(MessageInfo item in deleteList)

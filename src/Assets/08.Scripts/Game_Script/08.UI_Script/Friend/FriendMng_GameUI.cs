@@ -211,7 +211,7 @@ public class FriendMng_GameUI : MonoBehaviour {
 
 		foreach (KeyValuePair<string, FriendInfo> _fs in Singleton<AccountInfo>.instance.friends)
 		{
-			if (_fs.Value.Type == FriendInfo.EnumType.Game)
+			if (_fs.Value.Type == FriendInfo.FriendType.Game)
 			{
 				SGameFriendInfo _sfs = new SGameFriendInfo();
 				_sfs.fInfo				= _fs.Value;

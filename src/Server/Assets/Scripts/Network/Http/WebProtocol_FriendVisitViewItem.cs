@@ -139,13 +139,13 @@ public class WebProtocol_FriendVisitViewItem : WebProtocol
 			switch (res.ItemType)
 			{
 			case ItemRes.EItemType.Weapon:
-				tmpInfo.EquipSlot = ((int)EquipmentInfo.Slot.Weapon).ToString();
+				tmpInfo.EquipSlot = ((int)EquipmentInfo.EEquipSlot.Weapon).ToString();
 				break;
 			case ItemRes.EItemType.Armor:
-				tmpInfo.EquipSlot = ((int)EquipmentInfo.Slot.Armor).ToString();
+				tmpInfo.EquipSlot = ((int)EquipmentInfo.EEquipSlot.Armor).ToString();
 				break;
 			case ItemRes.EItemType.Acces:
-				tmpInfo.EquipSlot = ((int)EquipmentInfo.Slot.Acce).ToString();
+				tmpInfo.EquipSlot = ((int)EquipmentInfo.EEquipSlot.Acces).ToString();
 				break;
 			}
 			
