@@ -13,7 +13,7 @@ namespace UnityEngine
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly object Skip = new object();
 
-		internal static Object Clone(Object original)
+		internal static Object Clone(Object original, Vector3? position, Quaternion rotation)
 		{
 			GameObject go = original as GameObject;
 			Component component = original as Component;
@@ -27,6 +27,11 @@ namespace UnityEngine
 				if (pair.Key is Component)
 					CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map, 0);
 			copy.name = go.name + "(Clone)";
+			if (position.HasValue)
+			{
+				copy.transform.localPosition = position.Value;
+				copy.transform.localRotation = rotation;
+			}
 			if (copy.activeSelf)
 				PlayerLoop.ActivationChanged(copy, true);
 			return (object)component != null ? map[component] : copy;
@@ -50,6 +55,7 @@ namespace UnityEngine
 			copy.layer = original.layer;
 			map[original] = copy;
 			map[original.transform] = copy.transform;
+			copy.transform.CopyLocal(original.transform);
 			foreach (Component c in original.m_Components)
 			{
 				if (!c.IsAlive || c is Transform)

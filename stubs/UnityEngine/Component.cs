@@ -22,6 +22,9 @@ namespace UnityEngine
 
 		public Transform transform { get { return (object)m_GameObject == null ? null : m_GameObject.m_Transform; } }
 
+		// Unity 4's shortcut to the object's Renderer.
+		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
+
 		internal override string GetName() { return (object)m_GameObject == null ? base.GetName() : m_GameObject.name; }
 
 		internal override void SetName(string value)

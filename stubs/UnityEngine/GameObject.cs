@@ -38,6 +38,10 @@ namespace UnityEngine
 
 		public Transform transform { get { return m_Transform; } }
 
+		// Unity 4's shortcuts to the object's components.
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
+
 		public string tag
 		{
 			get { return m_Tag; }

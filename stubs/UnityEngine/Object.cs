@@ -62,7 +62,15 @@ namespace UnityEngine
 		{
 			if (original == null)
 				throw new ArgumentException("The Object you want to instantiate is null.");
-			return Cloner.Clone(original);
+			return Cloner.Clone(original, null, Quaternion.identity);
+		}
+
+		// The clone's root placed at the world position and rotation.
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			if (original == null)
+				throw new ArgumentException("The Object you want to instantiate is null.");
+			return Cloner.Clone(original, position, rotation);
 		}
 
 		// Destroys at the end of the frame (or after t seconds).

@@ -4,6 +4,7 @@
 //   {
 //     "name": "Root",                 the object's name (default: the name the caller gives)
 //     "active": true, "tag": "Untagged", "layer": 0,
+//     "position": [0, 0, 0], "rotation": [0, 0, 0], "scale": [1, 1, 1],   local; rotation in Euler degrees
 //     "components": [
 //       { "type": "ClassName", "enabled": true, "fields": { "FieldName": value, ... } }
 //     ],
@@ -45,6 +46,12 @@ namespace UnityEngine
 				go.layer = (int)node["layer"];
 			if (node["active"] != null)
 				go.SetActiveRaw((bool)node["active"]);
+			if (node["position"] != null)
+				go.transform.localPosition = ReadVector((JArray)node["position"]);
+			if (node["rotation"] != null)
+				go.transform.localEulerAngles = ReadVector((JArray)node["rotation"]);
+			if (node["scale"] != null)
+				go.transform.localScale = ReadVector((JArray)node["scale"]);
 			if ((object)parent != null)
 			{
 				go.transform.m_Parent = parent;
@@ -59,6 +66,11 @@ namespace UnityEngine
 				foreach (JObject child in children)
 					Build(child, "GameObject", go.transform);
 			return go;
+		}
+
+		static Vector3 ReadVector(JArray a)
+		{
+			return new Vector3((float)a[0], (float)a[1], (float)a[2]);
 		}
 
 		static void AddComponent(GameObject go, JObject node)
