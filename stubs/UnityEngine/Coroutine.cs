@@ -48,7 +48,7 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
-			if (!owner.IsAlive || (object)owner.gameObject == null || !owner.gameObject.activeInHierarchy)
+			if (!owner.IsAlive || (object)owner.gameObject == null || owner.gameObject.m_Asset || !owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;

@@ -116,10 +116,13 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
+		// The first in self or the active children; a placeholder whose hierarchy lacks T gets it added, as GetComponent does.
 		public T GetComponentInChildren<T>()
 		{
 			T[] found = GetComponentsInChildren<T>(false);
-			return found.Length > 0 ? found[0] : default(T);
+			if (found.Length > 0)
+				return found[0];
+			return m_Placeholder ? GetComponent<T>() : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -249,7 +252,7 @@ namespace UnityEngine
 			if (root == null)
 				return null;
 			Transform made = (root.name == first && rest != null) ? root.m_Transform.Find(rest) : root.m_Transform.Find(path);
-			return made == null ? null : made.gameObject;
+			return made == null || !made.gameObject.activeInHierarchy ? null : made.gameObject;
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

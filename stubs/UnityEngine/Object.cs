@@ -90,7 +90,8 @@ namespace UnityEngine
 			PlayerLoop.DestroyNow(obj);
 		}
 
-		// Keeps the object's whole hierarchy (from its root) through Application.LoadLevel.
+		// Keeps the object with its whole hierarchy through Application.LoadLevel (a root object: a child
+		// goes with its parent).
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -98,7 +99,7 @@ namespace UnityEngine
 				go = ((Component)target).gameObject;
 			if (go == null)
 				return;
-			go.transform.root.gameObject.m_KeepOnLoad = true;
+			go.m_KeepOnLoad = true;
 		}
 
 		public static Object FindObjectOfType(Type type)

@@ -52,7 +52,7 @@ public class EngineTests : IDisposable
 		GameObject kept = new GameObject("Kept");
 		GameObject child = new GameObject("Child");
 		child.transform.parent = kept.transform;
-		UnityEngine.Object.DontDestroyOnLoad(child);
+		UnityEngine.Object.DontDestroyOnLoad(kept);
 		GameObject title = GameObject.Find("Title");
 
 		Application.LoadLevel("Lobby");
