@@ -79,7 +79,7 @@ public class WebProtocol_StoryMode_End : WebProtocol {
 	{
 		Ack(bError, result);
 
-		if (ErrorCode != ErrorCode_None)
+		if (ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -305,7 +305,7 @@ public class WebProtocol_StoryMode_End : WebProtocol {
 
 		switch (ErrorCode)
 		{
-			case ErrorCode_None:
+			case ERROR_OK:
 				Reason = FailedReason.None;
 				break;
 			case ErrorCode_hack_user: // 762 : 프리콜 후 hp값이 이상할때 리턴
@@ -317,7 +317,7 @@ public class WebProtocol_StoryMode_End : WebProtocol {
 				return ErrorCode;
 		}
 
-		if (ErrorCode != ErrorCode_None)
+		if (ErrorCode != ERROR_OK)
 			ErrorCode = ErrorCode_HandledException;
 
 		return ErrorCode;

@@ -92,7 +92,7 @@ public class WebProtocol_StoryMode_Start : WebProtocol {
 
 		switch (ErrorCode)
 		{
-			case ErrorCode_None:
+			case ERROR_OK:
 				break;
 			case ErrorCode_NotFriend: //869,
 			case ErrorCode_NotSupport:// 877,
@@ -112,7 +112,7 @@ public class WebProtocol_StoryMode_Start : WebProtocol {
 				return ErrorCode;
 		}
 
-		if (ErrorCode != ErrorCode_None)
+		if (ErrorCode != ERROR_OK)
 			ErrorCode = ErrorCode_HandledException;
 
 		return ErrorCode;
@@ -159,7 +159,7 @@ public class WebProtocol_StoryMode_Start : WebProtocol {
 	{
 		Ack(bError, result);
 
-		if (ErrorCode != ErrorCode_None)
+		if (ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;

@@ -101,7 +101,7 @@ public class WebProtocol_HeroBattleStart : WebProtocol {
 		
 		switch(ErrorCode)
 		{
-		case ErrorCode_NONE:
+		case ERROR_OK:
 			Reason = FailedReason.None;
 			break;
 		case 1087:
@@ -132,7 +132,7 @@ public class WebProtocol_HeroBattleStart : WebProtocol {
 		}
 		
 		//specific error code sets.
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			ErrorCode = ErrorCode_HandledException;
 		}
@@ -202,7 +202,7 @@ public class WebProtocol_HeroBattleStart : WebProtocol {
 	{
 		Ack (bError, result);
 		
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed( result );
 			return;
@@ -271,7 +271,7 @@ public class WebProtocol_HeroBattleStart : WebProtocol {
 	{
 		Ack (bError, result);
 		
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed( result );
 			return;

@@ -40,7 +40,7 @@ public class WebProtocol_HeroChangeExp : WebProtocol
 	{
 		base.Ack (bError, result);
 
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			return;
 		}

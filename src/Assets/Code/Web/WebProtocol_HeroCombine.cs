@@ -52,7 +52,7 @@ public class WebProtocol_HeroCombine : WebProtocol
 	{
 		base.Ack (bError, result);
 		
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			return;
 		}

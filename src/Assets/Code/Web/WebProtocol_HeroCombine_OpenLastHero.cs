@@ -42,7 +42,7 @@ public class WebProtocol_HeroCombine_OpenLastHero : WebProtocol
 	{
 		Ack( bError, result );
 
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);		
 			return;
@@ -61,7 +61,7 @@ public class WebProtocol_HeroCombine_OpenLastHero : WebProtocol
 		
 		switch(ErrorCode)
 		{
-			case ErrorCode_NONE:
+			case ERROR_OK:
 				Reason = FailedReason.None;
 				break;
 			case 1149:

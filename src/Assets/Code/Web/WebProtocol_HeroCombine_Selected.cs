@@ -49,7 +49,7 @@ public class WebProtocol_HeroCombine_Selected : WebProtocol
 	{
 		base.Ack(bError, result);
 
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			return;
 		}

@@ -46,7 +46,7 @@ public class WebProtocol_HeroDivide : WebProtocol {
 	{
 		base.Ack(bError, result);
 
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			return;
 		}

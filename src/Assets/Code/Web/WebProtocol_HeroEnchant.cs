@@ -58,7 +58,7 @@ public class WebProtocol_HeroEnchant : WebProtocol
 	{
 		base.Ack(bError, result);
 		
-		if(ErrorCode != ErrorCode_NONE)
+		if(ErrorCode != ERROR_OK)
 		{
 			return;
 		}

@@ -37,7 +37,7 @@ public class Webprotocol_FriendFind : WebProtocol
 	{
 		// 상위 클래스 Ack 함수는 무조건 부른다.
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 			return;
 		JSONNode findList = JsonData_Ack["search_friend"];
 		if(findList.Count > 0)

@@ -46,7 +46,7 @@ public class WebProtocol_InfiniteTowerEnter : WebProtocol
         Ack(bError, result);
 
         // 성공했을 경우만 처리
-        if (ErrorCode != ErrorCode_none) return;
+        if (ErrorCode != ERROR_OK) return;
 
         AccountInfo.instance.battleFriends.Clear();
 

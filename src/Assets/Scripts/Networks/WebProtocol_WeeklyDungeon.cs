@@ -220,7 +220,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 
 		switch(this.ErrorCode)
 		{
-		case ErrorCode_none:
+		case ERROR_OK:
 			this.Reason = FailedReason.None;
 			break;
 		case 1132:
@@ -243,7 +243,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 			return this.ErrorCode;
 		}
 
-		if(this.ErrorCode != ErrorCode_none)
+		if(this.ErrorCode != ERROR_OK)
 			ErrorCode = WebProtocol.ErrorCode_HandledException;
 
 		return this.ErrorCode;
@@ -277,7 +277,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	private void AckLobbyInfo(bool bError, string result)
 	{
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -304,7 +304,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	{
 		Ack(bError, result);
 		AccountInfo.instance.battleFriends.Clear();
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -324,7 +324,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	private void AckDungeonEnd(bool bError, string result)
 	{
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -373,7 +373,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	private void AckRevival(bool bError, string result)
 	{
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -387,7 +387,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	private void AckSummon(bool bError, string result)
 	{
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -402,7 +402,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	private void AckReSummon(bool bError, string result)
 	{
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;
@@ -418,7 +418,7 @@ public class WebProtocol_WeeklyDungeon : WebProtocol
 	private void AckSummonComplete(bool bError, string result)
 	{
 		Ack(bError, result);
-		if(ErrorCode != ErrorCode_none)
+		if(ErrorCode != ERROR_OK)
 		{
 			Succeed(result);
 			return;

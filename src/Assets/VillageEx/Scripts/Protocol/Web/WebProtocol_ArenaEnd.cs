@@ -60,7 +60,7 @@ public class WebProtocol_ArenaEnd : WebProtocol
     void AckArenaEnd( bool bError, string result )
 	{
 		Ack( bError, result );
-		if( ErrorCode != ErrorCode_None )
+		if( ErrorCode != ERROR_OK )
 		{
 			Succeed( result );
 			return;

@@ -147,7 +147,7 @@ public class WebProtocol_ArenaEnter : WebProtocol
 	void AckArenaBattleEnter( bool bError, string result )
 	{
 		Ack( bError, result );
-		if( ErrorCode != ErrorCode_None )
+		if( ErrorCode != ERROR_OK )
 		{
             if ( PopupUI_Tutorial2.bStartingNow )
             {

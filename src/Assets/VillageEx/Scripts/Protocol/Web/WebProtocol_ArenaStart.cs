@@ -177,7 +177,7 @@ public class WebProtocol_ArenaStart : WebProtocol
 	void AckArenaStart( bool bError, string result )
 	{
 		Ack( bError, result );
-		if( ErrorCode != ErrorCode_None )
+		if( ErrorCode != ERROR_OK )
 		{
 			Succeed( result );
 			return;
@@ -257,7 +257,7 @@ public class WebProtocol_ArenaStart : WebProtocol
 	void Ack_FriendBattleStart( bool bError, string result )
 	{
 		Ack( bError, result );
-		if( ErrorCode != ErrorCode_None )
+		if( ErrorCode != ERROR_OK )
 		{
 			Succeed( result );
 			return;

@@ -36,7 +36,7 @@ public class WebProtocol_AuthGlobal : WebProtocol
     void AckAuthGlobal( bool bError, string result )
 	{
 		Ack( bError, result );
-        if( ErrorCode != ErrorCode_None )
+        if( ErrorCode != ERROR_OK )
 		{
 			Succeed( result );
 			return;

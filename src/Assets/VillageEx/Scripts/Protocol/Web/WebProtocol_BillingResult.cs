@@ -27,7 +27,7 @@ public class WebProtocol_BillingResult : WebProtocol
     void AckBillingResult( bool bError, string result )
 	{
 		Ack( bError, result );
-		if( ErrorCode != ErrorCode_None )
+		if( ErrorCode != ERROR_OK )
 		{
 			Succeed( result );
 			return;

@@ -52,7 +52,7 @@ public class WebProtocol_BillingState : WebProtocol
 	void Ack_ReqState( bool bError, string result )
 	{
 		Ack( bError, result );
-        if( ErrorCode != ErrorCode_None )
+        if( ErrorCode != ERROR_OK )
 		{
 			Succeed( result );
 			return;

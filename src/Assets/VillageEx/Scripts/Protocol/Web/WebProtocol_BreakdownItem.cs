@@ -33,7 +33,7 @@ public class WebProtocol_BreakdownItem : WebProtocol
 	void AckBreakdown_Item( bool bError, string result )
 	{
 		Ack ( bError, result );
-		if( ErrorCode != ErrorCode_None )
+		if( ErrorCode != ERROR_OK )
 			return;
 		
 		int hammer = int.Parse( Singleton< AccountInfo >.instance.Account.Hammer );

@@ -171,7 +171,7 @@ public class WebProtocol_TowerDefenceEnd : WebProtocol
 
 		switch( ErrorCode )
 		{
-			case OK:
+			case ERROR_OK:
 			case 893:
 			case 1091: // 타워 디펜스는 일이십삼사 진행이고 현재는 수요일입니다.
 			case 765: // CRITICAL_DAMAGE

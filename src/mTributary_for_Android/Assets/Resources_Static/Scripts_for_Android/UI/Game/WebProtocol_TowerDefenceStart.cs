@@ -47,7 +47,7 @@ public class WebProtocol_TowerDefenceStart : WebProtocol
 
 		switch( ErrorCode )
 		{
-			case OK:
+			case ERROR_OK:
 			Reason = FailedReason.None;
 			break;
 
@@ -67,7 +67,7 @@ public class WebProtocol_TowerDefenceStart : WebProtocol
 			return ErrorCode;
 		}
 
-		if( ErrorCode != OK )
+		if( ErrorCode != ERROR_OK )
 			ErrorCode = ErrorCode_HandledException;
 
 		return ErrorCode;
@@ -101,7 +101,7 @@ public class WebProtocol_TowerDefenceStart : WebProtocol
         Ack( bError, result );
 
         // fail
-        if( ErrorCode != OK )
+        if( ErrorCode != ERROR_OK )
         {
             Succeed( result );
             return;

@@ -72,7 +72,7 @@ public class WebProtocol_TowerGuildStart : WebProtocol
 
 		switch( ErrorCode )
 		{
-			case OK:
+			case ERROR_OK:
 			Reason = FailedReason.None;
 			break;
             case 1097:
@@ -104,7 +104,7 @@ public class WebProtocol_TowerGuildStart : WebProtocol
 			return ErrorCode;
 		}
 
-		if( ErrorCode != OK )
+		if( ErrorCode != ERROR_OK )
 			ErrorCode = ErrorCode_HandledException;
 
 		return ErrorCode;
@@ -141,7 +141,7 @@ public class WebProtocol_TowerGuildStart : WebProtocol
         Ack( bError, result );
 
         // fail
-        if( ErrorCode != OK )
+        if( ErrorCode != ERROR_OK )
         {
             Succeed( result );
             return;

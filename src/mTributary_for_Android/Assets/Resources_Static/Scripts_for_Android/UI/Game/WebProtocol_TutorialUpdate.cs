@@ -77,7 +77,7 @@ public class WebProtocol_TutorialUpdate : WebProtocol
 	{
 		Ack( bError, result );
 
-		if( ErrorCode != OK )
+		if( ErrorCode != ERROR_OK )
 			return;
 
 		int currentStep = (int)AccountInfo.instance.Account.tutorialStep;

@@ -26,7 +26,7 @@ public class WebProtocol_UseMegaphone : WebProtocol
 	{
 		Ack( bError, result );
 
-		if( ErrorCode != OK )
+		if( ErrorCode != ERROR_OK )
 			return;
 
 		Succeed( result );

@@ -30,7 +30,7 @@ public class WebProtocol_ValueState : WebProtocol
     {
         Ack( bError, result );
 
-        if ( ErrorCode != OK ) return;
+        if ( ErrorCode != ERROR_OK ) return;
 
         Launch.LaunchConfig.ContentVersion = JsonData_Ack["client_ver"].AsFloat;
         Utility.Game.DefenceGold = JsonData_Ack["boss_defence_gold"].AsInt;
