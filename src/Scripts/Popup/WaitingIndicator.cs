@@ -11,9 +11,7 @@ public class WaitingIndicator : Singleton_PrefabUI<WaitingIndicator>
 	public override void Init()
 	{
 		Indicator = this.transform.FindChild("Anchor_Center/Indicator").gameObject;
-
 		Indicator.SetActive(false);
-		gameObject.SetActive(false);
 	}
 
 	// 기다리는 동안에는 뒤로 가기를 받지 않는다.

@@ -35,12 +35,4 @@ public class WebClientController : Singleton<WebClientController>
 
 		return protocol;
 	}
-
-	public static void ForceDelete()
-	{
-		if (s_Instance != null)
-			DestroyImmediate(s_Instance.gameObject);
-
-		s_Instance = null;
-	}
 }
