@@ -25,17 +25,52 @@ namespace UnityEngine
 			return Load(path, typeof(T)) as T;
 		}
 
-		// The asset at the path, loaded once and then handed out again.
+		// The asset at the path, loaded once and then handed out again (a prefab asked for as one of its
+		// components hands out that component).
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			string key = systemTypeInstance.FullName + "|" + path;
+			Type type = systemTypeInstance;
+			bool wantsPrefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+			if (wantsPrefab && (type != typeof(Object) || DataFile(path, ".json") != null || TextFile(path, false) == null))
+			{
+				GameObject prefab = (GameObject)Cached("prefab|" + path, path, ReadPrefab);
+				return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
+			}
+			if (type == typeof(Object) || type == typeof(TextAsset))
+				return Cached("text|" + path, path, ReadText);
+			if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
+				return null;
+			return Cached(type.FullName + "|" + path, path, p => (Object)Activator.CreateInstance(type, true));
+		}
+
+		static Object Cached(string key, string path, Func<string, Object> read)
+		{
 			Object asset;
 			if (s_Loaded.TryGetValue(key, out asset) && asset != null)
 				return asset;
-			asset = Read(path, systemTypeInstance);
-			if ((object)asset != null)
-				s_Loaded[key] = asset;
+			asset = read(path);
+			asset.name = path.Substring(path.LastIndexOf('/') + 1);
+			s_Loaded[key] = asset;
 			return asset;
+		}
+
+		// The data file's prefab, else a placeholder.
+		static Object ReadPrefab(string path)
+		{
+			string file = DataFile(path, ".json");
+			return file != null ? PrefabJson.Read(File.ReadAllText(file), null) : new GameObject(null, true, true);
+		}
+
+		// The data file's bytes, else an empty text.
+		static Object ReadText(string path)
+		{
+			string file = TextFile(path, true);
+			return new TextAsset(file != null ? File.ReadAllBytes(file) : new byte[0]);
+		}
+
+		static string TextFile(string path, bool orJson)
+		{
+			return DataFile(path, ".txt") ?? DataFile(path, ".bytes") ?? (orJson ? DataFile(path, ".json") : null);
 		}
 
 		// The loader lets go of what it loaded; the next Load reads the asset again.
@@ -48,34 +83,6 @@ namespace UnityEngine
 		{
 			s_Loaded.Clear();
 			s_Roots = null;
-		}
-
-		static Object Read(string path, Type type)
-		{
-			string name = path.Substring(path.LastIndexOf('/') + 1);
-			bool wantsPrefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
-			bool wantsText = type == typeof(Object) || type == typeof(TextAsset);
-			string file;
-			if (wantsPrefab && (file = DataFile(path, ".json")) != null)
-				return Pick(PrefabJson.Read(File.ReadAllText(file), name), type);
-			if (wantsText && ((file = DataFile(path, ".txt")) != null || (file = DataFile(path, ".bytes")) != null
-				|| (type == typeof(TextAsset) && (file = DataFile(path, ".json")) != null)))
-				return new TextAsset(File.ReadAllBytes(file)) { name = name };
-			if (wantsPrefab)
-				return Pick(new GameObject(name, true, true), type);
-			if (type == typeof(TextAsset))
-				return new TextAsset(new byte[0]) { name = name };
-			if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
-				return null;
-			Object blank = (Object)Activator.CreateInstance(type, true);
-			blank.name = name;
-			return blank;
-		}
-
-		// A prefab asked for as one of its components hands out that component.
-		static Object Pick(GameObject prefab, Type type)
-		{
-			return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
 		}
 
 		static string DataFile(string path, string extension)
