@@ -226,7 +226,8 @@ namespace UnityEngine
 		// ---- finding ----
 
 		// Finds an active object by name, or by path ("A/B/C"; "/A/B" from a root). A name that the
-		// scene does not hold is made as a blank child of the scene's root, as missing scene content.
+		// scene does not hold at all (not even inactive) is made as a blank child of the scene's root,
+		// as missing scene content.
 		public static GameObject Find(string name)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -236,20 +237,22 @@ namespace UnityEngine
 			int slash = path.IndexOf('/');
 			string first = slash < 0 ? path : path.Substring(0, slash);
 			string rest = slash < 0 ? null : path.Substring(slash + 1);
+			bool held = false;
 			foreach (GameObject go in PlayerLoop.s_Objects.ToArray())
 			{
-				if (!go.IsAlive || go.name != first || !go.activeInHierarchy)
+				if (!go.IsAlive || go.name != first)
 					continue;
 				if (fromRoot && (object)go.m_Transform.m_Parent != null)
 					continue;
-				if (rest == null)
-					return go;
-				Transform t = go.m_Transform.FindPath(rest, false);
-				if ((object)t != null && t.gameObject.activeInHierarchy)
+				Transform t = rest == null ? go.m_Transform : go.m_Transform.FindPath(rest, false);
+				if ((object)t == null)
+					continue;
+				if (t.gameObject.activeInHierarchy)
 					return t.gameObject;
+				held = true;
 			}
 			GameObject root = PlayerLoop.s_SceneRoot;
-			if (root == null)
+			if (held || root == null)
 				return null;
 			Transform made = (root.name == first && rest != null) ? root.m_Transform.Find(rest) : root.m_Transform.Find(path);
 			return made == null || !made.gameObject.activeInHierarchy ? null : made.gameObject;
