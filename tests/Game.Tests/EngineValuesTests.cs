@@ -10,8 +10,56 @@ using Xunit;
 
 // Tests that set process settings (UNITY_PROXY, UNITY_DATA_PATH) run one at a time.
 [Collection("Process settings")]
-public class EngineValuesTests
+public class EngineValuesTests : IDisposable
 {
+	public EngineValuesTests() { PlayerLoop.Reset(); }
+
+	public void Dispose() { PlayerLoop.Reset(); }
+
+	[Fact]
+	public void SetRenderQueue_PutsItsQueueOnTheMaterialsOfItsChildRenderers()
+	{
+		GameObject effect = new GameObject("Effect");
+		GameObject mesh = new GameObject("Mesh");
+		mesh.transform.parent = effect.transform;
+		MeshRenderer meshRenderer = mesh.AddComponent<MeshRenderer>();
+		meshRenderer.material = new Material(Shader.Find("Particles/Additive"));
+		effect.AddComponent<SetRenderQueue>().renderQueue = 3100;
+
+		PlayerLoop.Step(0.016f);
+
+		Assert.Equal(3100, meshRenderer.material.renderQueue);
+	}
+
+	[Fact]
+	public void PlayerPrefs_AreReadBackFromTheFileUnderTheDataPath()
+	{
+		string previous = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+		string first = Path.Combine(Path.GetTempPath(), "eh-prefs-" + Guid.NewGuid().ToString("N"));
+		string second = first + "-other";
+		try
+		{
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", first);
+			PlayerPrefs.SetInt("AppReview", 32);
+			PlayerPrefs.SetString("LocalGuestUserKey", "guest-1");
+			PlayerPrefs.DeleteKey("LocalGuestUserKey");
+
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", second);
+			Assert.False(PlayerPrefs.HasKey("AppReview"));
+
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", first);
+			Assert.Equal(32, PlayerPrefs.GetInt("AppReview"));
+			Assert.False(PlayerPrefs.HasKey("LocalGuestUserKey"));
+			Assert.Equal("none", PlayerPrefs.GetString("AppReview", "none"));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previous);
+			Directory.Delete(first, true);
+			Directory.Delete(second, true);
+		}
+	}
+
 	// A tiny HTTP server on a free 127.0.0.1 port, standing for the proxy that the fixed hosts reach this machine through:
 	// it answers "METHOD host path body" and 404 for /missing.
 	sealed class EchoProxy : IDisposable
