@@ -111,7 +111,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
             base.gameObject.SetActive(true);
         }
 
-        m_ResultDelegate = InResultDelegate;
+        um = InResultDelegate;
         
         
         if (SpHeroIcon.gameObject.activeSelf == false)
@@ -148,7 +148,7 @@ public class PopupUI_CommunitUI : Singleton_PrefabUI<PopupUI_CommunitUI>
             base.gameObject.SetActive(true);
         }
 
-        m_ResultDelegate = InResultDelegate;
+        um = InResultDelegate;
         
         if (SpHeroIcon.gameObject.activeSelf == true)
             SpHeroIcon.gameObject.SetActive(false);
