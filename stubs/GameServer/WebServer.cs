@@ -1,0 +1,249 @@
+// Stand-in for the game's patch and web servers: Version.txt and the web protocol's POSTs, on 127.0.0.1.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	// A small HTTP/1.1 server. Requests come straight or through it as an HTTP proxy
+	// (absolute form "GET http://any.host/path HTTP/1.1"); either way they are served by path.
+	public sealed class WebServer : IDisposable
+	{
+		public const string PortSetting = "GAMESERVER_PORT";
+		public const string DataSetting = "GAMESERVER_DATA";
+		public const string ChatSetting = "GAMESERVER_CHAT";
+
+		// The answer to a packet that has no file in the data folder.
+		public const int UnknownPacketCode = 9999;
+
+		TcpListener listener;
+		readonly string chatAddress;
+
+		public int Port { get; private set; }
+		public string DataPath { get; private set; }
+		public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
+		public string WebUrl { get { return BaseUrl + "/web"; } }
+		public string PatchUrl { get { return BaseUrl + "/patch"; } }
+		public string ChatAddress { get { return chatAddress ?? ("127.0.0.1:" + (Port + 1)); } }
+
+		// port 0: the GAMESERVER_PORT setting, else a free port. dataPath null: GAMESERVER_DATA, else the shipped data.
+		public WebServer(int port = 0, string dataPath = null, string chatAddress = null)
+		{
+			if (port == 0)
+				int.TryParse(Environment.GetEnvironmentVariable(PortSetting), out port);
+			Port = port;
+			DataPath = dataPath ?? Environment.GetEnvironmentVariable(DataSetting);
+			if (string.IsNullOrEmpty(DataPath))
+				DataPath = Path.Combine(AppContext.BaseDirectory, "GameServerData");
+			this.chatAddress = chatAddress ?? Environment.GetEnvironmentVariable(ChatSetting);
+			if (this.chatAddress == string.Empty)
+				this.chatAddress = null;
+		}
+
+		public void Start()
+		{
+			listener = new TcpListener(IPAddress.Loopback, Port);
+			listener.Start();
+			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			Thread thread = new Thread(AcceptLoop);
+			thread.IsBackground = true;
+			thread.Name = "GameServer.WebServer";
+			thread.Start();
+		}
+
+		public void Dispose()
+		{
+			if (listener != null)
+				listener.Stop();
+			listener = null;
+		}
+
+		void AcceptLoop()
+		{
+			TcpListener l = listener;
+			while (true)
+			{
+				TcpClient client;
+				try { client = l.AcceptTcpClient(); }
+				catch (SocketException) { return; }
+				catch (ObjectDisposedException) { return; }
+				Task.Run(() => Serve(client));
+			}
+		}
+
+		void Serve(TcpClient client)
+		{
+			using (client)
+			{
+				try
+				{
+					NetworkStream stream = client.GetStream();
+					string method, path;
+					Dictionary<string, string> headers;
+					byte[] body;
+					if (!ReadRequest(stream, out method, out path, out headers, out body))
+						return;
+					int status;
+					string contentType;
+					string answer = Answer(method, path, headers, body, out status, out contentType);
+					WriteResponse(stream, status, contentType, answer);
+				}
+				catch (IOException) { }
+				catch (SocketException) { }
+			}
+		}
+
+		string Answer(string method, string path, Dictionary<string, string> headers, byte[] body, out int status, out string contentType)
+		{
+			status = 200;
+			contentType = "text/plain; charset=utf-8";
+			if (method == "GET" && path.EndsWith("/Version.txt", StringComparison.OrdinalIgnoreCase))
+				return Utility.AES.AESEncrypt128(VersionText());
+
+			if (method == "POST")
+			{
+				string type;
+				headers.TryGetValue("content-type", out type);
+				Dictionary<string, string> form = FormFields.Parse(type, body);
+				contentType = "application/json; charset=utf-8";
+				return PacketAnswer(form);
+			}
+
+			status = 404;
+			return "Not Found";
+		}
+
+		// The version file that VersionChecker reads, naming this machine's servers. No secret keys.
+		public string VersionText()
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.Append("{\"PatchList\":[{");
+			sb.Append("\"PackageName\":\"com.jaldavex.eternalhero\",");
+			sb.Append("\"Version\":\"1.0.0\",");
+			sb.Append("\"AppURL\":\"").Append(BaseUrl).Append("/app\",");
+			sb.Append("\"PatchURL\":\"").Append(PatchUrl).Append("\",");
+			sb.Append("\"ServerURL\":\"").Append(WebUrl).Append("\",");
+			sb.Append("\"ChatServerURL\":\"").Append(ChatAddress).Append("\",");
+			sb.Append("\"ServerStatus\":\"0\",");
+			sb.Append("\"Message\":\"\",");
+			sb.Append("\"AllowGuestLogin\":\"1\",");
+			sb.Append("\"CSURL\":\"\",");
+			sb.Append("\"IntroURL\":\"\",");
+			sb.Append("\"PacketKey\":\"\"");
+			sb.Append("}]}");
+			return sb.ToString();
+		}
+
+		// The answer to a web protocol POST: data/<packet_type>.json, with this machine's addresses filled in.
+		public string PacketAnswer(Dictionary<string, string> form)
+		{
+			string packetType;
+			if (!form.TryGetValue("packet_type", out packetType) || !IsNumber(packetType))
+				return "{\"result\":" + UnknownPacketCode + "}";
+
+			string file = Path.Combine(DataPath, packetType + ".json");
+			if (!File.Exists(file))
+				return "{\"result\":" + UnknownPacketCode + "}";
+
+			return File.ReadAllText(file)
+				.Replace("{WEB_URL}", WebUrl)
+				.Replace("{PATCH_URL}", PatchUrl)
+				.Replace("{CHAT_ADDRESS}", ChatAddress)
+				.Replace("{NOW}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+		}
+
+		static bool IsNumber(string s)
+		{
+			if (string.IsNullOrEmpty(s))
+				return false;
+			foreach (char c in s)
+				if (c < '0' || c > '9')
+					return false;
+			return true;
+		}
+
+		static bool ReadRequest(Stream stream, out string method, out string path, out Dictionary<string, string> headers, out byte[] body)
+		{
+			method = path = null;
+			body = null;
+			headers = new Dictionary<string, string>();
+
+			string requestLine = ReadLine(stream);
+			if (string.IsNullOrEmpty(requestLine))
+				return false;
+			string[] parts = requestLine.Split(' ');
+			if (parts.Length < 3)
+				return false;
+			method = parts[0].ToUpperInvariant();
+			path = PathOf(parts[1]);
+
+			string line;
+			while (!string.IsNullOrEmpty(line = ReadLine(stream)))
+			{
+				int colon = line.IndexOf(':');
+				if (colon > 0)
+					headers[line.Substring(0, colon).Trim().ToLowerInvariant()] = line.Substring(colon + 1).Trim();
+			}
+
+			string lengthText;
+			int length = 0;
+			if (headers.TryGetValue("content-length", out lengthText))
+				int.TryParse(lengthText, out length);
+			body = new byte[length];
+			int read = 0;
+			while (read < length)
+			{
+				int n = stream.Read(body, read, length - read);
+				if (n <= 0)
+					return false;
+				read += n;
+			}
+			return true;
+		}
+
+		// "http://host:port/a/b?x=1" (proxy form) or "/a/b?x=1": the path, "/a/b".
+		static string PathOf(string target)
+		{
+			Uri uri;
+			if (Uri.TryCreate(target, UriKind.Absolute, out uri) && (uri.Scheme == "http" || uri.Scheme == "https"))
+				return uri.AbsolutePath;
+			int query = target.IndexOf('?');
+			return query >= 0 ? target.Substring(0, query) : target;
+		}
+
+		static string ReadLine(Stream stream)
+		{
+			List<byte> bytes = new List<byte>();
+			while (true)
+			{
+				int b = stream.ReadByte();
+				if (b < 0)
+					return bytes.Count == 0 ? null : Encoding.ASCII.GetString(bytes.ToArray());
+				if (b == '\n')
+					break;
+				if (b != '\r')
+					bytes.Add((byte)b);
+			}
+			return Encoding.ASCII.GetString(bytes.ToArray());
+		}
+
+		static void WriteResponse(Stream stream, int status, string contentType, string text)
+		{
+			byte[] body = Encoding.UTF8.GetBytes(text);
+			string reason = status == 200 ? "OK" : "Not Found";
+			string head = "HTTP/1.1 " + status + " " + reason + "\r\n"
+				+ "Content-Type: " + contentType + "\r\n"
+				+ "Content-Length: " + body.Length + "\r\n"
+				+ "Connection: close\r\n\r\n";
+			byte[] headBytes = Encoding.ASCII.GetBytes(head);
+			stream.Write(headBytes, 0, headBytes.Length);
+			stream.Write(body, 0, body.Length);
+			stream.Flush();
+		}
+	}
+}
