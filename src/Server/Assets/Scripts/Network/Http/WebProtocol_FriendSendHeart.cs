@@ -64,7 +64,7 @@ public class WebProtocol_FriendSendHeart : WebProtocol
 			postData.Add( new Parameter("packet_type", "62") );
 			postData.Add( new Parameter("friend_type", ((int)ReqFriType).ToString()) );
 
-			StartCoroutine( httpPost(postData, OnResultDelegate(AckSendHeartFriend)) );
+			StartCoroutine( httpPost(postData, new OnResultDelegate(AckSendHeartFriend)) );
 		}
 		else
 		{
@@ -114,7 +114,7 @@ public class WebProtocol_FriendSendHeart : WebProtocol
 			}
 			
 			Utility.Game.stringBuilder.Length = 0;
-			StartCoroutine( httpPost(postData, OnResultDelegate(AckSendHeartFriends)) );
+			StartCoroutine( httpPost(postData, new OnResultDelegate(AckSendHeartFriends)) );
 		}
 		
 		return true;

@@ -43,7 +43,7 @@ public class WebProtocol_FriendVisit : WebProtocol
 		postData.Add( new Parameter("friend_seq", FriendSeq) );
 		postData.Add( new Parameter("packet_type", "90") );
 		
-		StartCoroutine( httpPost(postData, OnResultDelegate(AckVisitFriendGetInfo)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(AckVisitFriendGetInfo)) );
 		
 		return true;
 	}

@@ -33,7 +33,7 @@ public class WebProtocol_FriendVisitInventory : WebProtocol
 		postData.Add( new Parameter("friend_seq", FriendSeq) );
 		postData.Add( new Parameter("packet_type", "91") );
 		
-		StartCoroutine( httpPost(postData, OnResultDelegate(AckVisitHeroInfo)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(AckVisitHeroInfo)) );
 		
 		return true;
 	}

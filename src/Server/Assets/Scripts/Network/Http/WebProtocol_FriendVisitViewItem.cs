@@ -97,7 +97,7 @@ public class WebProtocol_FriendVisitViewItem : WebProtocol
 		postData.Add( new Parameter("hero_seq", hInfo.UID) );
 		postData.Add( new Parameter("packet_type", "92") );
 
-		StartCoroutine( httpPost(postData, OnResultDelegate(AckHeroItemInfo)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(AckHeroItemInfo)) );
 		
 		return true;
 	}

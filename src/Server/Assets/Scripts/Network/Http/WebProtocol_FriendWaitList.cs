@@ -30,7 +30,7 @@ public class WebProtocol_FriendWaitList : WebProtocol
 		List<Parameter> postData = new List<Parameter>();
 		postData.Add( new Parameter("packet_type", "86") );
 		
-		StartCoroutine( httpPost(postData, OnResultDelegate(AckGetFriendWaitList)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(AckGetFriendWaitList)) );
 		
 		return true;
 	}

@@ -28,7 +28,7 @@ public class WebProtocol_GlobalBuffGet: WebProtocol
 		List<Parameter> postData = new List<Parameter>();
 		postData.Add( new Parameter("packet_type", "75") );
 		
-		StartCoroutine( httpPost(postData, OnResultDelegate(AckGlobalBuffList)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(AckGlobalBuffList)) );
 
 		return true;
 	}

@@ -89,7 +89,7 @@ public class WebProtocol_GuildChangeElder : WebProtocol
 		postData.Add( new Parameter("select_user_seq", TargetUserUID) );
 		postData.Add( new Parameter("packet_type", "31") );
         
-		StartCoroutine( httpPost(postData, OnResultDelegate (Ack_ChangeElder)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(Ack_ChangeElder)) );
 
 		return true;
 	}

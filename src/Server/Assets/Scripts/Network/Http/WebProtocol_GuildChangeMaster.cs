@@ -90,7 +90,7 @@ public class WebProtocol_GuildChangeMaster : WebProtocol
 		postData.Add( new Parameter("select_user_seq", TargetUserUID) );
 		postData.Add( new Parameter("packet_type", "30") );
        	
-		StartCoroutine( httpPost(postData, OnResultDelegate (Ack_ChangeMaster)) );
+		StartCoroutine( httpPost(postData, new OnResultDelegate(Ack_ChangeMaster)) );
 		
 		return true;
 	}
