@@ -40,6 +40,7 @@ namespace UnityEngine
 
 		// Unity 4's shortcuts to the object's components.
 		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 
 		public string tag
