@@ -25,6 +25,21 @@ class Common
 	public const RmiID ReqWhisperChat = (RmiID)3013;
 	public const RmiID AckWhisperChat = (RmiID)3014;
 	public const RmiID AckGmChat = (RmiID)3015;
+	public const RmiID RmiID_ReqLogin = ReqLogin;
+	public const RmiID RmiID_AckLogin = AckLogin;
+	public const RmiID RmiID_ReqChat = ReqChat;
+	public const RmiID RmiID_AckChat = AckChat;
+	public const RmiID RmiID_ReqChannelMove = ReqChannelMove;
+	public const RmiID RmiID_AckChannelMove = AckChannelMove;
+	public const RmiID RmiID_ReqGuildChat = ReqGuildChat;
+	public const RmiID RmiID_AckGuildChat = AckGuildChat;
+	public const RmiID RmiID_ReqMegaPhone = ReqMegaPhone;
+	public const RmiID RmiID_AckMegaPhone = AckMegaPhone;
+	public const RmiID RmiID_ReqSystemNotify = ReqSystemNotify;
+	public const RmiID RmiID_AckSystemNotify = AckSystemNotify;
+	public const RmiID RmiID_ReqWhisperChat = ReqWhisperChat;
+	public const RmiID RmiID_AckWhisperChat = AckWhisperChat;
+	public const RmiID RmiID_AckGmChat = AckGmChat;
 	public static RmiID[] RmiIDList = 
 	{
 		ReqLogin,
