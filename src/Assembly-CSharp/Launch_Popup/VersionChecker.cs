@@ -398,6 +398,7 @@ public class VersionChecker : Singleton<VersionChecker>
         }
 
         WebProtocol.url2 = serverURL;
+        GameClient.ServerIP = chatServerURL;
 
         SendTarget.SendMessage(MethodName);
     }
