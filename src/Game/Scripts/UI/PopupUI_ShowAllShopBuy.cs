@@ -73,7 +73,7 @@ public class PopupUI_ShowAllShopBuy : Singleton_PrefabUI<PopupUI_ShowAllShopBuy>
         items.Add(item);
     }
 
-    public void OpenMessageBox(int InHeroSkipCount, int InItemSkipCount, UITextListChat.EMsgSystem InGetLocate = UITextListChat.EMsgSystem.Val_None)
+    public void OpenMessageBox(int InHeroSkipCount, int InItemSkipCount, UITextListChat.EMsgSystem InGetLocate = UITextListChat.EMsgSystem.None)
     {
         UIButton.DisableAll = false;
 
@@ -132,7 +132,7 @@ public class PopupUI_ShowAllShopBuy : Singleton_PrefabUI<PopupUI_ShowAllShopBuy>
 
             ++iIndex;
 
-            if (i <= HeroSkipCount && InGetLocate != UITextListChat.EMsgSystem.Val_None)
+            if (i <= HeroSkipCount && InGetLocate != UITextListChat.EMsgSystem.None)
             {
                 if (heros[i].Grade > 4)
                 {
@@ -191,7 +191,7 @@ public class PopupUI_ShowAllShopBuy : Singleton_PrefabUI<PopupUI_ShowAllShopBuy>
             
             ++iIndex;
 
-            if (i <= ItemSkipCount && InGetLocate != UITextListChat.EMsgSystem.Val_None)
+            if (i <= ItemSkipCount && InGetLocate != UITextListChat.EMsgSystem.None)
             {
                 if (items[i].ItemGrade > 4)
                 {

@@ -79,7 +79,7 @@ public class PopupMessageBox_TakeShop : Singleton_PrefabUI<PopupMessageBox_TakeS
     }
 
 
-    public void OpenMessageBox(ResultDelegate result = null, UITextListChat.EMsgSystem InGetLocate = UITextListChat.EMsgSystem.EMS_None, bool bInAddGuage = false)
+    public void OpenMessageBox(ResultDelegate result = null, UITextListChat.EMsgSystem InGetLocate = UITextListChat.EMsgSystem.None, bool bInAddGuage = false)
     {
         base.OpenWindow(result);
 
@@ -275,7 +275,7 @@ public class PopupMessageBox_TakeShop : Singleton_PrefabUI<PopupMessageBox_TakeS
             }
         }
 
-        if (GetLocate != UITextListChat.EMsgSystem.EMS_None && hInfo.Grade > Hero.EGrade.Legend)
+        if (GetLocate != UITextListChat.EMsgSystem.None && hInfo.Grade > Hero.EGrade.Legend)
         {
             Singleton_PrefabUI<PopupMessageBox_FBRequest>.instance.OpenWindow(PopupMessageBox_FBRequest.EFBRequestType.HeroGet, hInfo.ResID);
             if (hInfo.Grade > Hero.EGrade.Hero)
@@ -322,7 +322,7 @@ public class PopupMessageBox_TakeShop : Singleton_PrefabUI<PopupMessageBox_TakeS
         SpGradeBG.spriteName = string.Format("Hero_base0{0}", (int)res.ItemGrade);
         SpItemGrade.spriteName = Utility.Game.GetSpNameByGradeInLobby((int)res.ItemGrade);
 
-        if (GetLocate != UITextListChat.EMsgSystem.EMS_None && res.ItemGrade > Hero.EGrade.Legend)
+        if (GetLocate != UITextListChat.EMsgSystem.None && res.ItemGrade > Hero.EGrade.Legend)
         {
             Singleton_PrefabUI<PopupMessageBox_FBRequest>.instance.OpenWindow(PopupMessageBox_FBRequest.EFBRequestType.ItemGet, res.ItemID);
             if (res.ItemGrade > Hero.EGrade.Hero)

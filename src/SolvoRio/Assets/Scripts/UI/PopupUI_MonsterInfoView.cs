@@ -31,7 +31,7 @@ public class PopupUI_MonsterInfoView : Singleton_PrefabUI<PopupUI_MonsterInfoVie
 		bWindow = transform.FindChild("Anchor_Center/Pn_Root/HeroBookWindow").GetComponent<HeroBookWindow>();
 
 		WeekTabs = transform.FindChild("Anchor_Center/Pn_Root/WeekTabs").GetComponent<UIButton_Tab>();
-		WeekTabs.Init (InitializeTab: 0, bSendMessage : false);
+		WeekTabs.Init (StartIndex: 0, bForceClick : false);
 
 		InitPrecacheMonsterItem (10);
 

@@ -58,7 +58,7 @@ public class PopupUI_MonthEvent : Singleton_PrefabUI<PopupUI_MonthEvent> {
 		DragPanel = PnMonthEventBox.transform.FindChild("LeftParent/PnMonth");
 
 		TopTabs = transform.FindChild("Anchor_Center/PnMain/Tabs").GetComponent<UIButton_Tab>();
-		TopTabs.Init(InitializeTab:0, bSendMessage:false);
+		TopTabs.Init(StartIndex:0, bForceClick:false);
 
 		LbMonthTitle = TopTabs.transform.FindChild("Bt01/Label").GetComponent<UILabel>();
 

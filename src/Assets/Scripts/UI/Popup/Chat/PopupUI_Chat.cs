@@ -319,7 +319,7 @@ public class PopupUI_Chat : Singleton_PrefabUI<PopupUI_Chat>
 		
 		SSavedChat chat = new SSavedChat();
 
-		if (EventLoc == (int)UITextListChat.EMsgSystem.GuildRaid)
+		if (EventLoc == (int)UITextListChat.EMsgSystem.GuildTowerBossKill)
 		{
 			ChatList.AddGuildRaidBossKill(UserName, UserUID, ItemResID, false);
 			chat.type = SSavedChat.EChatType.GuildTower;
@@ -634,7 +634,7 @@ public class PopupUI_Chat : Singleton_PrefabUI<PopupUI_Chat>
 	{
 		if (Singleton<AccountInfo>.instance.Account.HasGuild())
 		{
-			Singleton<GameClient>.instance.SendSystemNotify(Singleton<AccountInfo>.instance.Account.Guild_ID, Singleton<AccountInfo>.instance.Guild.Name, Count.ToString(), (int)UITextListChat.EMsgSystem.GuildRaid);
+			Singleton<GameClient>.instance.SendSystemNotify(Singleton<AccountInfo>.instance.Account.Guild_ID, Singleton<AccountInfo>.instance.Guild.Name, Count.ToString(), (int)UITextListChat.EMsgSystem.GuildTowerBossKill);
 		}
 		
 	}
