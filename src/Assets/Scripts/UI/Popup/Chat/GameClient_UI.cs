@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// GameClient 가 채팅 화면(PopupUI_Chat)과 계정(AccountInfo)에 닿는 곳.
 /// </summary>
