@@ -242,7 +242,6 @@ public class WebProtocol : MonoBehaviour
 		for (int i = 0; i < Params.Count; ++i)
 			form.AddField(Params[i].name, Params[i].value == null ? string.Empty : Params[i].value);
 
-		form.AddField("auth_seq", AccountInfo.UniqueIdentifier);
 		form.AddField("server_index", ServerIndex.ToString());
 		form.AddField("db_index", DBIndex.ToString());
 
@@ -270,7 +269,6 @@ public class WebProtocol : MonoBehaviour
 
 		WWWForm form = new WWWForm();
 		form.AddField("dump", DumpText == null ? string.Empty : DumpText);
-		form.AddField("auth_seq", AccountInfo.UniqueIdentifier);
 		form.AddField("server_index", ServerIndex.ToString());
 		form.AddField("db_index", DBIndex.ToString());
 
