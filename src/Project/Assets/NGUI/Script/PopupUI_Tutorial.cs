@@ -1262,7 +1262,7 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 
 	private void CallbackTutorialSkip(int iErrorCode)
 	{
-		if (iErrorCode != (int)ErrorCode.Type.Success) return;
+		if (iErrorCode != WebProtocol.ERROR_OK) return;
 
 		bStartTutorial = false;
 
