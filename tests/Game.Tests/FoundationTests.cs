@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Threading;
+using GameServer;
 using UnityEngine;
 using Utility;
 using Xunit;
@@ -14,7 +20,85 @@ public class FoundationTests : IDisposable
 
 	public void Dispose()
 	{
+		Environment.SetEnvironmentVariable("UNITY_PROXY", null);
+		WebProtocol.url2 = string.Empty;
 		PlayerLoop.Reset();
+	}
+
+	static WebServer StartServer()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		WebServer server = new WebServer(port);
+		server.Start();
+		return server;
+	}
+
+	// Runs frames until the condition holds (or ten seconds pass).
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.Now.AddSeconds(10);
+		while (!done() && DateTime.Now < end)
+		{
+			PlayerLoop.Step(0.02f);
+			Thread.Sleep(2);
+		}
+		Assert.True(done());
+	}
+
+	// The patch server encrypts Version.txt with Utility.AES; VersionChecker's download (the coroutine its
+	// StartChecker starts once the app is hashed) decrypts it and takes the server addresses it names.
+	// Started here without StartChecker, the checker has no completion target: its last step, the
+	// SendMessage to that target, fails after the web address is set (the engine logs it).
+	[Fact]
+	public void VersionChecker_DecryptsTheDownloadedVersionFile()
+	{
+		using (WebServer server = StartServer())
+		{
+			Environment.SetEnvironmentVariable("UNITY_PROXY", server.BaseUrl);
+			VersionChecker checker = VersionChecker.instance;
+			checker.StartCoroutine("DownloadVersion");
+
+			RunUntil(() => checker.GetVersionInfo() != null);
+			Assert.Equal(server.WebUrl, checker.GetVersionInfo().ServerURL);
+			Assert.Equal(server.PatchUrl, VersionChecker.PatchUrl);
+			Assert.Equal(server.ChatAddress, checker.GetVersionInfo().ChatServerURL);
+			Assert.Equal(server.WebUrl, WebProtocol.url2);
+		}
+	}
+
+	// WebProtocol_AddBlockUser resets the speed-hack counters through EncryptedPlayerPrefs: PlayerPrefs hold
+	// neither the key nor the value in the clear, and a value moved under another key does not read.
+	[Fact]
+	public void EncryptedPlayerPrefs_KeepWhatTheBlockProtocolSaves_EncryptedPerKey()
+	{
+		using (WebServer server = StartServer())
+		{
+			WebProtocol.url2 = server.WebUrl;
+			WebProtocol_AddBlockUser block = (WebProtocol_AddBlockUser)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_AddBlockUser));
+			block.blockTime = WebProtocol_AddBlockUser.EBlockTime.Days;
+			int? code = null;
+			block.Request(c => code = c, c => code = c);
+			RunUntil(() => code != null);
+			Assert.Equal(0, code);
+		}
+
+		Assert.Equal("0", EncryptedPlayerPrefs.GetString("HTime"));
+		Assert.Equal("0", EncryptedPlayerPrefs.GetString("SHCount"));
+
+		string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
+		Assert.DoesNotContain("HTime", file);
+		Dictionary<string, string> saved = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(file)["strings"].Deserialize<Dictionary<string, string>>();
+		Assert.Equal(2, saved.Count);
+		Assert.DoesNotContain("0", saved.Values);
+
+		List<string> keys = new List<string>(saved.Keys);
+		PlayerPrefs.SetString(keys[0], saved[keys[1]]);
+		PlayerPrefs.SetString(keys[1], saved[keys[0]]);
+		Assert.Equal("none", EncryptedPlayerPrefs.GetString("HTime", "none"));
+		Assert.Equal(-1, EncryptedPlayerPrefs.GetInt("SHCount", -1));
 	}
 
 	// InputTimeChecker keeps itself across levels (its Awake); the title's reset deletes it (ForceDelete).
