@@ -35,7 +35,9 @@ namespace UnityEngine
 				while (s_FixedTime + Time.fixedDeltaTime <= Time.time)
 				{
 					s_FixedTime += Time.fixedDeltaTime;
-					CallAll("FixedUpdate");
+					Time.inFixedTimeStep = true;
+					try { CallAll("FixedUpdate"); }
+					finally { Time.inFixedTimeStep = false; }
 				}
 			CallAll("Update");
 			RunInvokes();

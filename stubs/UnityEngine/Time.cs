@@ -8,8 +8,16 @@ namespace UnityEngine
 		// Scaled seconds since the start, at the beginning of this frame.
 		public static float time { get; private set; }
 
-		// Scaled seconds of this frame.
-		public static float deltaTime { get; private set; }
+		// Scaled seconds of this frame; within FixedUpdate, the fixed step, as in Unity.
+		public static float deltaTime
+		{
+			get { return inFixedTimeStep ? fixedDeltaTime : s_DeltaTime; }
+			private set { s_DeltaTime = value; }
+		}
+
+		static float s_DeltaTime;
+
+		internal static bool inFixedTimeStep { get; set; }
 
 		// Seconds since the start, not scaled.
 		public static float realtimeSinceStartup { get; private set; }
