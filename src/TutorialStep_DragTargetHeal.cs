@@ -41,7 +41,7 @@ public class TutorialStep_DragTargetHeal : TutorialStep
             if (null != res)
             {
                 LbNPCName.text = res.Name;
-                if (dm.IconSide == SNPCMessage.ICONSIDE.LEFT)
+                if (dm.IconSide == SNPCMessage.EIconSide.LEFT)
                 {
                     if (SpRightIcon.gameObject.activeSelf)
                         SpRightIcon.gameObject.SetActive(false);

@@ -208,7 +208,7 @@ public class Skill_Atkandfreeze : Skill
 		while (this.IsContinue())
 		{
 			this.Tick();
-			yield return new WaitForSeconds(base.ue);
+			yield return new WaitForSeconds(base.TickInterval);
 		}
 		if (!this.bIsDisable)
 		{

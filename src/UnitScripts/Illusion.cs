@@ -28,7 +28,7 @@ public class Illusion : Unit
         bCreature = false;
     }
     
-    protected override IEnumerator UnitBattleInit()
+    protected override IEnumerator CheckDamagePoint()
     {
         yield return null;
     }
@@ -132,7 +132,7 @@ public class Illusion : Unit
         UpdateUnitColor();
     }
 
-    protected override void wkqdksjgwl()
+    protected override void CheckMH()
     {
     }
 }

@@ -15,7 +15,7 @@ public class Minion : Unit
         AICtrl = gameObject.AddComponent(typeof(AIController_Minion)) as AIController;
     }
 
-    protected override IEnumerator UnitBattleInit()
+    protected override IEnumerator CheckDamagePoint()
     {
         yield return null;
     }
@@ -131,19 +131,19 @@ public class Minion : Unit
         {
             Vector3 OwnerPos = Owner.GetFeetPosition();
             SetPosition(OwnerPos); // NO NavMesh Move!
-            if (GetNearestPositionTarget(OwnerPos, out vec, 50.0f))
+            if (GetNearestPositionTarget(OwnerPos, ref vec, 50.0f))
             {
                 vec.y += 5.0f; // prevet collapse navmesh surface
                 SetPosition(vec);
             }
-            else if (GetNearestPositionTarget(OwnerPos, out vec, 100.0f))
+            else if (GetNearestPositionTarget(OwnerPos, ref vec, 100.0f))
             {
                 SetPosition(vec);
             }
         }
         else
         {
-            GetNearestPositionTarget(GetFeetPosition(), out vec, 100.0f);
+            GetNearestPositionTarget(GetFeetPosition(), ref vec, 100.0f);
             vec.y += 3.0f;
             SetPosition(vec);
         }

@@ -19,7 +19,7 @@ public class Skill_SlowAtkMoveTarget : Skill
 		base.Init (rs, strAnim, InOwner,InGC);
 		fAtkSpeedRate = -1f*rs.Param_1/100f;
 		fMoveSpeedRate = -1f*rs.Param_2/100f;
-		ue = 1.0f;
+		TickInterval = 1.0f;
 	}
 
 	public override void Action()

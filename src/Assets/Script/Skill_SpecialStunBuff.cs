@@ -17,7 +17,7 @@ public class Skill_SpecialStunBuff : Skill
 	{
 		base.Init (rs, strAnim, InOwner, InGC);
 
-        ue = 1;
+        TickInterval = 1;
         TickTime_AutoAI = 1f;
 		fDamageRate = rs.Param_1/100f;
 		fHealAmount = rs.Param_2/100f;

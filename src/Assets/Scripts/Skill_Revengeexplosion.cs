@@ -51,7 +51,7 @@ public class Skill_Revengeexplosion : Skill
 		}
 		else
 		{
-			fDamage = Victim.GetMaxHP( ) * DecHPRate;	
+			fDamage = (float)(Victim.GetMaxHP( ) * DecHPRate);	
 		}
 		
 		return true;

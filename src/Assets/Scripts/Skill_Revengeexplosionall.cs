@@ -59,7 +59,7 @@ public class Skill_Revengeexplosionall : Skill
 		}
 		else
 		{		
-			fDamage = Victim.GetMaxHP( ) * DecHPRate;	
+			fDamage = (float)(Victim.GetMaxHP( ) * DecHPRate);	
 		}
 		
 		return true;

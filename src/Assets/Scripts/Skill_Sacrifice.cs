@@ -85,7 +85,7 @@ public class Skill_Sacrifice : Skill {
 		// 선택된 타겟이 있으면
 		if ( LowHelathUnit != null )
 		{
-			fSkillDamage = Owner.GetMaxHP() * fHPDecRate; // 스킬값 = 최대체력 * 제물로제공되는체력
+			fSkillDamage = (float)(Owner.GetMaxHP() * fHPDecRate); // 스킬값 = 최대체력 * 제물로제공되는체력
 			
 			LowHelathUnit.HealHP(Owner, fSkillDamage * fHealAmountRate, false, this);
 			

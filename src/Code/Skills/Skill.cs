@@ -700,6 +700,7 @@ public class Skill : MonoBehaviour
 		Normal,
 		FarTarget,		// 타겟이 너무 멂
 		NoTarget,		// 타겟이 없음
+		Cooltime,		// 쿨타임 중
 
 	}
 }

@@ -12,7 +12,7 @@ public class Skill_Empty : Skill
     {
         base.Init( rs, strAnim, InOwner, InGC );
 
-        ue = 5.0f;
+        TickInterval = 5.0f;
         TickTime_AutoAI = 5.0f;
     }
 

@@ -20,7 +20,7 @@ public class Skill_FastMoving : Skill
     {
         base.Init( rs, strAnim, InOwner, InGC );
 
-        ue = 5.0f;
+        TickInterval = 5.0f;
         TickTime_AutoAI = 5.0f;
         fMoveSpeedRate = rs.Param_1 / 100f;
     }

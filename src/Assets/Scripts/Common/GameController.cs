@@ -15,6 +15,9 @@ public class GameController : MonoBehaviour
     public static int TotAttackCount = 0;
     public static int TotHealCount = 0;
 
+    // 데이터의 거리 단위 하나가 월드에서의 거리.
+    public const float UNIT_TO_POS = 10.0f;
+
     //---------------------------------------------------------------
     public GameObject UnitPrefab;
     protected GameObject[] triggers;
@@ -1159,7 +1162,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    protected void ChangeStateAIContollers(AIController.State InState, int iTeamIndex, bool bIsDied, bool bForce = false)
+    protected void ChangeStateAIContollers(AIController.State InState, int iTeamIndex = -1, bool bIsDied = false, bool bForce = false)
     {
         for (int i = 0; i < GetUnitNum(); i++)
         {
@@ -1173,7 +1176,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    protected bool CheckStateAIContollers(AIController.State InState, bool bIsDied)
+    protected bool CheckStateAIContollers(AIController.State InState, bool bIsDied = false)
     {
         for (int i = 0; i < GetUnitNum(); i++)
         {

@@ -299,7 +299,7 @@ public class PlayerController : MonoBehaviour
                 }
                 
                 ResGlobalBuff speedBuff = ResouceManager.instance.GetResGlobalBuff(int.Parse( Singleton<AccountInfo>.instance.gBuffArray[i].BuffIndex ));
-                if (speedBuff != null && speedBuff.BuffType == eGlobalBuffType.GameSpeedUp && Singleton<AccountInfo>.instance.CheckGlobalBuffCool(i))
+                if (speedBuff != null && speedBuff.BuffType == ResGlobalBuff.EBuffType.BattleSpeedUp && Singleton<AccountInfo>.instance.CheckGlobalBuffCool(i))
                 {
                     SpeedCashUser = CodeSpeedCaseUser;
                 }

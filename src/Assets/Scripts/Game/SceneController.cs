@@ -16,6 +16,7 @@ public class SceneController : MonoBehaviour
         FriendVS,                   //< 친구대전
         Friend7vs7,					//< 7인용 친구 대전
         Arena7,						//< 7인용 아레나
+        Dungeon,                    //< 던전
 	};
 
 	static public EBattleMode Mode;

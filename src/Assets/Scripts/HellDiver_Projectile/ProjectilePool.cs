@@ -112,7 +112,7 @@ public class ProjectilePool : Singleton< ProjectilePool >
 		return 0;
 	}
 	
-	public void ForcePrecacheProj(int mIndex, int Count)
+	public void ForcePrecacheProj(int mIndex, int Count = 1)
 	{
 		if(mIndex <= 0)
 			return;

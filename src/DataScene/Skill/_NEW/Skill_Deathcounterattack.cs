@@ -49,7 +49,7 @@ public class Skill_Deathcounterattack : Skill
 		    SceneController.Mode == SceneController.EBattleMode.TowerDefence )
 			fDamage = 0;
 		else
-			fDamage = Victim.GetMaxHP() * fDamageRate;
+			fDamage = (float)(Victim.GetMaxHP() * fDamageRate);
 		
 		return true;
 	}

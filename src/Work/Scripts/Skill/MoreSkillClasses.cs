@@ -635,7 +635,7 @@ public class Skill_BattleRevive : Skill {
 		Res_Skill = rs;
 		AniName = string.Empty;
 		bIsAutoSkill = false;
-		ue = 0.5f;
+		TickInterval = 0.5f;
 		TickTime_AutoAI = 0.5f;
 		StartTime = -99999f;
 		

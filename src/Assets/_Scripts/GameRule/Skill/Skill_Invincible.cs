@@ -21,7 +21,7 @@ public class Skill_Invincible : Skill
 		fTickSeconds	= rs.Param_3;
 		fHPAmount		= rs.Param_4 / 100.0f;
 
-		ue				= 0.2f;
+		TickInterval				= 0.2f;
 
 		Singleton<EffectPool>.instance.ForcePrecache( 1021, 1 ); // _FX_Spell_Invincible_Start
 		Singleton<EffectPool>.instance.ForcePrecache( 1022, 1 ); // _FX_Spell_Invincible_Loop

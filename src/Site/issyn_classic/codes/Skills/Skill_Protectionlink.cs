@@ -33,7 +33,7 @@ public class Skill_Protectionlink : Skill
 		fMaxHPRate = rs.Param_2 / 100.0f;
 		fHPAmount = rs.Param_3 / 100.0f;
 		
-		ue = 0.2f;
+		TickInterval = 0.2f;
 		
 		Singleton<EffectPool>.instance.ForcePrecache( (int)ResEffect.eNormalEffectID.StatueLight, 1 );
 		Singleton<EffectPool>.instance.ForcePrecache( (int)ResEffect.eNormalEffectID.RenewalTick, 4 );

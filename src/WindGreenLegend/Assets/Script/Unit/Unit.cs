@@ -42,7 +42,15 @@ public class Unit : AIPath
         PFT_Ranged = 1 << 2,
         PFT_Support = 1 << 3,
 		PFT_Summon = 22,
+		FLYINGRANGE = PFT_Ranged,
     }
+
+	//팀 (TeamIndex).
+	public enum ETeam
+	{
+		Ally = 0,
+		Enemy = 1,
+	}
 
     public PriorityTarget PriorityType = PriorityTarget.PFT_Normal;
 
@@ -927,7 +935,7 @@ public class Unit : AIPath
 	}
 
 	//스폰기능
-	public virtual void Spawn(bool b)
+	public virtual void Spawn(bool b = true)
 	{
 		bIsSpawned = b;
 		
@@ -1915,7 +1923,7 @@ public class Unit : AIPath
 		}
 	}
 	
-	public virtual void HealHP(Unit Helper, double fAmount, bool bIsCritical, Skill sk)
+	public virtual void HealHP(Unit Helper, double fAmount, bool bIsCritical, Skill sk = null)
 	{
 		Utility.Game.HHH(GC, this, Helper, fAmount, bIsCritical, sk);
 	}

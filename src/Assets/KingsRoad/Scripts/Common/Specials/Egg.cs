@@ -13,7 +13,7 @@ public class Egg : Unit
         bCreature = false;
 	}
 	
-	protected override IEnumerator HHH()
+	protected override IEnumerator CheckDamagePoint()
     {
         yield return null;
 

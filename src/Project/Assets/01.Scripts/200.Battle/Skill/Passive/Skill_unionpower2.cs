@@ -36,7 +36,7 @@ public class Skill_unionpower2 : Skill
         fDefRate = rs.Param_4 / 100.0f; 
         fHPRate = rs.Param_5 / 100.0f; 
 		
-		ue = 1f;
+		TickInterval = 1f;
     }
 	public override void Action()
 	{
