@@ -1,7 +1,7 @@
-// Stand-in for Unity's engine: CharacterController; it keeps its shape, and SimpleMove moves its object over a flat, empty world.
+// Stand-in for Unity's engine: CharacterController, a capsule moved by code; with no ground or walls it moves freely along the floor.
 namespace UnityEngine
 {
-	public class CharacterController : Collider
+	public sealed class CharacterController : Collider
 	{
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
@@ -10,13 +10,12 @@ namespace UnityEngine
 		// The speed of the last move.
 		public Vector3 velocity { get; private set; }
 
-		// Moves the object at that speed for this frame's time, along the ground: the speed's y is ignored and
-		// there is nothing to fall onto, so no gravity is added. Returns whether the controller is grounded.
+		// Moves by speed (units per second) over this frame; the y speed is ignored, as Unity does, and nothing falls.
 		public bool SimpleMove(Vector3 speed)
 		{
 			speed.y = 0f;
 			velocity = speed;
-			if (enabled)
+			if (enabled && Time.deltaTime > 0f)
 				transform.position = transform.position + speed * Time.deltaTime;
 			return true;
 		}
