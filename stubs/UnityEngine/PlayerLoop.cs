@@ -25,7 +25,7 @@ namespace UnityEngine
 		// Application.Quit has run its course (OnApplicationQuit sent, the scene torn down).
 		public static bool HasQuit { get; private set; }
 
-		// One frame: pending Start calls, FixedUpdate steps, Update, invokes and coroutines, LateUpdate,
+		// One frame: pending Start calls, FixedUpdate steps, Update, invokes and coroutines, animations, LateUpdate,
 		// end-of-frame coroutines, pending destroys, then a level load or quit asked for during the frame.
 		public static void Step(float deltaTime)
 		{
@@ -42,6 +42,7 @@ namespace UnityEngine
 			CallAll("Update");
 			RunInvokes();
 			RunCoroutines();
+			Animation.AdvanceAll(Time.deltaTime);
 			CallAll("LateUpdate");
 			RunEndOfFrameCoroutines();
 			ProcessDestroys();
