@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: WWW, an HTTP GET/POST (through the UNITY_PROXY setting, when set) or a file:/jar:file: read, run in the background; a coroutine waits on it.
+// Stand-in for Unity's engine: WWW, an HTTP GET/POST (through the UNITY_PROXY setting, when set) or a file:/jar:file: read, run in the background; a coroutine waits on it. assetBundle reads the bytes as an AssetBundle.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +22,7 @@ namespace UnityEngine
 		string m_Error;
 		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		volatile bool m_IsDone;
+		AssetBundle m_AssetBundle;
 
 		public WWW(string url)
 		{
@@ -49,6 +50,17 @@ namespace UnityEngine
 		public string error { get { return m_IsDone ? m_Error : null; } }
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
 		public Dictionary<string, string> responseHeaders { get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); } }
+
+		// The downloaded bundle (read once), or null when the download failed or is no bundle.
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (m_AssetBundle == null && m_IsDone && m_Error == null)
+					m_AssetBundle = AssetBundle.Read(m_Bytes);
+				return m_AssetBundle;
+			}
+		}
 
 		public string text
 		{
