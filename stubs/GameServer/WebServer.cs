@@ -1,7 +1,8 @@
-// Stand-in for the game's patch and web servers: Version.txt and the web protocol's POSTs, on 127.0.0.1.
+// Stand-in for the game's patch and web servers: Version.txt, the asset bundles and the web protocol's POSTs, on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -17,6 +18,7 @@ namespace GameServer
 		public const string PortSetting = "GAMESERVER_PORT";
 		public const string DataSetting = "GAMESERVER_DATA";
 		public const string ChatSetting = "GAMESERVER_CHAT";
+		public const string BundlesSetting = "GAMESERVER_BUNDLES";
 
 		// The answer to a packet that has no file in the data folder.
 		public const int UnknownPacketCode = 9999;
@@ -26,6 +28,8 @@ namespace GameServer
 
 		public int Port { get; private set; }
 		public string DataPath { get; private set; }
+		// The folder of the shipped bundles, one folder of data files per bundle (src/Assets/Bundles).
+		public string BundlesPath { get; private set; }
 		public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
 		public string WebUrl { get { return BaseUrl + "/web"; } }
 		public string PatchUrl { get { return BaseUrl + "/patch"; } }
@@ -43,6 +47,22 @@ namespace GameServer
 			this.chatAddress = chatAddress ?? Environment.GetEnvironmentVariable(ChatSetting);
 			if (this.chatAddress == string.Empty)
 				this.chatAddress = null;
+			BundlesPath = Environment.GetEnvironmentVariable(BundlesSetting);
+			if (string.IsNullOrEmpty(BundlesPath))
+				BundlesPath = FindShippedBundles();
+		}
+
+		// src/Assets/Bundles, found by walking up from the current folder and from the program's folder.
+		static string FindShippedBundles()
+		{
+			foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+				for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+				{
+					string candidate = Path.Combine(dir.FullName, "src", "Assets", "Bundles");
+					if (Directory.Exists(candidate))
+						return candidate;
+				}
+			return null;
 		}
 
 		public void Start()
@@ -88,10 +108,16 @@ namespace GameServer
 					byte[] body;
 					if (!ReadRequest(stream, out method, out path, out headers, out body))
 						return;
+					byte[] bundle = method == "GET" ? Bundle(path) : null;
+					if (bundle != null)
+					{
+						WriteResponse(stream, 200, "application/octet-stream", bundle);
+						return;
+					}
 					int status;
 					string contentType;
 					string answer = Answer(method, path, headers, body, out status, out contentType);
-					WriteResponse(stream, status, contentType, answer);
+					WriteResponse(stream, status, contentType, Encoding.UTF8.GetBytes(answer));
 				}
 				catch (IOException) { }
 				catch (SocketException) { }
@@ -116,6 +142,26 @@ namespace GameServer
 
 			status = 404;
 			return "Not Found";
+		}
+
+		// GET .../NAME.unity3d: the bundle NAME, a zip archive of the data files in its shipped folder; null when none ships.
+		public byte[] Bundle(string path)
+		{
+			const string extension = ".unity3d";
+			if (BundlesPath == null || !path.EndsWith(extension, StringComparison.OrdinalIgnoreCase))
+				return null;
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			name = name.Substring(0, name.Length - extension.Length);
+			string folder = Path.Combine(BundlesPath, name);
+			if (name.Length == 0 || name.StartsWith(".") || !Directory.Exists(folder))
+				return null;
+			using (MemoryStream m = new MemoryStream())
+			{
+				using (ZipArchive zip = new ZipArchive(m, ZipArchiveMode.Create, true))
+					foreach (string file in Directory.GetFiles(folder))
+						zip.CreateEntryFromFile(file, Path.GetFileName(file));
+				return m.ToArray();
+			}
 		}
 
 		// The version file that VersionChecker reads, naming this machine's servers. No secret keys.
@@ -232,9 +278,8 @@ namespace GameServer
 			return Encoding.ASCII.GetString(bytes.ToArray());
 		}
 
-		static void WriteResponse(Stream stream, int status, string contentType, string text)
+		static void WriteResponse(Stream stream, int status, string contentType, byte[] body)
 		{
-			byte[] body = Encoding.UTF8.GetBytes(text);
 			string reason = status == 200 ? "OK" : "Not Found";
 			string head = "HTTP/1.1 " + status + " " + reason + "\r\n"
 				+ "Content-Type: " + contentType + "\r\n"
