@@ -5,6 +5,10 @@ namespace UnityEngine
 	{
 		public string text { get; set; }
 		public bool done { get; private set; }
+		public bool wasCanceled { get; private set; }
+
+		// Shown from Open until it is done or canceled.
+		public bool active { get { return !done && !wasCanceled; } }
 
 		TouchScreenKeyboard(string text)
 		{
