@@ -4,6 +4,15 @@ using System.Collections.Generic;
 
 public class UIEffectManager : Singleton<UIEffectManager>
 {
+	// UI 이펙트 번호 (ResEffect 의 Index).
+	public static class EUIEffect
+	{
+		public const int HeroTenthTranscend = 7019;			// 초월한 영웅
+		public const int VFX_UIGacha_GachaResult = 7030;	// 뽑기 결과
+		public const int Equip_Star = 7031;					// 2차 초월한 영웅
+		public const int VFX_UIGacha_GachaStart = 7032;		// 뽑기 시작
+	}
+
 	Dictionary<int, List<GameObject>> DicEffect = new Dictionary<int, List<GameObject>>();
 
     public GameObject WhiteBack;

@@ -2,13 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// UIDraggablePanelEx 가 재사용하는 목록 칸 하나.
-/// Target 은 칸의 GameObject, nIndex 는 지금 보여주는 데이터 번호, Prev/Next 는 화면에 이어진 이웃 칸.
+/// Target 은 칸의 GameObject, nIndex 는 지금 보여주는 데이터 번호, nCreateIndex 는 풀에서 만들어진 순서,
+/// Prev/Next 는 화면에 이어진 이웃 칸.
 /// </summary>
 public class UIListItem
 {
 	GameObject mTarget;
 
 	public int nIndex;
+	public int nCreateIndex;
 	public Transform trTrans;
 
 	public UIListItem Prev;
@@ -32,8 +34,10 @@ public class UIListItem
 		}
 	}
 
+	// 풀에서 만들 때: 만들어진 순서가 처음 보여주는 데이터 번호다.
 	public void SetIndex(int index)
 	{
+		nCreateIndex = index;
 		nIndex = index;
 	}
 

@@ -83,7 +83,7 @@ public class PopupMessageBox : Singleton_PrefabUI<PopupMessageBox>
         }
     }
 
-    public void MessageBox(MessageBoxType InType, string strDesc, ResultDelegate result, string strTitle = null, string strConfirm = null, string strCancel = null, TextAlignment ta = TextAlignment.Center, string InConfirmSound = "Sound_Ui_lobby_button_click")
+    public void MessageBox(MessageBoxType InType, string strDesc, ResultDelegate result = null, string strTitle = null, string strConfirm = null, string strCancel = null, TextAlignment ta = TextAlignment.Center, string InConfirmSound = "Sound_Ui_lobby_button_click")
     {
         OpenWindow(result);
 

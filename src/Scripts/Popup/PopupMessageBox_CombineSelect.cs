@@ -222,7 +222,7 @@ public class PopupMessageBox_CombineSelect : Singleton_PrefabUI<PopupMessageBox_
 
             bIsEffecting = true;
             Transform parentJewelIcon = HeroPlusOpen.transform.FindChild("QuestionIcon");
-            Singleton<UIEffectManager>.instance.PlayParentCallBack(UIEffectManager.eUIEffect.VFX_UIGacha_GachaStart, parentJewelIcon, 2.0f, Callback_PlusOpenEffect);
+            Singleton<UIEffectManager>.instance.PlayParentCallBack(UIEffectManager.EUIEffect.VFX_UIGacha_GachaStart, parentJewelIcon, 2.0f, Callback_PlusOpenEffect);
             Singleton<SoundManager>.instance.Active(null, "Sound_Ui_lobby_shop_heroprocess");
         }
     }
@@ -234,7 +234,7 @@ public class PopupMessageBox_CombineSelect : Singleton_PrefabUI<PopupMessageBox_
             Singleton<SoundManager>.instance.Active(null, "Sound_Ui_combat_heroget");
 
             Transform parentGem = HeroButtons[2].transform;
-            Singleton<UIEffectManager>.instance.PlayParentCallBack(UIEffectManager.eUIEffect.VFX_UIGacha_GachaResult, parentGem, 2.0f, Callback_PlusOpenResult);
+            Singleton<UIEffectManager>.instance.PlayParentCallBack(UIEffectManager.EUIEffect.VFX_UIGacha_GachaResult, parentGem, 2.0f, Callback_PlusOpenResult);
             ShowHeroItem3rd(true);
 
             LbCombineComment.text = Localization.Get("HeroCombineSuccessTip");
@@ -243,7 +243,7 @@ public class PopupMessageBox_CombineSelect : Singleton_PrefabUI<PopupMessageBox_
 
     public void Callback_PlusOpenResult(bool bResult)
     {
-        Singleton<UIEffectManager>.instance.DisableEffect(UIEffectManager.eUIEffect.VFX_UIGacha_GachaResult);
+        Singleton<UIEffectManager>.instance.DisableEffect(UIEffectManager.EUIEffect.VFX_UIGacha_GachaResult);
 
         bIsEffecting = false;
     }

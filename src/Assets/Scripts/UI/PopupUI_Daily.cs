@@ -6,6 +6,12 @@ using UnityEngine;
 
 public class PopupUI_Daily : Singleton_PrefabUI<PopupUI_Daily>
 {
+    // 메시지(ResMessage) 분류: 출석 보상.
+    private enum Message
+    {
+        MESSAGE_DAILY = ResMessage.ECategory.DailyCheck,
+    }
+
     private struct SDailyItem
     {
         public GameObject Parent;

@@ -341,7 +341,7 @@ public class PopupUI_GuildInfo : Singleton_PrefabUI<PopupUI_GuildInfo>
 
             int tPoint  = 0;
 
-            switch(Singleton<AccountInfo>.instance.Account.Guild_GiveHeartType)
+            switch((WebProtocol_GuildGiveHeart.EDonationType)Singleton<AccountInfo>.instance.Account.Guild_GiveHeartType)
             {
                 case WebProtocol_GuildGiveHeart.EDonationType.HeartNew10:
                     tPoint      = 10;
@@ -438,7 +438,7 @@ public class PopupUI_GuildInfo : Singleton_PrefabUI<PopupUI_GuildInfo>
         if (DateTime.TryParse(Singleton<AccountInfo>.instance.Account.Guild_CoolTimeGiveHeart, out LastGiveTime))
         {
             TimeSpan tCooltime  = Singleton<AccountInfo>.instance.serverTime.Subtract(LastGiveTime); 
-            switch (Singleton<AccountInfo>.instance.Account.Guild_GiveHeartType)
+            switch ((WebProtocol_GuildGiveHeart.EDonationType)Singleton<AccountInfo>.instance.Account.Guild_GiveHeartType)
             {
                 case WebProtocol_GuildGiveHeart.EDonationType.Heart1:
                 case WebProtocol_GuildGiveHeart.EDonationType.HeartNew10:

@@ -150,7 +150,7 @@ public class ItemMngUI_Smelt_Tut : MainUIParent
         SpDestItemBackIcon.spriteName = sb.ToString();
         sb.Length = 0;
 
-        int nSmeltCount             = ResouceManager.instance.GetSmeltCostCount(SelectedItem.Grade);
+        int nSmeltCount             = ResouceManager.instance.GetSmeltCostCount((int)SelectedItem.Grade);
         sb.AppendFormat( "{0}", nSmeltCount );
         LbSmeltCost.text            = sb.ToString();
         sb.Length                   = 0;
@@ -218,7 +218,7 @@ public class ItemMngUI_Smelt_Tut : MainUIParent
     // 강화 시작
     public void OnClickItemSmelt()
     {
-        int nSmeltCount = ResouceManager.instance.GetSmeltCostCount(SelectedItem.Grade);
+        int nSmeltCount = ResouceManager.instance.GetSmeltCostCount((int)SelectedItem.Grade);
 
         if (IsRunItemSmelt == false )
         {

@@ -8,6 +8,7 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 	// 새롭게 튜토리얼 작업하면 여기에 추가해 주세요~!
 	public enum eTutorialStep
 	{
+		Summon = -1,                // -1 새 계정 (기본 전투 전)
 		BasicBattle ,               // 0
 		JoinParty,                  // 1
 		Battle,                     // 2

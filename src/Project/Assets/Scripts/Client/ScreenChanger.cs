@@ -121,7 +121,7 @@ public class ScreenChanger : MonoBehaviour
         FadeOutIn(StackFunc.Peek().Func, func, fFadeTime, fSleepTime, InCompleted);
     }    
 
-    public void PushUItack(ActiveDelegate InActivate, ECurrentUIState state, float fFadeTime, float fSleepTime, CompletedDelegate InCompleted = null)
+    public void PushUItack(ActiveDelegate InActivate, ECurrentUIState state, float fFadeTime = 0.2f, float fSleepTime = 0.05f, CompletedDelegate InCompleted = null)
     {
         if (StackFunc.Count < 1)
             return;

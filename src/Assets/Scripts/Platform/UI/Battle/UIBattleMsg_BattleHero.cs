@@ -220,7 +220,7 @@ public class UIBattleMsg_BattleHero : MonoBehaviour, IUIBattleResult
 		Time.timeScale = 1.0f;
 
 		// 결과 화면 업데이트	
-		UnitResult.UpdateResult( bInWin , isNoMore: false );
+		UnitResult.UpdateResult( bInWin , bAnim: false );
 
 		// 나머지 정보..
 		CheckResultPopup();

@@ -197,7 +197,7 @@ public class UIBattleMsg_InfiniteTower : MonoBehaviour , IUIBattleResult
 	{
 		UnitResult.gameObject.SetActive( true );
 		this.gameObject.SetActive( true );
-		UnitResult.UpdateResult( bWin , isNoMore : false );
+		UnitResult.UpdateResult( bWin , bAnim : false );
 	}
 
 	public void HideObject()

@@ -169,7 +169,7 @@ public class ItemMngUI_Smelt : MainUIParent{
 		SpSmeltItemGradeBG.spriteName = sb.ToString ();
 		sb.Length = 0;
 
-		int iSmeltCost = ResouceManager.instance.GetSmeltCostCount(SelectedItem.Grade);
+		int iSmeltCost = ResouceManager.instance.GetSmeltCostCount((int)SelectedItem.Grade);
 		sb.AppendFormat ("{0}", iSmeltCost);
 		LbSmeltCostCount.text = sb.ToString();
 		sb.Length = 0;
@@ -239,7 +239,7 @@ public class ItemMngUI_Smelt : MainUIParent{
 		}
 
 		if (!IsRunItemSmelt) {
-			int iEnchantCost = ResouceManager.instance.GetSmeltCostCount(SelectedItem.Grade);
+			int iEnchantCost = ResouceManager.instance.GetSmeltCostCount((int)SelectedItem.Grade);
 			if (Singleton<AccountInfo>.instance.CheckUseEventBuff()) {
 				ResGlobalBuff resBuff = ResouceManager.instance.GetResGlobalBuff(Singleton<AccountInfo>.instance.eventBuff.BuffIndex);
 				if(resBuff != null) {

@@ -193,7 +193,7 @@ public class HeroCombineManager_Tut : MainUIParent
 
 #region Hero Enchant
 #region HeroItemStickerPool
-internal class HeroItemStickerPool
+internal class HeroEnchantStickerPool
 {
 	private Dictionary<int, GameObject> dicStickerNew = new Dictionary<int, GameObject>();
 	private Dictionary<int, GameObject> dicStickerTrans = new Dictionary<int, GameObject>();
@@ -367,7 +367,7 @@ public class HeroEnchantManager	: MainUIParent
 	private UIStickerManager StickerMng;
 	private UISliderFilled EnchantGuage;
 	private StringBuilder sb = new StringBuilder();
-	private HeroItemStickerPool StickerPool = new HeroItemStickerPool();
+	private HeroEnchantStickerPool StickerPool = new HeroEnchantStickerPool();
 	
 	void Start()
 	{
