@@ -34,7 +34,8 @@ public class LoadingController : MonoBehaviour
 			if (string.IsNullOrEmpty(LoadMapInfo.LoadingImg) == false)
 				TxLoadingImg.mainTexture = Resources.Load(LoadingImagePath + LoadMapInfo.LoadingImg, typeof(Texture)) as Texture;
 
-			ResMapTip tip = PickTip(ResouceManager.instance.GetMapTip(LoadMapInfo.TipID));
+			// 팁은 표(ResouceManager)를 읽은 뒤에만 있다.
+			ResMapTip tip = ResouceManager.IsInit ? PickTip(ResouceManager.instance.GetMapTip(LoadMapInfo.TipID)) : null;
 			LbTip.text = (tip != null) ? tip.Description : string.Empty;
 		}
 		else
