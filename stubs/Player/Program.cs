@@ -1,16 +1,42 @@
-// The Unity player's part (stand-in): reads the commands of standard input until quit.
+// The Unity player's part (stand-in): the game's servers, the first scene, then frames and the commands of standard input until the game quits.
 using System;
+using System.IO;
+using GameServer;
+using UnityEngine;
 
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string line;
-		while ((line = Console.ReadLine()) != null)
+		Console.SetOut(new OneLineWriter(Console.Out));
+		Console.SetError(new OneLineWriter(Console.Error));
+
+		// The player's own data folder (PlayerPrefs, downloads), unless a setting names one.
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DATA_PATH")))
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(AppContext.BaseDirectory, "PlayerData"));
+
+		// The game's servers in this process, unless a proxy setting already routes the game's hosts elsewhere.
+		// The fixed hosts that the game names reach them through the engine's proxy setting.
+		GameServers servers = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PROXY")))
 		{
-			if (line.Trim() == "quit")
-				break;
+			servers = GameServers.Start();
+			Environment.SetEnvironmentVariable("UNITY_PROXY", servers.Web.BaseUrl);
+			Console.WriteLine("[Player] game servers: patch and web " + servers.Web.BaseUrl + ", chat " + servers.Chat.Address);
 		}
+		else
+			Console.WriteLine("[Player] game servers through UNITY_PROXY " + Environment.GetEnvironmentVariable("UNITY_PROXY"));
+		Console.WriteLine("[Player] data " + Application.persistentDataPath);
+
+		SceneTable.Register(Console.Out);
+		PlayerLoop.LoadFirstScene();
+
+		Player player = new Player(Console.Out);
+		player.Echo = Console.IsInputRedirected;
+		player.Run(Console.In);
+
+		if (servers != null)
+			servers.Dispose();
 		return 0;
 	}
 }
