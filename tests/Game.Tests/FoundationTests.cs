@@ -122,6 +122,114 @@ public class FoundationTests : IDisposable
 		Assert.NotSame(checker, Singleton<InputTimeChecker>.instance);
 	}
 
+	// A unit as the battle sets it up, on an object that is not running (no Awake, Start or AI).
+	static Unit MakeUnit(int team, float atk, float def, double hp)
+	{
+		GameObject go = new GameObject("Unit" + team);
+		go.SetActive(false);
+		Unit ut = go.AddComponent<Unit>();
+		ut.Res_Creature = new ResCreature();
+		ut.TeamIndex = team;
+		ut.fAtkLevel = atk;
+		ut.fDefLevel = def;
+		ut.iCriticalRate = 0;
+		ut.fCriticalDamageRate = 1.5f;
+		ut.iDodgeRate = 0;
+		ut.fMaxHP = hp;
+		ut.fHP = hp;
+		return ut;
+	}
+
+	static GameController IdleGameController()
+	{
+		GameObject go = new GameObject("GameController");
+		go.SetActive(false);
+		return go.AddComponent<GameController>();
+	}
+
+	// GameController.Attack: attack over defence (atk - def + def/19, or (def/19)^(atk/def) below it) within
+	// the 0.9-1.1 spread, melee over light armour by 1.25; the attacker's highest and lowest hits for its
+	// hack check and our team's highest for the battle result; an invincible unit loses nothing.
+	[Fact]
+	public void Attack_FollowsTheLevelFormula_AndRecordsTheHitsForTheHackCheck()
+	{
+		GameController gc = IdleGameController();
+		GameController.MaxDmgPoint = 0f;
+		Unit attacker = MakeUnit(0, 200f, 10f, 1000);
+		attacker.MinDmgPoint.value = -1f;
+		Unit victim = MakeUnit(1, 10f, 95f, 10000);
+
+		gc.Attack(attacker, victim, null, 1f);
+		float hit = (float)(10000 - victim.fHP);
+		Assert.InRange(hit, 110f * 0.9f - 0.01f, 110f * 1.1f + 0.01f);
+		Assert.Equal(hit, attacker.MaxDmgPoint.value, 2);
+		Assert.Equal(hit, attacker.MinDmgPoint.value, 2);
+		Assert.Equal(hit, GameController.MaxDmgPoint, 2);
+
+		attacker.fAtkLevel = 50f;
+		double before = victim.fHP;
+		gc.Attack(attacker, victim, null, 1f);
+		float weak = (float)(before - victim.fHP);
+		float expected = Mathf.Pow(5f, 50f / 95f);
+		Assert.InRange(weak, expected * 0.9f - 0.01f, expected * 1.1f + 0.01f);
+		Assert.Equal(weak, attacker.MinDmgPoint.value, 2);
+		Assert.Equal(hit, attacker.MaxDmgPoint.value, 2);
+
+		attacker.AttackType = ResCreature.eAttackType.Melee;
+		victim.ArmorType = ResCreature.eArmorType.Light;
+		before = victim.fHP;
+		gc.Attack(attacker, victim, null, 1f);
+		Assert.InRange((float)(before - victim.fHP), expected * 1.25f * 0.9f - 0.01f, expected * 1.25f * 1.1f + 0.01f);
+
+		victim.bIsInvincible = true;
+		before = victim.fHP;
+		gc.Attack(attacker, victim, null, 1f);
+		Assert.Equal(before, victim.fHP);
+	}
+
+	// Unit.TakeDamage: a unit that always dodges dodges plain hits but not a skill's or a fight-back's.
+	[Fact]
+	public void TakeDamage_DodgesOnlyPlainHits()
+	{
+		Unit attacker = MakeUnit(1, 100f, 10f, 1000);
+		Unit victim = MakeUnit(0, 10f, 10f, 1000);
+		victim.iDodgeRate = 1000;
+		bool critical = false;
+
+		float damage = 50f;
+		victim.TakeDamage(attacker, ref damage, ref critical, null);
+		Assert.Equal(0f, damage);
+		Assert.Equal(1000.0, victim.fHP);
+
+		damage = 50f;
+		victim.TakeDamage(attacker, ref damage, ref critical, null, true);
+		Assert.Equal(950.0, victim.fHP);
+	}
+
+	// Unit.HealHP: healing stops at the unit's maximum; our team's heals count for the battle result.
+	[Fact]
+	public void HealHP_StopsAtMaxHP_AndCountsOurTeamsHeals()
+	{
+		GameController.TotHealCount = 0;
+		GameController.MaxHealPoint = 0;
+		Unit healer = MakeUnit(0, 10f, 10f, 500);
+		Unit wounded = MakeUnit(0, 10f, 10f, 500);
+		wounded.fHP = 300;
+
+		wounded.HealHP(healer, 120, false, null);
+		Assert.Equal(420.0, wounded.fHP);
+		wounded.HealHP(healer, 200, false, null);
+		Assert.Equal(500.0, wounded.fHP);
+		Assert.Equal(2, GameController.TotHealCount);
+		Assert.Equal(200.0, GameController.MaxHealPoint);
+
+		Unit enemyHealer = MakeUnit(1, 10f, 10f, 500);
+		wounded.fHP = 100;
+		wounded.HealHP(enemyHealer, 300, false, null);
+		Assert.Equal(400.0, wounded.fHP);
+		Assert.Equal(2, GameController.TotHealCount);
+	}
+
 	// A table row is written the way the data tool writes it (Utility.AES with the row's keys)
 	// and read back through the row's own properties.
 	// Popups from their prefabs: one window per class; the back key goes to the last opened popup on the list,
