@@ -69,6 +69,83 @@ public class FoundationTests : IDisposable
 		}
 	}
 
+	// The title, waiting for its patch step (LoadBundlesScene) to load the tables.
+	sealed class Title : MonoBehaviour
+	{
+		public bool Completed;
+
+		void CompletedPatch()
+		{
+			Completed = true;
+		}
+	}
+
+	// A story battle timed by the server (the "time" of the start and end answers) against this device's clock:
+	// a battle as long on both is fine; a server clock that stood still while the device ran two seconds is
+	// a speed hack, which the end protocol throws and the title's log callback shows.
+	[Fact]
+	public void StoryBattle_LongerOnTheDeviceThanOnTheServer_IsASpeedHack()
+	{
+		HackException.bAlready = false;
+		HackChecker.strExtraMulti = "1.5";
+		Application.RegisterLogCallback(Game.LogCallback_Exception);
+		ResMap map = new ResMap();
+		map.sindex = "1";
+		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
+		WebProtocol_StoryMode_Start start = (WebProtocol_StoryMode_Start)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_StoryMode_Start));
+		WebProtocol_StoryMode_End end = (WebProtocol_StoryMode_End)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_StoryMode_End));
+		end.clearArea = "3";
+
+		using (WebServer server = StartServer())
+		{
+			WebProtocol.url2 = server.WebUrl;
+			VersionChecker.PatchUrl = server.PatchUrl;           // the title's patch step: the game's tables
+			Title title = new GameObject("Title").AddComponent<Title>();
+			title.gameObject.AddComponent<LoadBundlesScene>();
+			RunUntil(() => title.Completed);
+			Account account = Singleton<AccountInfo>.instance.Account;   // as the lobby's account loading leaves it
+			account.Level = "10";
+			account.Exp = "700";
+			account.Gold = "100000";
+			account.Gem = "500";
+			account.Key = "20";
+			account.Key_Max = "30";
+			account.Heart_Max = "100";
+			HeroInfo hero = new HeroInfo();
+			hero.UID = "1001";
+			hero.ResID = 1;
+			Singleton<AccountInfo>.instance.AddHero(hero);
+			int? started = null, ended = null;
+			start.Request(c => started = c, c => started = c);
+			RunUntil(() => started == 0);
+			end.Request(c => ended = c, c => ended = c);
+			RunUntil(() => ended != null);
+			Assert.False(HackException.bAlready);
+		}
+
+		string data = Path.Combine(Path.GetTempPath(), "found-hack-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameServerData")))
+			File.WriteAllText(Path.Combine(data, Path.GetFileName(file)), File.ReadAllText(file).Replace("{NOW}", now));
+		using (WebServer server = new WebServer(0, data))
+		{
+			server.Start();
+			WebProtocol.url2 = server.WebUrl;
+			int? started = null;
+			start.Request(c => started = c, c => started = c);
+			RunUntil(() => started == 0);
+			Thread.Sleep(2000);
+			end.Request(null, null);
+
+			RunUntil(() => HackException.bAlready);
+			PopupMessageBox_LogException popup = Singleton_PrefabUI<PopupMessageBox_LogException>.instance;
+			Assert.True(popup.gameObject.activeSelf);
+			Assert.Contains("SpeedHack", popup.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text);
+		}
+		Directory.Delete(data, true);
+	}
+
 	// WebProtocol_AddBlockUser resets the speed-hack counters through EncryptedPlayerPrefs: PlayerPrefs hold
 	// neither the key nor the value in the clear, and a value moved under another key does not read.
 	[Fact]
