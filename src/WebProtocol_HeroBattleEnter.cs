@@ -148,7 +148,7 @@ public class WebProtocol_HeroBattleEnter : WebProtocol
         // 패킷 보낼 값을 리스트에 더한다.
         List<Parameter> send_data_list = new List<Parameter>();
 
-        if (UIType == ModeHeroUI.EModeUIType.Battle)
+        if (UIType == ModeHeroUI.EModeUIType.HeroBattle)
         {
             send_data_list.Add(new Parameter("packet_type", "49")); // 히어로매치
             StartCoroutine(httpPost(send_data_list, this.Ack_HeroBattleEnter));

@@ -169,7 +169,7 @@ public class WebProtocol_ArenaEnter : WebProtocol
 		Singleton<AccountInfo>.instance.Account.ArenaRankGrade = GetLastGrade( this.LastRank, this.LastRankPer );
 		
 		// 파티 형태
-		Singleton<AccountInfo>.instance.Account.ArenaPartyFormation = Mathf.Min( JsonData_Ack["formation"].AsInt, (int)(ArenaFormationTable.EFormationType.MAX - 1) );
+		Singleton<AccountInfo>.instance.Account.ArenaPartyFormation = Mathf.Min( JsonData_Ack["formation"].AsInt, (int)(ArenaFormationTable.EFormationType.Max - 1) );
 
 		// 아레나 현재 진행 횟수
         Singleton<AccountInfo>.instance.Account.ArenaCount = JsonData_Ack["count"].AsInt;

@@ -139,7 +139,7 @@ public class WebProtocol_ArenaStart : WebProtocol
 	{
 		if( base.Request( InOnSucceed, InOnFailed ) == false ) return false;
 		
-		if( Singleton< AccountInfo >.instance.Account.ArenaPartyFormation >= (int)ArenaFormationTable.EFormationType.MAX )
+		if( Singleton< AccountInfo >.instance.Account.ArenaPartyFormation >= (int)ArenaFormationTable.EFormationType.Max )
 			Singleton< AccountInfo >.instance.Account.ArenaPartyFormation = 0;
 		
 		List<Parameter> paramList = new List<Parameter> ();
@@ -263,7 +263,7 @@ public class WebProtocol_ArenaStart : WebProtocol
 			return;
 		}
 		
-		Singleton< AccountInfo >.instance.Account.ArenaPartyFormation = Mathf.Min( JsonData_Ack["my_formation"].AsInt, (int)(ArenaFormationTable.EFormationType.MAX - 1) );
+		Singleton< AccountInfo >.instance.Account.ArenaPartyFormation = Mathf.Min( JsonData_Ack["my_formation"].AsInt, (int)(ArenaFormationTable.EFormationType.Max - 1) );
 		
 		EnemyUserUID = fInfo.UID;
 		EnemyNickName = fInfo.NickName; // 상대의 대표자 이름
