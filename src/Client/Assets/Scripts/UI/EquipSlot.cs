@@ -1,7 +1,7 @@
-// 영웅의 장비 칸. 번호는 EquipmentInfo.EEquipSlot 과 같다 (무기 0, 갑옷 1, 장신구 2).
+// 영웅의 장비 칸. 번호는 EquipmentInfo.EEquipSlot 과 같다.
 public enum EquipSlot
 {
-	Weapon = 0,
-	Armor,
-	Access,
+	Weapon = EquipmentInfo.EEquipSlot.Weapon,
+	Armor = EquipmentInfo.EEquipSlot.Armor,
+	Access = EquipmentInfo.EEquipSlot.Acces,
 }
