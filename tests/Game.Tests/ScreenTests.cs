@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The game's screens opened the way their callers open them, on the engine stand-in and the NGUI replacement.
 public class ScreenTests : IDisposable
@@ -22,6 +24,9 @@ public class ScreenTests : IDisposable
 	{
 		PlayerLoop.Reset();
 		UIButton.DisableAll = false;
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
+		PlayerPrefs.DeleteKey("AutoSkillOptionFlag");
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
 		if (Directory.Exists(dataPath))
 			Directory.Delete(dataPath, true);
@@ -37,6 +42,43 @@ public class ScreenTests : IDisposable
 	static T Find<T>(Component root, string path) where T : Component
 	{
 		return root.transform.FindChild(path).GetComponent<T>();
+	}
+
+	// The game's tables as the title's patch step leaves them: the Gd_A bundle (its shipped data files) in
+	// AssetBundleManager, read by ResouceManager.
+	void LoadTables()
+	{
+		string dir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/Assets/Bundles/Gd_A"));
+		string zip = Path.Combine(dataPath, "Gd_A.unity3d");
+		Directory.CreateDirectory(dataPath);
+		ZipFile.CreateFromDirectory(dir, zip);
+		WWW www = new WWW(new Uri(zip).AbsoluteUri);
+		while (!www.isDone)
+			Thread.Sleep(5);
+		AssetBundleManager.instance.AddAssetBundle("Gd_A", www.assetBundle);
+		ResouceManager.ForceDelete();
+		Assert.NotNull(ResouceManager.instance.GetRes(6));
+	}
+
+	static HeroInfo Hero(string uid, int resId, int level, float exp, int prevLevel, float prevExp)
+	{
+		HeroInfo h = new HeroInfo();
+		h.UID = uid;
+		h.ResID = resId;
+		h.Grade = 3;
+		h.Level = level;
+		h.Exp = exp;
+		h.PrevLevel = prevLevel;
+		h.PrevExp = prevExp;
+		return h;
+	}
+
+	// What a screen's buttons send to the object that opened a popup.
+	class Receiver : MonoBehaviour
+	{
+		public string got = "";
+		void OnClickContinue() { got += "OnClickContinue "; }
+		void OnClickResultSmeltConfirm() { got += "OnClickResultSmeltConfirm "; }
 	}
 
 	[Fact]
@@ -218,5 +260,120 @@ public class ScreenTests : IDisposable
 		UIDownloadTexture later = new GameObject("Mark4").AddComponent<UIDownloadTexture>();
 		later.url = url;
 		Assert.Same(first.mainTexture, later.mainTexture);
+	}
+
+	[Fact]
+	public void AutoSkillOptionShowsTheSavedChoiceAndSavesTheSlotsTheyArePickedFor()
+	{
+		LoadTables();
+		// PlayerController in battle: its units' heroes (a mage from start slot 0, an archer from start slot 2),
+		// two empty slots, then the saved option (the archer's slot, bit 2).
+		PlayerPrefs.SetInt("AutoSkillOptionFlag", 1 << 2);
+		PopupUI_InGameAutoSkillOption option = Singleton_PrefabUI<PopupUI_InGameAutoSkillOption>.instance;
+		option.SetHeroInfo(0, Hero("h1", 6, 5, 0f, 5, 0f), 0);
+		option.SetHeroInfo(1, Hero("h2", 4, 3, 0f, 3, 0f), 2);
+		option.SetEmptyInfo(2);
+		option.SetEmptyInfo(3);
+		option.AutoSkillFlag = PlayerPrefs.GetInt("AutoSkillOptionFlag");
+		for (int i = 0; i < 2; i++)
+			option.SetAutoSkillSlot(i, option.IsAutoSkillSlot(i));
+
+		Transform slots = option.transform.FindChild("Anchor_Center/Panel_Root/CharGroup");
+		Func<int, bool> check = i => slots.FindChild("UIPartySlot0" + i + "/SpAutoSkillCheck").gameObject.activeSelf;
+		Assert.False(check(1));
+		Assert.True(check(2));
+		Assert.Equal("Skill_Flamestrike", Find<UISprite>(slots, "UIPartySlot01/SpActiveSkill1").spriteName);
+		Assert.False(slots.FindChild("UIPartySlot03/HeroInfo").gameObject.activeSelf);
+
+		Receiver battle = new GameObject("PlayerController").AddComponent<Receiver>();
+		List<bool> closed = new List<bool>();
+		option.OpenWindow(battle.gameObject, closed.Add);
+
+		option.OnClickAllSelectSkill();
+		Assert.Equal((1 << 0) | (1 << 2), PlayerPrefs.GetInt("AutoSkillOptionFlag"));
+		Assert.True(check(1) && check(2));
+		Assert.False(check(3));
+
+		option.OnClickAutoSkillSlot1();                      // the mage's again by hand: off
+		option.OnClickAutoSkillSlot3();                      // an empty slot: nothing
+		Assert.Equal(1 << 2, PlayerPrefs.GetInt("AutoSkillOptionFlag"));
+		Assert.False(check(1));
+		Assert.False(check(3));
+
+		option.OnClickActiveSkill1_1();                      // the mage's first active skill
+		Assert.Equal(ResouceManager.instance.GetResSkill(30014).Name, Find<UILabel>(option, "Anchor_Center/Panel_Root/Panel_SkillTooltip/Label_SkillName").text);
+
+		option.OnClick_Close();
+		Assert.Equal(1, option.ActiveAutoSkillCnt);
+		Assert.Equal(new[] { true }, closed);
+		Assert.Equal("OnClickContinue ", battle.got);
+	}
+
+	[Fact]
+	public void BattleResultShowsEachHerosExperienceAndRaisesTheLevelsItGained()
+	{
+		LoadTables();
+		// The battle result's party rows, as UIBattleMsg_Normal fills them: the first hero went from level 1
+		// (20 of the 40 to level 2) to level 3 (180: 60 of the 120 from 120 to 240); the other slots are empty.
+		GameObject go = Object.Instantiate(Resources.Load("Prefabs/UI/PnBattleResulUnit"), Vector3.zero, Quaternion.identity) as GameObject;
+		UIBattleMsg_UnitResult result = go.GetComponent<UIBattleMsg_UnitResult>();
+		result.InitUI();
+		result.SetHero(0, Hero("h1", 1, 3, 180f, 1, 20f));
+		for (int i = 1; i < 4; i++)
+			result.SetHero(i, null);
+
+		result.UpdateResult(true, true);
+
+		Transform row = result.transform.FindChild("BattleResultParty/Formation/Formation_1");
+		UILabel level = Find<UILabel>(row, "HeroInfo/LB_HeroLevel");
+		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Find<UILabel>(result, "LeftTitle/Label_PartyTitle").text);
+		Assert.False(result.transform.FindChild("BattleResultParty/Formation/Formation_2").gameObject.activeSelf);
+		Assert.True(row.FindChild("SpEXPDisplay").gameObject.activeSelf);
+		Assert.Equal("50.000%", Find<UILabel>(row, "SpEXPDisplay/LbOldExpPer").text);
+		Assert.Equal(string.Format(Localization.Get("Level"), 1), level.text);
+
+		// A second a level: 2, then 3, then the experience counts up to where it is now over 1.4 s.
+		for (int i = 0; i < 100; i++)
+			PlayerLoop.Step(0.05f);
+		Assert.Equal(string.Format(Localization.Get("Level"), 3), level.text);
+		Assert.Equal("50.000%", Find<UILabel>(row, "SpEXPDisplay/LbNewExpPer").text);
+		Assert.True(row.FindChild("HeroInfo/EffLevelUp").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void SmeltResultShowsTheItemsTwoOptionsAndItsButtonsAnswerTheSmithy()
+	{
+		LoadTables();
+		EquipmentInfo sword = new EquipmentInfo();
+		sword.UID = "e1";
+		sword.ResID = 1;
+		sword.Grade = 3;
+		sword.Enchant = 0;
+		sword.EquipSlot = "0";
+		sword.Stat1_Type = "1";
+		sword.Stat2_Type = "2";
+		sword.Stat1_Value = 5f;
+		sword.Stat2_Value = 7f;
+
+		// The lobby's UI effects (MainLobbyController.Start), then ItemMngUI_Smelt after a smelt: the result
+		// popup with the smithy screen to answer.
+		Singleton<UIEffectManager>.instance.AttachCamera();
+		Receiver smithy = new GameObject("ItemSmeltUI").AddComponent<Receiver>();
+		PopupUI_ItemSmeltResult popup = Singleton_PrefabUI<PopupUI_ItemSmeltResult>.instance;
+		popup.OpenWindow(smithy.gameObject, sword);
+
+		Transform status = popup.transform.FindChild("Anchor_Center/PN_SmeltResult/ItemPopupStatus");
+		for (int i = 0; i < 2; i++)
+		{
+			Transform line = status.FindChild("OptionGroupBG0" + (i + 1));
+			float gauge = Mathf.Clamp01(sword.GetOptionGauage(i));
+			Assert.Equal(Utility.Game.GetStatusName(i + 1), Find<UILabel>(line, "StatusGroup01/LB_StatusKey").text);
+			Assert.Equal(sword.GetValueText(i), Find<UILabel>(line, "StatusGroup01/LB_StatusValue").text);
+			Assert.Equal(gauge, Find<UISlider>(line, "StatusGroup02/PG_StatusValue").value);
+			Assert.Equal(Mathf.RoundToInt(gauge * 100f) + "%", Find<UILabel>(line, "StatusGroup02/PG_StatusValue/LB_GauageValue").text);
+		}
+
+		popup.PressBackKey();                                // the back key confirms the smelt
+		Assert.Equal("OnClickResultSmeltConfirm ", smithy.got);
 	}
 }
