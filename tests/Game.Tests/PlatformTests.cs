@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// Platform services behind the game's handlers: a purchase made as the shop makes it (the billing state, then
+// InAppBillingHandler_IAB against the store stand-in and WebProtocol_PurchaseCrystal_IAB to the GameServer stand-in),
+// and a Facebook login through FacebookHandler.
+public class PlatformTests : IDisposable
+{
+	WebServer server;
+	string dataPath;
+
+	public PlatformTests()
+	{
+		PlayerLoop.Reset();
+		StartServer(null);
+		AccountInfo.UniqueIdentifier = "1000";
+		AccountInfo.AuthType = AccountInfo.EAuthType.Guest;
+	}
+
+	public void Dispose()
+	{
+		GoogleIAB.AnswerPaidForTest(false);
+		server.Dispose();
+		WebProtocol.url2 = string.Empty;
+		AccountInfo.UniqueIdentifier = string.Empty;
+		PlayerLoop.Reset();
+		if (dataPath != null)
+			Directory.Delete(dataPath, true);
+	}
+
+	void StartServer(string data)
+	{
+		server = new WebServer(FreePort(), data);
+		server.Start();
+		WebProtocol.url2 = server.WebUrl;
+	}
+
+	// The purchase protocol (packet 95) answered with the given result code.
+	void StartServerAnsweringPurchase(int resultCode)
+	{
+		server.Dispose();
+		dataPath = Path.Combine(Path.GetTempPath(), "platform-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dataPath);
+		foreach (string file in Directory.GetFiles(server.DataPath))
+			File.Copy(file, Path.Combine(dataPath, Path.GetFileName(file)));
+		File.WriteAllText(Path.Combine(dataPath, "95.json"), "{\"result\":" + resultCode + "}");
+		StartServer(dataPath);
+	}
+
+	static int FreePort()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.Now.AddSeconds(10);
+		while (!done() && DateTime.Now < end)
+		{
+			PlayerLoop.Step(0.02f);
+			Thread.Sleep(2);
+		}
+		Assert.True(done());
+	}
+
+	static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
+
+	static string MessageText
+	{
+		get { return MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text; }
+	}
+
+	static string Gem { get { return Singleton<AccountInfo>.instance.Account.Gem; } }
+
+	static int StoreInventoryCount()
+	{
+		int count = -1;
+		GoogleIAB.QueryInventory(list => count = list.Count);
+		return count;
+	}
+
+	// As ShopItemRecharge buys a package: the billing state (not cancelled), then the store with the shop's product and payload.
+	static void BuyAsTheShop(ResultDelegate done)
+	{
+		string productCode = "eternalhero_package_1601";
+		string payload = AccountInfo.UniqueIdentifier + ".1601." + productCode + "." + Singleton<AccountInfo>.instance.serverTime.ToString("yyyy-MM-dd HH:mm:ss");
+		Singleton<FacebookHandler>.instance.CheckBillingState(delegate(int iErrorCode)
+		{
+			Assert.Equal(0, iErrorCode);
+			Singleton<InAppBillingHandler_IAB>.instance.RequestPurchase(productCode, "1601", payload, Utility.Game.EPurcahseType.Package, string.Empty, done);
+		}, false);
+	}
+
+	[Fact]
+	public void PurchaseTheStoreLeavesUnpaidEndsUnpaidWithTheBillingMessage()
+	{
+		Singleton<AccountInfo>.instance.Account.Gem = "100";
+		bool? paid = null;
+		BuyAsTheShop(r => paid = r);
+
+		RunUntil(() => paid != null);
+		Assert.False(paid.Value);
+		Assert.Equal("100", Gem);
+		Assert.True(MessageBox.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("CantUseBillingServer"), MessageText);
+		Assert.False(Singleton_PrefabUI<WaitingIndicator>.instance.gameObject.activeSelf);
+		Assert.Equal(0, StoreInventoryCount());
+	}
+
+	[Fact]
+	public void PurchasePaidInTheStoreTakesTheServersCrystalsAndIsConsumed()
+	{
+		GoogleIAB.AnswerPaidForTest(true);
+		Singleton<AccountInfo>.instance.Account.Gem = "100";
+		bool? paid = null;
+		BuyAsTheShop(r => paid = r);
+
+		RunUntil(() => paid != null);
+		Assert.True(paid.Value);
+		Assert.Equal("600", Gem);                            // 95.json's crystal
+		Assert.False(MessageBox.gameObject.activeSelf);
+		Assert.Equal(0, StoreInventoryCount());
+	}
+
+	[Fact]
+	public void PaidPurchaseTheServerRefusesStaysInTheStoreAndIsSentAgainAfterLogin()
+	{
+		GoogleIAB.AnswerPaidForTest(true);
+		StartServerAnsweringPurchase(1205);
+		Singleton<AccountInfo>.instance.Account.Gem = "100";
+		bool? paid = null;
+		BuyAsTheShop(r => paid = r);
+
+		RunUntil(() => paid != null);
+		Assert.False(paid.Value);
+		Assert.Equal("100", Gem);
+		Assert.Equal(string.Format(Localization.Get("SystemError"), 1205), MessageText);
+		Assert.Equal(1, StoreInventoryCount());              // not consumed
+
+		MessageBox.OnClick_Confirm();
+		server.Dispose();
+		StartServer(null);
+		bool? sent = null;
+		Singleton<InAppBillingHandler_IAB>.instance.TryCheckPurchases(r => sent = r);   // as TitleController after login
+
+		RunUntil(() => sent != null);
+		Assert.True(sent.Value);
+		Assert.Equal("600", Gem);
+		Assert.Equal(0, StoreInventoryCount());
+	}
+
+	[Fact]
+	public void FacebookLoginEndsNotLoggedInWithNoFriends()
+	{
+		GameObject title = new GameObject("TitleController");
+		FacebookTarget target = title.AddComponent<FacebookTarget>();
+		Singleton<FacebookHandler>.instance.Target = title;
+
+		Singleton<FacebookHandler>.instance.InitSDK();       // TitleController's login with the SDK not started yet
+		Assert.True(FB.IsInitialized);
+		Singleton<FacebookHandler>.instance.CallFBLogin(false);   // and once it is
+
+		Assert.Equal(new List<bool> { false, false }, target.Logins);
+		Assert.False(FB.IsLoggedIn);
+		Assert.Equal(AccountInfo.EAuthType.Guest, AccountInfo.AuthType);
+		Assert.Equal("1000", AccountInfo.UniqueIdentifier);
+		Assert.False(Singleton_PrefabUI<WaitingIndicator>.instance.gameObject.activeSelf);
+
+		Singleton<FacebookHandler>.instance.GetAppFriendList();
+		Assert.Equal(1, target.FriendLoads);
+		Assert.Empty(Singleton<FacebookHandler>.instance.FBAppFriends);
+		Assert.Empty(Singleton<FacebookHandler>.instance.FBInvitableFriends);
+	}
+}
+
+// What FacebookHandler tells its Target, as TitleController hears it.
+public class FacebookTarget : MonoBehaviour
+{
+	public List<bool> Logins = new List<bool>();
+	public int FriendLoads;
+
+	void LoginCallback(bool bResult) { Logins.Add(bResult); }
+	void SuccessLoadFacebookFriend() { FriendLoads++; }
+}
