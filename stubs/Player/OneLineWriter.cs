@@ -1,4 +1,4 @@
-// The Unity player's part: the player's log, one line per message: an exception's stack trace is cut to the frame that threw.
+// The Unity player's part: the player's log, one line per message: an exception's stack trace is cut to its first frame outside the runtime.
 using System;
 using System.IO;
 using System.Text;
@@ -24,7 +24,8 @@ public sealed class OneLineWriter : TextWriter
 
 	public override void Flush() { inner.Flush(); }
 
-	// "message\n   at A.B() in /x/File.cs:line 5\n   at ..." becomes "message  (at A.B() File.cs:5)";
+	// "message\n   at A.B() in /x/File.cs:line 5\n   at ..." becomes "message  (at A.B() File.cs:5)", the first frame
+	// outside the runtime's own code;
 	// other lines of a message are joined with " | ".
 	public static string OneLine(string value)
 	{
@@ -38,7 +39,7 @@ public sealed class OneLineWriter : TextWriter
 			string trimmed = line.Trim();
 			if (trimmed.StartsWith("at ") && trimmed.Contains("("))
 			{
-				if (frame == null)
+				if (frame == null || (Library(frame) && !Library(trimmed.Substring(3))))
 					frame = Frame(trimmed.Substring(3));
 				continue;
 			}
@@ -51,6 +52,12 @@ public sealed class OneLineWriter : TextWriter
 		if (frame != null)
 			text.Append("  (at ").Append(frame).Append(')');
 		return text.ToString();
+	}
+
+	// A frame of the runtime's own code: the frame shown is the first one outside it, in the game or a stand-in.
+	static bool Library(string frame)
+	{
+		return frame.StartsWith("System.") || frame.StartsWith("Interop.") || frame.StartsWith("Microsoft.");
 	}
 
 	static string Frame(string frame)
