@@ -8,6 +8,7 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 	// 새롭게 튜토리얼 작업하면 여기에 추가해 주세요~!
 	public enum eTutorialStep
 	{
+		Summon = -1,                // -1 새 계정 (기본 전투 전)
 		BasicBattle ,               // 0
 		JoinParty,                  // 1
 		Battle,                     // 2
@@ -1262,7 +1263,7 @@ public class PopupUI_Tutorial : Singleton_PrefabUI<PopupUI_Tutorial>
 
 	private void CallbackTutorialSkip(int iErrorCode)
 	{
-		if (iErrorCode != (int)ErrorCode.Type.Success) return;
+		if (iErrorCode != WebProtocol.ERROR_OK) return;
 
 		bStartTutorial = false;
 
