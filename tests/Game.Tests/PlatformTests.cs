@@ -8,9 +8,9 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Platform services behind the game's handlers: a purchase made as the shop makes it (the billing state, then
-// InAppBillingHandler_IAB against the store stand-in and WebProtocol_PurchaseCrystal_IAB to the GameServer stand-in),
-// and a Facebook login through FacebookHandler.
+// Platform services behind the game's handlers: a purchase through the shop's recharge row (ShopItemRecharge: the
+// billing state, then InAppBillingHandler_IAB against the store stand-in and WebProtocol_PurchaseCrystal_IAB to the
+// GameServer stand-in), and a Facebook login through FacebookHandler.
 public class PlatformTests : IDisposable
 {
 	WebServer server;
@@ -27,6 +27,8 @@ public class PlatformTests : IDisposable
 	public void Dispose()
 	{
 		GoogleIAB.AnswerPaidForTest(false);
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
 		server.Dispose();
 		WebProtocol.url2 = string.Empty;
 		AccountInfo.UniqueIdentifier = string.Empty;
@@ -74,6 +76,16 @@ public class PlatformTests : IDisposable
 		Assert.True(done());
 	}
 
+	// The tables, as the title's patch step reads them (LoadBundlesScene from the patch server): the shop looks its item up.
+	void LoadTables()
+	{
+		VersionChecker.PatchUrl = server.PatchUrl;
+		GameObject title = new GameObject("Title");
+		PatchedTitle patched = title.AddComponent<PatchedTitle>();
+		title.AddComponent<LoadBundlesScene>();
+		RunUntil(() => patched.Completed);
+	}
+
 	static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
 
 	static string MessageText
@@ -90,30 +102,41 @@ public class PlatformTests : IDisposable
 		return count;
 	}
 
-	// As ShopItemRecharge buys a package: the billing state (not cancelled), then the store with the shop's product and payload.
-	static void BuyAsTheShop(ResultDelegate done)
+	// A recharge row of the shop, made as PopupUI_Recharge makes it, showing a package sold for cash; the player
+	// presses its buy button and confirms the box that asks.
+	ResShop BuyInTheShop()
 	{
-		string productCode = "eternalhero_package_1601";
-		string payload = AccountInfo.UniqueIdentifier + ".1601." + productCode + "." + Singleton<AccountInfo>.instance.serverTime.ToString("yyyy-MM-dd HH:mm:ss");
-		Singleton<FacebookHandler>.instance.CheckBillingState(delegate(int iErrorCode)
-		{
-			Assert.Equal(0, iErrorCode);
-			Singleton<InAppBillingHandler_IAB>.instance.RequestPurchase(productCode, "1601", payload, Utility.Game.EPurcahseType.Package, string.Empty, done);
-		}, false);
+		LoadTables();
+
+		ResShop package = new ResShop();
+		package.Index = 1601;
+		package.Name = "Package";
+		package.CashType = ResShop.ECashType.Cash;
+		package.BuyType = ResShop.EBuyType.Package;
+		package.Price = 1000;
+		package.bIsSell = true;
+		package.bCanBuy = true;
+
+		GameObject row = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/ShopItemRecharge"), Vector3.zero, Quaternion.identity) as GameObject;
+		ShopItemRecharge recharge = row.GetComponent<ShopItemRecharge>();
+		recharge.Init();
+		recharge.SetShopItemInfo(package);
+
+		recharge.OnClickBuy();
+		Singleton_PrefabUI<PopupMessageBox_WithImage>.instance.OnClick_Confirm();
+		return package;
 	}
 
 	[Fact]
 	public void PurchaseTheStoreLeavesUnpaidEndsUnpaidWithTheBillingMessage()
 	{
 		Singleton<AccountInfo>.instance.Account.Gem = "100";
-		bool? paid = null;
-		BuyAsTheShop(r => paid = r);
+		ResShop package = BuyInTheShop();
 
-		RunUntil(() => paid != null);
-		Assert.False(paid.Value);
-		Assert.Equal("100", Gem);
-		Assert.True(MessageBox.gameObject.activeSelf);
+		RunUntil(() => MessageBox.gameObject.activeSelf);
 		Assert.Equal(Localization.Get("CantUseBillingServer"), MessageText);
+		Assert.True(package.bCanBuy);                        // a bought package is sold once
+		Assert.Equal("100", Gem);
 		Assert.False(Singleton_PrefabUI<WaitingIndicator>.instance.gameObject.activeSelf);
 		Assert.Equal(0, StoreInventoryCount());
 	}
@@ -123,11 +146,9 @@ public class PlatformTests : IDisposable
 	{
 		GoogleIAB.AnswerPaidForTest(true);
 		Singleton<AccountInfo>.instance.Account.Gem = "100";
-		bool? paid = null;
-		BuyAsTheShop(r => paid = r);
+		ResShop package = BuyInTheShop();
 
-		RunUntil(() => paid != null);
-		Assert.True(paid.Value);
+		RunUntil(() => !package.bCanBuy);
 		Assert.Equal("600", Gem);                            // 95.json's crystal
 		Assert.False(MessageBox.gameObject.activeSelf);
 		Assert.Equal(0, StoreInventoryCount());
@@ -139,13 +160,12 @@ public class PlatformTests : IDisposable
 		GoogleIAB.AnswerPaidForTest(true);
 		StartServerAnsweringPurchase(1205);
 		Singleton<AccountInfo>.instance.Account.Gem = "100";
-		bool? paid = null;
-		BuyAsTheShop(r => paid = r);
+		ResShop package = BuyInTheShop();
 
-		RunUntil(() => paid != null);
-		Assert.False(paid.Value);
-		Assert.Equal("100", Gem);
+		RunUntil(() => MessageBox.gameObject.activeSelf);
 		Assert.Equal(string.Format(Localization.Get("SystemError"), 1205), MessageText);
+		Assert.True(package.bCanBuy);
+		Assert.Equal("100", Gem);
 		Assert.Equal(1, StoreInventoryCount());              // not consumed
 
 		MessageBox.OnClick_Confirm();
@@ -182,6 +202,14 @@ public class PlatformTests : IDisposable
 		Assert.Empty(Singleton<FacebookHandler>.instance.FBAppFriends);
 		Assert.Empty(Singleton<FacebookHandler>.instance.FBInvitableFriends);
 	}
+}
+
+// The title waiting for its patch step.
+public class PatchedTitle : MonoBehaviour
+{
+	public bool Completed;
+
+	void CompletedPatch() { Completed = true; }
 }
 
 // What FacebookHandler tells its Target, as TitleController hears it.
