@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using GameServer;
@@ -8,33 +9,69 @@ using UnityEngine;
 using Xunit;
 
 // GameClient (the game's chat client) against the chat server stand-in, frames driven by PlayerLoop.Step.
-// Until PopupUI_Chat builds, each player's chat screen is stood in for by the client's Ack...Delegate.
+// Two players in one process share the Singletons (AccountInfo, the chat screen PopupUI_Chat): the first
+// logs in, then the account becomes the second's, whose chat screen is the one here; what the first
+// player's client receives is kept in a list of its own.
 public class ChatTests : IDisposable
 {
-	readonly ChatServer server = new ChatServer();
+	readonly ChatServer chat = new ChatServer();
+	readonly WebServer web;
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "chat-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
 
 	public ChatTests()
 	{
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(dataPath, "player"));
+		Directory.CreateDirectory(dataPath);
 		PlayerLoop.Reset();
-		server.Start();
-		GameClient.ServerIP = server.Address;
+		chat.Start();
+		GameClient.ServerIP = chat.Address;
+		// The web server the players logged in on (the shop's answers are this test's own).
+		web = new WebServer(0, dataPath);
+		web.Start();
+		WebProtocol.url2 = web.WebUrl;
 	}
 
 	public void Dispose()
 	{
 		PlayerLoop.Reset();
-		server.Dispose();
+		chat.Dispose();
+		web.Dispose();
 		GameClient.ServerIP = string.Empty;
+		WebProtocol.url2 = string.Empty;
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
+		Directory.Delete(dataPath, true);
 	}
 
-	// GameClient is one per game (a Singleton); a second one in this process is a second player's game.
-	static GameClient Player(string userSeq, string nickName)
+	// A player's game: a GameClient of its own (GameClient is one per game; a second one in this process is
+	// a second player's game).
+	static GameClient NewGame()
 	{
 		typeof(Singleton<GameClient>).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GameClient client = Singleton<GameClient>.instance;
-		client.m_userseq = userSeq;
-		client.m_nickName = nickName;
+		return Singleton<GameClient>.instance;
+	}
+
+	// The first player's game keeps what its client receives in a list, in place of its chat screen.
+	static GameClient OtherPlayersGame(List<string> chats, List<string> whispers)
+	{
+		GameClient client = NewGame();
+		client.AckChatDelegate = (userName, Grade, text, chatType) => chats.Add(userName + "/" + Grade + ":" + text);
+		client.AckWhisperChat = (SenderNick, SenderGrade, TargetNick, TargetGrade, Chat, chatType) => whispers.Add(SenderNick + ">" + TargetNick + ":" + Chat);
+		client.AckChannelMoveDelegate = null;
 		return client;
+	}
+
+	// The account as the web login leaves it (WebProtocol_StartLoadInfo: nickname, arena grade), the lobby
+	// handing its UID to the chat client (MainLobbyController), then frames until the client is in a channel.
+	static void LogIn(GameClient client, string uid, string nickName, byte arenaGrade)
+	{
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.ResetAccount();
+		account.Account.UID = uid;
+		account.Account.NickName = nickName;
+		account.Account.ArenaRankGrade = arenaGrade;
+		client.m_userseq = account.Account.UID;
+		RunUntil(() => client.NowEnterChannel > 0);
 	}
 
 	static void RunUntil(Func<bool> done)
@@ -48,87 +85,116 @@ public class ChatTests : IDisposable
 		Assert.True(done(), "timed out");
 	}
 
+	static PopupUI_Chat Screen { get { return Singleton_PrefabUI<PopupUI_Chat>.instance; } }
+
+	static List<PopupUI_Chat.SSavedChat> Saved(PopupUI_Chat.SSavedChat.EChatType type)
+	{
+		return PopupUI_Chat.SavedChats.FindAll(c => c.type == type);
+	}
+
+	// Whether the chat list shows the text last (its label wraps lines at its width).
+	static bool ShowsLast(string text)
+	{
+		return Screen.ChatList.textLabel.text.Replace("\n", "").EndsWith(text);
+	}
+
 	[Fact]
 	public void AChatFromOnePlayer_ReachesTheOtherPlayersChatList()
 	{
-		GameClient alice = Player("1001", "Alice");
-		alice.m_rank = 3;
-		GameClient bob = Player("1002", "Bob");
-		List<string> bobsChat = new List<string>();
-		bob.AckChatDelegate = (userName, Grade, text, chatType) => bobsChat.Add(userName + "/" + Grade + "/" + text + "/" + chatType);
-		RunUntil(() => alice.NowEnterChannel > 0 && bob.NowEnterChannel > 0);
+		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
+		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
+		LogIn(alice, "1001", "Alice", 3);
+		GameClient bob = NewGame();
+		LogIn(bob, "1002", "Bob", 1);
 
 		alice.SendChat("안녕하세요");
-		RunUntil(() => bobsChat.Count > 0);
+		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat).Count > 0);
 
-		Assert.Equal(new[] { "Alice/3/안녕하세요/0" }, bobsChat);
+		PopupUI_Chat.SSavedChat got = Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat)[0];
+		Assert.Equal("Alice", got.UserName);
+		Assert.Equal(3, got.Grade);
+		Assert.Equal("안녕하세요", got.Text);
+		Assert.Equal(new[] { "Alice/3:안녕하세요" }, alicesChats);     // the sender sees it too
 	}
 
 	[Fact]
-	public void AWhisper_ReachesTheNamedPlayer_AndToANameNobodyIsOnAs_ComesBackWithNoSender()
+	public void AWhisper_ReachesTheNamedPlayer_AndToANameNobodyIsOn_TheScreenSaysSo()
 	{
-		GameClient alice = Player("1001", "Alice");
-		List<string> alicesWhispers = new List<string>();
-		alice.AckWhisperChat = (SenderNick, SenderGrade, TargetNick, TargetGrade, Chat, chatType) => alicesWhispers.Add(SenderNick + ">" + TargetNick + ":" + Chat);
-		GameClient bob = Player("1002", "Bob");
-		List<string> bobsWhispers = new List<string>();
-		bob.AckWhisperChat = (SenderNick, SenderGrade, TargetNick, TargetGrade, Chat, chatType) => bobsWhispers.Add(SenderNick + ">" + TargetNick + ":" + Chat);
-		RunUntil(() => alice.NowEnterChannel > 0 && bob.NowEnterChannel > 0);
+		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
+		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
+		LogIn(alice, "1001", "Alice", 3);
+		GameClient bob = NewGame();
+		LogIn(bob, "1002", "Bob", 1);
 
-		alice.SendWhisperChat("Bob", "psst");
-		alice.SendWhisperChat("Carol", "hello?");
-		RunUntil(() => alicesWhispers.Count == 2 && bobsWhispers.Count == 1);
+		bob.SendWhisperChat("Alice", "psst");
+		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender).Count > 0 && alicesWhispers.Count > 0);
+		bob.SendWhisperChat("Carol", "hello?");
+		RunUntil(() => ShowsLast(string.Format(Localization.Get("UIChatWhisperNone"), "Carol")));
 
-		Assert.Equal(new[] { "Alice>Bob:psst" }, bobsWhispers);
-		// PopupUI_Chat.AckWhisperChat shows an empty sender as "UIChatWhisperNone" for the target.
-		Assert.Equal(new[] { "Alice>Bob:psst", ">Carol:hello?" }, alicesWhispers);
+		Assert.Equal(new[] { "Bob>Alice:psst" }, alicesWhispers);
+		PopupUI_Chat.SSavedChat sent = Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender)[0];
+		Assert.Equal("Alice", sent.UserName);
+		Assert.Equal(3, sent.Grade);
+		Assert.Equal("psst", sent.Text);
+		Assert.Single(Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender));   // the unanswered one is not kept
 	}
 
-	// A nickname change disconnects (WebProtocol_ShopBuy); the client logs in again under the new name.
+	// A nickname bought in the shop (WebProtocol_ShopBuy) disconnects the chat; the client logs in again under the new name.
 	[Fact]
-	public void AfterDisconnect_TheClientLogsInAgain_UnderTheNameItHasNow()
+	public void AfterANicknameBoughtInTheShop_TheClientLogsInAgainUnderTheNewName()
 	{
-		GameClient alice = Player("1001", "Alice");
-		GameClient bob = Player("1002", "Bob");
-		List<string> bobsChat = new List<string>();
-		bob.AckChatDelegate = (userName, Grade, text, chatType) => bobsChat.Add(userName + ":" + text);
-		RunUntil(() => alice.NowEnterChannel > 0 && bob.NowEnterChannel > 0);
+		File.WriteAllText(Path.Combine(dataPath, "77.json"),
+			"{\"result\":0,\"gold\":\"1000\",\"heart\":\"5\",\"crystal\":\"400\",\"magic_powder\":\"0\",\"gauge\":\"0\",\"type\":\"7\"," +
+			"\"insert_info\":{\"change_user_name\":\"Bobby\"},\"user_quest\":[]}");
+		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
+		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
+		LogIn(alice, "1001", "Alice", 3);
+		GameClient bob = NewGame();
+		LogIn(bob, "1002", "Bob", 1);
 
-		alice.m_nickName = "Alicia";
-		alice.Disconnect();
-		Assert.False(alice.IsConnect());
-		Assert.Equal(0, alice.NowEnterChannel);
-		RunUntil(() => alice.NowEnterChannel > 0);
-		alice.SendChat("new name");
-		RunUntil(() => bobsChat.Count > 0);
+		WebProtocol_ShopBuy buy = (WebProtocol_ShopBuy)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ShopBuy));
+		buy.ChangeName = 1;
+		buy.StrName = "Bobby";
+		int? bought = null;
+		buy.Request(c => bought = c, c => bought = c);
+		RunUntil(() => bought != null);
+		Assert.Equal(0, bought);
+		Assert.Equal("Bobby", Singleton<AccountInfo>.instance.Account.NickName);
+		Assert.Equal(0, bob.NowEnterChannel);
 
-		Assert.Equal(new[] { "Alicia:new name" }, bobsChat);
+		RunUntil(() => bob.NowEnterChannel > 0);
+		bob.SendChat("new name");
+		RunUntil(() => alicesChats.Count > 0);
+
+		Assert.Equal(new[] { "Bobby/1:new name" }, alicesChats);
+		Assert.Equal("Bobby", bob.m_nickName);
 	}
 
 	[Fact]
 	public void ChannelMove_ToAChannelThatDoesNotExist_KeepsTheChannel_AndChatStaysInsideItsChannel()
 	{
-		GameClient alice = Player("1001", "Alice");
-		List<string> alicesMoves = new List<string>();
-		alice.AckChannelMoveDelegate = (result, EnterChannel) => alicesMoves.Add(result + "@" + EnterChannel);
-		GameClient bob = Player("1002", "Bob");
-		List<string> bobsChat = new List<string>();
-		bob.AckChatDelegate = (userName, Grade, text, chatType) => bobsChat.Add(userName + ":" + text);
-		RunUntil(() => alice.NowEnterChannel > 0 && bob.NowEnterChannel > 0);
-		Assert.Equal(new[] { "0@1" }, alicesMoves);
+		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
+		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
+		LogIn(alice, "1001", "Alice", 3);
+		GameClient bob = NewGame();
+		LogIn(bob, "1002", "Bob", 1);
 
-		alice.SendChannelMove(ChatServer.ChannelCount + 1);
-		RunUntil(() => alicesMoves.Count == 2);
-		Assert.Equal(ChatServer.ResultInvalidChannel + "@1", alicesMoves[1]);
-		Assert.Equal(1, alice.NowEnterChannel);
+		bob.SendChannelMove(ChatServer.ChannelCount + 1);
+		string notValid = Localization.Get("UIChatListNotice") + Localization.Get("UINoticeNotValidChannelMsg");
+		RunUntil(() => ShowsLast(notValid));
+		Assert.Equal(1, bob.NowEnterChannel);
 
-		alice.SendChannelMove(2);
-		RunUntil(() => alicesMoves.Count == 3);
-		Assert.Equal(2, alice.NowEnterChannel);
+		bob.SendChannelMove(2);
+		RunUntil(() => bob.NowEnterChannel == 2);
+		Assert.Equal(2, Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel)[Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel).Count - 1].EventLoc);
+
 		alice.SendChat("anyone?");
+		RunUntil(() => alicesChats.Count > 0);
 		bob.SendChat("here");
-		RunUntil(() => bobsChat.Count > 0);
+		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.MyChat).Count > 0);
 
-		Assert.Equal(new[] { "Bob:here" }, bobsChat);
+		Assert.Empty(Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat));
+		Assert.Equal("here", Saved(PopupUI_Chat.SSavedChat.EChatType.MyChat)[0].Text);
+		Assert.Equal(new[] { "Alice/3:anyone?" }, alicesChats);
 	}
 }

@@ -11,6 +11,13 @@ public class UITextList : MonoBehaviour
 
 	List<string> mParagraphs = new List<string>();
 
+	// A list given no label shows on the label below it, as UIInput finds its label.
+	void Awake()
+	{
+		if (textLabel == null)
+			textLabel = GetComponentInChildren<UILabel>();
+	}
+
 	public virtual void Add(string text)
 	{
 		Add(text, true);
