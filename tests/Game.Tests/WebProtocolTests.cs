@@ -12,9 +12,13 @@ public class WebProtocolTests : IDisposable
 {
 	WebServer server;
 	string dataPath;
+	readonly string playerPath = Path.Combine(Path.GetTempPath(), "webprotocol-player-" + Guid.NewGuid().ToString("N"));
+	readonly string previousPlayerPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	public WebProtocolTests()
 	{
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", playerPath);
 		PlayerLoop.Reset();
 		StartServer(null);
 	}
@@ -23,9 +27,15 @@ public class WebProtocolTests : IDisposable
 	{
 		server.Dispose();
 		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
 		PlayerLoop.Reset();
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousPlayerPath);
 		if (dataPath != null)
 			Directory.Delete(dataPath, true);
+		if (Directory.Exists(playerPath))
+			Directory.Delete(playerPath, true);
 	}
 
 	void StartServer(string data)
@@ -66,6 +76,7 @@ public class WebProtocolTests : IDisposable
 	static string MessageText
 	{
 		get { return MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text; }
+		set { MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text = value; }
 	}
 
 	[Fact]
@@ -85,6 +96,66 @@ public class WebProtocolTests : IDisposable
 		Assert.Equal(1, find.findGuilds[0].Rank);
 		Assert.Equal(2, find.findGuilds[0].UserCount);
 		Assert.Equal("OtherGuild", find.findGuilds[1].Name);
+	}
+
+	// Sends the protocol and runs frames until it answers; returns the code its callback was given.
+	static int Send(WebProtocol protocol)
+	{
+		int? code = null;
+		Assert.True(protocol.Request(c => code = c, c => code = c));
+		RunUntil(() => code != null);
+		return code.Value;
+	}
+
+	// The title, told by its patch step that the patch is done.
+	sealed class Title : MonoBehaviour
+	{
+		public bool Patched;
+
+		void CompletedPatch()
+		{
+			Patched = true;
+		}
+	}
+
+	// The title's patch step: LoadBundlesScene brings the tables (the Gd_A bundle) from the patch server.
+	void LoadTables()
+	{
+		VersionChecker.PatchUrl = server.PatchUrl;
+		Title title = new GameObject("Title").AddComponent<Title>();
+		title.gameObject.AddComponent<LoadBundlesScene>();
+		RunUntil(() => title.Patched);
+	}
+
+	// The title's login fills the account (WebProtocol_StartLoadInfo), its heroes (WebProtocol_LoadHeroInventory) and items;
+	// enchanting hero 1001 (grade 3) with hero 1005 takes the price of grade 3's first enchant (1500 in PriceData)
+	// from the gold, deletes the material and raises the hero's enchant, as the answer says.
+	[Fact]
+	public void HeroEnchantAnswerChangesTheLoadedAccount()
+	{
+		LoadTables();
+		Assert.Equal(0, Send(Protocol<WebProtocol_StartLoadInfo>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_LoadHeroInventory>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		Assert.Equal("100000", account.Account.Gold);
+		Assert.Equal(5, account.HeroCount);
+
+		WebProtocol_HeroEnchant enchant = Protocol<WebProtocol_HeroEnchant>();
+		enchant.heroUID = "1001";
+		enchant.materialUID = "1005";
+		Assert.Equal(0, Send(enchant));
+
+		Assert.True(enchant.IsSuccess);
+		Assert.Equal("98500", account.Account.Gold);
+		Assert.Equal(4, account.HeroCount);
+		Assert.Null(account.GetHero("1005"));
+		HeroInfo hero = account.GetHero("1001");
+		Assert.Equal(0f, hero.PrevEnchant);
+		Assert.Equal(1f, hero.Enchant);
+		Assert.Equal(1, hero.EnchantScore);
+		Assert.Equal("2001", hero.WeaponID);                 // the answer deletes no equipment
+		Assert.NotNull(account.GetEquipment("2001"));
 	}
 
 	[Fact]
@@ -121,10 +192,12 @@ public class WebProtocolTests : IDisposable
 		RunUntil(() => MessageBox.gameObject.activeSelf);
 		Assert.Equal(Localization.Get("Patch_CantConnectServer"), MessageText);
 		Assert.True(nickname.bIsRequesting);                 // the question holds the request
-		MessageBox.OnClick_Confirm();                        // send it again
-		Assert.False(MessageBox.gameObject.activeSelf);
+		// Send it again: the second try fails as well and asks again (a refused connection can fail
+		// within the confirm itself, so the box is watched for its text being set again).
+		MessageText = string.Empty;
+		MessageBox.OnClick_Confirm();
 
-		RunUntil(() => MessageBox.gameObject.activeSelf);
+		RunUntil(() => MessageBox.gameObject.activeSelf && MessageText == Localization.Get("Patch_CantConnectServer"));
 		Assert.Null(failed);
 		MessageBox.OnClick_Cancel();
 
