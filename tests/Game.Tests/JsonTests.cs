@@ -1,5 +1,10 @@
+using System;
+using System.IO;
+using System.Threading;
 using AdFresca;
+using GameServer;
 using SimpleJSON;
+using UnityEngine;
 using Xunit;
 
 public class JsonTests
@@ -26,26 +31,53 @@ public class JsonTests
 		Assert.Equal(0, node["Quantity"]["count"].AsInt);
 	}
 
-	// The forms the web protocols read: numbers sent as strings or numbers, lists walked by Count and index,
-	// a list that is not there walked zero times.
+	// The login's server list (WebProtocol_ExistID) read from the answer: numbers sent as a string or as a
+	// number, and keys left out: an entry without "chatserver_url" keeps the chat address the version file
+	// named, one without "iscreate" is an account not yet created, and no push keys register nothing.
 	[Fact]
-	public void AnswerReading_NumbersEitherWay_ListsByCountAndIndex()
+	public void ServerListAnswer_TakesItsValues_AndAnAbsentChatAddressKeepsTheVersionFilesOne()
 	{
-		JSONNode ack = JSON.Parse("{\"gold\":\"1500\",\"exp\":2.5,\"user_quest\":[{\"quest_id\":7},{\"quest_id\":\"8\"}],\"map_exp\":null}");
+		string data = Path.Combine(Path.GetTempPath(), "json-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		File.WriteAllText(Path.Combine(data, "5.json"),
+			"{\"result\":0,\"server_list\":[{\"server_index\":\"2\",\"db_index\":3,\"server_name\":\"Second\",\"server_url\":\"{WEB_URL}\"}]}");
+		PlayerLoop.Reset();
+		WebServer server = new WebServer(0, data);
+		try
+		{
+			server.Start();
+			WebProtocol.url2 = server.WebUrl;
+			GameClient.ServerIP = "127.0.0.1:" + (server.Port + 1);       // as VersionChecker.CheckVersion sets it
 
-		Assert.Equal(1500, ack["gold"].AsInt);
-		Assert.Equal("2.5", ack["exp"].Value);
-		Assert.Equal(2.5f, ack["exp"].AsFloat);
+			WebProtocol_ExistID login = (WebProtocol_ExistID)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ExistID));
+			int? code = null;
+			login.Request(c => code = c, c => code = c);
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while (code == null && DateTime.Now < end)
+			{
+				PlayerLoop.Step(0.02f);
+				Thread.Sleep(2);
+			}
 
-		JSONNode quests = ack["user_quest"];
-		Assert.True(quests != null);
-		Assert.Equal(2, quests.Count);
-		Assert.Equal(7, quests[0]["quest_id"].AsInt);
-		Assert.Equal("8", quests[1]["quest_id"].Value);
-		Assert.True(quests[2] == null);
-
-		Assert.True(ack["map_exp"] == null);
-		Assert.Equal(0, ack["friend_info"].Count);
-		Assert.Null(ack["friend_info"].AsObject);
+			Assert.Equal(0, code);
+			Assert.Equal(WebProtocol_ExistID.EMacCheckState.ExistID, login.MacState);
+			Assert.Equal(2, WebProtocol.ServerIndex);
+			Assert.Equal(3, WebProtocol.DBIndex);
+			Assert.Equal("Second", WebProtocol.ServerName);
+			Assert.Equal(server.WebUrl, WebProtocol.url2);
+			Assert.Equal("127.0.0.1:" + (server.Port + 1), GameClient.ServerIP);
+			Assert.False(login.bIsCreated);
+		}
+		finally
+		{
+			server.Dispose();
+			PlayerLoop.Reset();
+			WebProtocol.url2 = string.Empty;
+			WebProtocol.ServerIndex = 0;
+			WebProtocol.DBIndex = 0;
+			WebProtocol.ServerName = string.Empty;
+			GameClient.ServerIP = string.Empty;
+			Directory.Delete(data, true);
+		}
 	}
 }
