@@ -264,6 +264,39 @@ public class FoundationTests : IDisposable
 		Assert.Equal(before, victim.fHP);
 	}
 
+	// Unit.PostInitStat: the table's attack, defence and HP at level 1, 10% of them more each level after,
+	// 3% more for each enchant, and a fifth more once the hero is transcended twice.
+	[Fact]
+	public void UnitStats_GrowWithLevelAndEnchant_AndTheSecondTranscend()
+	{
+		Unit ut = MakeUnit(0, 1f, 1f, 1);
+		ResCreature row = ut.Res_Creature;
+		row.encryptedIndex = AES.AESEncrypt128("1");
+		string rowKey = ResCreature.key + row.encryptedIndex + ResCreature.key1;
+		row.encryptedAtk = AES.AESEncrypt128("40", rowKey);
+		row.encryptedDef = AES.AESEncrypt128("20", rowKey);
+		row.encryptedHP = AES.AESEncrypt128("500", rowKey);
+
+		ut.Level = 1f;
+		ut.Enchant = 0f;
+		ut.PostInitStat();
+		Assert.Equal(40f, ut.fAtkLevel, 3);
+		Assert.Equal(500.0, ut.fMaxHP, 2);
+
+		ut.Level = 11f;
+		ut.Enchant = 2f;
+		ut.PostInitStat();
+		Assert.Equal(40f * 2f * 1.03f * 1.03f, ut.fAtkLevel, 2);
+		Assert.Equal(20f * 2f * 1.03f * 1.03f, ut.fDefLevel, 2);
+		Assert.Equal(ut.fHP, ut.fMaxHP);
+
+		HeroInfo hero = new HeroInfo();
+		hero.Transcend = 2f;
+		ut.heroInfo = hero;
+		ut.PostInitStat();
+		Assert.Equal(40f * 2f * 1.03f * 1.03f * 1.2f, ut.fAtkLevel, 2);
+	}
+
 	// Unit.TakeDamage: a unit that always dodges dodges plain hits but not a skill's or a fight-back's.
 	[Fact]
 	public void TakeDamage_DodgesOnlyPlainHits()
