@@ -12,9 +12,11 @@ using Xunit;
 
 public class FoundationTests : IDisposable
 {
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "found-tests-" + Guid.NewGuid().ToString("N"));
+
 	public FoundationTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "found-tests-" + Guid.NewGuid().ToString("N")));
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
 		PlayerLoop.Reset();
 	}
 
@@ -23,6 +25,8 @@ public class FoundationTests : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PROXY", null);
 		WebProtocol.url2 = string.Empty;
 		PlayerLoop.Reset();
+		if (Directory.Exists(dataPath))
+			Directory.Delete(dataPath, true);
 	}
 
 	static WebServer StartServer()
