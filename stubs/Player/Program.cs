@@ -28,7 +28,7 @@ public static class Program
 			Console.WriteLine("[Player] game servers through UNITY_PROXY " + Environment.GetEnvironmentVariable("UNITY_PROXY"));
 		Console.WriteLine("[Player] data " + Application.persistentDataPath);
 
-		SceneTable.Register(Console.Out);
+		SceneTable.Register();
 		PlayerLoop.LoadFirstScene();
 
 		Player player = new Player(Console.Out);

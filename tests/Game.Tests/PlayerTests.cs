@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -48,5 +49,107 @@ public class PlayerTests : IDisposable
 		Assert.Contains("Button_Cancel", output);
 		Assert.True(PlayerLoop.HasQuit);
 		Assert.DoesNotContain("> show\n", output.Replace("\r", ""));
+	}
+
+	// Level 0 of the scene table: the title's widgets on the screen and its sign-in choices hidden, since the app
+	// check stops at its first step, the native library hashes (the device names no nativeLibraryDir).
+	[Fact]
+	public void Start_ShowsTheTitle_WhileTheAppCheckStopsAtTheNativeLibraryHashes()
+	{
+		TextWriter stderr = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		string output;
+		try
+		{
+			SceneTable.Register();
+			PlayerLoop.LoadFirstScene();
+			output = Run("wait 0.5\nshow Title\n").Replace("\r", "");
+		}
+		finally
+		{
+			Console.SetError(stderr);
+		}
+
+		Assert.Contains("Title\n  UICamera\n", output);
+		Assert.Contains("\n    Anchor\n      MainPanel\n", output);
+		Assert.Contains("  Label_Version  label \"v1.0.0\"\n", output);
+		Assert.DoesNotContain("LoginButton", output);
+		Assert.Contains("FileNotFoundException: Could not find file", log.ToString());
+		Assert.Contains("libunity.so", log.ToString());
+	}
+
+	// The README's try: behind each stop of the app check with the game's own methods, from the title through
+	// the patch, the terms, the guest login and the user's info to the lobby, against the GameServer stand-in;
+	// then typing into the lobby's chat input.
+	[Fact]
+	public void TryBehindTheAppCheck_ReachesTheLobby()
+	{
+		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
+		using (GameServers servers = GameServers.Start())
+		{
+			Environment.SetEnvironmentVariable("UNITY_PROXY", servers.Web.BaseUrl);
+			try
+			{
+				SceneTable.Register();
+				PlayerLoop.LoadFirstScene();
+				string output = Run(
+					"wait 1\n" +
+					"send VersionChecker DownloadVersion\n" +
+					"wait 2\n" +
+					"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
+					"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
+					"send PopupUI_Provision OnClick_Confirm\n" +
+					"send Title OnClick_GuestLogin\n" +
+					"send PopupMessageBox OnClick_Confirm\n" +
+					"wait 2\n" +
+					"show Title/UICamera/Anchor/MainPanel/Process\n" +
+					"send Title OnSucceedLogin 0\n" +
+					"wait 1\n" +
+					"send PopupMessageBox OnClick_Cancel\n" +
+					"wait 3\n" +
+					"show MainLobbyController\n" +
+					"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
+					"show PopupUI_Chat/ChatPanel/NormalInput\n");
+
+				Assert.Contains("ProcessText  label \"UserLoading", output);
+				Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
+				Assert.Contains("MainLobbyController\n  UICamera\n", output.Replace("\r", ""));
+				Assert.Contains("Input  label \"hello there\"  input \"hello there\"", output);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("UNITY_PROXY", proxy);
+			}
+		}
+	}
+
+	// A battle map's scene is not in the table until the game picks the map; then LoadingController's
+	// LoadLevel(map.SceneName) finds it, with SceneController on its root.
+	[Fact]
+	public void ChosenMapsScene_JoinsTheTable_AndLoadingReachesIt()
+	{
+		SceneTable.Register();
+		ResMap map = new ResMap();
+		map.sindex = "1";
+		map.encryptedSceneName = Utility.AES.AESEncrypt128("Map_Forest");
+		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
+		LoadingController.SetLoadSceneInfo(map);
+		Application.LoadLevel("Loading");
+		string output;
+		try
+		{
+			output = Run("wait 1.5\nshow\n");
+		}
+		finally
+		{
+			SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
+			LoadingController.SetLoadSceneInfo(null);
+		}
+
+		Assert.Equal("Map_Forest", Application.loadedLevelName);
+		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
+		// SceneController's Awake made the normal battle: its UI and the GameController prefab.
+		Assert.Contains("Map_Forest\nBattle UI Root(Clone)\nBattleMessage UI Root(Clone)\nGameController(Clone)\n", output.Replace("\r", ""));
 	}
 }
