@@ -81,7 +81,7 @@ public class PlayerTests : IDisposable
 
 	// The README's try: behind each stop of the app check with the game's own methods, from the title through
 	// the patch, the terms, the guest login and the user's info to the lobby, against the GameServer stand-in;
-	// then typing into the lobby's chat input.
+	// then the lobby's chat button and typing into the chat's input.
 	[Fact]
 	public void TryBehindTheAppCheck_ReachesTheLobby()
 	{
@@ -109,6 +109,7 @@ public class PlayerTests : IDisposable
 					"send PopupMessageBox OnClick_Cancel\n" +
 					"wait 3\n" +
 					"show MainLobbyController\n" +
+					"send MainLobbyController OnClickChat\n" +
 					"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
 					"show PopupUI_Chat/ChatPanel/NormalInput\n");
 
