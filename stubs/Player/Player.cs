@@ -69,7 +69,7 @@ public sealed class Player
 			Execute(line);
 	}
 
-	public void Execute(string line)
+	void Execute(string line)
 	{
 		string rest = line.Trim();
 		if (rest.Length == 0 || rest.StartsWith("#"))
