@@ -7,6 +7,8 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
 
+		internal override Bounds WorldBounds() { return CapsuleBounds(center, radius, height); }
+
 		// The speed of the last move.
 		public Vector3 velocity { get; private set; }
 

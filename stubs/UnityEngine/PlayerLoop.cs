@@ -25,7 +25,7 @@ namespace UnityEngine
 		// Application.Quit has run its course (OnApplicationQuit sent, the scene torn down).
 		public static bool HasQuit { get; private set; }
 
-		// One frame: pending Start calls, FixedUpdate steps, Update, invokes and coroutines, animations, LateUpdate,
+		// One frame: pending Start calls, FixedUpdate steps (with triggers), Update, invokes and coroutines, animations, LateUpdate,
 		// end-of-frame coroutines, pending destroys, then a level load or quit asked for during the frame.
 		public static void Step(float deltaTime)
 		{
@@ -36,7 +36,7 @@ namespace UnityEngine
 				{
 					s_FixedTime += Time.fixedDeltaTime;
 					Time.inFixedTimeStep = true;
-					try { CallAll("FixedUpdate"); }
+					try { CallAll("FixedUpdate"); RunTriggers(); }
 					finally { Time.inFixedTimeStep = false; }
 				}
 			CallAll("Update");
@@ -204,6 +204,7 @@ namespace UnityEngine
 			s_PendingDestroy.Clear();
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
+			s_Touching.Clear();
 			s_Scenes.Clear();
 			s_SceneRoot = null;
 			s_PendingLevel = -1;

@@ -54,7 +54,7 @@ namespace UnityEngine
 		}
 
 		// The world scale, as Unity approximates it (the product of the scales up the hierarchy).
-		Vector3 lossyScale
+		public Vector3 lossyScale
 		{
 			get { return (object)m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
 		}
