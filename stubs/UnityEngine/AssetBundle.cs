@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: AssetBundle, a downloaded bundle of assets (WWW.assetBundle). The bundle is a zip archive of data files, read as Resources reads them: <name>.json a prefab (PrefabJson), <name>.txt or .bytes a TextAsset.
+// Stand-in for Unity's engine: AssetBundle, a downloaded bundle of assets (WWW.assetBundle). The bundle is a zip archive of data files, read as Resources reads them: <name>.json a prefab (PrefabJson), <name>.mat a Material (the file holds its shader's name), <name>.txt or .bytes a TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,6 +73,8 @@ namespace UnityEngine
 					return null;
 				if (file.Key == ".json")
 					asset = PrefabJson.Read(Encoding.UTF8.GetString(file.Value), name);
+				else if (file.Key == ".mat")
+					asset = new Material(Shader.Find(Encoding.UTF8.GetString(file.Value).Trim()));
 				else
 					asset = new TextAsset(file.Value);
 				asset.name = name;

@@ -16,6 +16,9 @@
 // [SerializeField] fields). References to other objects are left out; unknown fields are ignored.
 // The result is an asset (outside the scene, no messages until instantiated) and not a placeholder:
 // it holds exactly what the file describes.
+// An Animation component also lists its clips (with their events) and names its default one:
+//   { "type": "Animation", "clip": "Idle", "clips": [ { "name": "Attack", "length": 1.0, "wrapMode": "Once",
+//       "events": [ { "time": 0.4, "functionName": "AttackEvent" } ] }, ... ] }
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -85,6 +88,8 @@ namespace UnityEngine
 			Component c = go.GetExisting(type) ?? PlayerLoop.CreateComponent(go, type);
 			if (node["enabled"] != null && c is Behaviour)
 				((Behaviour)c).m_EnabledRaw = (bool)node["enabled"];
+			if (c is Animation)
+				ReadClips((Animation)c, node);
 			JObject fields = node["fields"] as JObject;
 			if (fields == null)
 				return;
@@ -101,6 +106,32 @@ namespace UnityEngine
 				{
 					Debug.LogError("Prefab '" + go.name + "': " + type.Name + "." + p.Name + ": " + e.Message);
 				}
+			}
+		}
+
+		// An Animation's clips, as the animation asset holds them, and its default clip.
+		static void ReadClips(Animation animation, JObject node)
+		{
+			JArray clips = node["clips"] as JArray;
+			if (clips != null)
+				foreach (JObject c in clips)
+				{
+					AnimationClip clip = new AnimationClip();
+					clip.name = (string)c["name"];
+					clip.length = c["length"] != null ? (float)c["length"] : 0f;
+					if (c["wrapMode"] != null)
+						clip.wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), (string)c["wrapMode"]);
+					JArray events = c["events"] as JArray;
+					if (events != null)
+						foreach (JObject e in events)
+							clip.AddEvent(new AnimationEvent { time = (float)e["time"], functionName = (string)e["functionName"] });
+					animation.AddClip(clip, clip.name);
+				}
+			if (node["clip"] != null)
+			{
+				AnimationState state = animation[(string)node["clip"]];
+				if (state != null)
+					animation.clip = state.clip;
 			}
 		}
 
