@@ -8,8 +8,8 @@ using System.Collections;
 /// </summary>
 public class LoadBundlesScene : MonoBehaviour
 {
-    // 받을 번들 (Gd_A : 게임 테이블)
-    public static readonly string[] BundleNames = { "Gd_A" };
+    // 받을 번들 (Gd_A : 게임 테이블, Ch_A : 캐릭터 모델과 재질)
+    public static readonly string[] BundleNames = { "Gd_A", "Ch_A" };
 
     private const string strBundleExt = ".unity3d";
 
