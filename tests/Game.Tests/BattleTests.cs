@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -7,11 +8,12 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Battles: the story battle of a map, set up as the lobby sets it up (SpawnManager.SetSpawnData, SceneController.SetMapInfo)
-// with the tables and character models downloaded from the GameServer stand-in (LoadBundlesScene), the party
-// in AccountInfo's deck, and the map scene's content built here as the map's scene holds it (no scene ships):
-// spawn points, area triggers, the main camera with its CameraMover, the UI roots, and the GameController
-// object with its unit prefab. Frames are driven by PlayerLoop.Step.
+// Battles: the story battle of a map, set up as the lobby sets it up (SpawnManager.SetSpawnData, SceneController.SetMapInfo,
+// WebProtocol_StoryMode_Start with a friend to call) with the tables and character models downloaded from the
+// GameServer stand-in (LoadBundlesScene) and the account it holds (heroes, deck, friends) loaded as the title loads it.
+// No map scene ships, so its content is built here as the map's scene holds it: spawn points, the area trigger,
+// the main camera with its CameraMover, the UI roots, and the GameController object with its unit prefab.
+// Frames are driven by PlayerLoop.Step.
 [Collection("Process settings")]
 public class BattleTests : IDisposable
 {
@@ -147,7 +149,7 @@ public class BattleTests : IDisposable
 		Singleton<SpawnManager>.instance.SetSpawnData(map.SpawnIndex);
 		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
 		WebProtocol_StoryMode_Start start = Protocol<WebProtocol_StoryMode_Start>();
-		start.friendUID = new System.Collections.Generic.List<string>(account.friends.Keys)[0];
+		start.friendUID = new List<string>(account.friends.Keys)[0];
 		Request(start);
 
 		// The map scene: the party's start points (area 0) lead to area 1, where the monsters of the spawn table wait.
