@@ -18,10 +18,11 @@ using Xunit;
 public class BattleTests : IDisposable
 {
 	WebServer server;
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N"));
 
 	public BattleTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N")));
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
 		PlayerLoop.Reset();
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
@@ -36,6 +37,8 @@ public class BattleTests : IDisposable
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
 		Time.timeScale = 1f;
+		if (Directory.Exists(dataPath))
+			Directory.Delete(dataPath, true);
 	}
 
 	sealed class Title : MonoBehaviour
