@@ -11,6 +11,10 @@ public static class Program
 		Console.SetOut(new OneLineWriter(Console.Out));
 		Console.SetError(new OneLineWriter(Console.Error));
 
+		// The app runs in its install folder (Application.dataPath), beside the player's native libraries
+		// (blank), which the app check opens under the device's nativeLibraryDir ("" on the stand-in device).
+		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+
 		// The player's own data folder (PlayerPrefs, downloads), unless a setting names one.
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DATA_PATH")))
 			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(AppContext.BaseDirectory, "PlayerData"));

@@ -51,77 +51,83 @@ public class PlayerTests : IDisposable
 		Assert.DoesNotContain("> show\n", output.Replace("\r", ""));
 	}
 
-	// Level 0 of the scene table: the title's widgets on the screen and its sign-in choices hidden, since the app
-	// check stops at its first step, the native library hashes (the device names no nativeLibraryDir).
-	[Fact]
-	public void Start_ShowsTheTitle_WhileTheAppCheckStopsAtTheNativeLibraryHashes()
+	// The Player's start against the game's servers, the app running in its install folder (beside the player's
+	// blank native libraries, which the app check hashes), as Program.Main sets them up.
+	static string RunFromTheTitle(GameServers servers, string script)
 	{
-		TextWriter stderr = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		string output;
+		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
+		string directory = Environment.CurrentDirectory;
+		Environment.SetEnvironmentVariable("UNITY_PROXY", servers.Web.BaseUrl);
+		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
 		try
 		{
 			SceneTable.Register();
 			PlayerLoop.LoadFirstScene();
-			output = Run("wait 0.5\nshow Title\n").Replace("\r", "");
+			return Run(script).Replace("\r", "");
 		}
 		finally
 		{
-			Console.SetError(stderr);
+			Directory.SetCurrentDirectory(directory);
+			Environment.SetEnvironmentVariable("UNITY_PROXY", proxy);
 		}
-
-		Assert.Contains("Title\n  UICamera\n", output);
-		Assert.Contains("\n    Anchor\n      MainPanel\n", output);
-		Assert.Contains("  Label_Version  label \"v1.0.0\"\n", output);
-		Assert.DoesNotContain("LoginButton", output);
-		Assert.Contains("FileNotFoundException: Could not find file", log.ToString());
-		Assert.Contains("libunity.so", log.ToString());
 	}
 
-	// The README's try: behind each stop of the app check with the game's own methods, from the title through
-	// the patch, the terms, the guest login and the user's info to the lobby, against the GameServer stand-in;
-	// then the lobby's chat button and typing into the chat's input.
+	// Level 0 of the scene table: the title's widgets on the screen; the app check runs to its decision: the
+	// version file names no key for the app's hashes, so the game asks for an update, offers no sign-in, and
+	// its confirm opens the app's page and quits.
+	[Fact]
+	public void Start_ShowsTheTitle_AndTheAppCheckAsksForAnUpdate()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			string output = RunFromTheTitle(servers, "wait 1\nshow\nsend PopupMessageBox OnClick_Confirm\n");
+
+			Assert.Contains("Title\n  UICamera\n", output);
+			Assert.Contains("  Label_Version  label \"v1.0.0\"\n", output);
+			Assert.Contains("Label_Desc  label \"" + Localization.Get("NeedUpdateApp") + "\"", output);
+			Assert.DoesNotContain("LoginButton", output);
+			Assert.True(PlayerLoop.HasQuit);
+		}
+	}
+
+	// The README's try, begun behind the app check: what a passed check hands on (CheckVersion: the version
+	// file's web server, and its patch and chat servers, which GetData and CheckVersion read) and the method it
+	// calls, then the patch, the terms, the guest login and the user's info; behind the server's version check
+	// (refused: the stand-in holds no key for the app's hashes) its answer's method; then the lobby, its chat
+	// button and typing into the chat's input.
 	[Fact]
 	public void TryBehindTheAppCheck_ReachesTheLobby()
 	{
-		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
 		using (GameServers servers = GameServers.Start())
 		{
-			Environment.SetEnvironmentVariable("UNITY_PROXY", servers.Web.BaseUrl);
-			try
-			{
-				SceneTable.Register();
-				PlayerLoop.LoadFirstScene();
-				string output = Run(
-					"wait 1\n" +
-					"send VersionChecker DownloadVersion\n" +
-					"wait 2\n" +
-					"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
-					"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
-					"send PopupUI_Provision OnClick_Confirm\n" +
-					"send Title OnClick_GuestLogin\n" +
-					"send PopupMessageBox OnClick_Confirm\n" +
-					"wait 2\n" +
-					"show Title/UICamera/Anchor/MainPanel/Process\n" +
-					"send Title OnSucceedLogin 0\n" +
-					"wait 1\n" +
-					"send PopupMessageBox OnClick_Cancel\n" +
-					"wait 3\n" +
-					"show MainLobbyController\n" +
-					"send MainLobbyController OnClickChat\n" +
-					"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
-					"show PopupUI_Chat/ChatPanel/NormalInput\n");
+			WebProtocol.url2 = servers.Web.WebUrl;
+			VersionChecker.PatchUrl = servers.Web.PatchUrl;
+			GameClient.ServerIP = servers.Chat.Address;
+			string output = RunFromTheTitle(servers,
+				"wait 1\n" +
+				"send Title CompletedCheckVersion\n" +
+				"wait 2\n" +
+				"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
+				"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
+				"send PopupUI_Provision OnClick_Confirm\n" +
+				"send Title OnClick_GuestLogin\n" +
+				"send PopupMessageBox OnClick_Confirm\n" +
+				"wait 2\n" +
+				"show PopupMessageBox\n" +
+				"send PopupMessageBox OnClick_Confirm\n" +
+				"send Title OnSucceedLogin 0\n" +
+				"wait 1\n" +
+				"send PopupMessageBox OnClick_Cancel\n" +
+				"wait 3\n" +
+				"show MainLobbyController\n" +
+				"send MainLobbyController OnClickChat\n" +
+				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
+				"show PopupUI_Chat/ChatPanel/NormalInput\n");
 
-				Assert.Contains("ProcessText  label \"UserLoading", output);
-				Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
-				Assert.Contains("MainLobbyController\n  UICamera\n", output.Replace("\r", ""));
-				Assert.Contains("Input  label \"hello there\"  input \"hello there\"", output);
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("UNITY_PROXY", proxy);
-			}
+			Assert.Contains("Label_Desc  label \"" + string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode) + "\"", output);
+			Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
+			Assert.Contains("MainLobbyController\n  UICamera\n", output);
+			Assert.Contains("Input  label \"hello there\"  input \"hello there\"", output);
 		}
 	}
 
