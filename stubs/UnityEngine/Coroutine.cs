@@ -72,8 +72,9 @@ namespace UnityEngine
 					StopCoroutine(c);
 		}
 
-		// Runs the coroutine to its next yield; a yielded IEnumerator (a WWW among them) runs on top of it
-		// until it ends, then the routine below goes on at once.
+		// Runs the coroutine to its next yield; a yielded IEnumerator runs on top of it until it ends, then the
+		// routine below goes on at once. A yielded WWW is waited on: the routine goes on in a later frame, once
+		// the request is done (however soon it is done).
 		static void Advance(Coroutine c)
 		{
 			while (!c.m_Done)
@@ -103,7 +104,7 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator)
+				if (y is IEnumerator && !(y is WWW))
 				{
 					c.m_Stack.Push((IEnumerator)y);
 					continue;
@@ -139,6 +140,8 @@ namespace UnityEngine
 				return false;
 			if (w is WaitForSeconds)
 				return Time.time >= c.m_WaitUntil;
+			if (w is WWW)
+				return ((WWW)w).isDone;
 			return true;
 		}
 
