@@ -70,7 +70,8 @@ namespace GameServer
 			listener = new TcpListener(IPAddress.Loopback, Port);
 			listener.Start();
 			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			Thread thread = new Thread(AcceptLoop);
+			TcpListener l = listener;
+			Thread thread = new Thread(() => AcceptLoop(l));
 			thread.IsBackground = true;
 			thread.Name = "GameServer.WebServer";
 			thread.Start();
@@ -83,15 +84,16 @@ namespace GameServer
 			listener = null;
 		}
 
-		void AcceptLoop()
+		// Ends when the listener stops (Dispose), even before the loop first waits on it.
+		void AcceptLoop(TcpListener l)
 		{
-			TcpListener l = listener;
 			while (true)
 			{
 				TcpClient client;
 				try { client = l.AcceptTcpClient(); }
 				catch (SocketException) { return; }
 				catch (ObjectDisposedException) { return; }
+				catch (InvalidOperationException) { return; }
 				Task.Run(() => Serve(client));
 			}
 		}
