@@ -21,6 +21,7 @@ namespace Nettention.Proud
 		private readonly Dictionary<HostID, Connection> m_clients = new Dictionary<HostID, Connection>();
 		private int m_nextHostID = (int)HostID.HostID_Last + 1;
 		private BlockingCollection<Action> m_work;
+		private bool m_stopped;
 
 		// The port listened on (the one the system chose when started on port 0).
 		public int Port { get; private set; }
@@ -31,12 +32,24 @@ namespace Nettention.Proud
 			m_listener.Start();
 			Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
 			m_work = new BlockingCollection<Action>();
-			StartThread("NetServer accept " + Port, AcceptLoop);
+			m_stopped = false;
+			var listener = m_listener;
 			var work = m_work;
+			StartThread("NetServer accept " + Port, () => AcceptLoop(listener, work));
 			StartThread("NetServer work " + Port, () =>
 			{
 				foreach (Action action in work.GetConsumingEnumerable())
-					action();
+				{
+					// A handler that throws is reported; the server goes on with the next one.
+					try
+					{
+						action();
+					}
+					catch (Exception e)
+					{
+						Warn("a handler threw " + e);
+					}
+				}
 			});
 		}
 
@@ -48,10 +61,9 @@ namespace Nettention.Proud
 			thread.Start();
 		}
 
-		private void AcceptLoop()
+		// Ends when the server stops, even before the loop first waits on the listener.
+		private void AcceptLoop(TcpListener listener, BlockingCollection<Action> work)
 		{
-			TcpListener listener = m_listener;
-			BlockingCollection<Action> work = m_work;
 			while (true)
 			{
 				TcpClient tcp;
@@ -67,6 +79,12 @@ namespace Nettention.Proud
 				HostID hostID;
 				lock (m_clients)
 				{
+					// Accepted as the server stopped: the client is let go as the others were.
+					if (m_stopped)
+					{
+						connection.Close();
+						return;
+					}
 					hostID = (HostID)m_nextHostID++;
 					m_clients[hostID] = connection;
 				}
@@ -141,6 +159,7 @@ namespace Nettention.Proud
 			KeyValuePair<HostID, Connection>[] clients;
 			lock (m_clients)
 			{
+				m_stopped = true;
 				clients = m_clients.ToArray();
 				m_clients.Clear();
 			}
