@@ -221,6 +221,8 @@ public class FoundationTests : IDisposable
 		return ut;
 	}
 
+	const float HpStep = 1f / 1024f;
+
 	static GameController IdleGameController()
 	{
 		GameObject go = new GameObject("GameController");
@@ -231,6 +233,7 @@ public class FoundationTests : IDisposable
 	// GameController.Attack: attack over defence (atk - def + def/19, or (def/19)^(atk/def) below it) within
 	// the 0.9-1.1 spread, melee over light armour by 1.25; the attacker's highest and lowest hits for its
 	// hack check and our team's highest for the battle result; an invincible unit loses nothing.
+	// The hits are read off the victim's HP, a float near 10000 for an enemy (its CryptoFloat): within 1/1024 of the damage.
 	[Fact]
 	public void Attack_FollowsTheLevelFormula_AndRecordsTheHitsForTheHackCheck()
 	{
@@ -243,9 +246,9 @@ public class FoundationTests : IDisposable
 		gc.Attack(attacker, victim, null, 1f);
 		float hit = (float)(10000 - victim.fHP);
 		Assert.InRange(hit, 110f * 0.9f - 0.01f, 110f * 1.1f + 0.01f);
-		Assert.Equal(hit, attacker.MaxDmgPoint.value, 2);
-		Assert.Equal(hit, attacker.MinDmgPoint.value, 2);
-		Assert.Equal(hit, GameController.MaxDmgPoint, 2);
+		Assert.Equal(hit, attacker.MaxDmgPoint.value, HpStep);
+		Assert.Equal(hit, attacker.MinDmgPoint.value, HpStep);
+		Assert.Equal(hit, GameController.MaxDmgPoint, HpStep);
 
 		attacker.fAtkLevel = 50f;
 		double before = victim.fHP;
@@ -253,8 +256,8 @@ public class FoundationTests : IDisposable
 		float weak = (float)(before - victim.fHP);
 		float expected = Mathf.Pow(5f, 50f / 95f);
 		Assert.InRange(weak, expected * 0.9f - 0.01f, expected * 1.1f + 0.01f);
-		Assert.Equal(weak, attacker.MinDmgPoint.value, 2);
-		Assert.Equal(hit, attacker.MaxDmgPoint.value, 2);
+		Assert.Equal(weak, attacker.MinDmgPoint.value, HpStep);
+		Assert.Equal(hit, attacker.MaxDmgPoint.value, HpStep);
 
 		attacker.AttackType = ResCreature.eAttackType.Melee;
 		victim.ArmorType = ResCreature.eArmorType.Light;
