@@ -19,6 +19,7 @@ public class BattleTests : IDisposable
 {
 	WebServer server;
 	readonly string dataPath = Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	public BattleTests()
 	{
@@ -33,6 +34,8 @@ public class BattleTests : IDisposable
 		if (server != null)
 			server.Dispose();
 		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
+		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
 		PlayerLoop.Reset();
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();

@@ -35,6 +35,7 @@ public class ChatTests : IDisposable
 	public void Dispose()
 	{
 		PlayerLoop.Reset();
+		PopupUI_Chat.SavedChats.Clear();
 		chat.Dispose();
 		web.Dispose();
 		GameClient.ServerIP = string.Empty;

@@ -13,6 +13,7 @@ using Xunit;
 public class FoundationTests : IDisposable
 {
 	readonly string dataPath = Path.Combine(Path.GetTempPath(), "found-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	public FoundationTests()
 	{
@@ -24,7 +25,12 @@ public class FoundationTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("UNITY_PROXY", null);
 		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
+		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
+		HackException.bAlready = false;
 		PlayerLoop.Reset();
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
 		if (Directory.Exists(dataPath))
 			Directory.Delete(dataPath, true);
 	}

@@ -15,6 +15,7 @@ public class PlatformTests : IDisposable
 {
 	WebServer server;
 	string dataPath;
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	public PlatformTests()
 	{
@@ -31,6 +32,7 @@ public class PlatformTests : IDisposable
 		AssetBundleManager.instance.Clear();
 		server.Dispose();
 		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
 		AccountInfo.UniqueIdentifier = string.Empty;
 		PlayerLoop.Reset();
 		if (dataPath != null)

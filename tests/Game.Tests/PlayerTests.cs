@@ -7,15 +7,29 @@ using Xunit;
 // The Player's command loop in this process, on a scripted input, with the frames in real time.
 public class PlayerTests : IDisposable
 {
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
+
 	public PlayerTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N")));
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
 		PlayerLoop.Reset();
 	}
 
 	public void Dispose()
 	{
 		PlayerLoop.Reset();
+		// What the try behind the app check leaves: the servers' addresses, the tables and the lobby's chat.
+		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
+		GameClient.ServerIP = string.Empty;
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
+		PopupUI_Chat.SavedChats.Clear();
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
+		if (Directory.Exists(dataPath))
+			Directory.Delete(dataPath, true);
 	}
 
 	static string Run(string script)

@@ -23,6 +23,7 @@ public class SceneLoadingTests : IDisposable
 	public void Dispose()
 	{
 		LoadingController.SetLoadSceneInfo(null);
+		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
 		PlayerLoop.Reset();
 	}
 

@@ -22,6 +22,7 @@ public class ScreenTests : IDisposable
 
 	public void Dispose()
 	{
+		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
 		PlayerLoop.Reset();
 		UIButton.DisableAll = false;
 		ResouceManager.ForceDelete();

@@ -15,6 +15,7 @@ public class TableTests : IDisposable
 {
 	WebServer server;
 	string emptyBundles;
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	public TableTests()
 	{
@@ -29,6 +30,7 @@ public class TableTests : IDisposable
 	{
 		if (server != null)
 			server.Dispose();
+		VersionChecker.PatchUrl = previousPatchUrl;
 		ResouceManager.ForceDelete();
 		SpawnManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
