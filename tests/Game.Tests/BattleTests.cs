@@ -205,6 +205,18 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// Runs frames of a twentieth of a second until the condition holds, for up to ten seconds of real time: what
+	// waits on the web server stand-in, whose answer comes in real time however fast the frames run.
+	static void RunUntilAnswered(Func<bool> until)
+	{
+		DateTime end = DateTime.Now.AddSeconds(10);
+		while (!until() && DateTime.Now < end)
+		{
+			PlayerLoop.Step(0.05f);
+			Thread.Sleep(1);
+		}
+	}
+
 	// A label of the story battle's result panel (UIBattleMsg_Normal, under the battle message UI).
 	static string ResultLabel(string path)
 	{
@@ -229,7 +241,7 @@ public class BattleTests : IDisposable
 		Assert.True(gc.MyUnits.TrueForAll(u => !u.bIsDied));
 
 		// After the server has taken the end of the story, the result: won, on to the next mission.
-		Run(30f, () => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
+		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
 		Assert.Equal(Localization.Get("MissionNext"), ResultLabel("RightWindow/BT_NextMission/Label"));
 		Assert.Equal("19 / 30", ResultLabel("LbRemainedKey"));     // the key the start took, of the maximum the end answered
 	}
@@ -250,7 +262,7 @@ public class BattleTests : IDisposable
 		Assert.True(gc.MyUnits.TrueForAll(u => u.bIsDied));
 		Assert.True(gc.Enemies.Exists(e => !e.bIsDied));
 
-		Run(30f, () => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
+		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
 		Assert.Equal(Localization.Get("MissionPrev"), ResultLabel("RightWindow/BT_NextMission/Label"));
 	}
 
