@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -32,13 +34,72 @@ public class PlayerTests : IDisposable
 			Directory.Delete(dataPath, true);
 	}
 
-	static string Run(string script)
+	// Runs the script through the player. A line given with a condition is held back until the condition holds in a
+	// frame (for up to 30 seconds): the game's servers answer in real time, which a loaded machine stretches past the
+	// script's waits.
+	static string Run(string script, params (string line, Func<bool> until)[] holds)
 	{
 		StringWriter output = new StringWriter();
 		Player player = new Player(output);
 		player.Echo = true;
-		player.Run(new StringReader(script));
+		player.Run(new HeldScript(script, holds));
 		return output.ToString();
+	}
+
+	sealed class HeldScript : TextReader
+	{
+		readonly StringReader lines;
+		readonly Queue<(string line, Func<bool> until)> holds;
+		readonly Watcher watcher;
+
+		public HeldScript(string script, (string line, Func<bool> until)[] holds)
+		{
+			lines = new StringReader(script);
+			this.holds = new Queue<(string line, Func<bool> until)>(holds);
+			if (holds.Length > 0)
+			{
+				GameObject go = new GameObject("Watcher");
+				UnityEngine.Object.DontDestroyOnLoad(go);
+				watcher = go.AddComponent<Watcher>();
+			}
+		}
+
+		public override string ReadLine()
+		{
+			string line = lines.ReadLine();
+			if (line != null && holds.Count > 0 && holds.Peek().line == line)
+				watcher.WaitFor(holds.Dequeue().until);
+			return line;
+		}
+	}
+
+	// Checks the held line's condition each frame, on the game's thread.
+	sealed class Watcher : MonoBehaviour
+	{
+		Func<bool> until;
+		readonly ManualResetEventSlim met = new ManualResetEventSlim();
+
+		public void WaitFor(Func<bool> condition)
+		{
+			met.Reset();
+			Volatile.Write(ref until, condition);
+			met.Wait(TimeSpan.FromSeconds(30));
+			Volatile.Write(ref until, null);
+		}
+
+		void Update()
+		{
+			Func<bool> condition = Volatile.Read(ref until);
+			if (condition != null && condition())
+				met.Set();
+		}
+	}
+
+	// Whether the message box is open with the text.
+	static bool MessageBoxSays(string text)
+	{
+		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
+		return label != null && label.activeInHierarchy && label.GetComponent<UILabel>().text == text;
 	}
 
 	// The title's terms popup (what TitleController.LoginCallback opens for a new user): shown with its labels;
@@ -67,7 +128,7 @@ public class PlayerTests : IDisposable
 
 	// The Player's start against the game's servers, the app running in its install folder (beside the player's
 	// blank native libraries, which the app check hashes), as Program.Main sets them up.
-	static string RunFromTheTitle(GameServers servers, string script)
+	static string RunFromTheTitle(GameServers servers, string script, params (string line, Func<bool> until)[] holds)
 	{
 		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
 		string directory = Environment.CurrentDirectory;
@@ -77,7 +138,7 @@ public class PlayerTests : IDisposable
 		{
 			SceneTable.Register();
 			PlayerLoop.LoadFirstScene();
-			return Run(script).Replace("\r", "");
+			return Run(script, holds).Replace("\r", "");
 		}
 		finally
 		{
@@ -94,7 +155,8 @@ public class PlayerTests : IDisposable
 	{
 		using (GameServers servers = GameServers.Start())
 		{
-			string output = RunFromTheTitle(servers, "wait 1\nshow\nsend PopupMessageBox OnClick_Confirm\n");
+			string output = RunFromTheTitle(servers, "wait 1\nshow\nsend PopupMessageBox OnClick_Confirm\n",
+				("show", () => MessageBoxSays(Localization.Get("NeedUpdateApp"))));
 
 			Assert.Contains("Title\n  UICamera\n", output);
 			Assert.Contains("  Label_Version  label \"v1.0.0\"\n", output);
@@ -136,7 +198,12 @@ public class PlayerTests : IDisposable
 				"show MainLobbyController\n" +
 				"send MainLobbyController OnClickChat\n" +
 				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
-				"show PopupUI_Chat/ChatPanel/NormalInput\n");
+				"show PopupUI_Chat/ChatPanel/NormalInput\n",
+				("send Title CompletedCheckVersion", () => MessageBoxSays(Localization.Get("NeedUpdateApp"))),
+				("send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick", () => Hierarchy.Find("PopupUI_Provision") != null),
+				("show PopupMessageBox", () => MessageBoxSays(string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode))),
+				("send PopupMessageBox OnClick_Cancel", () => MessageBoxSays(Localization.Get("AskVideo"))),
+				("show MainLobbyController", () => Application.loadedLevel == SceneTable.Lobby));
 
 			Assert.Contains("Label_Desc  label \"" + string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode) + "\"", output);
 			Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
@@ -160,7 +227,7 @@ public class PlayerTests : IDisposable
 		string output;
 		try
 		{
-			output = Run("wait 1.5\nshow\n");
+			output = Run("wait 1.5\nshow\n", ("show", () => Application.loadedLevelName == "Map_Forest"));
 		}
 		finally
 		{
