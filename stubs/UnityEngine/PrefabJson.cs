@@ -4,6 +4,7 @@
 //   {
 //     "name": "Root",                 the object's name (default: the name the caller gives)
 //     "active": true, "tag": "Untagged", "layer": 0,
+//     "placeholder": false,           true: a blank stand-in beyond what the file gives (see below)
 //     "position": [0, 0, 0], "rotation": [0, 0, 0], "scale": [1, 1, 1],   local; rotation in Euler degrees
 //     "components": [
 //       { "type": "ClassName", "enabled": true, "fields": { "FieldName": value, ... } }
@@ -13,9 +14,13 @@
 // "type" is a script class's name (or full name). "fields" fill the component's serialized fields as
 // Unity's serializer does: public fields and [SerializeField] ones, not [NonSerialized]; values are numbers,
 // strings, enums by name or number, arrays, List<T> and nested [Serializable] classes (their public and
-// [SerializeField] fields). References to other objects are left out; unknown fields are ignored.
-// The result is an asset (outside the scene, no messages until instantiated) and not a placeholder:
-// it holds exactly what the file describes.
+// [SerializeField] fields). A field that refers to another prefab names it by its Resources path,
+// { "prefab": "Prefabs/Unit" }, and gets what Resources.Load gives for that path as the field's type (the
+// prefab, or its component of that type); other references to objects are left out; unknown fields are ignored.
+// The result is an asset (outside the scene, no messages until instantiated). It holds exactly what the file
+// describes, unless an object says "placeholder": true: then it and the children the file gives it carry the
+// file's tags, components and fields and are, beyond them, blank placeholders as a prefab that ships no data
+// is (GetComponent adds what they lack, Find makes the children they lack).
 // An Animation component also lists its clips (with their events) and names its default one:
 //   { "type": "Animation", "clip": "Idle", "clips": [ { "name": "Attack", "length": 1.0, "wrapMode": "Once",
 //       "events": [ { "time": 0.4, "functionName": "AttackEvent" } ] }, ... ] }
@@ -42,7 +47,8 @@ namespace UnityEngine
 
 		static GameObject Build(JObject node, string defaultName, Transform parent)
 		{
-			GameObject go = new GameObject((string)node["name"] ?? defaultName, true, false);
+			bool placeholder = node["placeholder"] != null ? (bool)node["placeholder"] : (object)parent != null && parent.gameObject.m_Placeholder;
+			GameObject go = new GameObject((string)node["name"] ?? defaultName, true, placeholder);
 			if (node["tag"] != null)
 				go.tag = (string)node["tag"];
 			if (node["layer"] != null)
@@ -96,7 +102,15 @@ namespace UnityEngine
 			foreach (JProperty p in fields.Properties())
 			{
 				FieldInfo f = SerializedField(type, p.Name);
-				if ((object)f == null || RefersToObjects(f.FieldType))
+				if ((object)f == null)
+					continue;
+				JObject reference = p.Value as JObject;
+				if (reference != null && reference["prefab"] != null && typeof(Object).IsAssignableFrom(f.FieldType))
+				{
+					f.SetValue(c, Resources.Load((string)reference["prefab"], f.FieldType));
+					continue;
+				}
+				if (RefersToObjects(f.FieldType))
 					continue;
 				try
 				{
