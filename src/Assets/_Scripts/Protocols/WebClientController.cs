@@ -12,6 +12,14 @@ public class WebClientController : Singleton<WebClientController>
 		get { return !string.IsNullOrEmpty(WebProtocol.url2); }
 	}
 
+	// 프로토콜과 그 응답은 씬을 넘어 쓰인다 (로비에서 보낸 스토리 시작의 응답을 전투가 읽는다).
+	protected override void Awake()
+	{
+		base.Awake();
+		if (s_Instance == this)
+			DontDestroyOnLoad(gameObject);
+	}
+
 	public WebProtocol GetProtocol(Type InType)
 	{
 		if (InType == null || !typeof(WebProtocol).IsAssignableFrom(InType))
