@@ -8,12 +8,16 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Battles: the story battle of a map, set up as the lobby sets it up (SpawnManager.SetSpawnData, SceneController.SetMapInfo,
-// WebProtocol_StoryMode_Start with a friend to call) with the tables and character models downloaded from the
-// GameServer stand-in (LoadBundlesScene) and the account it holds (heroes, deck, friends) loaded as the title loads it.
-// No map scene ships, so its content is built here as the map's scene holds it: spawn points, the area trigger,
-// the main camera with its CameraMover, the UI roots, and the GameController object with its unit prefab.
-// Frames are driven by PlayerLoop.Step.
+// Battles: the story battle of map 1, set up as the lobby sets it up (MainLobbyController.RequestStoryModeStart:
+// SpawnManager.SetSpawnData, SceneController.SetMapInfo, LoadingController.SetLoadSceneInfo, WebProtocol_StoryMode_Start
+// with a friend to call, then "Loading" once the server has answered) with the tables and character models downloaded
+// from the GameServer stand-in (LoadBundlesScene) and the account it holds (heroes, deck, friends) loaded as the title
+// loads it; then run as the Player runs it: its scene table (SceneTable) and its frame (the chosen map's scene joins the
+// table, then PlayerLoop.Step). The map's scene root's SceneController makes the battle from the shipped prefabs
+// (Resources/Prefabs: the GameController with its unit prefab, the battle UI roots).
+// No map scene ships, so this test's fixture gives the map's level a root that builds the scene's content first, as
+// the Unity scene holds it and as Unity makes a scene's objects before their scripts wake: the party's start points
+// and the points of each area, one area trigger per area, the main camera with its CameraMover and AudioListener.
 [Collection("Process settings")]
 public class BattleTests : IDisposable
 {
@@ -33,6 +37,8 @@ public class BattleTests : IDisposable
 		if (server != null)
 			server.Dispose();
 		WebProtocol.url2 = string.Empty;
+		LoadingController.SetLoadSceneInfo(null);
+		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
 		PlayerLoop.Reset();
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
@@ -75,36 +81,6 @@ public class BattleTests : IDisposable
 		UnityEngine.Object.Destroy(title.gameObject);
 	}
 
-	static GameObject Tagged(string name, string tag, Vector3 position)
-	{
-		GameObject go = new GameObject(name);
-		go.tag = tag;
-		go.transform.position = position;
-		return go;
-	}
-
-	// A UI root that the scene does not ship: a blank object whose children and components are made as asked.
-	static GameObject BlankUI(string path, string tag)
-	{
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
-		go.tag = tag;
-		return go;
-	}
-
-	static SpawnPoint Spawn(int index, int area, int team, Vector3 position, int slot = -1, int next = 0)
-	{
-		SpawnPoint sp = Tagged("SpawnPoint" + index, "SpawnPoint", position).AddComponent<SpawnPoint>();
-		sp.Index = index;
-		sp.AreaIndex = area;
-		sp.TeamIndex = team;
-		sp.bIsPlayerStart = slot >= 0;
-		sp.SlotInex = slot;
-		sp.NextMoveIndex = next;
-		if (team == 1)
-			sp.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-		return sp;
-	}
-
 	// A protocol of the account's loading or the lobby's story start, sent to the web server stand-in.
 	static void Request(WebProtocol protocol)
 	{
@@ -124,12 +100,66 @@ public class BattleTests : IDisposable
 		return (T)Singleton<WebClientController>.instance.GetProtocol(typeof(T));
 	}
 
-	// The story battle of map 1's first area with the account the web server holds (its heroes, deck and
-	// friends, as the title and lobby load them), the heroes added in the deck's free slots.
+	// Map 1's scene as its Unity scene holds it (the spawn table puts two monsters on points 101-102, 201-202 and
+	// 301-302 of areas 1 to 3): the party's start points (area 0) lead through a point of each area to the next;
+	// each area has its trigger; the camera has a place for the start and for each area. Then the root's own script.
+	sealed class Map1Scene : MonoBehaviour
+	{
+		void Awake()
+		{
+			for (int area = 0; area <= 3; area++)
+			{
+				float x = area * 60f - 60f;
+				for (int slot = 0; slot < 4; slot++)
+					Spawn(10 * (area + 1) + slot, area, 0, new Vector3(x - 6f, 0f, -6f + slot * 4f), area == 0 ? slot : -1, area < 3 ? 10 * (area + 2) + slot : 0);
+				if (area == 0)
+					continue;
+				Spawn(100 * area + 1, area, 1, new Vector3(x + 4f, 0f, 2f));
+				Spawn(100 * area + 2, area, 1, new Vector3(x + 4f, 0f, -2f));
+				GameObject trigger = Tagged("AreaTrigger" + area, "AreaTrigger", new Vector3(x, 0f, 0f));
+				trigger.AddComponent<AreaTrigger>().AreaIndex = area;
+				BoxCollider box = trigger.AddComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = new Vector3(40f, 10f, 30f);
+			}
+
+			GameObject camera = Tagged("Main Camera", "MainCamera", new Vector3(-60f, 30f, -60f));
+			camera.AddComponent<Camera>();
+			camera.AddComponent<AudioListener>();
+			CameraMover mover = camera.AddComponent<CameraMover>();
+			for (int i = 0; i < mover.cameraTransforms.Length; i++)
+				mover.cameraTransforms[i] = new CameraMover.CameraTransform { vPos = new Vector3(-60f + i * 60f, 30f, -60f), qRot = Quaternion.Euler(25f, 0f, 0f) };
+
+			gameObject.AddComponent<SceneController>();
+		}
+
+		static GameObject Tagged(string name, string tag, Vector3 position)
+		{
+			GameObject go = new GameObject(name);
+			go.tag = tag;
+			go.transform.position = position;
+			return go;
+		}
+
+		static void Spawn(int index, int area, int team, Vector3 position, int slot = -1, int next = 0)
+		{
+			SpawnPoint sp = Tagged("SpawnPoint" + index, "SpawnPoint", position).AddComponent<SpawnPoint>();
+			sp.Index = index;
+			sp.AreaIndex = area;
+			sp.TeamIndex = team;
+			sp.bIsPlayerStart = slot >= 0;
+			sp.SlotInex = slot;
+			sp.NextMoveIndex = next;
+			if (team == 1)
+				sp.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		}
+	}
+
+	// The story battle of map 1 with the account the web server holds (its heroes, deck and friends, as the title
+	// and lobby load them), the heroes added in the deck's free slots; its map's scene loaded through "Loading".
 	GameController StartStoryBattle(params HeroInfo[] joining)
 	{
-		PlayerLoop.RegisterScene(0, "Map_1", null);
-		PlayerLoop.LoadFirstScene();
+		SceneTable.Register();
 		LoadBundles();
 
 		Request(Protocol<WebProtocol_StartLoadInfo>());
@@ -147,88 +177,75 @@ public class BattleTests : IDisposable
 			account.SetDeckInfo(account.currentDeckIndex, slot, hero.UID);
 		}
 
-		// The lobby's story start (MainLobbyController.RequestStoryModeStart) with a friend to call.
+		// The lobby's story start with a friend to call; its answer's callback loads "Loading" (after a fade).
 		ResMap map = ResouceManager.instance.GetResMap(1);
 		Singleton<SpawnManager>.instance.SetSpawnData(map.SpawnIndex);
 		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
+		LoadingController.SetLoadSceneInfo(map);
 		WebProtocol_StoryMode_Start start = Protocol<WebProtocol_StoryMode_Start>();
 		start.friendUID = new List<string>(account.friends.Keys)[0];
 		Request(start);
+		Application.LoadLevel("Loading");
 
-		// The map scene: the party's start points (area 0) lead to area 1, where the monsters of the spawn table wait.
-		for (int slot = 0; slot < 4; slot++)
-		{
-			Spawn(10 + slot, 0, 0, new Vector3(-40f, 0f, -6f + slot * 4f), slot, 20 + slot);
-			Spawn(20 + slot, 1, 0, new Vector3(-6f, 0f, -6f + slot * 4f));
-		}
-		Spawn(101, 1, 1, new Vector3(4f, 0f, 2f));
-		Spawn(102, 1, 1, new Vector3(4f, 0f, -2f));
-
-		GameObject trigger = Tagged("AreaTrigger1", "AreaTrigger", new Vector3(0f, 0f, 0f));
-		trigger.AddComponent<AreaTrigger>().AreaIndex = 1;
-		BoxCollider box = trigger.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.size = new Vector3(40f, 10f, 30f);
-
-		GameObject camera = Tagged("Main Camera", "MainCamera", new Vector3(-40f, 30f, -60f));
-		camera.AddComponent<Camera>();
-		CameraMover mover = camera.AddComponent<CameraMover>();
-		for (int i = 0; i < mover.cameraTransforms.Length; i++)
-			mover.cameraTransforms[i] = new CameraMover.CameraTransform { vPos = new Vector3(-40f + i * 40f, 30f, -60f), qRot = Quaternion.Euler(25f, 0f, 0f) };
-
-		BlankUI("Prefabs/UI/Battle UI Root", "UICamera").AddComponent<Camera>();
-		BlankUI("Prefabs/UI/BattleMessage UI Root", "UIMsgCamera");
-		BlankUI("Prefabs/UI/UIRoot", "UIRoot");
-
-		GameObject unitPrefab = PrefabJson.Read("{ \"tag\": \"Creatures\", \"components\": [ { \"type\": \"CharacterController\" }, { \"type\": \"SimpleSmoothModifier\" } ] }", "Unit");
-
-		GameObject go = Tagged("GameController", "GameController", Vector3.zero);
-		go.SetActive(false);
-		GameController gc = go.AddComponent<GameController>();
-		gc.UnitPrefab = unitPrefab;
-		go.AddComponent<PlayerController>();
-		go.SetActive(true);
-		return gc;
+		// The Player's frame puts the chosen map's scene in the table; the fixture gives that level its content.
+		SceneTable.AddChosenBattleScene(Console.Out);
+		PlayerLoop.RegisterScene(SceneTable.Loading + 1, map.SceneName, typeof(Map1Scene));
+		Run(5f, () => Application.loadedLevelName == map.SceneName);
+		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
+		return (GameController)UnityEngine.Object.FindObjectOfType(typeof(GameController));
 	}
 
-	// Runs frames of a twentieth of a second (letting the stand-in servers answer) until the condition holds.
+	// Runs the Player's frames, of a twentieth of a second (letting the stand-in servers answer), until the condition holds.
 	static void Run(float seconds, Func<bool> until)
 	{
 		for (int frame = 0; frame * 0.05f < seconds && !until(); frame++)
 		{
+			SceneTable.AddChosenBattleScene(Console.Out);
 			PlayerLoop.Step(0.05f);
 			if (frame % 20 == 0)
 				Thread.Sleep(1);
 		}
 	}
 
-	// A label of the story battle's result panel (UIBattleMsg_Normal, under the battle message UI).
-	static string ResultLabel(string path)
+	// The story battle's result panel (UIBattleMsg_Normal, under the battle message UI) and its labels.
+	static UIBattleMsg_Normal Result()
 	{
-		UIBattleMsg_Normal result = GameObject.FindGameObjectWithTag("UIMsgCamera").GetComponentsInChildren<UIBattleMsg_Normal>(true)[0];
-		return result.transform.FindChild(path).GetComponent<UILabel>().text;
+		return GameObject.FindGameObjectWithTag("UIMsgCamera").GetComponentsInChildren<UIBattleMsg_Normal>(true)[0];
 	}
 
+	static string ResultLabel(string path)
+	{
+		return Result().transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	// The whole map: the party walks from its start points into each area (its trigger counts the party in, the
+	// camera follows), fights its monsters and moves on; the last area cleared, the game's code ends the battle,
+	// sends the story's end and shows the result it answered; the result's OK goes back to the lobby through Loading.
 	[Fact]
-	public void StoryBattle_AreaWithNoMonsterLeft_EndsTheBattleAsWon_AndShowsTheResult()
+	public void StoryBattle_RunsEveryAreaToItsEnd_AsWon_ThenBackToTheLobby()
 	{
 		GameController gc = StartStoryBattle();
-
-		// The party walks from its start points into the area, the area trigger counts it in, the camera follows.
-		Run(60f, () => gc.battleState == GameController.BattleState.BattleBegin);
-		Assert.Equal(GameController.BattleState.BattleBegin, gc.battleState);
 		Assert.Equal(3, gc.MyUnits.Count);
-		Assert.Equal(2, gc.Enemies.Count);
+		Assert.Equal(6, gc.Enemies.Count);
+		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);
 
-		Run(900f, () => gc.battleState == GameController.BattleState.BattleExit);
+		Run(300f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		Assert.Equal(3, gc.CurrentArea);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		Assert.True(gc.MyUnits.TrueForAll(u => !u.bIsDied));
 
-		// After the server has taken the end of the story, the result: won, on to the next mission.
+		// After the server has taken the end of the story (every area cleared), the result: won, on to the next mission.
 		Run(30f, () => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
+		Assert.Equal("3", Protocol<WebProtocol_StoryMode_End>().clearArea);
+		Assert.Equal(2, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);
 		Assert.Equal(Localization.Get("MissionNext"), ResultLabel("RightWindow/BT_NextMission/Label"));
 		Assert.Equal("19 / 30", ResultLabel("LbRemainedKey"));     // the key the start took, of the maximum the end answered
+
+		Result().SendMessage("OnClickOK");
+		Run(5f, () => Application.loadedLevel == SceneTable.Lobby);
+		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MainLobbyController)));
 	}
 
 	[Fact]

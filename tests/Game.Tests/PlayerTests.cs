@@ -157,6 +157,9 @@ public class PlayerTests : IDisposable
 		Assert.Equal("Map_Forest", Application.loadedLevelName);
 		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
 		// SceneController's Awake made the normal battle: its UI and the GameController prefab.
-		Assert.Contains("Map_Forest\nBattle UI Root(Clone)\nBattleMessage UI Root(Clone)\nGameController(Clone)\n", output.Replace("\r", ""));
+		output = output.Replace("\r", "");
+		Assert.Contains("\nBattle UI Root(Clone)\n  UICamera\n", output);
+		Assert.Contains("\nBattleMessage UI Root(Clone)\n", output);
+		Assert.Contains("\nGameController(Clone)\n", output);
 	}
 }
