@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>(); // their scripts
 		static readonly List<MonoBehaviour> s_PendingStart = new List<MonoBehaviour>();
 		static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
+		// The level's root script is being added: scene content, whose serialized fields the scene file fills.
+		static bool s_BuildingScene;
 
 		// Builds the component on the object (its constructor already sees gameObject); no messages yet.
 		internal static Component CreateComponent(GameObject go, Type type)
@@ -32,6 +34,8 @@ namespace UnityEngine
 				Component.s_Constructing = previous;
 			}
 			c.m_GameObject = go;
+			if (go.m_Placeholder || go.m_Asset || s_BuildingScene && (object)go == s_SceneRoot)
+				BlankFields.Fill(c);
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour && !go.m_Asset)
 				s_Behaviours.Add((MonoBehaviour)c);

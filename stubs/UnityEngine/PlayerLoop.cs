@@ -191,7 +191,17 @@ namespace UnityEngine
 			s_SceneRoot = new GameObject(scene.Key);
 			Application.isLoadingLevel = false;
 			if ((object)scene.Value != null)
-				s_SceneRoot.AddComponent(scene.Value);
+			{
+				s_BuildingScene = true;
+				try
+				{
+					s_SceneRoot.AddComponent(scene.Value);
+				}
+				finally
+				{
+					s_BuildingScene = false;
+				}
+			}
 		}
 
 		// For tests: destroys every object and clears the scene, the time, the scene table and the loaded assets.
