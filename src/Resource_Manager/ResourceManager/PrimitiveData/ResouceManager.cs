@@ -168,6 +168,7 @@ public partial class ResouceManager : MonoBehaviour
         this.InitMessageData();
 
         this.InitShopData();
+        this.InitVIPInfo();
         this.InitGlobalBuffData();
         this.InitInfiniteData();
         this.InitLotteryData();
