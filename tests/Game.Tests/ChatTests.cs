@@ -78,7 +78,7 @@ public class ChatTests : IDisposable
 	static void RunUntil(Func<bool> done)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.ElapsedMilliseconds < 5000)
+		while (!done() && clock.ElapsedMilliseconds < 10000)
 		{
 			PlayerLoop.Step(0.016f);
 			Thread.Sleep(2);

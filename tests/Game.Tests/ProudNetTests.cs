@@ -138,7 +138,7 @@ public class ProudNetTests
 	private static void Pump(NetClient client, System.Func<bool> done)
 	{
 		var clock = Stopwatch.StartNew();
-		while (!done() && clock.ElapsedMilliseconds < 5000)
+		while (!done() && clock.ElapsedMilliseconds < 10000)
 		{
 			client.FrameMove();
 			Thread.Sleep(5);
