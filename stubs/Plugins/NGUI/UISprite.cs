@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UISprite : UIWidget
 {
-	string mSpriteName;
+	[SerializeField] string mSpriteName;
 	float mFillAmount = 1f;
 	bool mFillCenter = true;
 
