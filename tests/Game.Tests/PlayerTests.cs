@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GameServer;
 using UnityEngine;
@@ -129,6 +130,63 @@ public class PlayerTests : IDisposable
 			Assert.Contains("MainLobbyController\n  UICamera\n", output);
 			Assert.Contains("Input  label \"hello there\"  input \"hello there\"", output);
 		}
+	}
+
+	// The try to the lobby, then the lobby's daily check, VIP and reward buttons, logs no exception of the game's own.
+	// The only ones left are the tab bars' (UIButton_Tab.ForceClickTab): their Buttons are links to the tabs' UIButtons
+	// that only the screens' prefabs hold (the shop's and the month event's, blank here).
+	[Fact]
+	public void TryToTheLobby_AndItsDailyVipAndRewardButtons_LogNoException()
+	{
+		StringWriter log = new StringWriter();
+		TextWriter error = Console.Error;
+		string output;
+		Console.SetError(TextWriter.Synchronized(log));
+		try
+		{
+			using (GameServers servers = GameServers.Start())
+			{
+				WebProtocol.url2 = servers.Web.WebUrl;
+				VersionChecker.PatchUrl = servers.Web.PatchUrl;
+				GameClient.ServerIP = servers.Chat.Address;
+				output = RunFromTheTitle(servers,
+					"wait 1\n" +
+					"send Title CompletedCheckVersion\n" +
+					"wait 2\n" +
+					"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
+					"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
+					"send PopupUI_Provision OnClick_Confirm\n" +
+					"send Title OnClick_GuestLogin\n" +
+					"send PopupMessageBox OnClick_Confirm\n" +
+					"wait 2\n" +
+					"send PopupMessageBox OnClick_Confirm\n" +
+					"send Title OnSucceedLogin 0\n" +
+					"wait 1\n" +
+					"send PopupMessageBox OnClick_Cancel\n" +
+					"wait 3\n" +
+					"send MainLobbyController OnClickDailycheck\n" +
+					"wait 0.5\n" +
+					"send MainLobbyController OnClickVIP\n" +
+					"wait 0.5\n" +
+					"show PopupUI_Recharge\n" +
+					"send MainLobbyController OnClickRewardInfo\n" +
+					"wait 0.5\n");
+			}
+		}
+		finally
+		{
+			Console.SetError(error);
+		}
+
+		List<string> exceptions = new List<string>();
+		string[] lines = log.ToString().Replace("\r", "").Split('\n');
+		for (int i = 0; i < lines.Length; i++)
+			if (lines[i].StartsWith("[Exception]") && !(i + 1 < lines.Length && lines[i + 1].StartsWith("   at UIButton_Tab.ForceClickTab(")))
+				exceptions.Add(lines[i] + (i + 1 < lines.Length ? "\n" + lines[i + 1] : ""));
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
+		// The VIP popup shows the first VIP level's benefit (the shop bundle's VIP rows).
+		Assert.Contains("LbVipText  label \"毎日鍵を1個追加で購入できる\\n\"", output);
 	}
 
 	// A battle map's scene is not in the table until the game picks the map; then LoadingController's
