@@ -34,29 +34,37 @@ public class PlayerTests : IDisposable
 			Directory.Delete(dataPath, true);
 	}
 
-	// Runs the script through the player. A line given with a condition is held back until the condition holds in a
-	// frame (for up to 30 seconds): the game's servers answer in real time, which a loaded machine stretches past the
-	// script's waits.
-	static string Run(string script, params (string line, Func<bool> until)[] holds)
+	// Runs the script through the player. A line "#until NAME" (a comment to the player) holds the lines after it back
+	// until what Until[NAME] checks holds in a frame (for up to 30 seconds): the game's servers answer in real time,
+	// which a loaded machine stretches past the script's waits.
+	static string Run(string script)
 	{
 		StringWriter output = new StringWriter();
 		Player player = new Player(output);
 		player.Echo = true;
-		player.Run(new HeldScript(script, holds));
+		player.Run(new HeldScript(script));
 		return output.ToString();
 	}
+
+	static readonly Dictionary<string, Func<bool>> Until = new Dictionary<string, Func<bool>>
+	{
+		{ "NeedUpdateApp", () => MessageBoxSays(Localization.Get("NeedUpdateApp")) },     // the app check's decision
+		{ "Terms", () => Hierarchy.Find("PopupUI_Provision") != null },
+		{ "SystemError", () => MessageBoxSays(string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode)) },
+		{ "AskVideo", () => MessageBoxSays(Localization.Get("AskVideo")) },
+		{ "Lobby", () => Application.loadedLevel == SceneTable.Lobby },
+		{ "Map_Forest", () => Application.loadedLevelName == "Map_Forest" },
+	};
 
 	sealed class HeldScript : TextReader
 	{
 		readonly StringReader lines;
-		readonly Queue<(string line, Func<bool> until)> holds;
 		readonly Watcher watcher;
 
-		public HeldScript(string script, (string line, Func<bool> until)[] holds)
+		public HeldScript(string script)
 		{
 			lines = new StringReader(script);
-			this.holds = new Queue<(string line, Func<bool> until)>(holds);
-			if (holds.Length > 0)
+			if (script.Contains("#until "))
 			{
 				GameObject go = new GameObject("Watcher");
 				UnityEngine.Object.DontDestroyOnLoad(go);
@@ -67,8 +75,8 @@ public class PlayerTests : IDisposable
 		public override string ReadLine()
 		{
 			string line = lines.ReadLine();
-			if (line != null && holds.Count > 0 && holds.Peek().line == line)
-				watcher.WaitFor(holds.Dequeue().until);
+			if (line != null && line.StartsWith("#until "))
+				watcher.WaitFor(Until[line.Substring(7)]);
 			return line;
 		}
 	}
@@ -128,7 +136,7 @@ public class PlayerTests : IDisposable
 
 	// The Player's start against the game's servers, the app running in its install folder (beside the player's
 	// blank native libraries, which the app check hashes), as Program.Main sets them up.
-	static string RunFromTheTitle(GameServers servers, string script, params (string line, Func<bool> until)[] holds)
+	static string RunFromTheTitle(GameServers servers, string script)
 	{
 		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
 		string directory = Environment.CurrentDirectory;
@@ -138,7 +146,7 @@ public class PlayerTests : IDisposable
 		{
 			SceneTable.Register();
 			PlayerLoop.LoadFirstScene();
-			return Run(script, holds).Replace("\r", "");
+			return Run(script).Replace("\r", "");
 		}
 		finally
 		{
@@ -155,8 +163,7 @@ public class PlayerTests : IDisposable
 	{
 		using (GameServers servers = GameServers.Start())
 		{
-			string output = RunFromTheTitle(servers, "wait 1\nshow\nsend PopupMessageBox OnClick_Confirm\n",
-				("show", () => MessageBoxSays(Localization.Get("NeedUpdateApp"))));
+			string output = RunFromTheTitle(servers, "wait 1\n#until NeedUpdateApp\nshow\nsend PopupMessageBox OnClick_Confirm\n");
 
 			Assert.Contains("Title\n  UICamera\n", output);
 			Assert.Contains("  Label_Version  label \"v1.0.0\"\n", output);
@@ -181,29 +188,29 @@ public class PlayerTests : IDisposable
 			GameClient.ServerIP = servers.Chat.Address;
 			string output = RunFromTheTitle(servers,
 				"wait 1\n" +
+				"#until NeedUpdateApp\n" +
 				"send Title CompletedCheckVersion\n" +
 				"wait 2\n" +
+				"#until Terms\n" +
 				"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
 				"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
 				"send PopupUI_Provision OnClick_Confirm\n" +
 				"send Title OnClick_GuestLogin\n" +
 				"send PopupMessageBox OnClick_Confirm\n" +
 				"wait 2\n" +
+				"#until SystemError\n" +
 				"show PopupMessageBox\n" +
 				"send PopupMessageBox OnClick_Confirm\n" +
 				"send Title OnSucceedLogin 0\n" +
 				"wait 1\n" +
+				"#until AskVideo\n" +
 				"send PopupMessageBox OnClick_Cancel\n" +
+				"#until Lobby\n" +
 				"wait 3\n" +
 				"show MainLobbyController\n" +
 				"send MainLobbyController OnClickChat\n" +
 				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
-				"show PopupUI_Chat/ChatPanel/NormalInput\n",
-				("send Title CompletedCheckVersion", () => MessageBoxSays(Localization.Get("NeedUpdateApp"))),
-				("send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick", () => Hierarchy.Find("PopupUI_Provision") != null),
-				("show PopupMessageBox", () => MessageBoxSays(string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode))),
-				("send PopupMessageBox OnClick_Cancel", () => MessageBoxSays(Localization.Get("AskVideo"))),
-				("show MainLobbyController", () => Application.loadedLevel == SceneTable.Lobby));
+				"show PopupUI_Chat/ChatPanel/NormalInput\n");
 
 			Assert.Contains("Label_Desc  label \"" + string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode) + "\"", output);
 			Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
@@ -231,18 +238,23 @@ public class PlayerTests : IDisposable
 				GameClient.ServerIP = servers.Chat.Address;
 				output = RunFromTheTitle(servers,
 					"wait 1\n" +
+					"#until NeedUpdateApp\n" +
 					"send Title CompletedCheckVersion\n" +
 					"wait 2\n" +
+					"#until Terms\n" +
 					"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
 					"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
 					"send PopupUI_Provision OnClick_Confirm\n" +
 					"send Title OnClick_GuestLogin\n" +
 					"send PopupMessageBox OnClick_Confirm\n" +
 					"wait 2\n" +
+					"#until SystemError\n" +
 					"send PopupMessageBox OnClick_Confirm\n" +
 					"send Title OnSucceedLogin 0\n" +
 					"wait 1\n" +
+					"#until AskVideo\n" +
 					"send PopupMessageBox OnClick_Cancel\n" +
+					"#until Lobby\n" +
 					"wait 3\n" +
 					"send MainLobbyController OnClickDailycheck\n" +
 					"wait 0.5\n" +
@@ -284,7 +296,7 @@ public class PlayerTests : IDisposable
 		string output;
 		try
 		{
-			output = Run("wait 1.5\nshow\n", ("show", () => Application.loadedLevelName == "Map_Forest"));
+			output = Run("wait 1.5\n#until Map_Forest\nshow\n");
 		}
 		finally
 		{
