@@ -64,6 +64,9 @@ public class PlayerTests : IDisposable
 		public HeldScript(string script)
 		{
 			lines = new StringReader(script);
+			foreach (string line in script.Split('\n'))
+				if (line.StartsWith("#until ") && !Until.ContainsKey(line.Substring(7)))
+					throw new ArgumentException("no condition named " + line.Substring(7));
 			if (script.Contains("#until "))
 			{
 				GameObject go = new GameObject("Watcher");
