@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Frames;
 
 // GameClient (the game's chat client) against the chat server stand-in, frames driven by PlayerLoop.Step.
 // Two players in one process share the Singletons (AccountInfo, the chat screen PopupUI_Chat): the first
@@ -73,17 +72,6 @@ public class ChatTests : IDisposable
 		account.Account.ArenaRankGrade = arenaGrade;
 		client.m_userseq = account.Account.UID;
 		RunUntil(() => client.NowEnterChannel > 0);
-	}
-
-	static void RunUntil(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.ElapsedMilliseconds < 10000)
-		{
-			PlayerLoop.Step(0.016f);
-			Thread.Sleep(2);
-		}
-		Assert.True(done(), "timed out");
 	}
 
 	static PopupUI_Chat Screen { get { return Singleton_PrefabUI<PopupUI_Chat>.instance; } }

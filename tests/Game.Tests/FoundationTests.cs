@@ -9,6 +9,7 @@ using GameServer;
 using UnityEngine;
 using Utility;
 using Xunit;
+using static Frames;
 
 public class FoundationTests : IDisposable
 {
@@ -44,18 +45,6 @@ public class FoundationTests : IDisposable
 		WebServer server = new WebServer(port);
 		server.Start();
 		return server;
-	}
-
-	// Runs frames until the condition holds (or ten seconds pass).
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(2);
-		}
-		Assert.True(done());
 	}
 
 	// The patch server encrypts Version.txt with Utility.AES; VersionChecker's download (the coroutine its

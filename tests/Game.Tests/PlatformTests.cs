@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Frames;
 
 // Platform services behind the game's handlers: a purchase through the shop's recharge row (ShopItemRecharge: the
 // billing state, then InAppBillingHandler_IAB against the store stand-in and WebProtocol_PurchaseCrystal_IAB to the
@@ -56,26 +54,6 @@ public class PlatformTests : IDisposable
 			File.Copy(file, Path.Combine(dataPath, Path.GetFileName(file)));
 		File.WriteAllText(Path.Combine(dataPath, "95.json"), "{\"result\":" + resultCode + "}");
 		StartServer(dataPath);
-	}
-
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
-
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(2);
-		}
-		Assert.True(done());
 	}
 
 	// The tables, as the title's patch step reads them (LoadBundlesScene from the patch server): the shop looks its item up.

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Frames;
 
 // The game's tables: the Gd_A bundle downloaded by LoadBundlesScene from the GameServer stand-in,
 // read by ResouceManager and SpawnManager from the data files shipped in src/Assets/Bundles/Gd_A.
@@ -61,26 +59,6 @@ public class TableTests : IDisposable
 		Title title = new GameObject("Title").AddComponent<Title>();
 		title.gameObject.AddComponent<LoadBundlesScene>();
 		return title;
-	}
-
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
-
-	// Runs frames until the condition holds (or ten seconds pass).
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(2);
-		}
 	}
 
 	void LoadTables()

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Frames;
 
 // The web layer: first-commit protocols sent through WebProtocol.httpPost to the GameServer stand-in.
 public class WebProtocolTests : IDisposable
@@ -43,27 +41,6 @@ public class WebProtocolTests : IDisposable
 		server = new WebServer(FreePort(), data);
 		server.Start();
 		WebProtocol.url2 = server.WebUrl;
-	}
-
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
-
-	// Runs frames until the condition holds (or ten seconds pass).
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!done() && DateTime.Now < end)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(2);
-		}
-		Assert.True(done());
 	}
 
 	static T Protocol<T>() where T : WebProtocol
