@@ -158,6 +158,39 @@ public class PlayerTests : IDisposable
 		}
 	}
 
+	// The README's try, begun behind the app check: what a passed check hands on (CheckVersion: the version
+	// file's web server, and its patch and chat servers, which GetData and CheckVersion read) and the method it
+	// calls, then the patch, the terms, the guest login and the user's info; behind the server's version check
+	// (refused: the stand-in holds no key for the app's hashes) its answer's method; then the script in the lobby.
+	static string RunBehindTheAppCheck(GameServers servers, string inTheLobby)
+	{
+		WebProtocol.url2 = servers.Web.WebUrl;
+		VersionChecker.PatchUrl = servers.Web.PatchUrl;
+		GameClient.ServerIP = servers.Chat.Address;
+		return RunFromTheTitle(servers,
+			"wait 1\n" +
+			"#until NeedUpdateApp\n" +
+			"send Title CompletedCheckVersion\n" +
+			"wait 2\n" +
+			"#until Terms\n" +
+			"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
+			"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
+			"send PopupUI_Provision OnClick_Confirm\n" +
+			"send Title OnClick_GuestLogin\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"wait 2\n" +
+			"#until SystemError\n" +
+			"show PopupMessageBox\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send Title OnSucceedLogin 0\n" +
+			"wait 1\n" +
+			"#until AskVideo\n" +
+			"send PopupMessageBox OnClick_Cancel\n" +
+			"#until Lobby\n" +
+			"wait 3\n" +
+			inTheLobby);
+	}
+
 	// Level 0 of the scene table: the title's widgets on the screen; the app check runs to its decision: the
 	// version file names no key for the app's hashes, so the game asks for an update, offers no sign-in, and
 	// its confirm opens the app's page and quits.
@@ -176,40 +209,14 @@ public class PlayerTests : IDisposable
 		}
 	}
 
-	// The README's try, begun behind the app check: what a passed check hands on (CheckVersion: the version
-	// file's web server, and its patch and chat servers, which GetData and CheckVersion read) and the method it
-	// calls, then the patch, the terms, the guest login and the user's info; behind the server's version check
-	// (refused: the stand-in holds no key for the app's hashes) its answer's method; then the lobby, its chat
+	// The try behind the app check reaches the lobby: the server's version check refused, then the lobby, its chat
 	// button and typing into the chat's input.
 	[Fact]
 	public void TryBehindTheAppCheck_ReachesTheLobby()
 	{
 		using (GameServers servers = GameServers.Start())
 		{
-			WebProtocol.url2 = servers.Web.WebUrl;
-			VersionChecker.PatchUrl = servers.Web.PatchUrl;
-			GameClient.ServerIP = servers.Chat.Address;
-			string output = RunFromTheTitle(servers,
-				"wait 1\n" +
-				"#until NeedUpdateApp\n" +
-				"send Title CompletedCheckVersion\n" +
-				"wait 2\n" +
-				"#until Terms\n" +
-				"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
-				"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
-				"send PopupUI_Provision OnClick_Confirm\n" +
-				"send Title OnClick_GuestLogin\n" +
-				"send PopupMessageBox OnClick_Confirm\n" +
-				"wait 2\n" +
-				"#until SystemError\n" +
-				"show PopupMessageBox\n" +
-				"send PopupMessageBox OnClick_Confirm\n" +
-				"send Title OnSucceedLogin 0\n" +
-				"wait 1\n" +
-				"#until AskVideo\n" +
-				"send PopupMessageBox OnClick_Cancel\n" +
-				"#until Lobby\n" +
-				"wait 3\n" +
+			string output = RunBehindTheAppCheck(servers,
 				"show MainLobbyController\n" +
 				"send MainLobbyController OnClickChat\n" +
 				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
@@ -236,29 +243,7 @@ public class PlayerTests : IDisposable
 		{
 			using (GameServers servers = GameServers.Start())
 			{
-				WebProtocol.url2 = servers.Web.WebUrl;
-				VersionChecker.PatchUrl = servers.Web.PatchUrl;
-				GameClient.ServerIP = servers.Chat.Address;
-				output = RunFromTheTitle(servers,
-					"wait 1\n" +
-					"#until NeedUpdateApp\n" +
-					"send Title CompletedCheckVersion\n" +
-					"wait 2\n" +
-					"#until Terms\n" +
-					"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
-					"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
-					"send PopupUI_Provision OnClick_Confirm\n" +
-					"send Title OnClick_GuestLogin\n" +
-					"send PopupMessageBox OnClick_Confirm\n" +
-					"wait 2\n" +
-					"#until SystemError\n" +
-					"send PopupMessageBox OnClick_Confirm\n" +
-					"send Title OnSucceedLogin 0\n" +
-					"wait 1\n" +
-					"#until AskVideo\n" +
-					"send PopupMessageBox OnClick_Cancel\n" +
-					"#until Lobby\n" +
-					"wait 3\n" +
+				output = RunBehindTheAppCheck(servers,
 					"send MainLobbyController OnClickDailycheck\n" +
 					"wait 0.5\n" +
 					"send MainLobbyController OnClickVIP\n" +
