@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Frames;
 
 // Battles: the story battle of map 1, set up as the lobby sets it up (MainLobbyController.RequestStoryModeStart:
 // SpawnManager.SetSpawnData, SceneController.SetMapInfo, LoadingController.SetLoadSceneInfo, WebProtocol_StoryMode_Start
@@ -62,11 +61,7 @@ public class BattleTests : IDisposable
 	// The title's patch step: LoadBundlesScene downloads the bundles from the patch server.
 	void LoadBundles()
 	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		server = new WebServer(port);
+		server = new WebServer(FreePort());
 		server.Start();
 		VersionChecker.PatchUrl = server.PatchUrl;
 		WebProtocol.url2 = server.WebUrl;

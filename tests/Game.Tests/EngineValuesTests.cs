@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -69,10 +68,7 @@ public class EngineValuesTests : IDisposable
 
 		public EchoProxy()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = Frames.FreePort();
 			listener.Prefixes.Add("http://*:" + port + "/");
 			listener.Start();
 			Task.Run(Serve);
@@ -151,10 +147,7 @@ public class EngineValuesTests : IDisposable
 	[Fact]
 	public void WWW_UnreachableHost_SetsError()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int closedPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int closedPort = Frames.FreePort();
 		string previous = Environment.GetEnvironmentVariable("UNITY_PROXY");
 		Environment.SetEnvironmentVariable("UNITY_PROXY", "http://127.0.0.1:" + closedPort);
 		try

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading;
 using GameServer;
@@ -38,11 +36,7 @@ public class FoundationTests : IDisposable
 
 	static WebServer StartServer()
 	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		WebServer server = new WebServer(port);
+		WebServer server = new WebServer(FreePort());
 		server.Start();
 		return server;
 	}

@@ -120,15 +120,10 @@ public class ProudNetTests
 	[Fact]
 	public void Client_ToAPortNobodyListensOn_ReportsTheFailure()
 	{
-		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-
 		var client = new NetClient();
 		ErrorInfo joinResult = null;
 		client.JoinServerCompleteHandler = (info) => { joinResult = info; };
-		Assert.True(client.Connect("127.0.0.1", port));
+		Assert.True(client.Connect("127.0.0.1", Frames.FreePort()));
 		Pump(client, () => joinResult != null);
 		Assert.Equal(ErrorType.TCPConnectFailure, joinResult.errorType);
 		Assert.Equal(HostID.HostID_None, client.GetLocalHostID());
