@@ -48,34 +48,13 @@ public class BattleTests : IDisposable
 			Directory.Delete(dataPath, true);
 	}
 
-	sealed class Title : MonoBehaviour
-	{
-		public bool Completed;
-
-		void CompletedPatch()
-		{
-			Completed = true;
-		}
-	}
-
 	// The title's patch step: LoadBundlesScene downloads the bundles from the patch server.
 	void LoadBundles()
 	{
 		server = new WebServer(FreePort());
 		server.Start();
-		VersionChecker.PatchUrl = server.PatchUrl;
 		WebProtocol.url2 = server.WebUrl;
-
-		Title title = new GameObject("Title").AddComponent<Title>();
-		title.gameObject.AddComponent<LoadBundlesScene>();
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!title.Completed && DateTime.Now < end)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(2);
-		}
-		Assert.True(title.Completed);
-		UnityEngine.Object.Destroy(title.gameObject);
+		UnityEngine.Object.Destroy(LoadTables(server).gameObject);
 	}
 
 	// A protocol of the account's loading or the lobby's story start, sent to the web server stand-in.

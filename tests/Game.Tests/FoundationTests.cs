@@ -62,17 +62,6 @@ public class FoundationTests : IDisposable
 		}
 	}
 
-	// The title, waiting for its patch step (LoadBundlesScene) to load the tables.
-	sealed class Title : MonoBehaviour
-	{
-		public bool Completed;
-
-		void CompletedPatch()
-		{
-			Completed = true;
-		}
-	}
-
 	// A story battle timed by the server (the "time" of the start and end answers) against this device's clock:
 	// a battle as long on both is fine; a server clock that stood still while the device ran two seconds is
 	// a speed hack, which the end protocol throws and the title's log callback shows.
@@ -92,10 +81,7 @@ public class FoundationTests : IDisposable
 		using (WebServer server = StartServer())
 		{
 			WebProtocol.url2 = server.WebUrl;
-			VersionChecker.PatchUrl = server.PatchUrl;           // the title's patch step: the game's tables
-			Title title = new GameObject("Title").AddComponent<Title>();
-			title.gameObject.AddComponent<LoadBundlesScene>();
-			RunUntil(() => title.Completed);
+			LoadTables(server);                                  // the title's patch step: the game's tables
 			Account account = Singleton<AccountInfo>.instance.Account;   // as the lobby's account loading leaves it
 			account.Level = "10";
 			account.Exp = "700";

@@ -2,10 +2,12 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
-// What the tests that wait on the stand-in servers share: a free port, and the Player's frames run until a condition holds.
+// What the tests that wait on the stand-in servers share: a free port, the Player's frames run until a condition holds,
+// and the title's patch step.
 static class Frames
 {
 	public static int FreePort()
@@ -28,4 +30,30 @@ static class Frames
 		}
 		Assert.True(done(), "timed out");
 	}
+
+	// The title's patch step (TitleController.ProcessPatch): LoadBundlesScene on the title downloads the bundles (the
+	// tables' Gd_A) from the server's patch address, then tells the title.
+	public static PatchedTitle StartPatch(WebServer server)
+	{
+		VersionChecker.PatchUrl = server.PatchUrl;
+		PatchedTitle title = new GameObject("Title").AddComponent<PatchedTitle>();
+		title.gameObject.AddComponent<LoadBundlesScene>();
+		return title;
+	}
+
+	// The patch step run until the title is told: the tables are loaded.
+	public static PatchedTitle LoadTables(WebServer server)
+	{
+		PatchedTitle title = StartPatch(server);
+		RunUntil(() => title.Completed);
+		return title;
+	}
+}
+
+// The title waiting for its patch step.
+public class PatchedTitle : MonoBehaviour
+{
+	public bool Completed;
+
+	void CompletedPatch() { Completed = true; }
 }

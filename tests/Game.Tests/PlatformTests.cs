@@ -56,16 +56,6 @@ public class PlatformTests : IDisposable
 		StartServer(dataPath);
 	}
 
-	// The tables, as the title's patch step reads them (LoadBundlesScene from the patch server): the shop looks its item up.
-	void LoadTables()
-	{
-		VersionChecker.PatchUrl = server.PatchUrl;
-		GameObject title = new GameObject("Title");
-		PatchedTitle patched = title.AddComponent<PatchedTitle>();
-		title.AddComponent<LoadBundlesScene>();
-		RunUntil(() => patched.Completed);
-	}
-
 	static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
 
 	static string MessageText
@@ -86,7 +76,7 @@ public class PlatformTests : IDisposable
 	// presses its buy button and confirms the box that asks.
 	ResShop BuyInTheShop()
 	{
-		LoadTables();
+		LoadTables(server);                                  // the tables: the shop looks its item up
 
 		ResShop package = new ResShop();
 		package.Index = 1601;
@@ -182,14 +172,6 @@ public class PlatformTests : IDisposable
 		Assert.Empty(Singleton<FacebookHandler>.instance.FBAppFriends);
 		Assert.Empty(Singleton<FacebookHandler>.instance.FBInvitableFriends);
 	}
-}
-
-// The title waiting for its patch step.
-public class PatchedTitle : MonoBehaviour
-{
-	public bool Completed;
-
-	void CompletedPatch() { Completed = true; }
 }
 
 // What FacebookHandler tells its Target, as TitleController hears it.

@@ -40,30 +40,16 @@ public class TableTests : IDisposable
 
 	// What the title does on the patch step: TitleController.ProcessPatch adds LoadBundlesScene and
 	// waits for CompletedPatch.
-	sealed class Title : MonoBehaviour
-	{
-		public bool Completed;
-
-		void CompletedPatch()
-		{
-			Completed = true;
-		}
-	}
-
-	Title StartPatch()
+	PatchedTitle StartPatch()
 	{
 		server = new WebServer(FreePort());
 		server.Start();
-		VersionChecker.PatchUrl = server.PatchUrl;
-
-		Title title = new GameObject("Title").AddComponent<Title>();
-		title.gameObject.AddComponent<LoadBundlesScene>();
-		return title;
+		return Frames.StartPatch(server);
 	}
 
 	void LoadTables()
 	{
-		Title title = StartPatch();
+		PatchedTitle title = StartPatch();
 		RunUntil(() => title.Completed);
 		Assert.True(title.Completed);
 	}
@@ -71,7 +57,7 @@ public class TableTests : IDisposable
 	[Fact]
 	public void LoadBundlesScene_DownloadsGdAFromThePatchServer_ThenTellsTheTitleAndLeaves()
 	{
-		Title title = StartPatch();
+		PatchedTitle title = StartPatch();
 		Assert.Null(AssetBundleManager.instance.GetAssetBundle("Gd_A"));
 
 		RunUntil(() => title.Completed);
@@ -89,7 +75,7 @@ public class TableTests : IDisposable
 		emptyBundles = Path.Combine(Path.GetTempPath(), "table-tests-bundles-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(emptyBundles);
 		Environment.SetEnvironmentVariable(WebServer.BundlesSetting, emptyBundles);
-		Title title = StartPatch();
+		PatchedTitle title = StartPatch();
 
 		RunUntil(() => Singleton_PrefabUI<PopupMessageBox>.instance.gameObject.activeSelf);
 

@@ -84,33 +84,13 @@ public class WebProtocolTests : IDisposable
 		return code.Value;
 	}
 
-	// The title, told by its patch step that the patch is done.
-	sealed class Title : MonoBehaviour
-	{
-		public bool Patched;
-
-		void CompletedPatch()
-		{
-			Patched = true;
-		}
-	}
-
-	// The title's patch step: LoadBundlesScene brings the tables (the Gd_A bundle) from the patch server.
-	void LoadTables()
-	{
-		VersionChecker.PatchUrl = server.PatchUrl;
-		Title title = new GameObject("Title").AddComponent<Title>();
-		title.gameObject.AddComponent<LoadBundlesScene>();
-		RunUntil(() => title.Patched);
-	}
-
 	// The title's login fills the account (WebProtocol_StartLoadInfo), its heroes (WebProtocol_LoadHeroInventory) and items;
 	// enchanting hero 1001 (grade 3) with hero 1005 takes the price of grade 3's first enchant (1500 in PriceData)
 	// from the gold, deletes the material and raises the hero's enchant, as the answer says.
 	[Fact]
 	public void HeroEnchantAnswerChangesTheLoadedAccount()
 	{
-		LoadTables();
+		LoadTables(server);
 		Assert.Equal(0, Send(Protocol<WebProtocol_StartLoadInfo>()));
 		Assert.Equal(0, Send(Protocol<WebProtocol_LoadHeroInventory>()));
 		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
