@@ -57,25 +57,6 @@ public class BattleTests : IDisposable
 		UnityEngine.Object.Destroy(LoadTables(server).gameObject);
 	}
 
-	// A protocol of the account's loading or the lobby's story start, sent to the web server stand-in.
-	static void Request(WebProtocol protocol)
-	{
-		int? done = null;
-		Assert.True(protocol.Request(c => done = c, c => done = -1));
-		DateTime until = DateTime.Now.AddSeconds(10);
-		while (done == null && DateTime.Now < until)
-		{
-			PlayerLoop.Step(0.02f);
-			Thread.Sleep(2);
-		}
-		Assert.Equal(0, done);
-	}
-
-	static T Protocol<T>() where T : WebProtocol
-	{
-		return (T)Singleton<WebClientController>.instance.GetProtocol(typeof(T));
-	}
-
 	// Map 1's scene as its Unity scene holds it (the spawn table puts two monsters on points 101-102, 201-202 and
 	// 301-302 of areas 1 to 3): the party's start points (area 0) lead through a point of each area to the next;
 	// each area has its trigger; the camera has a place for the start and for each area. Then the root's own script.
@@ -138,10 +119,10 @@ public class BattleTests : IDisposable
 		SceneTable.Register();
 		LoadBundles();
 
-		Request(Protocol<WebProtocol_StartLoadInfo>());
-		Request(Protocol<WebProtocol_LoadHeroInventory>());
-		Request(Protocol<WebProtocol_LoadItemInventory>());
-		Request(Protocol<WebProtocol_FriendGetInfo>());
+		Assert.Equal(0, Send(Protocol<WebProtocol_StartLoadInfo>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_LoadHeroInventory>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_FriendGetInfo>()));
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		DeckInfo deck = account.GetCurrentDeckInfo();
 		foreach (HeroInfo hero in joining)
@@ -160,7 +141,7 @@ public class BattleTests : IDisposable
 		LoadingController.SetLoadSceneInfo(map);
 		WebProtocol_StoryMode_Start start = Protocol<WebProtocol_StoryMode_Start>();
 		start.friendUID = new List<string>(account.friends.Keys)[0];
-		Request(start);
+		Assert.Equal(0, Send(start));
 		Application.LoadLevel("Loading");
 
 		// The Player's frame puts the chosen map's scene in the table; the fixture gives that level its content.

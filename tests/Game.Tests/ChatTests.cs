@@ -141,13 +141,10 @@ public class ChatTests : IDisposable
 		GameClient bob = NewGame();
 		LogIn(bob, "1002", "Bob", 1);
 
-		WebProtocol_ShopBuy buy = (WebProtocol_ShopBuy)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ShopBuy));
+		WebProtocol_ShopBuy buy = Protocol<WebProtocol_ShopBuy>();
 		buy.ChangeName = 1;
 		buy.StrName = "Bobby";
-		int? bought = null;
-		buy.Request(c => bought = c, c => bought = c);
-		RunUntil(() => bought != null);
-		Assert.Equal(0, bought);
+		Assert.Equal(0, Send(buy));
 		Assert.Equal("Bobby", Singleton<AccountInfo>.instance.Account.NickName);
 		Assert.Equal(0, bob.NowEnterChannel);
 

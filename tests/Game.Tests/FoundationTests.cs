@@ -74,8 +74,8 @@ public class FoundationTests : IDisposable
 		ResMap map = new ResMap();
 		map.sindex = "1";
 		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
-		WebProtocol_StoryMode_Start start = (WebProtocol_StoryMode_Start)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_StoryMode_Start));
-		WebProtocol_StoryMode_End end = (WebProtocol_StoryMode_End)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_StoryMode_End));
+		WebProtocol_StoryMode_Start start = Protocol<WebProtocol_StoryMode_Start>();
+		WebProtocol_StoryMode_End end = Protocol<WebProtocol_StoryMode_End>();
 		end.clearArea = "3";
 
 		using (WebServer server = StartServer())
@@ -94,11 +94,8 @@ public class FoundationTests : IDisposable
 			hero.UID = "1001";
 			hero.ResID = 1;
 			Singleton<AccountInfo>.instance.AddHero(hero);
-			int? started = null, ended = null;
-			start.Request(c => started = c, c => started = c);
-			RunUntil(() => started == 0);
-			end.Request(c => ended = c, c => ended = c);
-			RunUntil(() => ended != null);
+			Assert.Equal(0, Send(start));
+			Send(end);
 			Assert.False(HackException.bAlready);
 		}
 
@@ -111,9 +108,7 @@ public class FoundationTests : IDisposable
 		{
 			server.Start();
 			WebProtocol.url2 = server.WebUrl;
-			int? started = null;
-			start.Request(c => started = c, c => started = c);
-			RunUntil(() => started == 0);
+			Assert.Equal(0, Send(start));
 			Thread.Sleep(2000);
 			end.Request(null, null);
 
@@ -133,12 +128,9 @@ public class FoundationTests : IDisposable
 		using (WebServer server = StartServer())
 		{
 			WebProtocol.url2 = server.WebUrl;
-			WebProtocol_AddBlockUser block = (WebProtocol_AddBlockUser)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_AddBlockUser));
+			WebProtocol_AddBlockUser block = Protocol<WebProtocol_AddBlockUser>();
 			block.blockTime = WebProtocol_AddBlockUser.EBlockTime.Days;
-			int? code = null;
-			block.Request(c => code = c, c => code = c);
-			RunUntil(() => code != null);
-			Assert.Equal(0, code);
+			Assert.Equal(0, Send(block));
 		}
 
 		Assert.Equal("0", EncryptedPlayerPrefs.GetString("HTime"));

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // What the tests that wait on the stand-in servers share: a free port, the Player's frames run until a condition holds,
-// and the title's patch step.
+// a web protocol sent and waited for, and the title's patch step.
 static class Frames
 {
 	public static int FreePort()
@@ -29,6 +29,20 @@ static class Frames
 			Thread.Sleep(2);
 		}
 		Assert.True(done(), "timed out");
+	}
+
+	public static T Protocol<T>() where T : WebProtocol
+	{
+		return (T)Singleton<WebClientController>.instance.GetProtocol(typeof(T));
+	}
+
+	// Sends the protocol and runs frames until it answers; returns the code its callback was given.
+	public static int Send(WebProtocol protocol)
+	{
+		int? code = null;
+		Assert.True(protocol.Request(c => code = c, c => code = c));
+		RunUntil(() => code != null);
+		return code.Value;
 	}
 
 	// The title's patch step (TitleController.ProcessPatch): LoadBundlesScene on the title downloads the bundles (the

@@ -1,11 +1,11 @@
 using System;
 using System.IO;
-using System.Threading;
 using AdFresca;
 using GameServer;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static Frames;
 
 public class JsonTests
 {
@@ -49,17 +49,9 @@ public class JsonTests
 			WebProtocol.url2 = server.WebUrl;
 			GameClient.ServerIP = "127.0.0.1:" + (server.Port + 1);       // as VersionChecker.CheckVersion sets it
 
-			WebProtocol_ExistID login = (WebProtocol_ExistID)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ExistID));
-			int? code = null;
-			login.Request(c => code = c, c => code = c);
-			DateTime end = DateTime.Now.AddSeconds(10);
-			while (code == null && DateTime.Now < end)
-			{
-				PlayerLoop.Step(0.02f);
-				Thread.Sleep(2);
-			}
+			WebProtocol_ExistID login = Protocol<WebProtocol_ExistID>();
+			Assert.Equal(0, Send(login));
 
-			Assert.Equal(0, code);
 			Assert.Equal(WebProtocol_ExistID.EMacCheckState.ExistID, login.MacState);
 			Assert.Equal(2, WebProtocol.ServerIndex);
 			Assert.Equal(3, WebProtocol.DBIndex);

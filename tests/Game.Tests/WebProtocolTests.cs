@@ -43,11 +43,6 @@ public class WebProtocolTests : IDisposable
 		WebProtocol.url2 = server.WebUrl;
 	}
 
-	static T Protocol<T>() where T : WebProtocol
-	{
-		return (T)Singleton<WebClientController>.instance.GetProtocol(typeof(T));
-	}
-
 	static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
 
 	static string MessageText
@@ -73,15 +68,6 @@ public class WebProtocolTests : IDisposable
 		Assert.Equal(1, find.findGuilds[0].Rank);
 		Assert.Equal(2, find.findGuilds[0].UserCount);
 		Assert.Equal("OtherGuild", find.findGuilds[1].Name);
-	}
-
-	// Sends the protocol and runs frames until it answers; returns the code its callback was given.
-	static int Send(WebProtocol protocol)
-	{
-		int? code = null;
-		Assert.True(protocol.Request(c => code = c, c => code = c));
-		RunUntil(() => code != null);
-		return code.Value;
 	}
 
 	// The title's login fills the account (WebProtocol_StartLoadInfo), its heroes (WebProtocol_LoadHeroInventory) and items;
