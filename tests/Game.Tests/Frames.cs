@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // What the tests that wait on the stand-in servers share: a free port, the Player's frames run until a condition holds,
-// a web protocol sent and waited for, and the title's patch step.
+// a web protocol sent and waited for, the message box that tells its failure, and the title's patch step.
 static class Frames
 {
 	public static int FreePort()
@@ -43,6 +43,14 @@ static class Frames
 		Assert.True(protocol.Request(c => code = c, c => code = c));
 		RunUntil(() => code != null);
 		return code.Value;
+	}
+
+	public static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
+
+	public static string MessageText
+	{
+		get { return MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text; }
+		set { MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text = value; }
 	}
 
 	// The title's patch step (TitleController.ProcessPatch): LoadBundlesScene on the title downloads the bundles (the

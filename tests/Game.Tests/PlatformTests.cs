@@ -56,13 +56,6 @@ public class PlatformTests : IDisposable
 		StartServer(dataPath);
 	}
 
-	static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
-
-	static string MessageText
-	{
-		get { return MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text; }
-	}
-
 	static string Gem { get { return Singleton<AccountInfo>.instance.Account.Gem; } }
 
 	static int StoreInventoryCount()

@@ -77,11 +77,11 @@ public class TableTests : IDisposable
 		Environment.SetEnvironmentVariable(WebServer.BundlesSetting, emptyBundles);
 		PatchedTitle title = StartPatch();
 
-		RunUntil(() => Singleton_PrefabUI<PopupMessageBox>.instance.gameObject.activeSelf);
+		RunUntil(() => MessageBox.gameObject.activeSelf);
 
 		Assert.False(title.Completed);
 		Assert.Null(AssetBundleManager.instance.GetAssetBundle("Gd_A"));
-		Assert.Equal(Localization.Get("Patch_CantConnectServer"), Singleton_PrefabUI<PopupMessageBox>.instance.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text);
+		Assert.Equal(Localization.Get("Patch_CantConnectServer"), MessageText);
 	}
 
 	// Every table read by Init; heroes, their skills, items and maps through ResouceManager's getters.

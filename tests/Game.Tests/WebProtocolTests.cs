@@ -43,14 +43,6 @@ public class WebProtocolTests : IDisposable
 		WebProtocol.url2 = server.WebUrl;
 	}
 
-	static PopupMessageBox MessageBox { get { return Singleton_PrefabUI<PopupMessageBox>.instance; } }
-
-	static string MessageText
-	{
-		get { return MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text; }
-		set { MessageBox.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text = value; }
-	}
-
 	[Fact]
 	public void GuildFindAnswerListsTheGuildsByRank()
 	{
