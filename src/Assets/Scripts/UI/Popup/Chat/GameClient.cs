@@ -7,7 +7,7 @@ using Nettention.Proud;
 /// 채널 이동을 mivovex.Proxy 로 보낸다. 받은 것은 mivovex.Stub 의 핸들러가 채팅 화면(Ack...Delegate)에 넘긴다.
 /// Update 에서 FrameMove 를 돌리므로 핸들러는 게임 스레드에서 불린다. 끊기면(Disconnect 포함) 다시 붙어 새 정보로 로그인한다.
 /// </summary>
-public partial class GameClient : Singleton<GameClient>
+public class GameClient : Singleton<GameClient>
 {
 	// 채팅 서버 주소 "host:port". 버전 파일(VersionChecker)이 알려 주고, 서버 목록(WebProtocol_ExistID)에 있으면 그것으로 바뀐다.
 	public static string ServerIP = string.Empty;
@@ -53,11 +53,26 @@ public partial class GameClient : Singleton<GameClient>
 	private bool m_bConnecting = false;
 	private float m_fNextConnectTime = 0.0f;
 
-	// 채팅 화면에 잇기 (GameClient_UI.cs).
-	partial void ConnectChatUI();
+	// 받은 것을 채팅 화면에 넘긴다. 화면은 넘길 때 찾는다 (레벨이 바뀌면 새로 만들어진다).
+	void ConnectChatUI()
+	{
+		AckChatDelegate = (userName, Grade, text, chatType) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckChatDelegate(userName, Grade, text, chatType);
+		AckGuildChatDelegate = (userName, Grade, text, chatType) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckGuildChatDelegate(userName, Grade, text, chatType);
+		AckMegaPhoneDelegate = (userName, Grade, text, chatType) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckMegaPhoneDelegate(userName, Grade, text, chatType);
+		AckSystemNotifyMessageDelegate = (UserName, UserUID, EventLoc, ItemResID) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckSystemNotifyMessageDelegate(UserName, UserUID, EventLoc, ItemResID);
+		AckChannelMoveDelegate = (result, EnterChannel) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckChannelMoveDelegate(result, EnterChannel);
+		AckGMNotifyDelegate = (notify) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckGMNotifyDelegate(notify);
+		AckWhisperChat = (SenderNick, SenderGrade, TargetNick, TargetGrade, Chat, chatType) => Singleton_PrefabUI<PopupUI_Chat>.instance.AckWhisperChat(SenderNick, SenderGrade, TargetNick, TargetGrade, Chat, chatType);
+	}
 
-	// 로그인에 쓸 내 정보를 계정에서 읽기 (GameClient_UI.cs).
-	partial void LoadAccount();
+	// 로그인에 쓸 내 정보: 닉네임, 길드 이름(없으면 빈 문자열), 아레나 등급.
+	void LoadAccount()
+	{
+		AccountInfo info = Singleton<AccountInfo>.instance;
+		m_nickName = info.Account.NickName;
+		m_guildName = info.Account.HasGuild() ? info.Guild.Name : string.Empty;
+		m_rank = (int)info.Account.ArenaRankGrade;
+	}
 
 	protected override void Awake()
 	{
