@@ -260,26 +260,15 @@ public class WebProtocol : MonoBehaviour
 	/// </summary>
 	protected IEnumerator httpPostDump(string DumpText)
 	{
-		if (string.IsNullOrEmpty(url2))
+		List<Parameter> Params = new List<Parameter>();
+		Params.Add(new Parameter("dump", DumpText));
+
+		return httpPost(Params, delegate(bool bError, string result)
 		{
-			ErrorCode = ErrorCode_InvalidException;
-			Completed(true, DumpText);
-			yield break;
-		}
-
-		WWWForm form = new WWWForm();
-		form.AddField("dump", DumpText == null ? string.Empty : DumpText);
-		form.AddField("server_index", ServerIndex.ToString());
-		form.AddField("db_index", DBIndex.ToString());
-
-		WWW www = new WWW(url2, form);
-		yield return www;
-
-		bool bError = !string.IsNullOrEmpty(www.error);
-		www.Dispose();
-
-		if (bError)
-			ErrorCode = ErrorCode_CannotConnect;
-		Completed(bError, DumpText);
+			// 주소가 없으면 httpPost 가 ErrorCode_InvalidException 을 남긴다.
+			if (bError && ErrorCode != ErrorCode_InvalidException)
+				ErrorCode = ErrorCode_CannotConnect;
+			Completed(bError, DumpText);
+		});
 	}
 }
