@@ -12,7 +12,6 @@ public class MusicManager : Singleton<MusicManager>
 	private AudioSource Source;
 
 	private string CurrentMusic = string.Empty;
-	private float fTargetVolume = 1f;
 
 	// 페이드: 시작 볼륨에서 끝 볼륨까지 fFadeDuration 동안.
 	private float fFadeFrom;
@@ -22,8 +21,6 @@ public class MusicManager : Singleton<MusicManager>
 	private bool bFading = false;
 	private bool bStopAfterFade = false;
 
-	private bool bMute = false;
-
 	public string currentMusic
 	{
 		get { return CurrentMusic; }
@@ -32,11 +29,6 @@ public class MusicManager : Singleton<MusicManager>
 	public float volume
 	{
 		get { return Source.volume; }
-	}
-
-	public bool IsMute
-	{
-		get { return bMute; }
 	}
 
 	public bool IsPlaying
@@ -51,8 +43,7 @@ public class MusicManager : Singleton<MusicManager>
 		Source = gameObject.AddComponent<AudioSource>();
 		Source.loop = true;
 
-		bMute = PlayerPrefs.HasKey("UseBGM") && PlayerPrefs.GetInt("UseBGM") == 0;
-		Source.mute = bMute;
+		Source.mute = PlayerPrefs.HasKey("UseBGM") && PlayerPrefs.GetInt("UseBGM") == 0;
 	}
 
 	public void PlayMusic(string musicName, float fFadeTime = 0f, float fVolume = 1f)
@@ -60,12 +51,10 @@ public class MusicManager : Singleton<MusicManager>
 		if (string.IsNullOrEmpty(musicName))
 			return;
 
-		fTargetVolume = fVolume;
-
 		// 같은 곡이 나오고 있으면 이어서 튼다.
 		if (CurrentMusic == musicName && Source.isPlaying && bStopAfterFade == false)
 		{
-			StartFade(Source.volume, fTargetVolume, fFadeTime, false);
+			StartFade(Source.volume, fVolume, fFadeTime, false);
 			return;
 		}
 
@@ -75,10 +64,10 @@ public class MusicManager : Singleton<MusicManager>
 
 		CurrentMusic = musicName;
 		Source.clip = clip;
-		Source.volume = (fFadeTime > 0f) ? 0f : fTargetVolume;
+		Source.volume = (fFadeTime > 0f) ? 0f : fVolume;
 		Source.Play();
 
-		StartFade(Source.volume, fTargetVolume, fFadeTime, false);
+		StartFade(Source.volume, fVolume, fFadeTime, false);
 	}
 
 	public void StopMusic(string musicName, float fFadeTime = 0f)
@@ -91,8 +80,7 @@ public class MusicManager : Singleton<MusicManager>
 
 	public void SetMute(bool bInMute)
 	{
-		bMute = bInMute;
-		Source.mute = bMute;
+		Source.mute = bInMute;
 	}
 
 	private void StartFade(float fFrom, float fTo, float fDuration, bool bStop)
