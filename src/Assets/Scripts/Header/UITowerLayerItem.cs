@@ -12,7 +12,6 @@ public class UITowerLayerItem : MonoBehaviour
 	public List<string> FriendList = new List<string>();
 
 	InfiniteTowerUI ParentUI;
-	MainLobbyController MainCtrl;
 
 	UILabel LbLayer;
 	UISprite SpLayer;
@@ -27,7 +26,6 @@ public class UITowerLayerItem : MonoBehaviour
 	public void InitUI(InfiniteTowerUI InParent, MainLobbyController InMainCtrl)
 	{
 		ParentUI = InParent;
-		MainCtrl = InMainCtrl;
 
 		LbLayer = transform.FindChild("LbLayer").GetComponent<UILabel>();
 		SpLayer = transform.FindChild("SpLayer").GetComponent<UISprite>();

@@ -12,7 +12,6 @@ public class UIPartySlotOption : MonoBehaviour
 	public HeroItemElement hInfoElement = new HeroItemElement();
 
 	public ResCreature ResCharInfo = null;
-	public int SlotIndex = -1;
 	public int PlayerStartSlotIdx = 0;
 
 	GameObject GoHeroInfo;
@@ -55,7 +54,6 @@ public class UIPartySlotOption : MonoBehaviour
 			return;
 		}
 
-		SlotIndex = InSlotIndex;
 		PlayerStartSlotIdx = InPlayerStartSlot;
 		ResCharInfo = ResouceManager.instance.GetRes(InInfo.ResID);
 		bEmptySlot = false;
