@@ -32,11 +32,6 @@ public class UISliderFilled : MonoBehaviour
 		bInitUI = true;
 	}
 
-	public bool IsAnimating
-	{
-		get { return bAnimating; }
-	}
-
 	public void SetValue(int InMax, int InOld, int InNew, float InTime, OnGuageMax InCallback = null)
 	{
 		InitUI();
