@@ -5,13 +5,10 @@ using UnityEngine;
 /// </summary>
 public class AssetBundleContainer
 {
-    public string Name;
-
     private AssetBundle Bundle;
 
-    public AssetBundleContainer(string strName, AssetBundle bundle)
+    public AssetBundleContainer(AssetBundle bundle)
     {
-        Name = strName;
         Bundle = bundle;
     }
 

@@ -33,7 +33,7 @@ public class AssetBundleManager
             oldContainer.Unload();
         }
 
-        DicAssetBundles[strName] = new AssetBundleContainer(strName, bundle);
+        DicAssetBundles[strName] = new AssetBundleContainer(bundle);
     }
 
     // 받지 않은 번들은 null
