@@ -12,19 +12,14 @@ public class DragableTexture : MonoBehaviour
 	public float Dist = 0f;
 
 	Vector3 OriginalScale;
-	bool bInit = false;
 
 	void Awake()
 	{
 		OriginalScale = transform.localScale;
-		bInit = true;
 	}
 
 	void LateUpdate()
 	{
-		if (bInit == false)
-			Awake();
-
 		Vector3 scale = OriginalScale;
 		scale.z = Mathf.Max(0f, Dist) / PlaneLength;
 		transform.localScale = scale;
