@@ -60,7 +60,7 @@ public class InAppBillingHandler_IAB : Singleton<InAppBillingHandler_IAB> {
             return;
         }
 
-        SendPurchase(purchase, AckPurchase);
+        SendPurchase(purchase);
     }
 
     private void AckCancelBilling(int iErrorCode)
@@ -69,7 +69,7 @@ public class InAppBillingHandler_IAB : Singleton<InAppBillingHandler_IAB> {
         Finish(false);
     }
 
-    private void SendPurchase(IABPurchase purchase, OnAckDelegate ack)
+    private void SendPurchase(IABPurchase purchase)
     {
         CurrentPurchase = purchase;
 
@@ -79,9 +79,10 @@ public class InAppBillingHandler_IAB : Singleton<InAppBillingHandler_IAB> {
         protocol.purchaseToken = purchase.purchaseToken;
         protocol.PurcahseType = PurchaseType;
         protocol.FriendSeq = FriendSeq;
-        protocol.Request(ack, AckPurchaseFailed);
+        protocol.Request(AckPurchase, AckPurchaseFailed);
     }
 
+    // 서버가 받은 구매는 스토어에서 소비하고, 보낼 차례를 기다리는 구매가 남았으면 이어서 보낸다 (없으면 끝).
     private void AckPurchase(int iErrorCode)
     {
         if (iErrorCode != 0)
@@ -92,7 +93,7 @@ public class InAppBillingHandler_IAB : Singleton<InAppBillingHandler_IAB> {
 
         GoogleIAB.ConsumeProduct(CurrentPurchase, null);
         CurrentPurchase = null;
-        Finish(true);
+        SendNextPending();
     }
 
     // 서버가 구매를 받지 않았다 : 구매는 소비하지 않고 남겨 다음 확인 때 다시 보낸다.
@@ -138,20 +139,7 @@ public class InAppBillingHandler_IAB : Singleton<InAppBillingHandler_IAB> {
 
         IABPurchase purchase = PendingPurchases[0];
         PendingPurchases.RemoveAt(0);
-        SendPurchase(purchase, AckPendingPurchase);
-    }
-
-    private void AckPendingPurchase(int iErrorCode)
-    {
-        if (iErrorCode != 0)
-        {
-            PurchaseRefused();
-            return;
-        }
-
-        GoogleIAB.ConsumeProduct(CurrentPurchase, null);
-        CurrentPurchase = null;
-        SendNextPending();
+        SendPurchase(purchase);
     }
 
     private void Finish(bool bResult)
