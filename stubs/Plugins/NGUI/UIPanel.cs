@@ -56,11 +56,6 @@ public class UIPanel : MonoBehaviour
 	// is none, one is added to the top of the hierarchy, as NGUI makes one.
 	public static UIPanel Find(Transform trans)
 	{
-		return Find(trans, true);
-	}
-
-	internal static UIPanel Find(Transform trans, bool createIfMissing)
-	{
 		Transform top = trans;
 		for (Transform t = trans; t != null; t = t.parent)
 		{
@@ -69,7 +64,7 @@ public class UIPanel : MonoBehaviour
 				return panels[0];
 			top = t;
 		}
-		if (!createIfMissing || top == null)
+		if (top == null)
 			return null;
 		return top.gameObject.AddComponent<UIPanel>();
 	}

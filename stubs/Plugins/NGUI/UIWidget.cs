@@ -21,7 +21,6 @@ public class UIWidget : MonoBehaviour
 	protected int mWidth = 100;
 	protected int mHeight = 100;
 	protected int mDepth = 0;
-	UIPanel mPanel;
 
 	public Color color
 	{
@@ -93,12 +92,6 @@ public class UIWidget : MonoBehaviour
 		get { return null; }
 	}
 
-	// The panel that draws this widget, found when it is enabled.
-	internal UIPanel panel
-	{
-		get { return mPanel; }
-	}
-
 	// The widget's rectangle in its own transform's space: x0, y0, x1, y1.
 	internal Vector4 localRect
 	{
@@ -111,13 +104,12 @@ public class UIWidget : MonoBehaviour
 		}
 	}
 
+	// Subclasses (CUIDownloadTexture) call these from their own.
 	protected virtual void OnEnable()
 	{
-		mPanel = UIPanel.Find(transform, false);
 	}
 
 	protected virtual void OnDisable()
 	{
-		mPanel = null;
 	}
 }
