@@ -92,6 +92,5 @@ public class AstarPath : MonoBehaviour
 			while (p.CompleteState == PathCompleteState.NotCalculated)
 				p.CalculateStep(long.MaxValue);
 		}
-		p.Cleanup();
 	}
 }

@@ -13,7 +13,6 @@ namespace Pathfinding
 		public Vector3 position;
 		public bool walkable = true;
 		public int tags;
-		public float penalty;
 
 		internal int gx, gz;
 
@@ -33,7 +32,7 @@ namespace Pathfinding
 			if (ab == null || ab.endNode == null || ab.endNode == this || !path.CanTraverse(ab.endNode))
 				return;
 			NodeRun run = runData.GetRun(ab.endNode);
-			float g = parent.g + Vector3.Distance(position, ab.endNode.position) + ab.endNode.penalty;
+			float g = parent.g + Vector3.Distance(position, ab.endNode.position);
 			if (run.pathID == runData.pathID && run.g <= g)
 				return;
 			run.pathID = runData.pathID;
@@ -112,12 +111,10 @@ namespace Pathfinding
 	public struct NNInfo
 	{
 		public Node node;
-		public Vector3 clampedPosition;
 
 		public NNInfo(Node node)
 		{
 			this.node = node;
-			clampedPosition = node == null ? Vector3.zero : node.position;
 		}
 	}
 }

@@ -87,10 +87,6 @@ namespace Pathfinding
 		// Searches until the path is done or the clock passes targetTick (DateTime ticks).
 		public abstract void CalculateStep(long targetTick);
 
-		public virtual void Cleanup()
-		{
-		}
-
 		// The nodes from the start to that one, and their positions.
 		protected virtual void Trace(NodeRun from)
 		{

@@ -11,8 +11,6 @@ public class Seeker : MonoBehaviour
 	Path current;
 	OnPathDelegate currentCallback;
 
-	public Path GetCurrentPath() { return current; }
-
 	public bool IsDone() { return current == null || current.IsDone(); }
 
 	public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback = null, int graphMask = -1)
