@@ -19,7 +19,7 @@ namespace SimpleJSON
 	// The rule for what is not there: the callers read node["absent"].Value / .AsInt / .Count without
 	// checking, and test presence with `node["x"] != null` (WebProtocol_*: "map_exp", "user_quest").
 	// So a key that is absent, an index out of range and a JSON null all give an empty node, not a null
-	// reference: its Value is "", AsInt/AsFloat/AsDouble 0, AsBool false, Count 0, AsObject/AsArray null,
+	// reference: its Value is "", AsInt/AsFloat/AsDouble 0, Count 0, AsObject null,
 	// indexing it gives the empty node again, and it compares == null (and != any real node).
 	public class JSONNode : IEnumerable
 	{
@@ -69,38 +69,21 @@ namespace SimpleJSON
 		public virtual JSONNode this[string aKey]
 		{
 			get { return new JSONNode(); }
-			set { }
 		}
 
 		public virtual JSONNode this[int aIndex]
 		{
 			get { return new JSONNode(); }
-			set { }
 		}
 
 		public virtual string Value
 		{
 			get { return ""; }
-			set { }
 		}
 
 		public virtual int Count
 		{
 			get { return 0; }
-		}
-
-		public virtual void Add(string aKey, JSONNode aItem)
-		{
-		}
-
-		public void Add(JSONNode aItem)
-		{
-			Add("", aItem);
-		}
-
-		public virtual JSONNode Remove(string aKey)
-		{
-			return null;
 		}
 
 		public virtual IEnumerable<JSONNode> Childs
@@ -140,23 +123,6 @@ namespace SimpleJSON
 			}
 		}
 
-		public virtual bool AsBool
-		{
-			get
-			{
-				bool b;
-				if (bool.TryParse(Value, out b))
-					return b;
-				int i;
-				return int.TryParse(Value, out i) && i != 0;
-			}
-		}
-
-		public JSONArray AsArray
-		{
-			get { return this as JSONArray; }
-		}
-
 		public JSONClass AsObject
 		{
 			get { return this as JSONClass; }
@@ -170,11 +136,6 @@ namespace SimpleJSON
 		public static implicit operator string(JSONNode d)
 		{
 			return ((object)d == null) ? null : d.Value;
-		}
-
-		public static implicit operator JSONNode(string s)
-		{
-			return s == null ? new JSONNode() : new JSONData(s);
 		}
 
 		public static bool operator ==(JSONNode a, object b)
@@ -228,7 +189,6 @@ namespace SimpleJSON
 					return node;
 				return new JSONNode();
 			}
-			set { dict[aKey] = value; }
 		}
 
 		// SimpleJSON lets an object be read by position too.
@@ -246,45 +206,11 @@ namespace SimpleJSON
 				}
 				return new JSONNode();
 			}
-			set
-			{
-				if (aIndex < 0 || aIndex >= dict.Count)
-					return;
-				string key = null;
-				int i = 0;
-				foreach (var pair in dict)
-				{
-					if (i++ == aIndex)
-						key = pair.Key;
-				}
-				dict[key] = value;
-			}
 		}
 
 		public override int Count
 		{
 			get { return dict.Count; }
-		}
-
-		public override void Add(string aKey, JSONNode aItem)
-		{
-			if (string.IsNullOrEmpty(aKey))
-				aKey = Guid.NewGuid().ToString();
-			dict[aKey] = aItem;
-		}
-
-		public override JSONNode Remove(string aKey)
-		{
-			JSONNode node;
-			if (!dict.TryGetValue(aKey, out node))
-				return null;
-			dict.Remove(aKey);
-			return node;
-		}
-
-		public IEnumerable<string> Keys
-		{
-			get { return dict.Keys; }
 		}
 
 		public override IEnumerable<JSONNode> Childs
@@ -318,29 +244,11 @@ namespace SimpleJSON
 					return new JSONNode();
 				return list[aIndex];
 			}
-			set
-			{
-				if (aIndex < 0 || aIndex >= list.Count)
-					list.Add(value);
-				else
-					list[aIndex] = value;
-			}
-		}
-
-		public override JSONNode this[string aKey]
-		{
-			get { return new JSONNode(); }
-			set { list.Add(value); }
 		}
 
 		public override int Count
 		{
 			get { return list.Count; }
-		}
-
-		public override void Add(string aKey, JSONNode aItem)
-		{
-			list.Add(aItem);
 		}
 
 		public override IEnumerable<JSONNode> Childs
@@ -352,31 +260,6 @@ namespace SimpleJSON
 	public class JSONData : JSONNode
 	{
 		private JValue m_Data;
-
-		public JSONData(string aData)
-		{
-			m_Data = new JValue(aData);
-		}
-
-		public JSONData(int aData)
-		{
-			m_Data = new JValue(aData);
-		}
-
-		public JSONData(float aData)
-		{
-			m_Data = new JValue(aData);
-		}
-
-		public JSONData(double aData)
-		{
-			m_Data = new JValue(aData);
-		}
-
-		public JSONData(bool aData)
-		{
-			m_Data = new JValue(aData);
-		}
 
 		internal JSONData(JValue aData)
 		{
@@ -411,7 +294,6 @@ namespace SimpleJSON
 						return m_Data.ToString(Formatting.None);
 				}
 			}
-			set { m_Data = new JValue(value); }
 		}
 	}
 }
