@@ -144,12 +144,6 @@ namespace Nettention.Proud
 			}
 		}
 
-		public HostID[] GetClientHostIDs()
-		{
-			lock (m_clients)
-				return m_clients.Keys.ToArray();
-		}
-
 		public void Stop()
 		{
 			if (m_listener == null)
