@@ -50,10 +50,18 @@ public static class NGUITools
 	{
 		if (go == null)
 			return;
-		BoxCollider2D[] boxes = go.GetComponents<BoxCollider2D>();
-		if (boxes == null || boxes.Length == 0)
+		BoxCollider2D box = GetExisting<BoxCollider2D>(go);
+		if (box == null)
 			return;
 		Bounds b = NGUIMath.CalculateRelativeWidgetBounds(go.transform, go.transform);
-		boxes[0].size = new Vector2(b.size.x, b.size.y);
+		box.size = new Vector2(b.size.x, b.size.y);
+	}
+
+	// The first T on the object, or null: unlike GetComponent, which adds a missing component to a
+	// blank placeholder, it never adds one.
+	internal static T GetExisting<T>(GameObject go) where T : Component
+	{
+		T[] found = go.GetComponents<T>();
+		return found.Length > 0 ? found[0] : null;
 	}
 }

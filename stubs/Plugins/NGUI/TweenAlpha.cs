@@ -15,12 +15,9 @@ public class TweenAlpha : UITweener
 		if (!mCached)
 		{
 			mCached = true;
-			UIWidget[] widgets = GetComponents<UIWidget>();
-			if (widgets != null && widgets.Length > 0)
-				mWidget = widgets[0];
-			UIPanel[] panels = GetComponents<UIPanel>();
-			if (mWidget == null && panels != null && panels.Length > 0)
-				mPanel = panels[0];
+			mWidget = NGUITools.GetExisting<UIWidget>(gameObject);
+			if (mWidget == null)
+				mPanel = NGUITools.GetExisting<UIPanel>(gameObject);
 		}
 		float a = Mathf.Lerp(from, to, factor);
 		if (mWidget != null)

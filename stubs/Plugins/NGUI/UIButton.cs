@@ -47,8 +47,7 @@ public class UIButton : MonoBehaviour
 
 	UISprite Sprite()
 	{
-		UISprite[] sprites = GetComponents<UISprite>();
-		return sprites != null && sprites.Length > 0 ? sprites[0] : null;
+		return NGUITools.GetExisting<UISprite>(gameObject);
 	}
 
 	protected virtual void OnClick()

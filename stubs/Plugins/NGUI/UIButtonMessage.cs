@@ -32,8 +32,8 @@ public class UIButtonMessage : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(functionName) || UIButton.DisableAll)
 			return;
-		UIButton[] buttons = GetComponents<UIButton>();
-		if (buttons != null && buttons.Length > 0 && !buttons[0].isEnabled)
+		UIButton button = NGUITools.GetExisting<UIButton>(gameObject);
+		if (button != null && !button.isEnabled)
 			return;
 		GameObject receiver = target != null ? target : gameObject;
 		receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);

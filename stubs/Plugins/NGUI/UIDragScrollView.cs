@@ -22,11 +22,7 @@ public class UIDragScrollView : MonoBehaviour
 	UIScrollView ScrollView()
 	{
 		for (Transform t = transform; draggablePanel == null && t != null; t = t.parent)
-		{
-			UIScrollView[] found = t.GetComponents<UIScrollView>();
-			if (found != null && found.Length > 0)
-				draggablePanel = found[0];
-		}
+			draggablePanel = NGUITools.GetExisting<UIScrollView>(t.gameObject);
 		return draggablePanel;
 	}
 }

@@ -59,9 +59,9 @@ public class UIPanel : MonoBehaviour
 		Transform top = trans;
 		for (Transform t = trans; t != null; t = t.parent)
 		{
-			UIPanel[] panels = t.GetComponents<UIPanel>();
-			if (panels != null && panels.Length > 0)
-				return panels[0];
+			UIPanel panel = NGUITools.GetExisting<UIPanel>(t.gameObject);
+			if (panel != null)
+				return panel;
 			top = t;
 		}
 		if (top == null)
