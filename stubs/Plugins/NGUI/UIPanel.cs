@@ -56,20 +56,15 @@ public class UIPanel : MonoBehaviour
 	// is none, one is added to the top of the hierarchy, as NGUI makes one.
 	public static UIPanel Find(Transform trans)
 	{
-		return Find(trans, true);
-	}
-
-	internal static UIPanel Find(Transform trans, bool createIfMissing)
-	{
 		Transform top = trans;
 		for (Transform t = trans; t != null; t = t.parent)
 		{
-			UIPanel[] panels = t.GetComponents<UIPanel>();
-			if (panels != null && panels.Length > 0)
-				return panels[0];
+			UIPanel panel = NGUITools.GetExisting<UIPanel>(t.gameObject);
+			if (panel != null)
+				return panel;
 			top = t;
 		}
-		if (!createIfMissing || top == null)
+		if (top == null)
 			return null;
 		return top.gameObject.AddComponent<UIPanel>();
 	}
