@@ -38,7 +38,8 @@ namespace UnityEngine
 				}
 		}
 
-		static bool IsSerialized(FieldInfo f)
+		// A field that Unity's serializer stores: public or [SerializeField], not static, readonly, const or [NonSerialized].
+		internal static bool IsSerialized(FieldInfo f)
 		{
 			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
 				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true));

@@ -94,7 +94,7 @@ namespace UnityEngine
 				{
 					if (f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType))
 						continue;
-					if (script && (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))))
+					if (script && !BlankFields.IsSerialized(f))
 						continue;
 					object value = CopyValue(f.GetValue(from), map, depth, script);
 					if (value != Skip)

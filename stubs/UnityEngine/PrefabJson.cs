@@ -155,15 +155,9 @@ namespace UnityEngine
 			{
 				FieldInfo f = t.GetField(name, Fields);
 				if ((object)f != null)
-					return IsSerialized(f) ? f : null;
+					return BlankFields.IsSerialized(f) ? f : null;
 			}
 			return null;
-		}
-
-		static bool IsSerialized(FieldInfo f)
-		{
-			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
-				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 		}
 
 		static bool RefersToObjects(Type t)
@@ -183,7 +177,7 @@ namespace UnityEngine
 				List<MemberInfo> members = new List<MemberInfo>();
 				for (Type t = objectType; (object)t != null && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Fields))
-						if (IsSerialized(f) && !RefersToObjects(f.FieldType))
+						if (BlankFields.IsSerialized(f) && !RefersToObjects(f.FieldType))
 							members.Add(f);
 				return members;
 			}
