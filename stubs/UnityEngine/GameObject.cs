@@ -89,9 +89,9 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
-			foreach (Component c in m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
-					return c;
+			Component c = GetExisting(type);
+			if ((object)c != null)
+				return c;
 			if (m_Placeholder && !m_Destroyed && CanAdd(type))
 				return AddComponent(type);
 			return null;
