@@ -73,10 +73,16 @@ namespace UnityEngine
 			if (!IsSerializableClass(type) || depth >= MaxDepth)
 				return value;
 			if (value == null)
-				value = (object)type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-					? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+				value = NewInstance(type);
 			Fill(value, type, depth + 1);
 			return value;
+		}
+
+		// A new instance as the serializer makes one: by its parameterless constructor, else with no constructor run.
+		internal static object NewInstance(Type type)
+		{
+			return (object)type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		// An element type whose null or blank elements the serializer fills.
