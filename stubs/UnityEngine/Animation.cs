@@ -192,9 +192,7 @@ namespace UnityEngine
 				{
 					if (!IsAlive || !gameObject.activeInHierarchy)
 						return;
-					foreach (Component c in gameObject.m_Components.ToArray())
-						if (c is MonoBehaviour && c.IsAlive && ((MonoBehaviour)c).enabled)
-							Messages.Send((MonoBehaviour)c, e.functionName, null);
+					Messages.SendToEnabled(gameObject, e.functionName, null);
 				}
 			}
 		}

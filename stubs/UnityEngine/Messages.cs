@@ -75,6 +75,16 @@ namespace UnityEngine
 			return true;
 		}
 
+		// The message to the enabled scripts of an active object (trigger and animation events; SendMessage reaches disabled ones too).
+		internal static void SendToEnabled(GameObject go, string name, object value)
+		{
+			if (!go.IsAlive || !go.activeInHierarchy)
+				return;
+			foreach (Component c in go.m_Components.ToArray())
+				if (c is MonoBehaviour && c.IsAlive && ((MonoBehaviour)c).enabled)
+					Send((MonoBehaviour)c, name, value);
+		}
+
 		// Calls the method and hands back what it returns (null when there is none).
 		internal static object Call(MonoBehaviour target, string name, object value, bool logMissing)
 		{

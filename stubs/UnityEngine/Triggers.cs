@@ -42,9 +42,9 @@ namespace UnityEngine
 					touching.Add(pair);
 					if (s_Touching.Contains(pair))
 						continue;
-					SendTrigger(trigger.gameObject, mover);
+					Messages.SendToEnabled(trigger.gameObject, "OnTriggerEnter", mover);
 					if (mover.IsAlive && trigger.IsAlive)
-						SendTrigger(mover.gameObject, trigger);
+						Messages.SendToEnabled(mover.gameObject, "OnTriggerEnter", trigger);
 				}
 			}
 			s_Touching.Clear();
@@ -55,15 +55,6 @@ namespace UnityEngine
 		{
 			Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
 			return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z;
-		}
-
-		static void SendTrigger(GameObject go, Collider other)
-		{
-			if (!go.IsAlive || !go.activeInHierarchy)
-				return;
-			foreach (Component c in go.m_Components.ToArray())
-				if (c is MonoBehaviour && c.IsAlive && ((MonoBehaviour)c).enabled)
-					Messages.Send((MonoBehaviour)c, "OnTriggerEnter", other);
 		}
 	}
 }
