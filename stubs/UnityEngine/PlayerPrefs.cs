@@ -10,7 +10,6 @@ namespace UnityEngine
 		sealed class Store
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -46,7 +45,6 @@ namespace UnityEngine
 		static void Remove(Store s, string key)
 		{
 			s.ints.Remove(key);
-			s.floats.Remove(key);
 			s.strings.Remove(key);
 		}
 
@@ -57,17 +55,6 @@ namespace UnityEngine
 				Store s = Load();
 				Remove(s, key);
 				s.ints[key] = value;
-				Write();
-			}
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			lock (gate)
-			{
-				Store s = Load();
-				Remove(s, key);
-				s.floats[key] = value;
 				Write();
 			}
 		}
@@ -93,16 +80,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			lock (gate)
-			{
-				float value;
-				return Load().floats.TryGetValue(key, out value) ? value : defaultValue;
-			}
-		}
-
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue)
 		{
@@ -118,7 +95,7 @@ namespace UnityEngine
 			lock (gate)
 			{
 				Store s = Load();
-				return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
+				return s.ints.ContainsKey(key) || s.strings.ContainsKey(key);
 			}
 		}
 
@@ -127,25 +104,6 @@ namespace UnityEngine
 			lock (gate)
 			{
 				Remove(Load(), key);
-				Write();
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			lock (gate)
-			{
-				Load();
-				store = new Store();
-				Write();
-			}
-		}
-
-		public static void Save()
-		{
-			lock (gate)
-			{
-				Load();
 				Write();
 			}
 		}
