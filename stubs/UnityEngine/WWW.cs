@@ -19,7 +19,6 @@ namespace UnityEngine
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
-		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		volatile bool m_IsDone;
 		AssetBundle m_AssetBundle;
 
@@ -33,22 +32,11 @@ namespace UnityEngine
 			Start(url, form.data, form.headers);
 		}
 
-		public WWW(string url, byte[] postData)
-		{
-			Start(url, postData ?? new byte[0], null);
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-		{
-			Start(url, postData ?? new byte[0], headers);
-		}
-
 		public bool isDone { get { return m_IsDone; } }
 		public float progress { get { return m_IsDone ? 1f : 0f; } }
 		// Null when the request succeeded.
 		public string error { get { return m_IsDone ? m_Error : null; } }
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
-		public Dictionary<string, string> responseHeaders { get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); } }
 
 		// The downloaded bundle (read once), or null when the download failed or is no bundle.
 		public AssetBundle assetBundle
@@ -123,14 +111,6 @@ namespace UnityEngine
 			using (request)
 			using (HttpResponseMessage response = await Client(uri).SendAsync(request, cancel.Token))
 			{
-				Dictionary<string, string> received = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-				foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers)
-					received[header.Key] = string.Join(", ", header.Value);
-				foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
-					received[header.Key] = string.Join(", ", header.Value);
-				received["STATUS"] = string.Format("HTTP/{0} {1} {2}", response.Version, (int)response.StatusCode, response.ReasonPhrase);
-				m_ResponseHeaders = received;
-
 				byte[] body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
 				if ((int)response.StatusCode >= 400)
 					Fail(string.Format("{0} {1}", (int)response.StatusCode, response.ReasonPhrase));
