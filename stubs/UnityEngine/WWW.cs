@@ -24,12 +24,12 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			Start(url, null, null);
+			Start(url, null);
 		}
 
 		public WWW(string url, WWWForm form)
 		{
-			Start(url, form.data, form.headers);
+			Start(url, form.data);
 		}
 
 		public bool isDone { get { return m_IsDone; } }
@@ -61,7 +61,7 @@ namespace UnityEngine
 			if (!m_IsDone) cancel.Cancel();
 		}
 
-		void Start(string url, byte[] postData, Dictionary<string, string> headers)
+		void Start(string url, byte[] postData)
 		{
 			Task.Run(async () =>
 			{
@@ -72,7 +72,7 @@ namespace UnityEngine
 					else if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 						m_Bytes = File.ReadAllBytes(FilePath(url));
 					else
-						await Send(url, postData, headers);
+						await Send(url, postData);
 				}
 				catch (Exception e)
 				{
@@ -85,7 +85,7 @@ namespace UnityEngine
 			});
 		}
 
-		async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
+		async Task Send(string url, byte[] postData)
 		{
 			Uri uri = new Uri(url);
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
@@ -93,19 +93,6 @@ namespace UnityEngine
 			{
 				request.Content = new ByteArrayContent(postData);
 				request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-			}
-			if (headers != null)
-			{
-				foreach (KeyValuePair<string, string> header in headers)
-				{
-					if (request.Content != null && header.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-					{
-						request.Content.Headers.Remove(header.Key);
-						request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-					}
-					else
-						request.Headers.TryAddWithoutValidation(header.Key, header.Value);
-				}
 			}
 
 			using (request)

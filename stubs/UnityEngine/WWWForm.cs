@@ -33,15 +33,5 @@ namespace UnityEngine
 				return Encoding.UTF8.GetBytes(sb.ToString());
 			}
 		}
-
-		public Dictionary<string, string> headers
-		{
-			get
-			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = "application/x-www-form-urlencoded";
-				return h;
-			}
-		}
 	}
 }
