@@ -37,19 +37,6 @@ namespace UnityEngine
 					PlayerLoop.StopCoroutine(c);
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in PlayerLoop.s_Coroutines.ToArray())
-				if (c.m_Owner == (object)this && c.m_Routine == routine)
-					PlayerLoop.StopCoroutine(c);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if ((object)routine != null && routine.m_Owner == (object)this)
-				PlayerLoop.StopCoroutine(routine);
-		}
-
 		public void StopAllCoroutines()
 		{
 			PlayerLoop.StopCoroutines(this);
@@ -70,7 +57,5 @@ namespace UnityEngine
 		public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
 
 		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
 	}
 }

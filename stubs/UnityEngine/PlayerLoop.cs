@@ -81,14 +81,6 @@ namespace UnityEngine
 					Messages.Send(mb, message, null);
 		}
 
-		// Sends OnApplicationPause(paused) to the scripts, as the device does when the app goes to the background and back.
-		public static void ApplicationPause(bool paused)
-		{
-			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-				if (mb.IsAlive && mb.gameObject.activeInHierarchy)
-					Messages.Send(mb, "OnApplicationPause", paused);
-		}
-
 		internal static void RequestQuit() { s_QuitRequested = true; }
 
 		static void Quit()
@@ -117,11 +109,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
 			s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Invokes.Exists(i => i.owner == (object)owner && i.method == method);
 		}
 
 		static void RunInvokes()
