@@ -3,21 +3,7 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static System.Random generator = new System.Random();
-		static int currentSeed;
-
-		public static int seed
-		{
-			get { return currentSeed; }
-			set
-			{
-				currentSeed = value;
-				generator = new System.Random(value);
-			}
-		}
-
-		// A float in [0, 1).
-		public static float value { get { return (float)generator.NextDouble(); } }
+		static readonly System.Random generator = new System.Random();
 
 		// A float in [min, max].
 		public static float Range(float min, float max)
