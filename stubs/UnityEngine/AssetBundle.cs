@@ -56,11 +56,6 @@ namespace UnityEngine
 			return LoadAsset(name, typeof(Object));
 		}
 
-		public T LoadAsset<T>(string name) where T : Object
-		{
-			return LoadAsset(name, typeof(T)) as T;
-		}
-
 		// The asset of that name, loaded once and handed out again; null when the bundle holds none of
 		// that name or type (a prefab asked for as one of its components hands out that component).
 		public Object LoadAsset(string name, Type type)

@@ -97,17 +97,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (c.IsAlive && c.GetType().Name == type)
-					return c;
-			Type t = FindType(type);
-			if (m_Placeholder && !m_Destroyed && (object)t != null && CanAdd(t))
-				return AddComponent(t);
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
