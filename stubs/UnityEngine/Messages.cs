@@ -85,14 +85,13 @@ namespace UnityEngine
 					Send((MonoBehaviour)c, name, value);
 		}
 
-		// Calls the method and hands back what it returns (null when there is none).
-		internal static object Call(MonoBehaviour target, string name, object value, bool logMissing)
+		// Calls the method and hands back what it returns (null when there is none; a missing method is logged).
+		internal static object Call(MonoBehaviour target, string name, object value)
 		{
 			MethodInfo m = Choose(Candidates(target.GetType(), name), value);
 			if ((object)m == null)
 			{
-				if (logMissing)
-					Debug.LogError("Method '" + name + "' not found on " + target.GetType().Name);
+				Debug.LogError("Method '" + name + "' not found on " + target.GetType().Name);
 				return null;
 			}
 			return Invoke(target, m, value);

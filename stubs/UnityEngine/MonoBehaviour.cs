@@ -19,7 +19,7 @@ namespace UnityEngine
 		// The coroutine method of that name (with one argument when value is given); StopCoroutine(name) stops it.
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			object result = Messages.Call(this, methodName, value, true);
+			object result = Messages.Call(this, methodName, value);
 			IEnumerator routine = result as IEnumerator;
 			if (routine == null)
 			{

@@ -122,7 +122,7 @@ namespace UnityEngine
 				else
 					s_Invokes.Remove(i);
 				if (i.owner.IsAlive)
-					Messages.Call(i.owner, i.method, null, true);
+					Messages.Call(i.owner, i.method, null);
 			}
 		}
 
