@@ -38,7 +38,8 @@ namespace UnityEngine
 				}
 		}
 
-		static bool IsSerialized(FieldInfo f)
+		// A field that Unity's serializer stores: public or [SerializeField], not static, readonly, const or [NonSerialized].
+		internal static bool IsSerialized(FieldInfo f)
 		{
 			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
 				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
@@ -72,10 +73,16 @@ namespace UnityEngine
 			if (!IsSerializableClass(type) || depth >= MaxDepth)
 				return value;
 			if (value == null)
-				value = (object)type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-					? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+				value = NewInstance(type);
 			Fill(value, type, depth + 1);
 			return value;
+		}
+
+		// A new instance as the serializer makes one: by its parameterless constructor, else with no constructor run.
+		internal static object NewInstance(Type type)
+		{
+			return (object)type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		// An element type whose null or blank elements the serializer fills.

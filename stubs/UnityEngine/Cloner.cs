@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -94,7 +93,7 @@ namespace UnityEngine
 				{
 					if (f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType))
 						continue;
-					if (script && (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))))
+					if (script && !BlankFields.IsSerialized(f))
 						continue;
 					object value = CopyValue(f.GetValue(from), map, depth, script);
 					if (value != Skip)
@@ -141,8 +140,7 @@ namespace UnityEngine
 			}
 			if (t.IsDefined(typeof(SerializableAttribute), false) && !t.Assembly.GetName().Name.StartsWith("System") && t.Assembly != typeof(object).Assembly)
 			{
-				object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-					? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+				object copy = BlankFields.NewInstance(t);
 				CopyFields(value, copy, t, map, depth + 1);
 				return copy;
 			}

@@ -89,22 +89,11 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
-			foreach (Component c in m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
-					return c;
+			Component c = GetExisting(type);
+			if ((object)c != null)
+				return c;
 			if (m_Placeholder && !m_Destroyed && CanAdd(type))
 				return AddComponent(type);
-			return null;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (c.IsAlive && c.GetType().Name == type)
-					return c;
-			Type t = FindType(type);
-			if (m_Placeholder && !m_Destroyed && (object)t != null && CanAdd(t))
-				return AddComponent(t);
 			return null;
 		}
 

@@ -75,14 +75,23 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Calls the method and hands back what it returns (null when there is none).
-		internal static object Call(MonoBehaviour target, string name, object value, bool logMissing)
+		// The message to the enabled scripts of an active object (trigger and animation events; SendMessage reaches disabled ones too).
+		internal static void SendToEnabled(GameObject go, string name, object value)
+		{
+			if (!go.IsAlive || !go.activeInHierarchy)
+				return;
+			foreach (Component c in go.m_Components.ToArray())
+				if (c is MonoBehaviour && c.IsAlive && ((MonoBehaviour)c).enabled)
+					Send((MonoBehaviour)c, name, value);
+		}
+
+		// Calls the method and hands back what it returns (null when there is none; a missing method is logged).
+		internal static object Call(MonoBehaviour target, string name, object value)
 		{
 			MethodInfo m = Choose(Candidates(target.GetType(), name), value);
 			if ((object)m == null)
 			{
-				if (logMissing)
-					Debug.LogError("Method '" + name + "' not found on " + target.GetType().Name);
+				Debug.LogError("Method '" + name + "' not found on " + target.GetType().Name);
 				return null;
 			}
 			return Invoke(target, m, value);

@@ -19,7 +19,7 @@ namespace UnityEngine
 		// The coroutine method of that name (with one argument when value is given); StopCoroutine(name) stops it.
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			object result = Messages.Call(this, methodName, value, true);
+			object result = Messages.Call(this, methodName, value);
 			IEnumerator routine = result as IEnumerator;
 			if (routine == null)
 			{
@@ -35,19 +35,6 @@ namespace UnityEngine
 			foreach (Coroutine c in PlayerLoop.s_Coroutines.ToArray())
 				if (c.m_Owner == (object)this && c.m_MethodName == methodName)
 					PlayerLoop.StopCoroutine(c);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in PlayerLoop.s_Coroutines.ToArray())
-				if (c.m_Owner == (object)this && c.m_Routine == routine)
-					PlayerLoop.StopCoroutine(c);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if ((object)routine != null && routine.m_Owner == (object)this)
-				PlayerLoop.StopCoroutine(routine);
 		}
 
 		public void StopAllCoroutines()
@@ -70,7 +57,5 @@ namespace UnityEngine
 		public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
 
 		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
 	}
 }

@@ -6,7 +6,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -20,28 +19,17 @@ namespace UnityEngine
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
-		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		volatile bool m_IsDone;
 		AssetBundle m_AssetBundle;
 
 		public WWW(string url)
 		{
-			Start(url, null, null);
+			Start(url, null);
 		}
 
 		public WWW(string url, WWWForm form)
 		{
-			Start(url, form.data, form.headers);
-		}
-
-		public WWW(string url, byte[] postData)
-		{
-			Start(url, postData ?? new byte[0], null);
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-		{
-			Start(url, postData ?? new byte[0], headers);
+			Start(url, form.data);
 		}
 
 		public bool isDone { get { return m_IsDone; } }
@@ -49,7 +37,6 @@ namespace UnityEngine
 		// Null when the request succeeded.
 		public string error { get { return m_IsDone ? m_Error : null; } }
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
-		public Dictionary<string, string> responseHeaders { get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); } }
 
 		// The downloaded bundle (read once), or null when the download failed or is no bundle.
 		public AssetBundle assetBundle
@@ -62,15 +49,7 @@ namespace UnityEngine
 			}
 		}
 
-		public string text
-		{
-			get
-			{
-				byte[] b = bytes;
-				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-			}
-		}
+		public string text { get { return TextAsset.Utf8Text(bytes); } }
 
 		// A coroutine that yields this WWW goes on while the request runs.
 		public object Current { get { return null; } }
@@ -82,7 +61,7 @@ namespace UnityEngine
 			if (!m_IsDone) cancel.Cancel();
 		}
 
-		void Start(string url, byte[] postData, Dictionary<string, string> headers)
+		void Start(string url, byte[] postData)
 		{
 			Task.Run(async () =>
 			{
@@ -93,7 +72,7 @@ namespace UnityEngine
 					else if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 						m_Bytes = File.ReadAllBytes(FilePath(url));
 					else
-						await Send(url, postData, headers);
+						await Send(url, postData);
 				}
 				catch (Exception e)
 				{
@@ -106,7 +85,7 @@ namespace UnityEngine
 			});
 		}
 
-		async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
+		async Task Send(string url, byte[] postData)
 		{
 			Uri uri = new Uri(url);
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
@@ -115,31 +94,10 @@ namespace UnityEngine
 				request.Content = new ByteArrayContent(postData);
 				request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
 			}
-			if (headers != null)
-			{
-				foreach (KeyValuePair<string, string> header in headers)
-				{
-					if (request.Content != null && header.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-					{
-						request.Content.Headers.Remove(header.Key);
-						request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-					}
-					else
-						request.Headers.TryAddWithoutValidation(header.Key, header.Value);
-				}
-			}
 
 			using (request)
 			using (HttpResponseMessage response = await Client(uri).SendAsync(request, cancel.Token))
 			{
-				Dictionary<string, string> received = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-				foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers)
-					received[header.Key] = string.Join(", ", header.Value);
-				foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
-					received[header.Key] = string.Join(", ", header.Value);
-				received["STATUS"] = string.Format("HTTP/{0} {1} {2}", response.Version, (int)response.StatusCode, response.ReasonPhrase);
-				m_ResponseHeaders = received;
-
 				byte[] body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
 				if ((int)response.StatusCode >= 400)
 					Fail(string.Format("{0} {1}", (int)response.StatusCode, response.ReasonPhrase));
