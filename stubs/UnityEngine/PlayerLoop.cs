@@ -81,6 +81,14 @@ namespace UnityEngine
 					Messages.Send(mb, message, null);
 		}
 
+		// Sends OnApplicationPause(paused) to the scripts, as the device does when the app goes to the background and back.
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+				if (mb.IsAlive && mb.gameObject.activeInHierarchy)
+					Messages.Send(mb, "OnApplicationPause", paused);
+		}
+
 		internal static void RequestQuit() { s_QuitRequested = true; }
 
 		static void Quit()
