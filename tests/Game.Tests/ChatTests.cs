@@ -97,7 +97,7 @@ public class ChatTests : IDisposable
 		LogIn(bob, "1002", "Bob", 1);
 
 		alice.SendChat("안녕하세요");
-		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat).Count > 0);
+		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat).Count > 0 && alicesChats.Count > 0);
 
 		PopupUI_Chat.SSavedChat got = Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat)[0];
 		Assert.Equal("Alice", got.UserName);
