@@ -17,7 +17,8 @@ public static class SceneTable
 	static string s_LastEncryptedName;
 
 	// The title scene (TitleController), the lobby (MainLobbyController: the code finds its root object as
-	// "MainLobbyController", and the lobby is loaded only by index, so the level bears that name), the loading
+	// "MainLobbyController", and the lobby is loaded only by index, so the level bears that name; its root is
+	// built from the lobby's view, src/Assets/Resources/Prefabs/Main_Lobby/MainLobbyController.json), the loading
 	// scene (LoadingController). Battle maps are added as the game picks them (AddChosenBattleScene).
 	public static void Register()
 	{
@@ -25,14 +26,14 @@ public static class SceneTable
 		s_LastMap = null;
 		s_LastEncryptedName = null;
 		Add(Title, "Title", typeof(TitleController));
-		Add(Lobby, "MainLobbyController", typeof(MainLobbyController));
+		Add(Lobby, "MainLobbyController", typeof(MainLobbyController), "Prefabs/Main_Lobby/MainLobbyController");
 		Add(Loading, "Loading", typeof(LoadingController));
 	}
 
-	static void Add(int index, string name, Type root)
+	static void Add(int index, string name, Type root, string view = null)
 	{
 		s_Names[name] = index;
-		PlayerLoop.RegisterScene(index, name, root);
+		PlayerLoop.RegisterScene(index, name, root, view);
 	}
 
 	// Every battle map's scene (ResMap.SceneName, loaded by LoadingController) has SceneController on its root,

@@ -12,7 +12,8 @@ namespace UnityEngine
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly object Skip = new object();
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion rotation)
+		// The copy, active at once as Instantiate makes it; or, not to activate, inactive (a level's root being built).
+		internal static Object Clone(Object original, Vector3? position, Quaternion rotation, bool activate = true)
 		{
 			GameObject go = original as GameObject;
 			Component component = original as Component;
@@ -31,7 +32,9 @@ namespace UnityEngine
 				copy.transform.localPosition = position.Value;
 				copy.transform.localRotation = rotation;
 			}
-			if (copy.activeSelf)
+			if (!activate)
+				copy.SetActiveRaw(false);
+			else if (copy.activeSelf)
 				PlayerLoop.ActivationChanged(copy, true);
 			return (object)component != null ? map[component] : copy;
 		}

@@ -16,7 +16,16 @@ namespace UnityEngine
 		}
 
 		static readonly List<Invocation> s_Invokes = new List<Invocation>();
-		static readonly SortedDictionary<int, KeyValuePair<string, Type>> s_Scenes = new SortedDictionary<int, KeyValuePair<string, Type>>();
+		// A level of the build settings: its name, the script on its root object, and the view its root is built
+		// from (a prefab's Resources path; null: an empty root).
+		sealed class Scene
+		{
+			public string name;
+			public Type root;
+			public string view;
+		}
+
+		static readonly SortedDictionary<int, Scene> s_Scenes = new SortedDictionary<int, Scene>();
 		internal static GameObject s_SceneRoot;
 		static int s_PendingLevel = -1;
 		static float s_FixedTime;
@@ -136,10 +145,11 @@ namespace UnityEngine
 
 		// ---- scenes ----
 
-		// The Player's scene table: for each level, its name and the component on its root object.
-		public static void RegisterScene(int index, string name, Type rootComponent)
+		// The Player's scene table: for each level, its name, the component on its root object and the view the
+		// root object is built from.
+		public static void RegisterScene(int index, string name, Type rootComponent, string view = null)
 		{
-			s_Scenes[index] = new KeyValuePair<string, Type>(name, rootComponent);
+			s_Scenes[index] = new Scene { name = name, root = rootComponent, view = view };
 		}
 
 		public static void LoadFirstScene()
@@ -149,8 +159,8 @@ namespace UnityEngine
 
 		internal static int LevelIndex(string name)
 		{
-			foreach (KeyValuePair<int, KeyValuePair<string, Type>> scene in s_Scenes)
-				if (scene.Value.Key == name)
+			foreach (KeyValuePair<int, Scene> scene in s_Scenes)
+				if (scene.Value.name == name)
 					return scene.Key;
 			return -1;
 		}
@@ -168,10 +178,13 @@ namespace UnityEngine
 		}
 
 		// Destroys every object that DontDestroyOnLoad does not keep, then builds the level's root object
-		// (named after the level) with the level's component on it.
+		// (named after the level, a copy of the level's view if it has one) with the level's component on it.
+		// Unity leaves the order of Start among a level's objects to the project's script execution order, which
+		// does not ship: here the root's own scripts start after those of the objects it holds, as the lobby needs
+		// (MainLobbyController.Start hides its screens, which by then have run their own Start).
 		static void LoadLevelNow(int index)
 		{
-			KeyValuePair<string, Type> scene;
+			Scene scene;
 			if (!s_Scenes.TryGetValue(index, out scene))
 			{
 				Debug.LogError("Level '" + index + "' couldn't be loaded because it has not been added to the build settings.");
@@ -182,21 +195,29 @@ namespace UnityEngine
 				if (go.IsAlive && (object)go.m_Transform.m_Parent == null && !go.m_KeepOnLoad)
 					DestroyNow(go);
 			Application.loadedLevel = index;
-			Application.loadedLevelName = scene.Key;
-			s_SceneRoot = new GameObject(scene.Key);
+			Application.loadedLevelName = scene.name;
+			GameObject view = scene.view == null ? null : Resources.Load(scene.view, typeof(GameObject)) as GameObject;
+			s_SceneRoot = view == null ? new GameObject(scene.name) : (GameObject)Cloner.Clone(view, null, Quaternion.identity, false);
+			s_SceneRoot.name = scene.name;
 			Application.isLoadingLevel = false;
-			if ((object)scene.Value != null)
+			if ((object)scene.root != null)
 			{
 				s_BuildingScene = true;
 				try
 				{
-					s_SceneRoot.AddComponent(scene.Value);
+					s_SceneRoot.AddComponent(scene.root);
 				}
 				finally
 				{
 					s_BuildingScene = false;
 				}
 			}
+			if ((object)view == null)
+				return;
+			s_SceneRoot.SetActive(true);
+			List<MonoBehaviour> own = s_PendingStart.FindAll(mb => (object)mb.gameObject == s_SceneRoot);
+			s_PendingStart.RemoveAll(mb => (object)mb.gameObject == s_SceneRoot);
+			s_PendingStart.AddRange(own);
 		}
 
 		// For tests: destroys every object and clears the scene, the time, the scene table and the loaded assets.

@@ -16,7 +16,14 @@
 // strings, enums by name or number, arrays, List<T> and nested [Serializable] classes (their public and
 // [SerializeField] fields). A field that refers to another prefab names it by its Resources path,
 // { "prefab": "Prefabs/Unit" }, and gets what Resources.Load gives for that path as the field's type (the
-// prefab, or its component of that type); other references to objects are left out; unknown fields are ignored.
+// prefab, or its component of that type). A field that refers to an object of the same file links it by its
+// path from the file's root object ("" the root itself), { "link": "Anchor/Button" }, and gets that object or
+// its component of the field's type ("component": "ClassName" names the script where the field's type is
+// wider, as an EventDelegate's target); a missing part of the path under a placeholder is made as Find makes
+// it. Links are set once the whole file is built, in arrays, lists and nested classes alike. Other references
+// to objects are left out; unknown fields are ignored.
+// A child given as { "prefab": "Prefabs/Main_Lobby/ShopUI" } is the prefab file at that Resources path, built
+// in place (its links go from its own root), so that one view can be kept in several files.
 // The result is an asset (outside the scene, no messages until instantiated). It holds exactly what the file
 // describes, unless an object says "placeholder": true: then it and the children the file gives it carry the
 // file's tags, components and fields and are, beyond them, blank placeholders as a prefab that ships no data
@@ -37,16 +44,53 @@ namespace UnityEngine
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFieldsResolver() });
+		static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFieldsResolver(), Converters = { new ReferenceConverter() } });
+
+		// A component's fields waiting for the whole file: links may name objects built after it.
+		sealed class PendingFields
+		{
+			public Component component;
+			public JObject fields;
+			public GameObject fileRoot;
+		}
+
+		// The root of the file whose fields are being read, for its links.
+		[ThreadStatic] static GameObject s_FileRoot;
 
 		// The prefab described by the JSON text; name is used when the text names none.
 		public static GameObject Read(string json, string name)
 		{
-			return Build(JObject.Parse(json), name, null);
+			List<PendingFields> pending = new List<PendingFields>();
+			GameObject go = Build(JObject.Parse(json), name, null, pending, null);
+			GameObject previous = s_FileRoot;
+			try
+			{
+				foreach (PendingFields p in pending)
+				{
+					s_FileRoot = p.fileRoot;
+					ReadFields(p.component, p.fields);
+				}
+			}
+			finally
+			{
+				s_FileRoot = previous;
+			}
+			return go;
 		}
 
-		static GameObject Build(JObject node, string defaultName, Transform parent)
+		static GameObject Build(JObject node, string defaultName, Transform parent, List<PendingFields> pending, GameObject fileRoot)
 		{
+			if (node["prefab"] != null && (object)parent != null)
+			{
+				string file = Resources.DataFile((string)node["prefab"], ".json");
+				if (file == null)
+				{
+					Debug.LogError("Prefab '" + parent.name + "': no prefab file " + (string)node["prefab"]);
+					return null;
+				}
+				node = JObject.Parse(System.IO.File.ReadAllText(file));
+				fileRoot = null;
+			}
 			bool placeholder = node["placeholder"] != null ? (bool)node["placeholder"] : (object)parent != null && parent.gameObject.m_Placeholder;
 			GameObject go = new GameObject((string)node["name"] ?? defaultName, true, placeholder);
 			if (node["tag"] != null)
@@ -66,14 +110,16 @@ namespace UnityEngine
 				go.transform.m_Parent = parent;
 				parent.m_Children.Add(go.transform);
 			}
+			if ((object)fileRoot == null)
+				fileRoot = go;
 			JArray components = node["components"] as JArray;
 			if (components != null)
 				foreach (JObject c in components)
-					AddComponent(go, c);
+					AddComponent(go, c, pending, fileRoot);
 			JArray children = node["children"] as JArray;
 			if (children != null)
 				foreach (JObject child in children)
-					Build(child, "GameObject", go.transform);
+					Build(child, "GameObject", go.transform, pending, fileRoot);
 			return go;
 		}
 
@@ -82,7 +128,7 @@ namespace UnityEngine
 			return new Vector3((float)a[0], (float)a[1], (float)a[2]);
 		}
 
-		static void AddComponent(GameObject go, JObject node)
+		static void AddComponent(GameObject go, JObject node, List<PendingFields> pending, GameObject fileRoot)
 		{
 			string typeName = (string)node["type"];
 			Type type = typeName == null ? null : GameObject.FindType(typeName);
@@ -97,20 +143,17 @@ namespace UnityEngine
 			if (c is Animation)
 				ReadClips((Animation)c, node);
 			JObject fields = node["fields"] as JObject;
-			if (fields == null)
-				return;
+			if (fields != null)
+				pending.Add(new PendingFields { component = c, fields = fields, fileRoot = fileRoot });
+		}
+
+		static void ReadFields(Component c, JObject fields)
+		{
+			Type type = c.GetType();
 			foreach (JProperty p in fields.Properties())
 			{
 				FieldInfo f = SerializedField(type, p.Name);
 				if ((object)f == null)
-					continue;
-				JObject reference = p.Value as JObject;
-				if (reference != null && reference["prefab"] != null && typeof(Object).IsAssignableFrom(f.FieldType))
-				{
-					f.SetValue(c, Resources.Load((string)reference["prefab"], f.FieldType));
-					continue;
-				}
-				if (RefersToObjects(f.FieldType))
 					continue;
 				try
 				{
@@ -118,9 +161,37 @@ namespace UnityEngine
 				}
 				catch (Exception e)
 				{
-					Debug.LogError("Prefab '" + go.name + "': " + type.Name + "." + p.Name + ": " + e.Message);
+					Debug.LogError("Prefab '" + c.gameObject.name + "': " + type.Name + "." + p.Name + ": " + e.Message);
 				}
 			}
+		}
+
+		// A reference to an object: another prefab by its Resources path, or an object of the file by its path.
+		sealed class ReferenceConverter : JsonConverter
+		{
+			public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				JObject reference = JToken.Load(reader) as JObject;
+				if (reference == null)
+					return null;
+				if (reference["prefab"] != null)
+					return Resources.Load((string)reference["prefab"], objectType);
+				if (reference["link"] == null || (object)s_FileRoot == null)
+					return null;
+				Transform t = s_FileRoot.transform.FindPath((string)reference["link"], true);
+				if ((object)t == null)
+					return null;
+				if (objectType == typeof(GameObject) || objectType == typeof(Object))
+					return t.gameObject;
+				Type component = reference["component"] != null ? GameObject.FindType((string)reference["component"]) : objectType;
+				return (object)component == null || !objectType.IsAssignableFrom(component) ? null : t.gameObject.GetComponent(component);
+			}
+
+			public override bool CanWrite { get { return false; } }
+
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
 		}
 
 		// An Animation's clips, as the animation asset holds them, and its default clip.
@@ -160,16 +231,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static bool RefersToObjects(Type t)
-		{
-			if (t.IsArray)
-				return RefersToObjects(t.GetElementType());
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-				return RefersToObjects(t.GetGenericArguments()[0]);
-			return typeof(Object).IsAssignableFrom(t);
-		}
-
-		// Nested [Serializable] classes: their serialized fields only, as Unity reads them; object references left out.
+		// Nested [Serializable] classes: their serialized fields only, as Unity reads them.
 		sealed class UnityFieldsResolver : DefaultContractResolver
 		{
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
@@ -177,7 +239,7 @@ namespace UnityEngine
 				List<MemberInfo> members = new List<MemberInfo>();
 				for (Type t = objectType; (object)t != null && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Fields))
-						if (BlankFields.IsSerialized(f) && !RefersToObjects(f.FieldType))
+						if (BlankFields.IsSerialized(f))
 							members.Add(f);
 				return members;
 			}

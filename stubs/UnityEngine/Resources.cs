@@ -85,7 +85,7 @@ namespace UnityEngine
 			s_Roots = null;
 		}
 
-		static string DataFile(string path, string extension)
+		internal static string DataFile(string path, string extension)
 		{
 			foreach (string root in Roots())
 			{

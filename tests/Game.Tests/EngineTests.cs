@@ -98,4 +98,27 @@ public class EngineTests : IDisposable
 		Assert.Equal(new Vector3(11, 2, 0), tab.position);
 		Assert.Same(copy, GameObject.Find("MapButton(Clone)"));
 	}
+
+	// Links between the objects of one prefab file, as Unity's serializer keeps them: a tab bar's buttons, an input's
+	// label, a button's onClick target; an instance's links point into the instance.
+	[Fact]
+	public void PrefabLinksPointIntoTheInstance()
+	{
+		GameObject prefab = PrefabJson.Read(
+			"{ \"components\": [ { \"type\": \"UIButton_Tab\", \"fields\": { \"Buttons\": [ { \"link\": \"Tab0\" }, { \"link\": \"Tab1\" } ], \"EventTarget\": { \"link\": \"\" } } } ]," +
+			"  \"children\": [ { \"name\": \"Tab0\", \"components\": [ { \"type\": \"UIButton\", \"fields\": { \"onClick\": [ { \"mTarget\": { \"link\": \"Input\", \"component\": \"UIInput\" }, \"mMethodName\": \"Awake\" } ] } } ] }," +
+			"    { \"name\": \"Tab1\", \"components\": [ { \"type\": \"UIButton\" } ] }," +
+			"    { \"name\": \"Input\", \"components\": [ { \"type\": \"UIInput\", \"fields\": { \"label\": { \"link\": \"Input/Text\" } } } ], \"children\": [ { \"name\": \"Text\", \"components\": [ { \"type\": \"UILabel\" } ] } ] } ] }",
+			"Tabs");
+
+		GameObject copy = (GameObject)UnityEngine.Object.Instantiate(prefab);
+
+		UIButton_Tab tabs = copy.GetComponent<UIButton_Tab>();
+		Assert.Equal(2, tabs.Buttons.Length);
+		Assert.Same(copy.transform.FindChild("Tab1").GetComponent<UIButton>(), tabs.Buttons[1]);
+		Assert.Same(tabs, tabs.EventTarget);
+		UIInput input = copy.transform.FindChild("Input").GetComponent<UIInput>();
+		Assert.Same(copy.transform.FindChild("Input/Text").GetComponent<UILabel>(), input.label);
+		Assert.Same(input, tabs.Buttons[0].onClick[0].target);
+	}
 }

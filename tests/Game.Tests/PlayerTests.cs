@@ -229,6 +229,27 @@ public class PlayerTests : IDisposable
 		}
 	}
 
+	// The lobby's level, built from its view: the top bar's script shows the account's gold, crystals and keys, and the
+	// hero screen, whose Start ran at the level's load, lists the account's five heroes beside its shop button on its
+	// first opening.
+	[Fact]
+	public void LobbyView_TopBarShowsTheAccount_AndTheHeroListItsHeroesOnFirstOpening()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			string output = RunBehindTheAppCheck(servers,
+				"send MainLobbyController ButtonClick_Hero\n" +
+				"wait 2\n" +
+				"show MainLobbyController/UICamera/TopUserInfoUI\n" +
+				"show MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList\n");
+
+			Assert.Contains("  Bt_Gold\n    Label_Count  label \"100,000\"\n", output);
+			Assert.Contains("  Bt_Gem\n    Label_Count  label \"500\"\n", output);
+			Assert.Contains("Label_HeroCount  label \"5/50\"", output);
+			Assert.Contains("    HeroTable\n      HeroMngDirectShop\n      HeroItemButton(Clone)\n", output);
+		}
+	}
+
 	// The try to the lobby, then the lobby's daily check, VIP and reward buttons, logs no exception of the game's own.
 	// The only ones left are the tab bars' (UIButton_Tab.ForceClickTab): their Buttons are links to the tabs' UIButtons
 	// that only the screens' prefabs hold (the shop's and the month event's, blank here).

@@ -5,10 +5,12 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
 
+// A prefab holds its target and method name (PrefabJson: "mTarget": { "link": ... }, "mMethodName": ...).
+[Serializable]
 public class EventDelegate
 {
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	MethodInfo mMethod;
 
 	public EventDelegate()
