@@ -19,7 +19,7 @@ namespace Utility
         }
 
         /// <summary>
-        /// Application.RegisterLogCallback 에 거는 로그 콜백.
+        /// Application.RegisterLogCallback 에 거는 로그 콜백. 예외는 그 내용을 서버에 보낸다 (덤프).
         /// 변조 감지 예외 (HackException, MHException) 가 올라오면 한 번만 알림창을 띄운다.
         /// 알림창의 확인은 게임을 끝낸다.
         /// </summary>
@@ -27,6 +27,10 @@ namespace Utility
         {
             if (type != LogType.Exception)
                 return;
+
+            WebProtocol_SendExceptionInfo protocol = (WebProtocol_SendExceptionInfo)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_SendExceptionInfo));
+            protocol.dumpText = condition + "\n" + stackTrace;
+            protocol.Request();
 
             if (HackException.bAlready)
                 return;
