@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine: AndroidJavaObject and AndroidJavaClass, calls into Java; every call answers a blank value.
+// Stand-in for Unity's engine: AndroidJavaObject and AndroidJavaClass, calls into Java; every call answers a blank value,
+// but the activity's Twitter sign-in, which signs nobody in: it sends its failed-login message to the TwitterHandler object.
 using System;
 
 namespace UnityEngine
@@ -12,7 +13,14 @@ namespace UnityEngine
 			this.className = className ?? "";
 		}
 
-		public void Call(string methodName, params object[] args) { }
+		public void Call(string methodName, params object[] args)
+		{
+			// What the activity's plugin sends back through UnitySendMessage when the Twitter login fails.
+			GameObject handler = methodName == "TwitterLogin" ? GameObject.Find("TwitterHandler") : null;
+			if (handler != null)
+				handler.SendMessage("FailedLogin", "not logged in", SendMessageOptions.DontRequireReceiver);
+		}
+
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Blank<ReturnType>(); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Blank<ReturnType>(); }
