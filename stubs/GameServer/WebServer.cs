@@ -1,5 +1,6 @@
 // Stand-in for the game's patch and web servers: Version.txt, the asset bundles and the web protocol's POSTs, on 127.0.0.1.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -25,6 +26,9 @@ namespace GameServer
 
 		TcpListener listener;
 		readonly string chatAddress;
+
+		// Each POST's form fields, in the order they came (what the game sent: reports too).
+		public readonly ConcurrentQueue<Dictionary<string, string>> Received = new ConcurrentQueue<Dictionary<string, string>>();
 
 		public int Port { get; private set; }
 		public string DataPath { get; private set; }
@@ -138,6 +142,7 @@ namespace GameServer
 				string type;
 				headers.TryGetValue("content-type", out type);
 				Dictionary<string, string> form = FormFields.Parse(type, body);
+				Received.Enqueue(form);
 				contentType = "application/json; charset=utf-8";
 				return PacketAnswer(form);
 			}

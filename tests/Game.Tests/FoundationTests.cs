@@ -64,7 +64,8 @@ public class FoundationTests : IDisposable
 
 	// A story battle timed by the server (the "time" of the start and end answers) against this device's clock:
 	// a battle as long on both is fine; a server clock that stood still while the device ran two seconds is
-	// a speed hack, which the end protocol throws and the title's log callback shows.
+	// a speed hack, which the end protocol reports to the server (CHECK_HACKING with both times) and throws, and
+	// the title's log callback shows and sends as a dump.
 	[Fact]
 	public void StoryBattle_LongerOnTheDeviceThanOnTheServer_IsASpeedHack()
 	{
@@ -116,6 +117,23 @@ public class FoundationTests : IDisposable
 			PopupMessageBox_LogException popup = Singleton_PrefabUI<PopupMessageBox_LogException>.instance;
 			Assert.True(popup.gameObject.activeSelf);
 			Assert.Contains("SpeedHack", popup.transform.FindChild("Anchor_Center/Panel/Foreground/Label_Desc").GetComponent<UILabel>().text);
+
+			Dictionary<string, string> hack = null, dump = null;
+			RunUntil(() =>
+			{
+				foreach (Dictionary<string, string> form in server.Received)
+				{
+					if (form.ContainsKey("packet_type") && form["packet_type"] == "82")
+						hack = form;
+					if (form.ContainsKey("dump"))
+						dump = form;
+				}
+				return hack != null && dump != null;
+			});
+			Assert.Equal("1", hack["hack_type"]);
+			Assert.True(float.Parse(hack["client_elapsed_time"]) >= 2f);
+			Assert.Equal("0", hack["server_elapsed_time"]);
+			Assert.StartsWith("HackException: SpeedHack\n", dump["dump"]);
 		}
 		Directory.Delete(data, true);
 	}

@@ -8,7 +8,7 @@ using static Frames;
 
 // Platform services behind the game's handlers: a purchase through the shop's recharge row (ShopItemRecharge: the
 // billing state, then InAppBillingHandler_IAB against the store stand-in and WebProtocol_PurchaseCrystal_IAB to the
-// GameServer stand-in), and a Facebook login through FacebookHandler.
+// GameServer stand-in), and the Facebook and Twitter logins through FacebookHandler and TwitterHandler.
 public class PlatformTests : IDisposable
 {
 	WebServer server;
@@ -165,9 +165,27 @@ public class PlatformTests : IDisposable
 		Assert.Empty(Singleton<FacebookHandler>.instance.FBAppFriends);
 		Assert.Empty(Singleton<FacebookHandler>.instance.FBInvitableFriends);
 	}
+
+	// The title's Twitter button (TwitterHandler.Login) and the options' link (CallTWLogin): the activity signs nobody
+	// in and answers with its failed login, which the handler hands on to its Target as LoginCallback(false).
+	[Fact]
+	public void TwitterLoginEndsOnTheFailedLoginPath()
+	{
+		GameObject title = new GameObject("TitleController");
+		FacebookTarget target = title.AddComponent<FacebookTarget>();
+		Singleton<TwitterHandler>.instance.Target = title;
+
+		Singleton<TwitterHandler>.instance.Login();
+		Singleton<TwitterHandler>.instance.CallTWLogin(true);
+
+		Assert.Equal(new List<bool> { false, false }, target.Logins);
+		Assert.False(Singleton<TwitterHandler>.instance.IsLogined);
+		Assert.Equal(AccountInfo.EAuthType.Guest, AccountInfo.AuthType);
+		Assert.False(Singleton_PrefabUI<WaitingIndicator>.instance.gameObject.activeSelf);
+	}
 }
 
-// What FacebookHandler tells its Target, as TitleController hears it.
+// What FacebookHandler and TwitterHandler tell their Target, as TitleController hears it.
 public class FacebookTarget : MonoBehaviour
 {
 	public List<bool> Logins = new List<bool>();
