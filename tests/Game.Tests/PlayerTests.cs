@@ -37,7 +37,7 @@ public class PlayerTests : IDisposable
 	// Runs the script through the player. A line "#until NAME" (a comment to the player) holds the lines after it back
 	// until what Until[NAME] checks holds in a frame (for up to 30 seconds): the game's servers answer in real time,
 	// which a loaded machine stretches past the script's waits.
-	static string Run(string script)
+	internal static string Run(string script)
 	{
 		StringWriter output = new StringWriter();
 		Player player = new Player(output);
@@ -46,7 +46,7 @@ public class PlayerTests : IDisposable
 		return output.ToString();
 	}
 
-	static readonly Dictionary<string, Func<bool>> Until = new Dictionary<string, Func<bool>>
+	internal static readonly Dictionary<string, Func<bool>> Until = new Dictionary<string, Func<bool>>
 	{
 		{ "NeedUpdateApp", () => MessageBoxSays(Localization.Get("NeedUpdateApp")) },     // the app check's decision
 		{ "Terms", () => Hierarchy.Find("PopupUI_Provision") != null },
@@ -139,7 +139,7 @@ public class PlayerTests : IDisposable
 
 	// The Player's start against the game's servers, the app running in its install folder (beside the player's
 	// blank native libraries, which the app check hashes), as Program.Main sets them up.
-	static string RunFromTheTitle(GameServers servers, string script)
+	internal static string RunFromTheTitle(GameServers servers, string script)
 	{
 		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
 		string directory = Environment.CurrentDirectory;
@@ -162,7 +162,7 @@ public class PlayerTests : IDisposable
 	// file's web server, and its patch and chat servers, which GetData and CheckVersion read) and the method it
 	// calls, then the patch, the terms, the guest login and the user's info; behind the server's version check
 	// (refused: the stand-in holds no key for the app's hashes) its answer's method; then the script in the lobby.
-	static string RunBehindTheAppCheck(GameServers servers, string inTheLobby)
+	internal static string RunBehindTheAppCheck(GameServers servers, string inTheLobby)
 	{
 		WebProtocol.url2 = servers.Web.WebUrl;
 		VersionChecker.PatchUrl = servers.Web.PatchUrl;
