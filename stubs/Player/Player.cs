@@ -138,8 +138,8 @@ public sealed class Player
 		return arg;
 	}
 
-	// type PATH TEXT: keyboard input into the UIInput at PATH: selected, its value typed, then submitted
-	// (NGUI's OnSubmit message to the scripts on the input's object, for those that listen).
+	// type PATH TEXT: keyboard input into the UIInput at PATH: selected, its value typed, then submitted (its onSubmit
+	// delegates, and NGUI's OnSubmit message to the scripts on the input's object, for those that listen).
 	void TypeText(ref string rest)
 	{
 		string path = Token(ref rest);
@@ -154,6 +154,7 @@ public sealed class Player
 		input.isSelected = true;
 		input.value = Unquote(rest.Trim());
 		input.isSelected = false;
+		input.Submit();
 		go.SendMessage("OnSubmit", input.value, SendMessageOptions.DontRequireReceiver);
 	}
 

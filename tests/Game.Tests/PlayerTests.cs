@@ -186,6 +186,7 @@ public class PlayerTests : IDisposable
 			"wait 1\n" +
 			"#until AskVideo\n" +
 			"send PopupMessageBox OnClick_Cancel\n" +
+			"send PopupUI_Promotion OnClickConfirm\n" +
 			"#until Lobby\n" +
 			"wait 3\n" +
 			inTheLobby);
