@@ -19,7 +19,9 @@ public static class Hierarchy
 	}
 
 	// The active object at the path, as GameObject.Find reads it ("Name", "A/B/C", "/Root/B"), without making
-	// the blank objects that the engine stand-in makes for the game's missing scene content.
+	// the blank objects that the engine stand-in makes for the game's missing scene content. A part below the first
+	// may end in [N]: the active child of that name at place N (from 0) among those of the same name, for lists
+	// whose items share one name ("Grid/ShopItem(Clone)[1]").
 	public static GameObject Find(string path)
 	{
 		bool fromRoot = path.StartsWith("/");
@@ -40,10 +42,13 @@ public static class Hierarchy
 
 	static Transform ActiveChild(Transform parent, string name)
 	{
+		int place = 0, open = name.LastIndexOf('[');
+		if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out place))
+			name = name.Substring(0, open);
 		for (int i = 0; i < parent.childCount; i++)
 		{
 			Transform child = parent.GetChild(i);
-			if (child.name == name && child.gameObject.activeSelf)
+			if (child.name == name && child.gameObject.activeSelf && place-- == 0)
 				return child;
 		}
 		return null;
