@@ -139,10 +139,13 @@ public sealed class Player
 	}
 
 	// type PATH TEXT: keyboard input into the UIInput at PATH: selected, its value typed, then submitted
-	// (NGUI's OnSubmit message to the scripts on the input's object, for those that listen).
+	// (its onSubmit, and NGUI's OnSubmit message to the scripts on the input's object, for those that listen).
+	// A device keyboard that the game has opened (TouchScreenKeyboard.Open) takes the text instead, and is done.
 	void TypeText(ref string rest)
 	{
 		string path = Token(ref rest);
+		if (TouchScreenKeyboard.Enter(Unquote(rest.Trim())))
+			return;
 		GameObject go = Hierarchy.Find(path);
 		UIInput[] inputs = go == null ? new UIInput[0] : go.GetComponents<UIInput>();
 		if (inputs.Length == 0)
@@ -154,6 +157,7 @@ public sealed class Player
 		input.isSelected = true;
 		input.value = Unquote(rest.Trim());
 		input.isSelected = false;
+		input.Submit();
 		go.SendMessage("OnSubmit", input.value, SendMessageOptions.DontRequireReceiver);
 	}
 

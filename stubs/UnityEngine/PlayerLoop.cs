@@ -240,6 +240,7 @@ namespace UnityEngine
 			Time.Reset();
 			Application.Reset();
 			Resources.Reset();
+			TouchScreenKeyboard.Reset();
 		}
 	}
 }

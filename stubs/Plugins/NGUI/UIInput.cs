@@ -1,4 +1,6 @@
-// Replacement for NGUI: UIInput, a text field: its value, shown on its label (or its default text while empty and not selected).
+// Replacement for NGUI: UIInput, a text field: its value, shown on its label (or its default text while empty and not selected);
+// its submit runs its onSubmit delegates.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
@@ -9,6 +11,7 @@ public class UIInput : MonoBehaviour
 	public UILabel label;
 	// The most characters the value keeps; 0: no limit.
 	public int characterLimit = 0;
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	string mValue = "";
 	string mDefaultText;
@@ -73,6 +76,12 @@ public class UIInput : MonoBehaviour
 				selection = null;
 			UpdateLabel();
 		}
+	}
+
+	// The value handed in (the return key, the keyboard's Done).
+	public void Submit()
+	{
+		EventDelegate.Execute(onSubmit);
 	}
 
 	void UpdateLabel()
