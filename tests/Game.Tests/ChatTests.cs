@@ -17,6 +17,7 @@ public class ChatTests : IDisposable
 	readonly WebServer web;
 	readonly string dataPath = Path.Combine(Path.GetTempPath(), "chat-tests-" + Guid.NewGuid().ToString("N"));
 	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	public ChatTests()
 	{
@@ -39,6 +40,10 @@ public class ChatTests : IDisposable
 		web.Dispose();
 		GameClient.ServerIP = string.Empty;
 		WebProtocol.url2 = string.Empty;
+		// What a run to the lobby and the tables leave.
+		VersionChecker.PatchUrl = previousPatchUrl;
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
 		Directory.Delete(dataPath, true);
 	}
@@ -47,18 +52,42 @@ public class ChatTests : IDisposable
 	// a second player's game).
 	static GameClient NewGame()
 	{
-		typeof(Singleton<GameClient>).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		LobbysGame = null;
 		return Singleton<GameClient>.instance;
 	}
 
-	// The first player's game keeps what its client receives in a list, in place of its chat screen.
-	static GameClient OtherPlayersGame(List<string> chats, List<string> whispers)
+	// The game's GameClient (null: the next Singleton<GameClient>.instance makes one, as the lobby does).
+	static GameClient LobbysGame
+	{
+		get { return (GameClient)InstanceField.GetValue(null); }
+		set { InstanceField.SetValue(null, value); }
+	}
+
+	static readonly FieldInfo InstanceField = typeof(Singleton<GameClient>).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static);
+
+	// The first player's game keeps what its client receives in a list, in place of its chat screen (megaphones and
+	// system notices too, when given lists for them).
+	static GameClient OtherPlayersGame(List<string> chats, List<string> whispers, List<string> megaphones = null, List<string> notices = null)
 	{
 		GameClient client = NewGame();
 		client.AckChatDelegate = (userName, Grade, text, chatType) => chats.Add(userName + "/" + Grade + ":" + text);
 		client.AckWhisperChat = (SenderNick, SenderGrade, TargetNick, TargetGrade, Chat, chatType) => whispers.Add(SenderNick + ">" + TargetNick + ":" + Chat);
 		client.AckChannelMoveDelegate = null;
+		if (megaphones != null)
+			client.AckMegaPhoneDelegate = (userName, Grade, text, chatType) => megaphones.Add(userName + ":" + text);
+		if (notices != null)
+			client.AckSystemNotifyMessageDelegate = (UserName, UserUID, EventLoc, ItemResID) => notices.Add(UserName + "/" + UserUID + ":" + (UITextListChat.EMsgSystem)EventLoc + ":" + ItemResID);
 		return client;
+	}
+
+	// Alice, logged in on the servers' chat, then a try to the lobby (whose player is Tester, 6.json's nickname) that
+	// runs the script there ("#until ChatTests.NAME" lines wait for the test's conditions, PlayerTests.Until).
+	static string TryInTheLobby(GameServers servers, GameClient alice, string script)
+	{
+		GameClient.ServerIP = servers.Chat.Address;
+		LogIn(alice, "1001", "Alice", 3);
+		LobbysGame = null;
+		return PlayerTests.RunBehindTheAppCheck(servers, script);
 	}
 
 	// The account as the web login leaves it (WebProtocol_StartLoadInfo: nickname, arena grade), the lobby
@@ -182,5 +211,116 @@ public class ChatTests : IDisposable
 		Assert.Empty(Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat));
 		Assert.Equal("here", Saved(PopupUI_Chat.SSavedChat.EChatType.MyChat)[0].Text);
 		Assert.Equal(new[] { "Alice/3:anyone?" }, alicesChats);
+	}
+
+	// The chat screen's inputs, from the lobby: a line typed into the normal input (its tap opens the device keyboard,
+	// whose Done submits it through UICustomChatInput) reaches the channel, an empty one is not sent; a line typed
+	// into the guild input reaches the guild, one into the whisper input the named user; the screen keeps each.
+	[Fact]
+	public void LinesTypedIntoTheChatsInputs_AreSentAndShown_AnEmptyOneIsNot()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
+			GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
+			PlayerTests.Until["ChatTests.Sent"] = () => alicesChats.Count > 0 && alicesWhispers.Count > 0 &&
+				Saved(PopupUI_Chat.SSavedChat.EChatType.MyGuildChat).Count > 0 && Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender).Count > 0;
+			TryInTheLobby(servers, alice,
+				"send MainLobbyController OnClickChat\n" +
+				"wait 1\n" +
+				"send PopupUI_Chat/ChatPanel/NormalInput/Input OnClick\n" +
+				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"\"\n" +
+				"send PopupUI_Chat/ChatPanel/NormalInput/Input OnClick\n" +
+				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello channel\"\n" +
+				"type PopupUI_Chat/ChatPanel/Input_Guild \"guild hello\"\n" +
+				"send PopupUI_Chat OnClickToggleChatButton\n" +
+				"type PopupUI_Chat/ChatPanel/WhisperInput/NickInput Alice\n" +
+				"type PopupUI_Chat/ChatPanel/WhisperInput/Input psst\n" +
+				"#until ChatTests.Sent\n");
+
+			Assert.Single(alicesChats);                 // the empty line, typed first, was not sent
+			Assert.StartsWith("Tester/", alicesChats[0]);
+			Assert.EndsWith(":hello channel", alicesChats[0]);
+			Assert.Equal("hello channel", Saved(PopupUI_Chat.SSavedChat.EChatType.MyChat)[0].Text);
+			Assert.Equal("guild hello", Saved(PopupUI_Chat.SSavedChat.EChatType.MyGuildChat)[0].Text);
+			Assert.Equal(new[] { "Tester>Alice:psst" }, alicesWhispers);
+			Assert.Equal("psst", Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender)[0].Text);
+		}
+	}
+
+	// The channel button opens the device's number keyboard; a channel typed into it moves the chat there, one the
+	// server does not have shows the game's notice and keeps the channel.
+	[Fact]
+	public void AChannelTypedIntoTheDeviceKeyboard_MovesTheChat_AnInvalidOneShowsTheNotice()
+	{
+		GameClient bob = NewGame();
+		LogIn(bob, "1002", "Bob", 1);
+		Screen.OpenWindow();
+
+		Screen.OnMoveChannel();
+		Assert.True(TouchScreenKeyboard.Enter("5"));      // the device's user: the number, then Done
+		RunUntil(() => bob.NowEnterChannel == 5);
+		Screen.OnMoveChannel();
+		Assert.True(TouchScreenKeyboard.Enter((ChatServer.ChannelCount + 1).ToString()));
+		RunUntil(() => ShowsLast(Localization.Get("UIChatListNotice") + Localization.Get("UINoticeNotValidChannelMsg")));
+
+		Assert.Equal(5, bob.NowEnterChannel);
+		Assert.Equal(5, Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel)[Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel).Count - 1].EventLoc);
+	}
+
+	// The account's megaphone buff (75.json, GlobalBuffData's Megaphone row) under the lobby's buff icons: its click asks
+	// for the text (an empty one is refused), UseMegaphone takes one, and the megaphone reaches another chat user and
+	// shows at the top of the screen.
+	[Fact]
+	public void TheMegaphoneBuffsText_ReachesAnotherChatUser()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			const string Buff = "MainLobbyController/UICamera/LobbyUI/Anchor_Right/PnGlobalBuffIcon/Buff03";
+			List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>(), alicesMegaphones = new List<string>();
+			GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers, alicesMegaphones);
+			PlayerTests.Until["ChatTests.Buff"] = () => Hierarchy.Find(Buff) != null && LobbysGame != null && LobbysGame.NowEnterChannel > 0;
+			PlayerTests.Until["ChatTests.Heard"] = () => alicesMegaphones.Count > 0 && Saved(PopupUI_Chat.SSavedChat.EChatType.Megaphone).Count > 0;
+			string output = TryInTheLobby(servers, alice,
+				"#until ChatTests.Buff\n" +
+				"send " + Buff + " OnClick\n" +
+				"send PopupUI_InputBox OnClickConfirm\n" +
+				"send " + Buff + " OnClick\n" +
+				"type PopupUI_InputBox/Anchor_Center/PN_InputBox/InputBox \"hear ye all\"\n" +
+				"send PopupUI_InputBox OnClickConfirm\n" +
+				"#until ChatTests.Heard\n" +
+				"show " + Buff + "\n" +
+				"show PopupUI_ChatTopMegaphone\n");
+
+			Assert.Equal(new[] { "Tester:hear ye all" }, alicesMegaphones);
+			Assert.Contains("LbCount  label \"2\"", output);
+			Assert.EndsWith("hear ye all\"", Array.Find(output.Split('\n'), l => l.Contains("LB_ChatTop  label")));   // as every user's screen shows it
+		}
+	}
+
+	// A hero gained above grade 5 (46.json: the hero combine's new hero) sends the game's system notice through the chat:
+	// the other player gets it, and the gainer's screen shows it.
+	[Fact]
+	public void AHeroGainedAboveGrade5_SendsTheSystemNotice_ThatTheOtherPlayerGets()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			GameClient.ServerIP = servers.Chat.Address;
+			WebProtocol.url2 = servers.Web.WebUrl;
+			UnityEngine.Object.Destroy(LoadTables(servers.Web).gameObject);
+			List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>(), alicesNotices = new List<string>();
+			GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers, null, alicesNotices);
+			LogIn(alice, "1001", "Alice", 3);
+			GameClient bob = NewGame();
+			LogIn(bob, "1002", "Bob", 1);
+
+			WebProtocol_HeroCombine_Selected combine = Protocol<WebProtocol_HeroCombine_Selected>();
+			combine.heroResID = "2";
+			Assert.Equal(0, Send(combine));
+			RunUntil(() => alicesNotices.Count > 0 && Saved(PopupUI_Chat.SSavedChat.EChatType.System).Count > 0);
+
+			Assert.Equal(new[] { "Bob/1002:PlusItem:2" }, alicesNotices);
+			Assert.Equal("2", Saved(PopupUI_Chat.SSavedChat.EChatType.System)[0].ItemResID);
+		}
 	}
 }
