@@ -1,5 +1,5 @@
 // Replacement for NGUI: UIInput, a text field: its value, shown on its label (or its default text while empty and not selected);
-// its onSubmit delegates run when the typed text is submitted.
+// its submit runs its onSubmit delegates.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -78,7 +78,7 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	// The typed text sent: what the input's onSubmit delegates do with it.
+	// The value handed in (the return key, the keyboard's Done).
 	public void Submit()
 	{
 		EventDelegate.Execute(onSubmit);
