@@ -7,24 +7,18 @@ using UnityEngine;
 using Xunit;
 using static Frames;
 
-// Battles: the story battle of map 1, set up as the lobby sets it up (MainLobbyController.RequestStoryModeStart:
-// SpawnManager.SetSpawnData, SceneController.SetMapInfo, LoadingController.SetLoadSceneInfo, WebProtocol_StoryMode_Start
-// with a friend to call, then "Loading" once the server has answered) with the tables and character models downloaded
-// from the GameServer stand-in (LoadBundlesScene) and the account it holds (heroes, deck, friends) loaded as the title
-// loads it; then run as the Player runs it: its scene table (SceneTable) and its frame (the chosen map's scene joins the
-// table, then PlayerLoop.Step). The map's scene root's SceneController makes the battle from the shipped prefabs
-// (Resources/Prefabs: the GameController with its unit prefab, the battle UI roots).
-// No map scene ships, so this test's fixture gives the map's level a root that builds the scene's content first, as
-// the Unity scene holds it and as Unity makes a scene's objects before their scripts wake: the party's start points
-// and the points of each area, one area trigger per area, the main camera with its CameraMover and AudioListener.
-[Collection("Process settings")]
-public class BattleTests : IDisposable
+// What the battle tests share: the account and the lobby as the title loads them, with the tables and character models
+// downloaded from the GameServer stand-in (LoadBundlesScene); the Player's frame (the chosen map's scene joins the scene
+// table, then PlayerLoop.Step); and the map's scene content, which no map ships: its level's root, given by the test,
+// builds it first, as the Unity scene holds it and as Unity makes a scene's objects before their scripts wake (spawn
+// points, area triggers, the main camera with its CameraMover and AudioListener), then adds the scene's SceneController.
+public abstract class BattleFixture : IDisposable
 {
-	WebServer server;
+	protected WebServer server;
 	readonly string dataPath = Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N"));
 	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
-	public BattleTests()
+	protected BattleFixture()
 	{
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
 		PlayerLoop.Reset();
@@ -32,7 +26,7 @@ public class BattleTests : IDisposable
 		AssetBundleManager.instance.Clear();
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		if (server != null)
 			server.Dispose();
@@ -40,6 +34,8 @@ public class BattleTests : IDisposable
 		VersionChecker.PatchUrl = previousPatchUrl;
 		LoadingController.SetLoadSceneInfo(null);
 		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
+		ScreenChanger.StackFunc.Clear();
+		MainLobbyController.iRetryMapIndex = 0;
 		PlayerLoop.Reset();
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
@@ -48,15 +44,129 @@ public class BattleTests : IDisposable
 			Directory.Delete(dataPath, true);
 	}
 
-	// The title's patch step: LoadBundlesScene downloads the bundles from the patch server.
-	void LoadBundles()
+	// The title's part: the patch (LoadBundlesScene downloads the bundles from the patch server), then the account the
+	// web server holds (its heroes, items and friends) as the title loads it.
+	protected void LoadAccount()
 	{
+		SceneTable.Register();
 		server = new WebServer(FreePort());
 		server.Start();
 		WebProtocol.url2 = server.WebUrl;
 		UnityEngine.Object.Destroy(LoadTables(server).gameObject);
+
+		Assert.Equal(0, Send(Protocol<WebProtocol_StartLoadInfo>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_LoadHeroInventory>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
+		Assert.Equal(0, Send(Protocol<WebProtocol_FriendGetInfo>()));
 	}
 
+	// The lobby's level, as the title loads it, once it has started and faded in.
+	protected static MainLobbyController EnterLobby()
+	{
+		Application.LoadLevel(SceneTable.Lobby);
+		Run(0.1f, () => false);
+		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
+		MainLobbyController lobby = (MainLobbyController)UnityEngine.Object.FindObjectOfType(typeof(MainLobbyController));
+		RunUntilAnswered(() => !lobby.screenChanger.gameObject.activeSelf);
+		return lobby;
+	}
+
+	// A click on the button at the path (its onClick runs, UIButton.current the button), as NGUI delivers it, once the
+	// button is on the screen and the screen's fade (ScreenChanger, in real time) lets buttons answer.
+	protected static void Click(string path)
+	{
+		RunUntilAnswered(() => Hierarchy.Find(path) != null && !UIButton.DisableAll);
+		Hierarchy.Find(path).SendMessage("OnClick");
+	}
+
+	// The chosen map's level (the mode's start has picked the map and loads "Loading"): the test's root gives it its
+	// scene's content; the Player's frames run until the level is loaded; its game controller.
+	protected static T EnterMap<T>(Type sceneRoot) where T : GameController
+	{
+		ResMap map = SceneController.GetMapInfo();
+		Assert.NotNull(map);
+		SceneTable.AddChosenBattleScene(Console.Out);
+		PlayerLoop.RegisterScene(SceneTable.Loading + 1, map.SceneName, sceneRoot);
+		RunUntilAnswered(() => Application.loadedLevelName == map.SceneName);
+		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
+		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+	}
+
+	// Runs the Player's frames, of a twentieth of a second (letting the stand-in servers answer), until the condition holds.
+	protected static void Run(float seconds, Func<bool> until)
+	{
+		for (int frame = 0; frame * 0.05f < seconds && !until(); frame++)
+		{
+			SceneTable.AddChosenBattleScene(Console.Out);
+			PlayerLoop.Step(0.05f);
+			if (frame % 20 == 0)
+				Thread.Sleep(1);
+		}
+	}
+
+	// Runs the Player's frames, of a twentieth of a second, until the condition holds, for up to ten seconds of real
+	// time: what waits on the web server stand-in, whose answer comes in real time however fast the frames run.
+	protected static void RunUntilAnswered(Func<bool> until)
+	{
+		DateTime end = DateTime.Now.AddSeconds(10);
+		while (!until() && DateTime.Now < end)
+		{
+			SceneTable.AddChosenBattleScene(Console.Out);
+			PlayerLoop.Step(0.05f);
+			Thread.Sleep(1);
+		}
+	}
+
+	// A map scene's objects, as the scene holds them.
+	protected static GameObject Tagged(string name, string tag, Vector3 position)
+	{
+		GameObject go = new GameObject(name);
+		go.tag = tag;
+		go.transform.position = position;
+		return go;
+	}
+
+	protected static SpawnPoint Spawn(int index, int area, int team, Vector3 position, int slot = -1, int next = 0)
+	{
+		SpawnPoint sp = Tagged("SpawnPoint" + index, "SpawnPoint", position).AddComponent<SpawnPoint>();
+		sp.Index = index;
+		sp.AreaIndex = area;
+		sp.TeamIndex = team;
+		sp.bIsPlayerStart = slot >= 0;
+		sp.SlotInex = slot;
+		sp.NextMoveIndex = next;
+		if (team == 1)
+			sp.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		return sp;
+	}
+
+	protected static void Trigger(int area, Vector3 position)
+	{
+		GameObject trigger = Tagged("AreaTrigger" + area, "AreaTrigger", position);
+		trigger.AddComponent<AreaTrigger>().AreaIndex = area;
+		BoxCollider box = trigger.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(40f, 10f, 30f);
+	}
+
+	// The main camera, with a place for the start and for each next area, 60 apart along x.
+	protected static void Camera()
+	{
+		GameObject camera = Tagged("Main Camera", "MainCamera", new Vector3(-60f, 30f, -60f));
+		camera.AddComponent<UnityEngine.Camera>();
+		camera.AddComponent<AudioListener>();
+		CameraMover mover = camera.AddComponent<CameraMover>();
+		for (int i = 0; i < mover.cameraTransforms.Length; i++)
+			mover.cameraTransforms[i] = new CameraMover.CameraTransform { vPos = new Vector3(-60f + i * 60f, 30f, -60f), qRot = Quaternion.Euler(25f, 0f, 0f) };
+	}
+}
+
+// Battles: the story battle of map 1, started as a user starts it in the lobby (the lobby's battle button, map 1's button
+// on the story screen, the party popup's confirm: MainLobbyController.RequestStoryModeStart with the popup's friend, then
+// "Loading" once the server has answered); its map's level gets map 1's scene content from the fixture.
+[Collection("Process settings")]
+public class BattleTests : BattleFixture
+{
 	// Map 1's scene as its Unity scene holds it (the spawn table puts two monsters on points 101-102, 201-202 and
 	// 301-302 of areas 1 to 3): the party's start points (area 0) lead through a point of each area to the next;
 	// each area has its trigger; the camera has a place for the start and for each area. Then the root's own script.
@@ -73,56 +183,19 @@ public class BattleTests : IDisposable
 					continue;
 				Spawn(100 * area + 1, area, 1, new Vector3(x + 4f, 0f, 2f));
 				Spawn(100 * area + 2, area, 1, new Vector3(x + 4f, 0f, -2f));
-				GameObject trigger = Tagged("AreaTrigger" + area, "AreaTrigger", new Vector3(x, 0f, 0f));
-				trigger.AddComponent<AreaTrigger>().AreaIndex = area;
-				BoxCollider box = trigger.AddComponent<BoxCollider>();
-				box.isTrigger = true;
-				box.size = new Vector3(40f, 10f, 30f);
+				Trigger(area, new Vector3(x, 0f, 0f));
 			}
-
-			GameObject camera = Tagged("Main Camera", "MainCamera", new Vector3(-60f, 30f, -60f));
-			camera.AddComponent<Camera>();
-			camera.AddComponent<AudioListener>();
-			CameraMover mover = camera.AddComponent<CameraMover>();
-			for (int i = 0; i < mover.cameraTransforms.Length; i++)
-				mover.cameraTransforms[i] = new CameraMover.CameraTransform { vPos = new Vector3(-60f + i * 60f, 30f, -60f), qRot = Quaternion.Euler(25f, 0f, 0f) };
-
+			Camera();
 			gameObject.AddComponent<SceneController>();
-		}
-
-		static GameObject Tagged(string name, string tag, Vector3 position)
-		{
-			GameObject go = new GameObject(name);
-			go.tag = tag;
-			go.transform.position = position;
-			return go;
-		}
-
-		static void Spawn(int index, int area, int team, Vector3 position, int slot = -1, int next = 0)
-		{
-			SpawnPoint sp = Tagged("SpawnPoint" + index, "SpawnPoint", position).AddComponent<SpawnPoint>();
-			sp.Index = index;
-			sp.AreaIndex = area;
-			sp.TeamIndex = team;
-			sp.bIsPlayerStart = slot >= 0;
-			sp.SlotInex = slot;
-			sp.NextMoveIndex = next;
-			if (team == 1)
-				sp.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 		}
 	}
 
-	// The story battle of map 1 with the account the web server holds (its heroes, deck and friends, as the title
-	// and lobby load them), the heroes added in the deck's free slots; its map's scene loaded through "Loading".
+	// The story battle of map 1 with the account the web server holds, the heroes added in the deck's free slots:
+	// the lobby's battle button opens the story screen; map 1's button there opens the party popup, whose first friend
+	// is picked; its confirm starts the story (WebProtocol_StoryMode_Start), whose answer loads "Loading".
 	GameController StartStoryBattle(params HeroInfo[] joining)
 	{
-		SceneTable.Register();
-		LoadBundles();
-
-		Assert.Equal(0, Send(Protocol<WebProtocol_StartLoadInfo>()));
-		Assert.Equal(0, Send(Protocol<WebProtocol_LoadHeroInventory>()));
-		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
-		Assert.Equal(0, Send(Protocol<WebProtocol_FriendGetInfo>()));
+		LoadAccount();
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		DeckInfo deck = account.GetCurrentDeckInfo();
 		foreach (HeroInfo hero in joining)
@@ -134,47 +207,15 @@ public class BattleTests : IDisposable
 			account.SetDeckInfo(account.currentDeckIndex, slot, hero.UID);
 		}
 
-		// The lobby's story start with a friend to call; its answer's callback loads "Loading" (after a fade).
-		ResMap map = ResouceManager.instance.GetResMap(1);
-		Singleton<SpawnManager>.instance.SetSpawnData(map.SpawnIndex);
-		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
-		LoadingController.SetLoadSceneInfo(map);
-		WebProtocol_StoryMode_Start start = Protocol<WebProtocol_StoryMode_Start>();
-		start.friendUID = new List<string>(account.friends.Keys)[0];
-		Assert.Equal(0, Send(start));
-		Application.LoadLevel("Loading");
-
-		// The Player's frame puts the chosen map's scene in the table; the fixture gives that level its content.
-		SceneTable.AddChosenBattleScene(Console.Out);
-		PlayerLoop.RegisterScene(SceneTable.Loading + 1, map.SceneName, typeof(Map1Scene));
-		Run(5f, () => Application.loadedLevelName == map.SceneName);
-		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
-		return (GameController)UnityEngine.Object.FindObjectOfType(typeof(GameController));
-	}
-
-	// Runs the Player's frames, of a twentieth of a second (letting the stand-in servers answer), until the condition holds.
-	static void Run(float seconds, Func<bool> until)
-	{
-		for (int frame = 0; frame * 0.05f < seconds && !until(); frame++)
-		{
-			SceneTable.AddChosenBattleScene(Console.Out);
-			PlayerLoop.Step(0.05f);
-			if (frame % 20 == 0)
-				Thread.Sleep(1);
-		}
-	}
-
-	// Runs the Player's frames, of a twentieth of a second, until the condition holds, for up to ten seconds of real
-	// time: what waits on the web server stand-in, whose answer comes in real time however fast the frames run.
-	static void RunUntilAnswered(Func<bool> until)
-	{
-		DateTime end = DateTime.Now.AddSeconds(10);
-		while (!until() && DateTime.Now < end)
-		{
-			SceneTable.AddChosenBattleScene(Console.Out);
-			PlayerLoop.Step(0.05f);
-			Thread.Sleep(1);
-		}
+		MainLobbyController lobby = EnterLobby();
+		lobby.OnClickStartBattle();
+		Click("MainLobbyController/UICamera/NormalModeUI/Anchor_Center/PnActList/UINormalMapInfo01/Map00/BtMap00");
+		PopupUI_SelectPartyAndFriend popup = Singleton_PrefabUI<PopupUI_SelectPartyAndFriend>.instance;
+		Assert.Equal(1, popup.currentMapIndex);
+		Assert.Equal(new List<string>(account.friends.Keys)[0], popup.SelectedFriendUID);
+		popup.OnClick_Confirm();
+		Assert.Equal(popup.SelectedFriendUID, Protocol<WebProtocol_StoryMode_Start>().friendUID);
+		return EnterMap<GameController>(typeof(Map1Scene));
 	}
 
 	// The story battle's result panel (UIBattleMsg_Normal, under the battle message UI) and its labels.
