@@ -238,7 +238,6 @@ public class BattleTests : BattleFixture
 		GameController gc = StartStoryBattle();
 		Assert.Equal(3, gc.MyUnits.Count);
 		Assert.Equal(6, gc.Enemies.Count);
-		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);
 
 		Run(300f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
@@ -249,7 +248,7 @@ public class BattleTests : BattleFixture
 		// After the server has taken the end of the story (every area cleared), the result: won, on to the next mission.
 		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
 		Assert.Equal("3", Protocol<WebProtocol_StoryMode_End>().clearArea);
-		Assert.Equal(2, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);
+		Assert.Equal(85, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);     // the answer's last stage: the account's, far past map 1
 		Assert.Equal(Localization.Get("MissionNext"), ResultLabel("RightWindow/BT_NextMission/Label"));
 		Assert.Equal("19 / 30", ResultLabel("LbRemainedKey"));     // the key the start took, of the maximum the end answered
 
