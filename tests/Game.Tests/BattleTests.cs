@@ -60,6 +60,27 @@ public abstract class BattleFixture : IDisposable
 		Assert.Equal(0, Send(Protocol<WebProtocol_FriendGetInfo>()));
 	}
 
+	// The last form that the game posted to the web server with this packet type.
+	protected Dictionary<string, string> Sent(string packetType)
+	{
+		Dictionary<string, string> last = null;
+		foreach (Dictionary<string, string> form in server.Received)
+			if (form.ContainsKey("packet_type") && form["packet_type"] == packetType)
+				last = form;
+		return last;
+	}
+
+	// The result screen of the battle (its script, under the battle message UI) and a label of it.
+	protected static T Result<T>() where T : Component
+	{
+		return GameObject.FindGameObjectWithTag("UIMsgCamera").GetComponentsInChildren<T>(true)[0];
+	}
+
+	protected static string ResultLabel<T>(string path) where T : Component
+	{
+		return Result<T>().transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
 	// The lobby's level, as the title loads it, once it has started and faded in.
 	protected static MainLobbyController EnterLobby()
 	{
@@ -79,10 +100,11 @@ public abstract class BattleFixture : IDisposable
 		Hierarchy.Find(path).SendMessage("OnClick");
 	}
 
-	// The chosen map's level (the mode's start has picked the map and loads "Loading"): the test's root gives it its
-	// scene's content; the Player's frames run until the level is loaded; its game controller.
+	// The chosen map's level (the mode's start picks the map once answered and loads "Loading"): the test's root gives it
+	// its scene's content; the Player's frames run until the level is loaded; its game controller.
 	protected static T EnterMap<T>(Type sceneRoot) where T : GameController
 	{
+		RunUntilAnswered(() => SceneController.GetMapInfo() != null);
 		ResMap map = SceneController.GetMapInfo();
 		Assert.NotNull(map);
 		SceneTable.AddChosenBattleScene(Console.Out);
@@ -190,22 +212,16 @@ public class BattleTests : BattleFixture
 		}
 	}
 
-	// The story battle of map 1 with the account the web server holds, the heroes added in the deck's free slots:
-	// the lobby's battle button opens the story screen; map 1's button there opens the party popup, whose first friend
-	// is picked; its confirm starts the story (WebProtocol_StoryMode_Start), whose answer loads "Loading".
-	GameController StartStoryBattle(params HeroInfo[] joining)
+	// The story battle of map 1 with the account the web server holds (its party: a knight, a guardian, a berserker and
+	// a mage), another of its heroes in the party's last place if given: the lobby's battle button opens the story screen;
+	// map 1's button there opens the party popup, whose first friend is picked; its confirm starts the story
+	// (WebProtocol_StoryMode_Start), whose answer loads "Loading".
+	GameController StartStoryBattle(string lastInParty = null)
 	{
 		LoadAccount();
 		AccountInfo account = Singleton<AccountInfo>.instance;
-		DeckInfo deck = account.GetCurrentDeckInfo();
-		foreach (HeroInfo hero in joining)
-		{
-			account.AddHero(hero);
-			int slot = 0;
-			while (!string.IsNullOrEmpty(deck.GetSlot(slot)))
-				slot++;
-			account.SetDeckInfo(account.currentDeckIndex, slot, hero.UID);
-		}
+		if (lastInParty != null)
+			account.SetDeckInfo(account.currentDeckIndex, 3, lastInParty);
 
 		MainLobbyController lobby = EnterLobby();
 		lobby.OnClickStartBattle();
@@ -218,17 +234,6 @@ public class BattleTests : BattleFixture
 		return EnterMap<GameController>(typeof(Map1Scene));
 	}
 
-	// The story battle's result panel (UIBattleMsg_Normal, under the battle message UI) and its labels.
-	static UIBattleMsg_Normal Result()
-	{
-		return GameObject.FindGameObjectWithTag("UIMsgCamera").GetComponentsInChildren<UIBattleMsg_Normal>(true)[0];
-	}
-
-	static string ResultLabel(string path)
-	{
-		return Result().transform.FindChild(path).GetComponent<UILabel>().text;
-	}
-
 	// The whole map: the party walks from its start points into each area (its trigger counts the party in, the
 	// camera follows), fights its monsters and moves on; the last area cleared, the game's code ends the battle,
 	// sends the story's end and shows the result it answered; the result's OK goes back to the lobby through Loading.
@@ -236,7 +241,7 @@ public class BattleTests : BattleFixture
 	public void StoryBattle_RunsEveryAreaToItsEnd_AsWon_ThenBackToTheLobby()
 	{
 		GameController gc = StartStoryBattle();
-		Assert.Equal(3, gc.MyUnits.Count);
+		Assert.Equal(4, gc.MyUnits.Count);
 		Assert.Equal(6, gc.Enemies.Count);
 
 		Run(300f, () => gc.battleState == GameController.BattleState.BattleExit);
@@ -246,13 +251,13 @@ public class BattleTests : BattleFixture
 		Assert.True(gc.MyUnits.TrueForAll(u => !u.bIsDied));
 
 		// After the server has taken the end of the story (every area cleared), the result: won, on to the next mission.
-		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
+		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label")));
 		Assert.Equal("3", Protocol<WebProtocol_StoryMode_End>().clearArea);
 		Assert.Equal(85, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);     // the answer's last stage: the account's, far past map 1
-		Assert.Equal(Localization.Get("MissionNext"), ResultLabel("RightWindow/BT_NextMission/Label"));
-		Assert.Equal("19 / 30", ResultLabel("LbRemainedKey"));     // the key the start took, of the maximum the end answered
+		Assert.Equal(Localization.Get("MissionNext"), ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label"));
+		Assert.Equal("19 / 30", ResultLabel<UIBattleMsg_Normal>("LbRemainedKey"));     // the key the start took, of the maximum the end answered
 
-		Result().SendMessage("OnClickOK");
+		Result<UIBattleMsg_Normal>().SendMessage("OnClickOK");
 		Run(5f, () => Application.loadedLevel == SceneTable.Lobby);
 		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MainLobbyController)));
@@ -274,8 +279,8 @@ public class BattleTests : BattleFixture
 		Assert.True(gc.MyUnits.TrueForAll(u => u.bIsDied));
 		Assert.True(gc.Enemies.Exists(e => !e.bIsDied));
 
-		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel("RightWindow/BT_NextMission/Label")));
-		Assert.Equal(Localization.Get("MissionPrev"), ResultLabel("RightWindow/BT_NextMission/Label"));
+		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label")));
+		Assert.Equal(Localization.Get("MissionPrev"), ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label"));
 	}
 
 	[Fact]
@@ -306,7 +311,7 @@ public class BattleTests : BattleFixture
 	[Fact]
 	public void Healer_HealsTheWoundedAlly_WithItsHealAttack()
 	{
-		GameController gc = StartStoryBattle(new HeroInfo { UID = "2001", ResID = 7, Level = 10, Grade = 3 });
+		GameController gc = StartStoryBattle("1007");     // the account's priest
 		Run(60f, () => gc.battleState == GameController.BattleState.BattleBegin);
 		Unit knight = gc.MyUnits[0];
 		Unit priest = gc.MyUnits[3];

@@ -1,0 +1,67 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static Frames;
+
+// Battles of the other modes, each started from the lobby as a user starts it (its screen in the VS menu, its start
+// button, its party popup where it has one), through the mode's start request, SceneController.SetMapInfo and "Loading",
+// to the map's level, whose scene content the test's fixture gives (as BattleTests does for map 1); then run by the
+// game's own battle of that mode to its end: the end request and the result screen from the server's answer.
+[Collection("Process settings")]
+public class BattleModeTests : BattleFixture
+{
+	// A versus map's scene (hero battle, arena): the party's start points (area 0), leading to the area's points, and the
+	// other side's start points in area 1, whose trigger counts the party in; the camera's places.
+	sealed class VersusScene : MonoBehaviour
+	{
+		void Awake()
+		{
+			for (int slot = 0; slot < 7; slot++)
+			{
+				Spawn(10 + slot, 0, 0, new Vector3(-66f, 0f, -12f + slot * 4f), slot, 20 + slot);
+				Spawn(20 + slot, 1, 0, new Vector3(-6f, 0f, -12f + slot * 4f));
+				Spawn(30 + slot, 1, 1, new Vector3(6f, 0f, -12f + slot * 4f), slot);
+			}
+			Trigger(1, Vector3.zero);
+			Camera();
+			gameObject.AddComponent<SceneController>();
+		}
+	}
+
+	// The lobby's VS menu and the mode's button there, once the mode's screen is open.
+	static MainLobbyController OpenMode(string button, string screen)
+	{
+		MainLobbyController lobby = EnterLobby();
+		lobby.OnClickStartVS();
+		RunUntilAnswered(() => Hierarchy.Find("MainLobbyController/UICamera/ModeUI") != null && !UIButton.DisableAll);
+		lobby.SendMessage(button);
+		RunUntilAnswered(() => Hierarchy.Find("MainLobbyController/UICamera/" + screen) != null && !UIButton.DisableAll);
+		return lobby;
+	}
+
+	// The hero battle: the hero battle screen's start button sends the start (WebProtocol_HeroBattleStart, map 1001) with
+	// the account's party; on map 1001 the party meets the rival the answer names; the battle runs to its end, whose
+	// request (WebProtocol_HeroBattleEnd) answers the new point that the result screen shows.
+	[Fact]
+	public void HeroBattle_FromItsScreen_RunsToItsEnd_AndItsResult()
+	{
+		LoadAccount();
+		OpenMode("OnClickModeHeroUI", "ModeHeroUI");
+		Click("MainLobbyController/UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
+		GameController_BattleHero gc = EnterMap<GameController_BattleHero>(typeof(VersusScene));
+		Assert.Equal(SceneController.EBattleMode.HeroVS, SceneController.Mode);
+		Assert.Equal("1001", SceneController.GetMapInfo().sindex);
+		Assert.Equal("1001", Sent("50")["map_index"]);
+		Assert.Equal(new[] { "1001", "1002", "1003", "1006" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
+		Assert.Equal(2, gc.Enemies.Count);                      // the rival's two heroes
+
+		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
+		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
+		RunUntilAnswered(() => Sent("48") != null && ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg") != "");
+		Assert.Equal("1", Sent("48")["b_is_win"]);
+		Assert.Equal("201", Sent("48")["match_user_seq"]);
+		// The start's point and the win's 3 against the point that the end answered.
+		Assert.Equal("[FFFF00]" + string.Format(Localization.Get("HeroModeWin"), 1010) + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
+	}
+}
