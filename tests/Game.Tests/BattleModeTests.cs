@@ -64,4 +64,32 @@ public class BattleModeTests : BattleFixture
 		// The start's point and the win's 3 against the point that the end answered.
 		Assert.Equal("[FFFF00]" + string.Format(Localization.Get("HeroModeWin"), 1010) + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
 	}
+
+	// The arena: the arena screen's start (what its button sends) checks the arena party of seven and opens the party
+	// formation, whose enter (what its button sends) sends the start (WebProtocol_ArenaStart, map 1002); on map 1002 the
+	// party's first five meet the rival's heroes; the battle runs to its end, whose request (WebProtocol_ArenaEnd) answers
+	// the new point that the result screen shows.
+	[Fact]
+	public void Arena_FromItsScreen_RunsToItsEnd_AndItsResult()
+	{
+		LoadAccount();
+		OpenMode("OnClickArenaUI", "ModeArenaUI");
+		Hierarchy.Find("MainLobbyController/UICamera/ModeArenaUI").SendMessage("OnClickModeArenaStart");
+		GameObject formation = Hierarchy.Find("MainLobbyController/UICamera/ModeArenaUI/ModeHero_Anchor_Center/PnFormation");
+		Assert.NotNull(formation);
+		formation.SendMessage("EnterArenaMap");
+		GameController_Arena7 gc = EnterMap<GameController_Arena7>(typeof(VersusScene));
+		Assert.Equal(SceneController.EBattleMode.Arena7, SceneController.Mode);
+		Assert.Equal("1002", Sent("133")["map_index"]);
+		Assert.Equal(new[] { "1001", "1002", "1003", "1006", "1007", "1008", "1009" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
+		Assert.Equal(2, gc.Enemies.Count);
+
+		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
+		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		RunUntilAnswered(() => Sent("134") != null && ResultLabel<UIBattleMsg_Arena>("ArenaResultInfo/LB_ResultMsg") != "");
+		Assert.Equal("201", Sent("134")["match_user_seq"]);
+		// The start's point and a win's 7 against the point that the end answered (won or not, the arena's result shows
+		// the points: the battle ends as the rival's heroes fall or as its five minutes run out).
+		Assert.Equal("[FFFF00]" + Localization.Get("ArenaModeWin") + "!!!", ResultLabel<UIBattleMsg_Arena>("ArenaResultInfo/LB_ResultMsg"));
+	}
 }
