@@ -28,6 +28,28 @@ public class BattleModeTests : BattleFixture
 		}
 	}
 
+	// The first antique map's scene: the party's three start points (area 0), leading into area 1, whose trigger counts
+	// them in; the monsters' points of areas 1 and 2 (the spawn table: 101-102, 201-202); the camera.
+	sealed class AntiqueScene : MonoBehaviour
+	{
+		void Awake()
+		{
+			for (int slot = 0; slot < 3; slot++)
+			{
+				Spawn(10 + slot, 0, 0, new Vector3(-66f, 0f, -6f + slot * 6f), slot, 20 + slot);
+				Spawn(20 + slot, 1, 0, new Vector3(-10f, 0f, -6f + slot * 6f));
+			}
+			for (int area = 1; area <= 2; area++)
+			{
+				Spawn(100 * area + 1, area, 1, new Vector3(area * 20f - 20f, 0f, 3f));
+				Spawn(100 * area + 2, area, 1, new Vector3(area * 20f - 20f, 0f, -3f));
+			}
+			Trigger(1, Vector3.zero);
+			Camera();
+			gameObject.AddComponent<SceneController>();
+		}
+	}
+
 	// The lobby's VS menu and the mode's button there, once the mode's screen is open.
 	static MainLobbyController OpenMode(string button, string screen)
 	{
@@ -91,5 +113,36 @@ public class BattleModeTests : BattleFixture
 		// The start's point and a win's 7 against the point that the end answered (won or not, the arena's result shows
 		// the points: the battle ends as the rival's heroes fall or as its five minutes run out).
 		Assert.Equal("[FFFF00]" + Localization.Get("ArenaModeWin") + "!!!", ResultLabel<UIBattleMsg_Arena>("ArenaResultInfo/LB_ResultMsg"));
+	}
+
+	// The antique: the antique screen's first map button (its UIButtonMessage to UIAntiqueMapInfo.OnClickMap) opens the
+	// party popup on map 5001 with the account's antique hero (level 30, grade 4) picked; its party view asks for the
+	// friends' heroes (WebProtocol_AntiqueFriendInfo) and its enter sends the start (WebProtocol_AntiqueStart); on map
+	// 5001 the hero and the friend's hero clear both areas; the end (WebProtocol_AntiqueEnd) answers the result.
+	[Fact]
+	public void Antique_FromItsMapButton_RunsToItsEnd_AndItsResult()
+	{
+		LoadAccount();
+		OpenMode("OnClickAntiqueUI", "AntiqueUI");
+		RunUntilAnswered(() => Singleton<AccountInfo>.instance.Account.Relic_TicketCount > 0);
+		Click("MainLobbyController/UICamera/AntiqueUI/Anchor_Center/PnMapList/UIAntiqueMapInfo01/BtMap01");
+		PopupUI_AntiqueSelectParty popup = Singleton_PrefabUI<PopupUI_AntiqueSelectParty>.instance;
+		Assert.Equal(5001, popup.SelectedMapIndex);
+		Assert.Equal("1009", popup.SelectedHeroUID);
+		popup.OnClickViewParty();
+		RunUntilAnswered(() => Singleton<AccountInfo>.instance.battleFriends.Count > 0);
+		popup.OnClickEnter();
+		GameController_Antiq gc = EnterMap<GameController_Antiq>(typeof(AntiqueScene));
+		Assert.Equal(SceneController.EBattleMode.Antique, SceneController.Mode);
+		Assert.Equal("1009", gc.MyUnits[0].heroInfo.UID);
+
+		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
+		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
+		RunUntilAnswered(() => Sent("124") != null && ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName") != "");
+		Assert.Equal("1009", Sent("124")["hero_seq"]);
+		Assert.Equal("1", Sent("124")["is_clear"]);
+		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.Relic_CurrentStep);     // the next map opens
+		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
 	}
 }

@@ -179,7 +179,7 @@ public class AntiqueModeUI : MonoBehaviour {
         CurrentPage = Mathf.Min((ALL_MAP_NUM / PAGE_MAP_NUM - 1), CurrentPage);
 
         int FirstIndex = CurrentPage * PAGE_MAP_NUM;
-        ResMap M = ResouceManager.instance.GetResMap(FirstIndex);
+        ResMap M = ResouceManager.instance.GetResMap(START_MAP_INDEX + FirstIndex);
         if( M == null ) {
             CurrentPage -= 1;
             FirstIndex = CurrentPage * PAGE_MAP_NUM;
