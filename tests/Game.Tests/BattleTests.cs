@@ -60,6 +60,29 @@ public abstract class BattleFixture : IDisposable
 		Assert.Equal(0, Send(Protocol<WebProtocol_FriendGetInfo>()));
 	}
 
+	// Map 1's scene (the story's first map, the infinite tower's first floor) as its Unity scene holds it (the spawn table puts two monsters on points 101-102, 201-202 and
+	// 301-302 of areas 1 to 3): the party's start points (area 0) lead through a point of each area to the next;
+	// each area has its trigger; the camera has a place for the start and for each area. Then the root's own script.
+	protected sealed class Map1Scene : MonoBehaviour
+	{
+		void Awake()
+		{
+			for (int area = 0; area <= 3; area++)
+			{
+				float x = area * 60f - 60f;
+				for (int slot = 0; slot < 4; slot++)
+					Spawn(10 * (area + 1) + slot, area, 0, new Vector3(x - 6f, 0f, -6f + slot * 4f), area == 0 ? slot : -1, area < 3 ? 10 * (area + 2) + slot : 0);
+				if (area == 0)
+					continue;
+				Spawn(100 * area + 1, area, 1, new Vector3(x + 4f, 0f, 2f));
+				Spawn(100 * area + 2, area, 1, new Vector3(x + 4f, 0f, -2f));
+				Trigger(area, new Vector3(x, 0f, 0f));
+			}
+			Camera();
+			gameObject.AddComponent<SceneController>();
+		}
+	}
+
 	// The last form that the game posted to the web server with this packet type.
 	protected Dictionary<string, string> Sent(string packetType)
 	{
@@ -185,33 +208,10 @@ public abstract class BattleFixture : IDisposable
 
 // Battles: the story battle of map 1, started as a user starts it in the lobby (the lobby's battle button, map 1's button
 // on the story screen, the party popup's confirm: MainLobbyController.RequestStoryModeStart with the popup's friend, then
-// "Loading" once the server has answered); its map's level gets map 1's scene content from the fixture.
+// "Loading" once the server has answered); its map's level gets map 1's scene content from the fixture (Map1Scene).
 [Collection("Process settings")]
 public class BattleTests : BattleFixture
 {
-	// Map 1's scene as its Unity scene holds it (the spawn table puts two monsters on points 101-102, 201-202 and
-	// 301-302 of areas 1 to 3): the party's start points (area 0) lead through a point of each area to the next;
-	// each area has its trigger; the camera has a place for the start and for each area. Then the root's own script.
-	sealed class Map1Scene : MonoBehaviour
-	{
-		void Awake()
-		{
-			for (int area = 0; area <= 3; area++)
-			{
-				float x = area * 60f - 60f;
-				for (int slot = 0; slot < 4; slot++)
-					Spawn(10 * (area + 1) + slot, area, 0, new Vector3(x - 6f, 0f, -6f + slot * 4f), area == 0 ? slot : -1, area < 3 ? 10 * (area + 2) + slot : 0);
-				if (area == 0)
-					continue;
-				Spawn(100 * area + 1, area, 1, new Vector3(x + 4f, 0f, 2f));
-				Spawn(100 * area + 2, area, 1, new Vector3(x + 4f, 0f, -2f));
-				Trigger(area, new Vector3(x, 0f, 0f));
-			}
-			Camera();
-			gameObject.AddComponent<SceneController>();
-		}
-	}
-
 	// The story battle of map 1 with the account the web server holds (its party: a knight, a guardian, a berserker and
 	// a mage), another of its heroes in the party's last place if given: the lobby's battle button opens the story screen;
 	// map 1's button there opens the party popup, whose first friend is picked; its confirm starts the story
