@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Frames;
@@ -174,5 +175,36 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("3", Sent("81")["end_type"]);                  // every area cleared
 		Assert.Equal(2, Singleton<AccountInfo>.instance.Account.InfinityTowerCurrentFloor);
 		Assert.Equal("+100", ResultLabel<UIBattleMsg_InfiniteTower>("HeroGetInfo/LB_HeroName"));     // the gold the end answered
+	}
+
+	// The weekly dungeon: on its screen a boss type and a difficulty (what their buttons send), its enter opens the party
+	// popup, whose enter asks and, confirmed, sends the dungeon's start (WebProtocol_WeeklyDungeon, DungeonStart) with the
+	// party; the answer names the map (1), whose areas the party clears; the end (DungeonEnd) answers the stones and gold
+	// that the weekly dungeon's result shows.
+	[Fact]
+	public void WeeklyDungeon_FromItsScreen_RunsToItsEnd_AndItsResult()
+	{
+		LoadAccount();
+		OpenMode("OnClickModeWeekyDungeonUI", "ModeWeeklyDungeonUI");
+		GameObject screen = Hierarchy.Find("MainLobbyController/UICamera/ModeWeeklyDungeonUI");
+		screen.SendMessage("OnClick_MeleeBoss");
+		screen.SendMessage("OnClick_Easy");
+		screen.SendMessage("OnClick_Enter");
+		Singleton_PrefabUI<PopupUI_SelectPartyAndBoss>.instance.OnClick_Enter();
+		MessageBox.OnClick_Confirm();
+		GameController_WeeklyDungeon gc = EnterMap<GameController_WeeklyDungeon>(typeof(Map1Scene));
+		Assert.Equal(SceneController.EBattleMode.WeeklyDungeon, SceneController.Mode);
+		Dictionary<string, string> start = Sent("152");
+		Assert.Equal("1", start["type"]);                                   // DungeonStart
+		Assert.Equal("0", start["party"]);
+		Assert.Equal("5", start["boss_type"]);                              // melee
+		Assert.Equal(4, gc.MyUnits.Count);
+
+		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
+		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
+		RunUntilAnswered(() => Sent("152")["type"] == "2" && ResultLabel<UIBattleMsg_WeeklyDungeon>("HeroGetInfo/LB_HeroName") != "");
+		Assert.Equal("+1", ResultLabel<UIBattleMsg_WeeklyDungeon>("HeroGetInfo/LB_HeroName"));       // the melee stones the end answered
+		Assert.Equal("100", ResultLabel<UIBattleMsg_WeeklyDungeon>("GoldSumInfo/LB_GoldSum"));
 	}
 }
