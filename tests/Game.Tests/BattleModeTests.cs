@@ -51,6 +51,31 @@ public class BattleModeTests : BattleFixture
 		}
 	}
 
+	// A tower defence map's scene (the guild tower's map 1): the two towers' points (5, 6) before the party's places in
+	// area 1, where the party's start points (area 0) lead and whose trigger the monsters of each wave walk to from their
+	// points (the spawn table's 101-102, 201-202, 301-302); the camera.
+	sealed class TowerScene : MonoBehaviour
+	{
+		void Awake()
+		{
+			Spawn(5, 1, 0, new Vector3(-8f, 0f, 6f));
+			Spawn(6, 1, 0, new Vector3(-8f, 0f, -6f));
+			for (int slot = 0; slot < 4; slot++)
+			{
+				Spawn(10 + slot, 0, 0, new Vector3(-66f, 0f, -6f + slot * 4f), slot, 20 + slot);
+				Spawn(20 + slot, 1, 0, new Vector3(-4f, 0f, -6f + slot * 4f));
+			}
+			for (int area = 1; area <= 3; area++)
+			{
+				Spawn(100 * area + 1, area, 1, new Vector3(6f, 0f, 3f));
+				Spawn(100 * area + 2, area, 1, new Vector3(6f, 0f, -3f));
+			}
+			Trigger(1, Vector3.zero);
+			Camera();
+			gameObject.AddComponent<SceneController>();
+		}
+	}
+
 	// The lobby's VS menu and the mode's button there, once the mode's screen is open.
 	static MainLobbyController OpenMode(string button, string screen)
 	{
@@ -206,5 +231,37 @@ public class BattleModeTests : BattleFixture
 		RunUntilAnswered(() => Sent("152")["type"] == "2" && ResultLabel<UIBattleMsg_WeeklyDungeon>("HeroGetInfo/LB_HeroName") != "");
 		Assert.Equal("+1", ResultLabel<UIBattleMsg_WeeklyDungeon>("HeroGetInfo/LB_HeroName"));       // the melee stones the end answered
 		Assert.Equal("100", ResultLabel<UIBattleMsg_WeeklyDungeon>("GoldSumInfo/LB_GoldSum"));
+	}
+
+	// The guild tower: the guild tower screen's start button opens the guild party popup (its guild members' list), whose
+	// confirm sends the start (WebProtocol_TowerGuildStart) with the party; the answer names the map (1), where the
+	// towers (the tower creature 11913) stand; the party and the towers fight its waves to the end, whose result shows
+	// the guild boss's fate and whose OK sends the end (WebProtocol_TowerDefenceEnd) and goes back to the lobby.
+	[Fact]
+	public void GuildTower_FromItsScreen_RunsToItsEnd_AndItsResult()
+	{
+		LoadAccount();
+		OpenMode("OnClickModeGuildTowerUI", "ModeHeroUI");
+		RunUntilAnswered(() => Singleton<AccountInfo>.instance.Account.Guild_TowerDefensePlayNum != null);      // the screen's guild tower info
+		Click("MainLobbyController/UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
+		Singleton_PrefabUI<PopupUI_GuildTowerSelectParty>.instance.OnClick_Confirm();
+		GameController_TowerDefence gc = EnterMap<GameController_TowerDefence>(typeof(TowerScene));
+		Assert.Equal(SceneController.EBattleMode.GuildTowerDefence, SceneController.Mode);
+		Assert.True(gc.bIsGuildTower);
+		Assert.NotNull(Sent("73"));
+		Assert.Equal(4, gc.MyUnits.Count);
+
+		Run(900f, () => gc.battleState == GameController.BattleState.BattleExit);
+		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
+		RunUntilAnswered(() => Result<UIBattleMsg_TowerDef>().transform.FindChild("Parent").gameObject.activeSelf);
+		// Map 1's boss (the orc king) stood for the guild's boss: fallen, the result shows the boss killed.
+		Assert.True(Result<UIBattleMsg_TowerDef>().transform.FindChild("Parent/LB_BossKill").gameObject.activeSelf);
+		Result<UIBattleMsg_TowerDef>().OnClickOK();
+		RunUntilAnswered(() => Application.loadedLevel == SceneTable.Lobby);
+		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
+		Dictionary<string, string> end = Sent("74");
+		Assert.Equal("50000000", end["damage"]);                     // all the guild boss's hit points the start answered
+		Assert.Equal("0", end["is_retry"]);
 	}
 }
