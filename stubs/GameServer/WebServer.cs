@@ -20,6 +20,8 @@ namespace GameServer
 		public const string DataSetting = "GAMESERVER_DATA";
 		public const string ChatSetting = "GAMESERVER_CHAT";
 		public const string BundlesSetting = "GAMESERVER_BUNDLES";
+		// The folder, among the answers, of the account the server answers for instead of the shipped one (new-account: a new player).
+		public const string AccountSetting = "GAMESERVER_ACCOUNT";
 
 		// The answer to a packet that has no file in the data folder.
 		public const int UnknownPacketCode = 9999;
@@ -32,6 +34,8 @@ namespace GameServer
 
 		public int Port { get; private set; }
 		public string DataPath { get; private set; }
+		// The answers of the account the AccountSetting names, which come before DataPath's; null for the shipped account.
+		public string AccountPath { get; private set; }
 		// The folder of the shipped bundles, one folder of data files per bundle (src/Assets/Bundles).
 		public string BundlesPath { get; private set; }
 		public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
@@ -48,6 +52,8 @@ namespace GameServer
 			DataPath = dataPath ?? Environment.GetEnvironmentVariable(DataSetting);
 			if (string.IsNullOrEmpty(DataPath))
 				DataPath = Path.Combine(AppContext.BaseDirectory, "GameServerData");
+			string account = Environment.GetEnvironmentVariable(AccountSetting);
+			AccountPath = string.IsNullOrEmpty(account) ? null : Path.Combine(DataPath, account);
 			this.chatAddress = chatAddress ?? Environment.GetEnvironmentVariable(ChatSetting);
 			if (this.chatAddress == string.Empty)
 				this.chatAddress = null;
@@ -199,7 +205,9 @@ namespace GameServer
 			if (!form.TryGetValue("packet_type", out packetType) || !IsNumber(packetType))
 				return "{\"result\":" + UnknownPacketCode + "}";
 
-			string file = Path.Combine(DataPath, packetType + ".json");
+			string file = Path.Combine(AccountPath ?? DataPath, packetType + ".json");
+			if (!File.Exists(file))
+				file = Path.Combine(DataPath, packetType + ".json");
 			if (!File.Exists(file))
 				return "{\"result\":" + UnknownPacketCode + "}";
 
