@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using GameServer;
 using UnityEngine;
 using Xunit;
 using static Frames;
@@ -71,6 +73,28 @@ public class BattleModeTests : BattleFixture
 				Spawn(100 * area + 2, area, 1, new Vector3(6f, 0f, -3f));
 			}
 			Trigger(1, Vector3.zero);
+			Camera();
+			gameObject.AddComponent<SceneController>();
+		}
+	}
+
+	// The tutorial map's scene (map 10; the spawn table: a goblin on 101, a goblin and the orc king on 201-202): the
+	// party's two start points (area 0) leading through area 1 into area 2, each area with its trigger; the camera.
+	sealed class TutorialScene : MonoBehaviour
+	{
+		void Awake()
+		{
+			for (int area = 0; area <= 2; area++)
+			{
+				float x = area * 60f - 60f;
+				for (int slot = 0; slot < 2; slot++)
+					Spawn(10 * (area + 1) + slot, area, 0, new Vector3(x - 6f, 0f, -2f + slot * 4f), area == 0 ? slot : -1, area < 2 ? 10 * (area + 2) + slot : 0);
+				if (area == 0)
+					continue;
+				Spawn(100 * area + 1, area, 1, new Vector3(x + 4f, 0f, 2f));
+				Spawn(100 * area + 2, area, 1, new Vector3(x + 4f, 0f, -2f));
+				Trigger(area, new Vector3(x, 0f, 0f));
+			}
 			Camera();
 			gameObject.AddComponent<SceneController>();
 		}
@@ -263,5 +287,87 @@ public class BattleModeTests : BattleFixture
 		Dictionary<string, string> end = Sent("74");
 		Assert.Equal("50000000", end["damage"]);                     // all the guild boss's hit points the start answered
 		Assert.Equal("0", end["is_retry"]);
+	}
+
+	// The title for a new player (the stand-in's new-account answers), behind the app check as the Player's try passes it
+	// (PlayerTests.RunBehindTheAppCheck), in quick frames: what a passed check hands on, the terms, the guest login, the
+	// server's version check refused and its answer's method, the intro video declined; then the title starts the tutorial.
+	static void PassTheTitleAsANewPlayer(GameServers servers)
+	{
+		WebProtocol.url2 = servers.Web.WebUrl;
+		VersionChecker.PatchUrl = servers.Web.PatchUrl;
+		GameClient.ServerIP = servers.Chat.Address;
+		SceneTable.Register();
+		PlayerLoop.LoadFirstScene();
+		Run(1f, () => false);
+		GameObject.Find("Title").SendMessage("CompletedCheckVersion");
+		RunUntilAnswered(() => Hierarchy.Find("PopupUI_Provision") != null);
+		Hierarchy.Find("PopupUI_Provision/Anchor_Center/Panel/Toggle1").SendMessage("OnClick");
+		Hierarchy.Find("PopupUI_Provision/Anchor_Center/Panel/Toggle2").SendMessage("OnClick");
+		Singleton_PrefabUI<PopupUI_Provision>.instance.OnClick_Confirm();
+		GameObject.Find("Title").SendMessage("OnClick_GuestLogin");
+		MessageBox.OnClick_Confirm();
+		RunUntilAnswered(() => MessageBox.gameObject.activeSelf && MessageText == string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode));
+		MessageBox.OnClick_Confirm();
+		GameObject.Find("Title").SendMessage("OnSucceedLogin", 0);
+		RunUntilAnswered(() => MessageBox.gameObject.activeSelf && MessageText == Localization.Get("AskVideo"));
+		MessageBox.OnClick_Cancel();
+	}
+
+	// The tutorial's first battle: a new player's title starts it (TitleController.StartGameScene, RequestTutorial:
+	// WebProtocol_StoryMode_Start, map 10) with the knight and the priest; the battle's first area opens the tutorial,
+	// whose steps act in it: a tap on its first step and TutorialStep_FirstBattle sends the first wave, which the party
+	// clears; the guide's messages stop the battle until tapped; then TutorialStep_DragMove waits for the player to drag
+	// the knight (a drag on the screen, which the engine stand-in's input and physics do not give), while the battle goes
+	// on to its end: the story's end, the tutorial step's update (WebProtocol_TutorialUpdate) and the result.
+	[Fact]
+	public void Tutorial_FirstBattle_FromTheTitle_RunsToItsEnd_WithItsStepsActing()
+	{
+		Environment.SetEnvironmentVariable(WebServer.AccountSetting, "new-account");
+		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
+		string directory = Environment.CurrentDirectory;
+		using (GameServers servers = GameServers.Start())
+		{
+			server = servers.Web;
+			Environment.SetEnvironmentVariable("UNITY_PROXY", servers.Web.BaseUrl);
+			Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+			try
+			{
+				PassTheTitleAsANewPlayer(servers);
+				Assert.Equal(PopupUI_Tutorial.eTutorialStep.Summon, Singleton<AccountInfo>.instance.Account.tutorialStep);
+				GameController_Tutorial_BasicBattle gc = EnterMap<GameController_Tutorial_BasicBattle>(typeof(TutorialScene));
+				Assert.Equal(SceneController.EBattleMode.Tutorial_BasicBattle, SceneController.Mode);
+				Assert.Equal("10", SceneController.GetMapInfo().sindex);
+				Assert.Equal(new[] { "1001", "1007" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
+				PlayerController_Tutorial_BasicBattle pc = (PlayerController_Tutorial_BasicBattle)UnityEngine.Object.FindObjectOfType(typeof(PlayerController_Tutorial_BasicBattle));
+
+				Run(60f, () => Hierarchy.Find("PopupUI_Tutorial") != null);
+				PopupUI_Tutorial tutorial = Singleton_PrefabUI<PopupUI_Tutorial>.instance;
+				tutorial.OnClick_Confirm();
+				Run(60f, () => Time.timeScale == 0f);
+				Assert.True(gc.Enemies.FindAll(e => e.AreaIndex == 1).TrueForAll(e => e.IsSpawned && e.bIsDied));
+				Assert.Equal(Localization.Get("TutorialMessage1"), Hierarchy.Find("PopupUI_Tutorial/Panel/Guide_Anchor_Bottom/Panel_Guide/Label_GuideText").GetComponent<UILabel>().text);
+				while (Time.timeScale == 0f)
+				{
+					tutorial.OnClick_Confirm();
+					Run(0.5f, () => false);
+				}
+				Assert.Equal(PlayerController_Tutorial_BasicBattle.TutorialState.DragMove, pc.State);
+
+				Run(300f, () => gc.battleState == GameController.BattleState.BattleExit);
+				Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+				RunUntilAnswered(() => Sent("43") != null && ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label") != "");
+				Assert.Equal("2", Sent("3")["end_type"]);                     // both areas cleared
+				Assert.Equal("0", Sent("43")["step"]);
+				Assert.Equal(PopupUI_Tutorial.eTutorialStep.BasicBattle, Singleton<AccountInfo>.instance.Account.tutorialStep);
+				Assert.Equal(Localization.Get("MissionNext"), ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label"));
+			}
+			finally
+			{
+				Directory.SetCurrentDirectory(directory);
+				Environment.SetEnvironmentVariable("UNITY_PROXY", proxy);
+				GameClient.ServerIP = string.Empty;
+			}
+		}
 	}
 }

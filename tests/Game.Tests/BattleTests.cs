@@ -30,6 +30,7 @@ public abstract class BattleFixture : IDisposable
 	{
 		if (server != null)
 			server.Dispose();
+		Environment.SetEnvironmentVariable(WebServer.AccountSetting, null);
 		WebProtocol.url2 = string.Empty;
 		VersionChecker.PatchUrl = previousPatchUrl;
 		LoadingController.SetLoadSceneInfo(null);

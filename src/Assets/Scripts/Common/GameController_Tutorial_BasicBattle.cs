@@ -19,7 +19,7 @@ public class GameController_Tutorial_BasicBattle : GameController
 	protected override IEnumerator BattleBegin()
 	{
 		if (CurrentArea == 1 && PopupUI_Tutorial.IsTutorial()
-			&& Singleton<AccountInfo>.instance.Account.tutorialStep == PopupUI_Tutorial.eTutorialStep.BasicBattle)
+			&& Singleton<AccountInfo>.instance.Account.tutorialStep == PopupUI_Tutorial.eTutorialStep.Summon)
 		{
 			Singleton_PrefabUI<PopupUI_Tutorial>.instance.ProcessStep();
 		}
