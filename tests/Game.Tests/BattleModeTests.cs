@@ -196,25 +196,21 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
 	}
 
-	// The infinite tower: the tower screen's floor list (its item template) shows the account's floor 1, whose click (its
-	// UIButtonMessage to UITowerLayerItem.OnClickLayer) opens the tower's start popup; its confirm sends the enter
-	// (WebProtocol_InfiniteTowerEnter) and the floor's map (InfiniteData: map 1) loads; the party clears its areas and
-	// the end (WebProtocol_InfiniteTowerEnd) answers the next floor and the gold that the result shows.
+	// The infinite tower: the tower screen's floor list (its item template) shows the floors from the top one (4), the
+	// account's floor; its click (the floor's UIButtonMessage to UITowerLayerItem.OnClickLayer) opens the tower's start
+	// popup, whose confirm sends the enter (WebProtocol_InfiniteTowerEnter) and the floor's map (InfiniteData: map 1)
+	// loads; the party clears its areas and the end (WebProtocol_InfiniteTowerEnd) answers the next floor and the gold
+	// that the result shows.
 	[Fact]
 	public void InfiniteTower_FromItsFloor_RunsToItsEnd_AndItsResult()
 	{
 		LoadAccount();
 		OpenMode("OnClickInfiniteTowerUI", "ModeInfiniteTower");
-		UITowerLayerItem floor1 = null;
-		foreach (UITowerLayerItem item in Hierarchy.Find("MainLobbyController/UICamera/ModeInfiniteTower").GetComponentsInChildren<UITowerLayerItem>())
-			if (item.transform.FindChild("SpLayer").GetComponent<UISprite>().spriteName == "Infinite_1layer")
-				floor1 = item;
-		Assert.NotNull(floor1);
-		floor1.SendMessage("OnClick");
+		Click("MainLobbyController/UICamera/ModeInfiniteTower/Anchor/TowerPanel/DragTower/TowerGrid/UITowerLayerItem(Clone)");
 		Singleton_PrefabUI<PopupUI_InfiniteTowerStart>.instance.OnClick_Confirm();
 		GameController_InfiniteTower gc = EnterMap<GameController_InfiniteTower>(typeof(Map1Scene));
 		Assert.Equal(SceneController.EBattleMode.InfiniteTower, SceneController.Mode);
-		Assert.Equal("1", Sent("80")["map_index"]);
+		Assert.Equal("4", Sent("80")["map_index"]);
 		Assert.Equal(4, gc.MyUnits.Count);
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
@@ -222,7 +218,7 @@ public class BattleModeTests : BattleFixture
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		RunUntilAnswered(() => Sent("81") != null && ResultLabel<UIBattleMsg_InfiniteTower>("HeroGetInfo/LB_HeroName") != "");
 		Assert.Equal("3", Sent("81")["end_type"]);                  // every area cleared
-		Assert.Equal(2, Singleton<AccountInfo>.instance.Account.InfinityTowerCurrentFloor);
+		Assert.Equal(5, Singleton<AccountInfo>.instance.Account.InfinityTowerCurrentFloor);
 		Assert.Equal("+100", ResultLabel<UIBattleMsg_InfiniteTower>("HeroGetInfo/LB_HeroName"));     // the gold the end answered
 	}
 
