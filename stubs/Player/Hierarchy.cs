@@ -18,7 +18,7 @@ public static class Hierarchy
 		return roots;
 	}
 
-	// The active object at the path, as GameObject.Find reads it ("Name", "A/B/C", "/Root/B"), without making
+	// The active object at the path, as GameObject.Find reads it ("Name", "A/B/C", "/Root/B"; "A/B[2]" the second B), without making
 	// the blank objects that the engine stand-in makes for the game's missing scene content.
 	public static GameObject Find(string path)
 	{
@@ -38,12 +38,19 @@ public static class Hierarchy
 		return null;
 	}
 
+	// "Name", or "Name[n]": the n-th (from 1) active child of that name, where a list holds several.
 	static Transform ActiveChild(Transform parent, string name)
 	{
+		int nth = 1, n, open = name.LastIndexOf('[');
+		if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n) && n > 0)
+		{
+			nth = n;
+			name = name.Substring(0, open);
+		}
 		for (int i = 0; i < parent.childCount; i++)
 		{
 			Transform child = parent.GetChild(i);
-			if (child.name == name && child.gameObject.activeSelf)
+			if (child.name == name && child.gameObject.activeSelf && --nth == 0)
 				return child;
 		}
 		return null;

@@ -230,7 +230,7 @@ public class PlayerTests : IDisposable
 	}
 
 	// The lobby's level, built from its view: the top bar's script shows the account's gold, crystals and keys, and the
-	// hero screen, whose Start ran at the level's load, lists the account's five heroes beside its shop button on its
+	// hero screen, whose Start ran at the level's load, lists the account's twelve heroes beside its shop button on its
 	// first opening.
 	[Fact]
 	public void LobbyView_TopBarShowsTheAccount_AndTheHeroListItsHeroesOnFirstOpening()
@@ -245,7 +245,7 @@ public class PlayerTests : IDisposable
 
 			Assert.Contains("  Bt_Gold\n    Label_Count  label \"100,000\"\n", output);
 			Assert.Contains("  Bt_Gem\n    Label_Count  label \"500\"\n", output);
-			Assert.Contains("Label_HeroCount  label \"5/50\"", output);
+			Assert.Contains("Label_HeroCount  label \"12/50\"", output);
 			Assert.Contains("    HeroTable\n      HeroMngDirectShop\n      HeroItemButton(Clone)\n", output);
 		}
 	}

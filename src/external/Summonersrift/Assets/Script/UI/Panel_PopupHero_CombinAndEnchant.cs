@@ -200,7 +200,7 @@ internal class HeroEnchantStickerPool
 	
 	public void Init(GameObject prarent)
 	{
-		Transform trPanel = prarent.transform.FindChild("Anchor_Center/Panel_EnchantMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable");
+		Transform trPanel = prarent.transform.FindChild("Anchor_Center/Panel_EnchantMgrUI/Panel_HeroList/Panel_HeroTable");
 		if (trPanel == null)
 			return;
 		
