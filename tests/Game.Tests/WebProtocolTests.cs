@@ -74,7 +74,7 @@ public class WebProtocolTests : IDisposable
 		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		Assert.Equal("100000", account.Account.Gold);
-		Assert.Equal(5, account.HeroCount);
+		Assert.Equal(12, account.HeroCount);
 
 		WebProtocol_HeroEnchant enchant = Protocol<WebProtocol_HeroEnchant>();
 		enchant.heroUID = "1001";
@@ -83,7 +83,7 @@ public class WebProtocolTests : IDisposable
 
 		Assert.True(enchant.IsSuccess);
 		Assert.Equal("98500", account.Account.Gold);
-		Assert.Equal(4, account.HeroCount);
+		Assert.Equal(11, account.HeroCount);
 		Assert.Null(account.GetHero("1005"));
 		HeroInfo hero = account.GetHero("1001");
 		Assert.Equal(0f, hero.PrevEnchant);
