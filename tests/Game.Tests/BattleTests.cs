@@ -312,7 +312,7 @@ public class BattleTests : BattleFixture
 	[Fact]
 	public void Healer_HealsTheWoundedAlly_WithItsHealAttack()
 	{
-		GameController gc = StartStoryBattle("1007");     // the account's priest
+		GameController gc = StartStoryBattle("1014");     // the account's priest
 		Run(60f, () => gc.battleState == GameController.BattleState.BattleBegin);
 		Unit knight = gc.MyUnits[0];
 		Unit priest = gc.MyUnits[3];
