@@ -166,9 +166,10 @@ public class BattleModeTests : BattleFixture
 	}
 
 	// The antique: the antique screen's first map button (its UIButtonMessage to UIAntiqueMapInfo.OnClickMap) opens the
-	// party popup on map 5001 with the account's antique hero (level 30, grade 4) picked; its party view asks for the
-	// friends' heroes (WebProtocol_AntiqueFriendInfo) and its enter sends the start (WebProtocol_AntiqueStart); on map
-	// 5001 the hero and the friend's hero clear both areas; the end (WebProtocol_AntiqueEnd) answers the result.
+	// party popup on map 5001 with the account's first antique hero picked (of level 30 and above grade 3, the highest
+	// grade first: 1010, of grade 6); its party view asks for the friends' heroes (WebProtocol_AntiqueFriendInfo) and its
+	// enter sends the start (WebProtocol_AntiqueStart); on map 5001 the hero and the friend's hero clear both areas; the
+	// end (WebProtocol_AntiqueEnd) answers the result.
 	[Fact]
 	public void Antique_FromItsMapButton_RunsToItsEnd_AndItsResult()
 	{
@@ -178,19 +179,19 @@ public class BattleModeTests : BattleFixture
 		Click("MainLobbyController/UICamera/AntiqueUI/Anchor_Center/PnMapList/UIAntiqueMapInfo01/BtMap01");
 		PopupUI_AntiqueSelectParty popup = Singleton_PrefabUI<PopupUI_AntiqueSelectParty>.instance;
 		Assert.Equal(5001, popup.SelectedMapIndex);
-		Assert.Equal("1016", popup.SelectedHeroUID);
+		Assert.Equal("1010", popup.SelectedHeroUID);
 		popup.OnClickViewParty();
 		RunUntilAnswered(() => Singleton<AccountInfo>.instance.battleFriends.Count > 0);
 		popup.OnClickEnter();
 		GameController_Antiq gc = EnterMap<GameController_Antiq>(typeof(AntiqueScene));
 		Assert.Equal(SceneController.EBattleMode.Antique, SceneController.Mode);
-		Assert.Equal("1016", gc.MyUnits[0].heroInfo.UID);
+		Assert.Equal("1010", gc.MyUnits[0].heroInfo.UID);
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		RunUntilAnswered(() => Sent("124") != null && ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName") != "");
-		Assert.Equal("1016", Sent("124")["hero_seq"]);
+		Assert.Equal("1010", Sent("124")["hero_seq"]);
 		Assert.Equal("1", Sent("124")["is_clear"]);
 		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.Relic_CurrentStep);     // the next map opens
 		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
