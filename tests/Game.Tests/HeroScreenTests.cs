@@ -23,7 +23,6 @@ public class HeroScreenTests : IDisposable
 
 	readonly string dataPath = Path.Combine(Path.GetTempPath(), "hero-screen-tests-" + Guid.NewGuid().ToString("N"));
 	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-	readonly string previousServerData = Environment.GetEnvironmentVariable(WebServer.DataSetting);
 	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	// What the scripts wait for (PlayerTests' "#until NAME"): each holds only once its step took effect, as the lines after it
@@ -96,7 +95,6 @@ public class HeroScreenTests : IDisposable
 		AssetBundleManager.instance.Clear();
 		PopupUI_Chat.SavedChats.Clear();
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
-		Environment.SetEnvironmentVariable(WebServer.DataSetting, previousServerData);
 		if (Directory.Exists(dataPath))
 			Directory.Delete(dataPath, true);
 	}
@@ -238,19 +236,12 @@ public class HeroScreenTests : IDisposable
 		}
 	}
 
-	// The second transcend, which content version 1.3 opens (the account's client_ver; at 1.0 the hero window answers
-	// HeroTranscendState): hero 1010 (grade 6, +8, transcended once) with the hero of its kind, HeroTranscend2nd from its
-	// confirm popup, and the list shows its second name.
+	// The second transcend, which content version 1.3 opens (the account's client_ver; at 1.2 and below the hero window
+	// answers HeroTranscendState): hero 1010 (grade 6, +8, transcended once) with the hero of its kind, HeroTranscend2nd
+	// from its confirm popup, and the list shows its second name.
 	[Fact]
 	public void SecondTranscend_AtContentVersion13_SendsBothHeroes_AndShowsTheSecondName()
 	{
-		string data = Path.Combine(dataPath, "server");
-		Directory.CreateDirectory(data);
-		string shipped = Path.Combine(AppContext.BaseDirectory, "GameServerData");
-		foreach (string file in Directory.GetFiles(shipped))
-			File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-		File.WriteAllText(Path.Combine(data, "6.json"), File.ReadAllText(Path.Combine(shipped, "6.json")).Replace("\"client_ver\": \"1.0\"", "\"client_ver\": \"1.3\""));
-		Environment.SetEnvironmentVariable(WebServer.DataSetting, data);
 		using (GameServers servers = GameServers.Start())
 		{
 			string output = Run(servers,
