@@ -135,11 +135,11 @@ public class HeroScreenTests : IDisposable
 		{
 			string output = Run(servers,
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
-				"send \"" + Heroes + "[4]\" OnClick\n" +
+				"send \"" + Heroes + "[8]\" OnClick\n" +
 				"show HeroWindow/Anchor_Center/Panel/Panel_Center\n" +
 				"send HeroWindow OnClick_CloseWindow\n" +
 				"send MainLobbyController/UICamera/DeckMgrUI OnClick_SharedHero\n" +
-				"send \"" + Heroes + "[5]\" OnClick\n#until Box NotifyShareHero\n" +
+				"send \"" + Heroes + "[9]\" OnClick\n#until Box NotifyShareHero\n" +
 				"send PopupMessageBox OnClick_Confirm\n#until SharedChanged\nwait 0.5\n" +
 				"show \"" + Heroes + "\"\n");
 
@@ -161,9 +161,9 @@ public class HeroScreenTests : IDisposable
 		{
 			string output = Run(servers,
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
-				"send \"" + Heroes + "[4]\" OnClick\n" +
+				"send \"" + Heroes + "[8]\" OnClick\n" +
 				"send HeroWindow OnClick_Enchant\n#until Box NotifyCantEnchantMaxLevel\nsend PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + Heroes + "[7]\" OnClick\n" +
+				"send \"" + Heroes + "[11]\" OnClick\n" +
 				"send HeroWindow OnClick_Enchant\n#until EnchantScreen\n" +
 				"send MainLobbyController/UICamera/HeroEnchantMgrUI OnClick_Enchant\n#until Box NoSelectedMaterial\n" +
 				"send PopupMessageBox OnClick_Confirm\n" +
@@ -189,7 +189,7 @@ public class HeroScreenTests : IDisposable
 		{
 			string output = Run(servers,
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
-				"send \"" + Heroes + "[7]\" OnClick\n" +
+				"send \"" + Heroes + "[11]\" OnClick\n" +
 				"send HeroWindow OnClick_ChangeExp\n#until ChangeExpScreen\n" +
 				"send " + ChangeExp + "/PnLeft/BtChangeExp OnClick\n#until Box NoSelectedMaterial\n" +
 				"send PopupMessageBox OnClick_Confirm\n" +
@@ -217,15 +217,15 @@ public class HeroScreenTests : IDisposable
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
 				"send MainLobbyController/UICamera/DeckMgrUI OnClick_Formation1\n" +
 				"send HeroWindow OnClick_Transcend\n#until Box NotifyCantTranscendInParty\nsend PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + Heroes + "[10]\" OnClick\n" +
+				"send \"" + Heroes + "[14]\" OnClick\n" +
 				"send HeroWindow OnClick_Transcend\n#until Box NotifyCanTranscendCondition\nsend PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + Heroes + "[6]\" OnClick\n" +
+				"send \"" + Heroes + "[10]\" OnClick\n" +
 				"send HeroWindow OnClick_Transcend\n#until TranscendScreen\n" +
 				"send " + Transcend + "/Panel_Transcend/Button_Transcend OnClick\n#until Box NoSelectedMaterial\nsend PopupMessageBox OnClick_Confirm\n" +
 				"send \"" + Transcend + "/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0\" OnClick\n" +
 				"send " + Transcend + "/Panel_Transcend/Button_Transcend OnClick\n" +
 				"send PopupMessageBox_WithHero OnClick_Confirm\n#until Transcended\n" +
-				"show \"" + Heroes + "[5]\"\n");
+				"show \"" + Heroes + "[9]\"\n");
 
 			Dictionary<string, string> sent = Sent(servers, "15");
 			Assert.Equal("1006", sent["hero_seq"]);
@@ -246,13 +246,13 @@ public class HeroScreenTests : IDisposable
 		{
 			string output = Run(servers,
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
-				"send \"" + Heroes + "[4]\" OnClick\n" +
+				"send \"" + Heroes + "[8]\" OnClick\n" +
 				"send HeroWindow OnClick_Transcend\n#until TranscendScreen\n" +
 				"show " + Transcend + "/Panel_Transcend/Label_TranscendTitle\n" +
 				"send \"" + Transcend + "/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0\" OnClick\n" +
 				"send " + Transcend + "/Panel_Transcend/Button_Transcend OnClick\n" +
 				"send PopupUI_Hero2ndTranscend OnClick_Transcend2ndReq\n#until Transcended2nd\n" +
-				"show \"" + Heroes + "[4]\"\n");
+				"show \"" + Heroes + "[8]\"\n");
 
 			Assert.Contains("Label_TranscendTitle  label \"" + Localization.Get("NormalTranscend2nd") + "\"", output);
 			Dictionary<string, string> sent = Sent(servers, "140");
@@ -271,9 +271,9 @@ public class HeroScreenTests : IDisposable
 		{
 			string output = Run(servers,
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
-				"send \"" + Heroes + "[4]\" OnClick\n" +
+				"send \"" + Heroes + "[8]\" OnClick\n" +
 				"send HeroWindow OnClick_Combine\n#until Box NotifyCantCombine6Grade\nsend PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + Heroes + "[6]\" OnClick\n" +
+				"send \"" + Heroes + "[10]\" OnClick\n" +
 				"send HeroWindow OnClick_Combine\n#until CombineScreen\n" +
 				"send \"" + Combine + "/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0\" OnClick\n" +
 				"send MainLobbyController/UICamera/HeroCombineMgrUI OnClick_Combine\n" +
@@ -302,9 +302,9 @@ public class HeroScreenTests : IDisposable
 				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
 				"send MainLobbyController/UICamera/DeckMgrUI OnClick_Formation1\n" +
 				"send HeroWindow OnClick_Divide\n#until Box NotifyCantDivideInParty\nsend PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + Heroes + "[12]\" OnClick\n" +
+				"send \"" + Heroes + "[16]\" OnClick\n" +
 				"send HeroWindow OnClick_Divide\n#until Box NotifyCantDivide1Grade\nsend PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + Heroes + "[11]\" OnClick\n" +
+				"send \"" + Heroes + "[15]\" OnClick\n" +
 				"send HeroWindow OnClick_Divide\n" +
 				"send PopupMessageBox_WithHero OnClick_Confirm\n#until Divided\n" +
 				"show PopupMessageBox_WithHero\n");
