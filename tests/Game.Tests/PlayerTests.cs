@@ -138,9 +138,13 @@ public class PlayerTests : IDisposable
 	}
 
 	// The Player's start against the game's servers, the app running in its install folder (beside the player's
-	// blank native libraries, which the app check hashes), as Program.Main sets them up.
+	// blank native libraries, which the app check hashes), as Program.Main sets them up. The game's statics start as a
+	// new process has them: an earlier test's screen stack (which the lobby reopens) and its buttons held by a fade
+	// left behind.
 	internal static string RunFromTheTitle(GameServers servers, string script)
 	{
+		ScreenChanger.StackFunc.Clear();
+		UIButton.DisableAll = false;
 		string proxy = Environment.GetEnvironmentVariable("UNITY_PROXY");
 		string directory = Environment.CurrentDirectory;
 		Environment.SetEnvironmentVariable("UNITY_PROXY", servers.Web.BaseUrl);
