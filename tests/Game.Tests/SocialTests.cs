@@ -1,0 +1,916 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// Friends, mentees and guild, each job run from the lobby as a user runs it (behind the app check, through the player's
+// commands): the request that the web server stand-in received with the user or guild chosen on the screen, and what the
+// game showed from its answer. A script's "#until" lines hold it back until what they name holds in a frame:
+// "box KEY" the message box showing the key's text, "closed" no message box, "sent N" / "sent N xK" K posts of packet N
+// received, "idle" no request waiting for its answer, "shows PATH" an active object at the path, "count PATH N" N active
+// objects of the path's last name under its parent, "ready" the buttons answering again (a screen's fade over), "left"
+// the lobby's level left; "click PATH" clicks the button at the path once it is there and the buttons answer, a "[n]"
+// after a name picking the n-th active object of that name (a list's second row, which a path of names does not reach).
+// A list's rows are its pool's objects: after the list is made again, its first object may show another row's data.
+public class SocialTests : IDisposable
+{
+	const string Begin = "[SocialTests] the script begins";
+	const string End = "[SocialTests] the lobby is left";
+	// A Wednesday, out of the guild raid's day (Sunday) and hour (Monday 0:00-0:30), which refuse a kick and a leave.
+	const string Weekday = "2026-12-09 12:00:00";
+
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+	readonly string previousAnswers = Environment.GetEnvironmentVariable(WebServer.DataSetting);
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
+
+	static WebServer s_Web;
+	List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
+	string output;
+	List<string> exceptions = new List<string>();
+
+	public SocialTests()
+	{
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(dataPath, "player"));
+		PlayerLoop.Reset();
+	}
+
+	public void Dispose()
+	{
+		PlayerLoop.Reset();
+		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
+		GameClient.ServerIP = string.Empty;
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
+		PopupUI_Chat.SavedChats.Clear();
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
+		Environment.SetEnvironmentVariable(WebServer.DataSetting, previousAnswers);
+		if (Directory.Exists(dataPath))
+			Directory.Delete(dataPath, true);
+	}
+
+	// The lobby, then the script. answers: packet files of this run in place of the shipped ones (each made from the
+	// shipped file's JSON).
+	void Run(string script, Dictionary<string, Action<JObject>> answers = null)
+	{
+		if (answers != null)
+		{
+			string shipped = Path.Combine(AppContext.BaseDirectory, "GameServerData");
+			string folder = Path.Combine(dataPath, "answers");
+			Directory.CreateDirectory(folder);
+			foreach (string file in Directory.GetFiles(shipped))
+				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+			foreach (KeyValuePair<string, Action<JObject>> answer in answers)
+			{
+				string file = Path.Combine(folder, answer.Key + ".json");
+				JObject json = JObject.Parse(File.ReadAllText(file));
+				answer.Value(json);
+				File.WriteAllText(file, json.ToString());
+			}
+			Environment.SetEnvironmentVariable(WebServer.DataSetting, folder);
+		}
+		script = "#until social\n" + script;
+		Register(script);
+		StringWriter log = new StringWriter();
+		TextWriter error = Console.Error;
+		Console.SetError(TextWriter.Synchronized(log));
+		try
+		{
+			using (GameServers servers = GameServers.Start())
+			{
+				s_Web = servers.Web;
+				output = PlayerTests.RunBehindTheAppCheck(servers, script);
+				posts = servers.Web.Received.ToList();
+			}
+		}
+		finally
+		{
+			Console.SetError(error);
+			s_Web = null;
+		}
+		string[] lines = log.ToString().Replace("\r", "").Split('\n');
+		int begin = Array.IndexOf(lines, Begin);
+		Assert.True(begin >= 0, "the script never began");
+		for (int i = begin; i < lines.Length && lines[i] != End; i++)
+			if (lines[i].StartsWith("[Exception]"))
+				exceptions.Add(lines[i] + (i + 1 < lines.Length ? "\n" + lines[i + 1] : ""));
+	}
+
+	static void Register(string script)
+	{
+		foreach (string line in script.Split('\n'))
+		{
+			if (!line.StartsWith("#until ") || PlayerTests.Until.ContainsKey(line.Substring(7)))
+				continue;
+			string name = line.Substring(7);
+			string[] w = name.Split(' ');
+			Func<bool> until;
+			switch (w[0])
+			{
+				case "social": until = () => Settled(true); break;
+				case "idle": until = () => Settled(false); break;
+				case "ready": until = () => !UIButton.DisableAll; break;
+				case "closed": until = () => Hierarchy.Find("PopupMessageBox") == null; break;
+				case "box": until = () => BoxSays(Localization.Get(w[1])); break;
+				case "sent": until = () => Sent(s_Web.Received, w[1]).Count >= (w.Length > 2 ? int.Parse(w[2].Substring(1)) : 1); break;
+				case "shows": until = () => Find(w[1]) != null; break;
+				case "count": until = () => Count(w[1]) == int.Parse(w[2]); break;
+				case "click": until = () => { GameObject go = UIButton.DisableAll ? null : Find(w[1]); if (go != null) go.SendMessage("OnClick"); return go != null; }; break;
+				case "left": until = () => { bool left = Application.loadedLevel != SceneTable.Lobby; if (left) Console.Error.WriteLine(End); return left; }; break;
+				default: throw new ArgumentException(name);
+			}
+			PlayerTests.Until[name] = until;
+		}
+	}
+
+	// The lobby settled: what its load asked of the web server has all been answered, for ten frames in a row. Then the
+	// script begins, and what the game logs from then on is the script's.
+	static int s_IdleFrames;
+	static bool Settled(bool begin)
+	{
+		bool idle = Singleton<WebClientController>.instance.GetComponents<WebProtocol>().All(p => !p.bIsRequesting);
+		s_IdleFrames = idle ? s_IdleFrames + 1 : 0;
+		if (s_IdleFrames < 10)
+			return false;
+		s_IdleFrames = 0;
+		if (begin)
+			Console.Error.WriteLine(Begin);
+		return true;
+	}
+
+	static bool BoxSays(string text)
+	{
+		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
+		return label != null && label.GetComponent<UILabel>().text == text;
+	}
+
+	// The active object at the path ("Name[n]": the n-th active child of that name).
+	static GameObject Find(string path)
+	{
+		string[] parts = path.Split('/');
+		GameObject go = Hierarchy.Find(parts[0]);
+		for (int i = 1; i < parts.Length && go != null; i++)
+		{
+			string part = parts[i];
+			int nth = 1;
+			int bracket = part.IndexOf('[');
+			if (bracket > 0)
+			{
+				nth = int.Parse(part.Substring(bracket + 1, part.Length - bracket - 2));
+				part = part.Substring(0, bracket);
+			}
+			GameObject next = null;
+			for (int c = 0; c < go.transform.childCount && next == null; c++)
+			{
+				Transform child = go.transform.GetChild(c);
+				if (child.name == part && child.gameObject.activeSelf && --nth == 0)
+					next = child.gameObject;
+			}
+			go = next;
+		}
+		return go;
+	}
+
+	static int Count(string path)
+	{
+		int slash = path.LastIndexOf('/');
+		GameObject parent = Find(path.Substring(0, slash));
+		string name = path.Substring(slash + 1);
+		int n = 0;
+		for (int c = 0; parent != null && c < parent.transform.childCount; c++)
+			if (parent.transform.GetChild(c).name == name && parent.transform.GetChild(c).gameObject.activeSelf)
+				n++;
+		return n;
+	}
+
+	static List<Dictionary<string, string>> Sent(IEnumerable<Dictionary<string, string>> received, string packet)
+	{
+		return received.Where(f => f.ContainsKey("packet_type") && f["packet_type"] == packet).ToList();
+	}
+
+	// The values of the field in the posts of the packet, in the order they were sent.
+	List<string> SentValues(string packet, string field)
+	{
+		return Sent(posts, packet).Select(f => f.ContainsKey(field) ? f[field] : null).ToList();
+	}
+
+	void AssertNoException()
+	{
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+
+	// The shown hierarchy's lines from the last "> show PATH" on.
+	string Shown(string path)
+	{
+		int at = output.LastIndexOf("> show " + path + "\n");
+		Assert.True(at >= 0, "not shown: " + path);
+		int end = output.IndexOf("\n> ", at + 1);
+		return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
+	}
+
+	const string OpenFriends = "send MainLobbyController OnClickFriendMng\n#until count GridFriendList/FriendGameItem(Clone) 3\n#until ready\n";
+	const string OpenGuild = "send MainLobbyController OnClickGuildUI\n";
+	const string MyGuild = "#until count GuildUserListGrid/UIGuildUserItem(Clone) 3\n";
+
+	static void At(JObject answer, string time)
+	{
+		answer["time"] = time;
+	}
+
+	// An account without a guild: the user's info and the guild's own answer name none.
+	static readonly Dictionary<string, Action<JObject>> NoGuild = new Dictionary<string, Action<JObject>>
+	{
+		{ "6", j => j["guild"] = new JObject { { "guild_info", new JArray() }, { "enter_guild", new JArray() } } },
+		{ "98", j => { j["guild_info"] = new JArray(); j["enter_guild"] = new JArray(); } },
+	};
+
+	// ---- friends ----
+
+	// The friend button: the game list's rows show the friends of the answer, each with its hero and its heart and
+	// battle buttons ready (a day since the last heart).
+	[Fact]
+	public void FriendList_ShowsTheAnswersFriends()
+	{
+		Run(OpenFriends + "show PN_FriendMngBody\n");
+
+		string list = Shown("PN_FriendMngBody");
+		Assert.Equal(3, Occurrences(list, "FriendGameItem(Clone)"));
+		Assert.True(list.IndexOf("sprite Icon_Mage") < list.IndexOf("sprite Icon_Priest") && list.IndexOf("sprite Icon_Priest") < list.IndexOf("sprite Icon_Shaman"), list);
+		Assert.Equal(3, Occurrences(list, "LbGiveFriendHeart  label \"FriendSend\""));
+		AssertNoException();
+	}
+
+	static int Occurrences(string text, string part)
+	{
+		int n = 0;
+		for (int at = text.IndexOf(part); at >= 0; at = text.IndexOf(part, at + part.Length))
+			n++;
+		return n;
+	}
+
+	// The Kakao and invite tabs, which FriendMngUI.Start blocks: their clicks open nothing, the tab shown stays.
+	[Fact]
+	public void KakaoAndInviteTabs_StayBlocked()
+	{
+		Run(OpenFriends +
+			"send FriendTabs/Tab_KakaoFriend OnClick\n" +
+			"send FriendTabs/Tab_InviteFriend OnClick\n" +
+			"send FriendTabs/Tab_FindFriend OnClick\n" +
+			"#until shows PN_FindGameFriend/FindFriend\n" +
+			"send FriendTabs/Tab_KakaoFriend OnClick\n" +
+			"send FriendTabs/Tab_InviteFriend OnClick\n" +
+			"show FriendUI_AnchorCenter\n");
+
+		string screen = Shown("FriendUI_AnchorCenter");
+		Assert.Contains("PN_FindGameFriend", screen);
+		Assert.DoesNotContain("PN_FriendMngBody_Kakao", screen);
+		Assert.DoesNotContain("PN_InviteFriend", screen);
+		AssertNoException();
+	}
+
+	// Find by name: nothing is sent while the input is empty; each name typed is sent, and the user found is listed.
+	[Fact]
+	public void FindFriend_SendsTheTypedName_NotAnEmptyOne()
+	{
+		Run(OpenFriends +
+			"send FriendTabs/Tab_FindFriend OnClick\n" +
+			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 2\n" +
+			"send FindFriend/BT_FindFriend OnClick\n" +
+			"type FindFriend/InputFindFriend Rival\n" +
+			"send FindFriend/BT_FindFriend OnClick\n" +
+			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 1\n" +
+			"type FindFriend/InputFindFriend Champion\n" +
+			"send FindFriend/BT_FindFriend OnClick\n" +
+			"#until sent 66 x2\n" +
+			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 1\n" +
+			"show RecomendFrGrid\n");
+
+		Assert.Equal(new[] { "Rival", "Champion" }, SentValues("66", "search_text"));
+		Assert.Contains("SP_SharedHero  sprite Icon_Summoner", Shown("RecomendFrGrid"));
+		AssertNoException();
+	}
+
+	// Recommended friends: the answer's two users are listed; each row's request sends its user and the row leaves.
+	[Fact]
+	public void RecommendedFriends_EachRowsRequestSendsItsUser()
+	{
+		Run(OpenFriends +
+			"send FriendTabs/Tab_FindFriend OnClick\n" +
+			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 2\n" +
+			"show RecomendFrGrid\n" +
+			"#until click RecomendFrGrid/FriendRecomendItem(Clone)[2]/BT_FriendRec\n" +
+			"#until box FriendRecMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 1\n" +
+			"send RecomendFrGrid/FriendRecomendItem(Clone)/BT_FriendRec OnClick\n" +
+			"#until box FriendRecMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 0\n");
+
+		string rows = Shown("RecomendFrGrid");
+		Assert.True(rows.IndexOf("Icon_Summoner") >= 0 && rows.IndexOf("Icon_Summoner") < rows.IndexOf("Icon_Berserker"), rows);
+		Assert.Equal(new[] { "108", "104" }, SentValues("67", "friend_seq"));
+		AssertNoException();
+	}
+
+	// Accept: each waiting row's accept sends its user; the accepted friend (the answer's) joins the game list.
+	[Fact]
+	public void WaitingFriends_AcceptSendsEachRowsUser_AndTheFriendIsListed()
+	{
+		Run(OpenFriends +
+			"send FriendTabs/Tab_FindFriend OnClick\n" +
+			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 2\n" +
+			"#until click WaitAcceptFrGrid/FriendWaitItem(Clone)[2]/BT_AcceptFriend\n" +
+			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 1\n" +
+			"send WaitAcceptFrGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
+			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 0\n" +
+			"show PN_FindGameFriend/LB_WaitAcceptFriendCount\n" +
+			"send FriendTabs/Tab_GameFriend OnClick\n" +
+			"#until count GridFriendList/FriendGameItem(Clone) 4\n" +
+			"show GridFriendList\n");
+
+		Assert.Equal(new[] { "107", "104" }, SentValues("68", "friend_seq"));
+		Assert.Contains("label \"0 / 30\"", Shown("PN_FindGameFriend/LB_WaitAcceptFriendCount"));
+		Assert.Contains("SP_SharedHero  sprite Icon_Summoner", Shown("GridFriendList"));
+		AssertNoException();
+	}
+
+	// Deny: each waiting row's deny sends its user; nobody joins the game list.
+	[Fact]
+	public void WaitingFriends_DenySendsEachRowsUser()
+	{
+		Run(OpenFriends +
+			"send FriendTabs/Tab_FindFriend OnClick\n" +
+			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 2\n" +
+			"#until click WaitAcceptFrGrid/FriendWaitItem(Clone)[2]/BT_DenyFriend\n" +
+			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 1\n" +
+			"send WaitAcceptFrGrid/FriendWaitItem(Clone)/BT_DenyFriend OnClick\n" +
+			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 0\n" +
+			"send FriendTabs/Tab_GameFriend OnClick\n" +
+			"#until count GridFriendList/FriendGameItem(Clone) 3\n");
+
+		Assert.Equal(new[] { "107", "104" }, SentValues("69", "friend_seq"));
+		AssertNoException();
+	}
+
+	// Remove: the row's remove asks, then sends its friend; the rows left show the others.
+	[Fact]
+	public void RemoveFriend_SendsEachRowsFriend()
+	{
+		Run(OpenFriends +
+			"#until click GridFriendList/FriendGameItem(Clone)[3]/BT_DeleteFriend\n" +
+			"#until box FriendRemoveMsg\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count GridFriendList/FriendGameItem(Clone) 2\n" +
+			"send GridFriendList/FriendGameItem(Clone)/BT_DeleteFriend OnClick\n" +
+			"#until box FriendRemoveMsg\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count GridFriendList/FriendGameItem(Clone) 1\n" +
+			"show GridFriendList\n");
+
+		Assert.Equal(new[] { "103", "101" }, SentValues("99", "friend_seq"));
+		Assert.Contains("sprite Icon_Priest", Shown("GridFriendList"));
+		AssertNoException();
+	}
+
+	// Hearts: with no friend checked the game says so; a row's heart sends its friend, the checked friends' hearts the
+	// checked one; each row sent to waits its day (24:00) and the others stay ready.
+	[Fact]
+	public void Hearts_ARowsAndTheCheckedFriends()
+	{
+		Run(OpenFriends +
+			"send PN_FriendMngBody/BT_SendHeartFriends OnClick\n" +
+			"#until box SendHeartNoFriendsMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until closed\n" +
+			"#until click GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_GiveFriendHeart\n" +
+			"#until box DoSendHeart\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until sent 62\n" +
+			"#until click GridFriendList/FriendGameItem(Clone)[3]/BT_SendHeartChkBox\n" +
+			"send PN_FriendMngBody/BT_SendHeartFriends OnClick\n" +
+			"#until box SendHeartGameFriendsMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until sent 62 x2\n" +
+			"send FriendTabs/Tab_FindFriend OnClick\n" +
+			"#until shows PN_FindGameFriend/FindFriend\n" +
+			"send FriendTabs/Tab_GameFriend OnClick\n" +
+			"#until count GridFriendList/FriendGameItem(Clone) 3\n" +
+			"show GridFriendList\n");
+
+		Assert.Equal(new[] { "102", "103" }, SentValues("62", "friend_seq1"));
+		string rows = Shown("GridFriendList");
+		Assert.Equal(2, Occurrences(rows, "LbGiveFriendHeart  label \"24:00\""));
+		Assert.Equal(1, Occurrences(rows, "LbGiveFriendHeart  label \"FriendSend\""));
+		AssertNoException();
+	}
+
+	// Friend battle from a row: the battle box for that friend, whose 4 vs 4 sends the friend and leaves for the battle.
+	[Fact]
+	public void FriendBattle_FromARow_SendsThatFriend()
+	{
+		Run(OpenFriends +
+			"#until click GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_FriendBattle\n" +
+			"#until shows PopupMessageBox_FriendBattle\n" +
+			"send PopupMessageBox_FriendBattle OnClick_FriendBattle4vs4\n" +
+			"#until sent 63\n" +
+			"#until left\n");
+
+		Assert.Equal(new[] { "102" }, SentValues("63", "friend_seq"));
+		Assert.NotEqual(SceneTable.Lobby, Application.loadedLevel);
+		AssertNoException();
+	}
+
+	// ---- the visit ----
+
+	const string VisitFirstRow = "send GridFriendList/FriendGameItem(Clone)/BT_VisitFriend OnClick\n" +
+		"#until box NoticeWinBodyMsg\nsend PopupMessageBox OnClick_Confirm\n#until shows FriendVisitUI/FriendVisitMain\n#until ready\n";
+
+	// A friend row's visit hands its user to the visit: each row's visit asks for its friend, and the screen shows the
+	// user of the answer (name, level's bar, hero, guild, the party's hero).
+	[Fact]
+	public void Visit_FromEachFriendRow_AsksForThatFriend()
+	{
+		Run(OpenFriends +
+			"#until click GridFriendList/FriendGameItem(Clone)[2]/BT_VisitFriend\n" +
+			"#until box NoticeWinBodyMsg\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until shows FriendVisitUI/FriendVisitMain\n" +
+			"#until ready\n" +
+			"send MainLobbyController ReturnLobby\n" +
+			"#until count GridFriendList/FriendGameItem(Clone) 3\n" +
+			"#until ready\n" +
+			VisitFirstRow +
+			"show FriendVisitUI/FriendVisitMain\n");
+
+		// The list made again on the way back hands its rows out anew: the first row is now Friend3's.
+		Assert.Equal(new[] { "102", "103" }, SentValues("90", "friend_seq"));
+		string visit = Shown("FriendVisitUI/FriendVisitMain");
+		Assert.Contains("Label_Name  label \"Friend1\"", visit);
+		Assert.Contains("Photo  sprite Icon_Mage", visit);
+		Assert.Contains("Label_Name  label \"メイジ\"", visit);
+		AssertNoException();
+	}
+
+	// The visit's friend request, hero list and guild visit ask for the visited user (and the hero list for its first
+	// hero's items) and show the answers: the user's heroes, its guild (another one, which the account may ask to join).
+	[Fact]
+	public void Visit_FriendRequestHeroListAndGuildVisit_AskForTheVisitedUser()
+	{
+		Run(OpenFriends + VisitFirstRow +
+			"send Panel_Bottom_Menu/BtFriendReq OnClick\n" +
+			"#until box FriendRecMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until sent 67\n" +
+			"send Panel_Bottom_Menu/BtFriendHeroList OnClick\n" +
+			"#until sent 92\n" +
+			"#until shows PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)\n" +
+			"#until ready\n" +
+			"show PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList\n" +
+			"send MainLobbyController ReturnLobby\n" +
+			"#until shows FriendVisitUI/FriendVisitMain\n" +
+			"#until ready\n" +
+			"send Panel_Bottom_Menu/BtGuildVisit OnClick\n" +
+			"#until shows PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo/BT_SendJoinGuild\n" +
+			"#until ready\n" +
+			"show PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo\n");
+
+		Assert.Equal(new[] { "101" }, SentValues("67", "friend_seq"));
+		Assert.Equal(new[] { "101" }, SentValues("91", "friend_seq"));
+		Assert.Equal(new[] { "101" }, SentValues("92", "friend_seq"));
+		Assert.Equal(new[] { "1101" }, SentValues("92", "hero_seq"));
+		Assert.Equal(new[] { "200501" }, SentValues("27", "guild_seq"));
+		Assert.Contains("LB_HeroName  label \"メイジ\"", Shown("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList"));
+		Assert.Contains("LB_GuildName  label \"OtherGuild\"", Shown("PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo"));
+		AssertNoException();
+	}
+
+	// ---- mentees ----
+
+	const string OpenMentees = "send FriendTabs/Tab_RecomendFriend OnClick\n#until shows PN_RecomendFriend/Button_WaitFriendList\n";
+
+	// The mentee list: each row's remove asks, then sends its mentee, and the row leaves.
+	[Fact]
+	public void Mentees_RemoveSendsEachRowsMentee()
+	{
+		Run(OpenFriends + OpenMentees +
+			"#until count MenteeGrid/MenteeItem(Clone) 2\n" +
+			"#until click MenteeGrid/MenteeItem(Clone)[2]/BT_DeleteFriend\n" +
+			"#until box MenteeRemoveMsg\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count MenteeGrid/MenteeItem(Clone) 1\n" +
+			"send MenteeGrid/MenteeItem(Clone)/BT_DeleteFriend OnClick\n" +
+			"#until box MenteeRemoveMsg\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count MenteeGrid/MenteeItem(Clone) 0\n");
+
+		Assert.Equal(new[] { "105", "106" }, SentValues("153", "mentee_seq"));
+		AssertNoException();
+	}
+
+	// An account with two applicants (the answers to the applicant list: mentee_type 0).
+	static readonly Dictionary<string, Action<JObject>> Applicants = new Dictionary<string, Action<JObject>>
+	{
+		{ "150", j => { j["mentee_type"] = "0"; j["mentee_list"] = new JArray(); j["applicant_list"] = JArray.Parse("[{\"user_seq\":\"111\"},{\"user_seq\":\"112\"}]"); } },
+		{ "151", j =>
+			{
+				JObject first = (JObject)j["mentee_info"][0];
+				JObject second = (JObject)first.DeepClone();
+				first["user_seq"] = "111"; first["nickname"] = "Apprentice"; first["hero_index"] = "4";
+				second["user_seq"] = "112"; second["nickname"] = "Novice"; second["hero_index"] = "5";
+				j["mentee_type"] = "0";
+				j["mentee_info"] = new JArray(first, second);
+			} },
+	};
+
+	const string OpenApplicants = "send PN_RecomendFriend/Button_WaitFriendList OnClick\n#until count ApplicantGrid/FriendWaitItem(Clone) 2\n";
+
+	// Accept: each applicant row's accept sends its applicant, who becomes a mentee.
+	[Fact]
+	public void Applicants_AcceptSendsEachRowsApplicant_WhoBecomesAMentee()
+	{
+		Run(OpenFriends + OpenMentees + OpenApplicants +
+			"#until click ApplicantGrid/FriendWaitItem(Clone)[2]/BT_AcceptFriend\n" +
+			"#until count ApplicantGrid/FriendWaitItem(Clone) 1\n" +
+			"send ApplicantGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
+			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
+			"send PN_RecomendFriend/Button_RecFriendList OnClick\n" +
+			"#until count MenteeGrid/MenteeItem(Clone) 2\n" +
+			"show MenteeGrid\n", Applicants);
+
+		Assert.Equal(new[] { "112", "111" }, SentValues("148", "mentee_seq"));
+		Assert.Equal(2, Occurrences(Shown("MenteeGrid"), "MenteeItem(Clone)"));
+		AssertNoException();
+	}
+
+	// Deny: each applicant row's deny sends its applicant; no mentee comes of it.
+	[Fact]
+	public void Applicants_DenySendsEachRowsApplicant()
+	{
+		Run(OpenFriends + OpenMentees + OpenApplicants +
+			"#until click ApplicantGrid/FriendWaitItem(Clone)[2]/BT_DenyFriend\n" +
+			"#until count ApplicantGrid/FriendWaitItem(Clone) 1\n" +
+			"send ApplicantGrid/FriendWaitItem(Clone)/BT_DenyFriend OnClick\n" +
+			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
+			"send PN_RecomendFriend/Button_RecFriendList OnClick\n" +
+			"#until shows PN_RecomendFriend/PN_RecFriendList\n" +
+			"show PN_RecomendFriend/PN_RecFriendList\n", Applicants);
+
+		Assert.Equal(new[] { "112", "111" }, SentValues("149", "mentee_seq"));
+		Assert.DoesNotContain("MenteeItem(Clone)", Shown("PN_RecomendFriend/PN_RecFriendList"));
+		AssertNoException();
+	}
+
+	// ---- guild ----
+
+	const string FindGuilds = "send GuildTabSet/Tab_FindGuild OnClick\n#until shows PN_GuildFind/BT_FindGuild\n" +
+		"type Input_FindGuildName Guild\nsend PN_GuildFind/BT_FindGuild OnClick\n#until count GuildFindGrid/UIGuildInfoItem(Clone) 2\n";
+	const string GuildInfoPath = "PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo";
+
+	// Create, for an account without a guild: the name is checked (empty, too short) before the typed one is sent; the
+	// guild of the answer is shown with the account as its master.
+	[Fact]
+	public void GuildCreate_ChecksTheName_ThenSendsIt()
+	{
+		Run(OpenGuild +
+			"#until shows Pn_MyGuild_None/BT_OpenMakeGuild\n" +
+			"#until ready\n" +
+			"send Pn_MyGuild_None/BT_OpenMakeGuild OnClick\n" +
+			"#until shows GuildMngBaseLeft/Input_GuildName\n" +
+			"send GuildMngBaseLeft/BT_MakeGuild OnClick\n" +
+			"#until box ErrorGuildName\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"type GuildMngBaseLeft/Input_GuildName Abc\n" +
+			"send GuildMngBaseLeft/BT_MakeGuild OnClick\n" +
+			"#until box ErrorGuildName\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"type GuildMngBaseLeft/Input_GuildName Knights77\n" +
+			"send GuildMngBaseLeft/BT_MakeGuild OnClick\n" +
+			"#until sent 28\n" +
+			"#until shows " + GuildInfoPath + "/BT_GuildOut\n" +
+			"show " + GuildInfoPath + "\n", NoGuild);
+
+		Assert.Equal(new[] { "Knights77" }, SentValues("28", "guild_name"));
+		string info = Shown(GuildInfoPath);
+		Assert.Contains("LB_GuildName  label \"TestGuild\"", info);
+		Assert.Contains("LB_UserName  label \"Tester\"", info);
+		Assert.Contains("SP_Grademark  sprite GuildMaster", info);
+		AssertNoException();
+	}
+
+	// Find by name: a name under two letters is refused; each name typed is sent, the guilds found listed (the account's
+	// own with no visit button).
+	[Fact]
+	public void GuildFind_ChecksTheName_ThenSendsEachOne()
+	{
+		Run(OpenGuild + MyGuild +
+			"send GuildTabSet/Tab_FindGuild OnClick\n" +
+			"#until shows PN_GuildFind/BT_FindGuild\n" +
+			"type Input_FindGuildName O\n" +
+			"send PN_GuildFind/BT_FindGuild OnClick\n" +
+			"#until box ErrorGuildFind\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"type Input_FindGuildName Other\n" +
+			"send PN_GuildFind/BT_FindGuild OnClick\n" +
+			"#until count GuildFindGrid/UIGuildInfoItem(Clone) 2\n" +
+			"type Input_FindGuildName Test\n" +
+			"send PN_GuildFind/BT_FindGuild OnClick\n" +
+			"#until sent 36 x2\n" +
+			"#until count GuildFindGrid/UIGuildInfoItem(Clone) 2\n" +
+			"show PN_GuildFind/PN_GuildFindList\n");
+
+		Assert.Equal(new[] { "Other", "Test" }, SentValues("36", "guild_name"));
+		string rows = Shown("PN_GuildFind/PN_GuildFindList");
+		int other = rows.IndexOf("LB_GuildName  label \"OtherGuild\"");
+		Assert.True(rows.IndexOf("LB_GuildName  label \"TestGuild\"") >= 0 && rows.IndexOf("LB_GuildName  label \"TestGuild\"") < other, rows);
+		Assert.Equal(1, Occurrences(rows, "BT_VisitGuild"));
+		Assert.True(rows.IndexOf("BT_VisitGuild") > other, rows);
+		AssertNoException();
+	}
+
+	// Info: a found guild's visit asks for that guild and shows it with its join button, which an account in a guild is
+	// refused; the account's own guild shows its hearts and leave.
+	[Fact]
+	public void GuildInfo_OfAFoundGuild_AndOfTheAccounts()
+	{
+		Run(OpenGuild + MyGuild + FindGuilds +
+			"#until click GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild\n" +
+			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
+			"show " + GuildInfoPath + "\n" +
+			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
+			"#until box ErrorGuildIn\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send GuildTabSet/Tab_MyGuild OnClick\n" +
+			"#until shows " + GuildInfoPath + "/BT_GuildOut\n" +
+			"show " + GuildInfoPath + "/GuildInfo\n");
+
+		Assert.Equal(new[] { "200501" }, SentValues("27", "guild_seq"));
+		Assert.Empty(SentValues("35", "guild_seq"));
+		string other = Shown(GuildInfoPath);
+		Assert.Contains("LB_GuildName  label \"OtherGuild\"", other);
+		Assert.DoesNotContain("BT_GuildOut", other);
+		Assert.DoesNotContain("GuildSendHeart", other);
+		string mine = Shown(GuildInfoPath + "/GuildInfo");
+		Assert.Contains("LB_GuildName  label \"TestGuild\"", mine);
+		Assert.Contains("GuildSendHeart", mine);
+		AssertNoException();
+	}
+
+	// Join, for an account without a guild: the visited guild's join sends that guild; the answer's guild takes requests.
+	[Fact]
+	public void GuildJoin_SendsTheVisitedGuild()
+	{
+		Run(OpenGuild +
+			"#until shows Pn_MyGuild_None/BT_OpenMakeGuild\n" +
+			"#until ready\n" +
+			FindGuilds +
+			"#until click GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild\n" +
+			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
+			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
+			"#until box GuildSnedJoinMsg\n", NoGuild);
+
+		Assert.Equal(new[] { "200501" }, SentValues("27", "guild_seq"));
+		Assert.Equal(new[] { "200501" }, SentValues("35", "guild_seq"));
+		AssertNoException();
+	}
+
+	const string ManageGuild = "send GuildTabSet/Tab_ManageGuild OnClick\n#until shows GuildMngBaseLeft/BT_FindMark\n";
+
+	// The manage mode's applicants: a row's accept sends its user, the row leaves and the new member (the answer's) joins
+	// the guild's members.
+	[Fact]
+	public void GuildApplicants_AcceptSendsTheRowsUser_WhoJoinsTheMembers()
+	{
+		Run(OpenGuild + MyGuild + ManageGuild +
+			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 2\n" +
+			"send GuildWaitGrid/GuildApplyWaitItem(Clone)/BT_ApplyJoin OnClick\n" +
+			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 1\n" +
+			"show GuildWaitGrid\n" +
+			"send GuildTabSet/Tab_MyGuild OnClick\n" +
+			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 4\n" +
+			"show GuildUserListGrid\n");
+
+		Assert.Equal(new[] { "104" }, SentValues("39", "target_seq"));
+		Assert.Contains("LbUserName  label \"Newcomer\"", Shown("GuildWaitGrid"));
+		Assert.Contains("LB_UserName  label \"Stranger\"", Shown("GuildUserListGrid"));
+		AssertNoException();
+	}
+
+	// The manage mode's applicants: each row's deny sends its user, and the row leaves.
+	[Fact]
+	public void GuildApplicants_DenySendsEachRowsUser()
+	{
+		Run(OpenGuild + MyGuild + ManageGuild +
+			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 2\n" +
+			"#until click GuildWaitGrid/GuildApplyWaitItem(Clone)[2]/BT_DenyJoin\n" +
+			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 1\n" +
+			"send GuildWaitGrid/GuildApplyWaitItem(Clone)/BT_DenyJoin OnClick\n" +
+			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 0\n");
+
+		Assert.Equal(new[] { "107", "104" }, SentValues("40", "target_seq"));
+		AssertNoException();
+	}
+
+	// Modify: the master's new notice and mark are sent as the manage mode closes, and the guild shows them.
+	[Fact]
+	public void GuildModify_SendsTheNewNoticeAndMark()
+	{
+		Run(OpenGuild + MyGuild + ManageGuild +
+			"type GuildMngBaseLeft/Input_GuildDesc \"Raid at nine\"\n" +
+			"send GuildMngBaseLeft/BT_FindMark OnClick\n" +
+			"#until click MarkTable/GuildMarkItem(Clone)[3]\n" +
+			"send GuildTabSet/Tab_MyGuild OnClick\n" +
+			"#until sent 38\n" +
+			"#until idle\n" +
+			"send GuildTabSet/Tab_RankGuild OnClick\n" +
+			"#until shows PN_GuildRank\n" +
+			"send GuildTabSet/Tab_MyGuild OnClick\n" +
+			"#until shows " + GuildInfoPath + "/BT_GuildOut\n" +
+			"show " + GuildInfoPath + "/GuildInfo\n");
+
+		Assert.Equal(new[] { "Raid at nine" }, SentValues("38", "guild_message"));
+		Assert.Equal(new[] { "Icon_guildmark_03" }, SentValues("38", "guild_mark"));
+		string info = Shown(GuildInfoPath + "/GuildInfo");
+		Assert.Contains("LB_GuildNotice  label \"Raid at nine\"", info);
+		Assert.Contains("SP_GuildIcon  sprite Icon_guildmark_03", info);
+		AssertNoException();
+	}
+
+	// Members: the guild's members with their grades; a member's row opens that member's box, whose friend request and
+	// visit send that member.
+	[Fact]
+	public void GuildMembers_ARowsBoxSendsItsMember()
+	{
+		Run(OpenGuild + MyGuild + "#until ready\n" +
+			"show GuildUserListGrid\n" +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" +
+			"#until shows Popup_VisitUser\n" +
+			"show Popup_VisitUser\n" +
+			"send BaseButtonSet/BtFriendReq OnClick\n" +
+			"#until box FriendRecMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until sent 67\n" +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" +
+			"#until shows Popup_VisitUser\n" +
+			"send BaseButtonSet/BtVisit OnClick\n" +
+			"#until box NoticeWinBodyMsg\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until sent 90\n" +
+			"#until shows FriendVisitUI/FriendVisitMain\n");
+
+		string rows = Shown("GuildUserListGrid");
+		int friend2 = rows.IndexOf("LB_UserName  label \"Friend2\""), tester = rows.IndexOf("LB_UserName  label \"Tester\"");
+		Assert.True(rows.IndexOf("LB_UserName  label \"Friend1\"") < friend2 && friend2 < tester, rows);
+		Assert.True(rows.IndexOf("SP_Grademark  sprite GuildElder") > friend2 && rows.IndexOf("SP_Grademark  sprite GuildMaster") > tester, rows);
+		Assert.Contains("LbName  label \"Friend2\"", Shown("Popup_VisitUser"));
+		Assert.Equal(new[] { "102" }, SentValues("67", "friend_seq"));
+		Assert.Equal(new[] { "101" }, SentValues("90", "friend_seq"));
+		AssertNoException();
+	}
+
+	const string MemberBox = "#until shows Popup_VisitUser/GuildButtonSet\n";
+	static readonly Dictionary<string, Action<JObject>> OnAWeekday = new Dictionary<string, Action<JObject>> { { "4", j => At(j, Weekday) } };
+
+	// Kick: the master's kick of a member asks, sends that member, and the list loses the row.
+	[Fact]
+	public void GuildKick_SendsEachKickedMember()
+	{
+		Run(OpenGuild + MyGuild + "#until ready\n" +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
+			"#until box GuildBanMessage2\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until box GuildBanMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 2\n" +
+			"#until closed\n" +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
+			"#until box GuildBanMessage2\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 1\n" +
+			"show GuildUserListGrid\n", OnAWeekday);
+
+		Assert.Equal(new[] { "102", "101" }, SentValues("34", "select_user_seq"));
+		Assert.Contains("LB_UserName  label \"Tester\"", Shown("GuildUserListGrid"));
+		AssertNoException();
+	}
+
+	// Master and elder: a member is no master's heir (only an elder is); the member made elder, then member again; the
+	// elder made master, which leaves the account a member. Each sends its member.
+	[Fact]
+	public void GuildGrades_ElderMemberAndMaster_SendTheirMember()
+	{
+		const string confirmed = "#until box GuildSetGradeMessage2\nsend PopupMessageBox OnClick_Confirm\n";
+		const string done = "#until box GuildSetGradeMessage\nsend PopupMessageBox OnClick_Confirm\n#until closed\n";
+		Run(OpenGuild + MyGuild + "#until ready\n" +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
+			"#until box ErrorGuildNotElder\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 31\n" + done +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 32\n" + done +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade01 OnClick\n" + confirmed + "#until sent 30\n" + done +
+			"show GuildUserListGrid\n");
+
+		Assert.Equal(new[] { "101" }, SentValues("31", "select_user_seq"));
+		Assert.Equal(new[] { "101" }, SentValues("32", "select_user_seq"));
+		Assert.Equal(new[] { "102" }, SentValues("30", "select_user_seq"));
+		string rows = Shown("GuildUserListGrid");
+		Assert.Equal(1, Occurrences(rows, "SP_Grademark"));
+		Assert.True(rows.IndexOf("SP_Grademark  sprite GuildMaster") > rows.IndexOf("Friend2") && rows.IndexOf("SP_Grademark") < rows.IndexOf("Tester"), rows);
+		AssertNoException();
+	}
+
+	// Hearts to the guild: more than the account holds is refused; a gift sends its kind, and the guild's hearts grow
+	// while the gifts wait their time.
+	[Fact]
+	public void GuildHearts_SendTheGiftsKind()
+	{
+		Run(OpenGuild + MyGuild + "#until ready\n" +
+			"send GuildSendHeart/BT_SendHeart20 OnClick\n" +
+			"#until box ErrorLowHeart\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send GuildSendHeart/BT_SendHeart10 OnClick\n" +
+			"#until sent 29\n" +
+			"#until shows GuildSendHeart/LB_GuildHeartTime\n" +
+			"show " + GuildInfoPath + "/GuildInfo\n");
+
+		Assert.Equal(new[] { ((int)WebProtocol_GuildGiveHeart.EDonationType.HeartNew50).ToString() }, SentValues("29", "donation_type"));
+		string info = Shown(GuildInfoPath + "/GuildInfo");
+		Assert.Contains("LB_GuildHeartCount  label \"60\"", info);
+		Assert.Contains("LB_GuildHeartTime  label \"GuildHeartTime\"", info);
+		AssertNoException();
+	}
+
+	// The guild message: a message over thirty letters is refused; the master's message typed is sent.
+	[Fact]
+	public void GuildMessage_ChecksItsLength_ThenSendsIt()
+	{
+		Run(OpenGuild + MyGuild + ManageGuild +
+			"type GuildSendMsg/Input_GuildSend \"A message of more than thirty letters\"\n" +
+			"send GuildSendMsg/BT_SendGuild OnClick\n" +
+			"#until box GuildSendMsgWarning\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until box MessageLengOver\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"type GuildSendMsg/Input_GuildSend \"Raid tonight\"\n" +
+			"send GuildSendMsg/BT_SendGuild OnClick\n" +
+			"#until box GuildSendMsgWarning\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until box GuildSendMsgComplete\n");
+
+		Assert.Equal(new[] { "Raid tonight" }, SentValues("105", "message"));
+		AssertNoException();
+	}
+
+	// Leave: the master of a guild with members is refused; once the elder is master, the account leaves, and with no
+	// guild in the answer the recommended guilds show.
+	[Fact]
+	public void GuildLeave_TheMasterIsRefused_AMemberLeaves()
+	{
+		Dictionary<string, Action<JObject>> answers = new Dictionary<string, Action<JObject>>(OnAWeekday);
+		answers["98"] = NoGuild["98"];
+		Run(OpenGuild + MyGuild + "#until ready\n" +
+			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
+			"#until box ErrorGuildMasterOut\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
+			"#until box GuildSetGradeMessage2\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until box GuildSetGradeMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
+			"#until box GuildOutMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until count RecGuildGrid/UIGuildInfoItem(Clone) 1\n" +
+			"show GuildUI\n", answers);
+
+		Assert.Equal(new[] { "500" }, SentValues("33", "guild_seq"));
+		Assert.Contains("PN_RecGuildList", Shown("GuildUI"));
+		AssertNoException();
+	}
+
+	// The guild raid screen (the lobby's guild tower button): the boss of the raid's map and its health from the answer.
+	[Fact]
+	public void GuildRaidScreen_ShowsTheBoss()
+	{
+		Run("send MainLobbyController OnClickModeGuildTowerUI\n" +
+			"#until shows PopupUI_GuildRaidBossView/Anchor_Center/Pn_Root\n" +
+			"show PopupUI_GuildRaidBossView\n", OnAWeekday);
+
+		string raid = Shown("PopupUI_GuildRaidBossView");
+		Assert.Contains("LB_Title  label \"GuildRaidBossTitle2\"", raid);
+		Assert.Contains("Label_HeroName  label \"オーク\"", raid);
+		Assert.Contains("LbHPAmount  label \"100.00%\"", raid);
+		Assert.DoesNotContain(exceptions, e => e.Contains("GuildRaid"));
+	}
+}
