@@ -913,4 +913,71 @@ public class SocialTests : IDisposable
 		Assert.Contains("LbHPAmount  label \"100.00%\"", raid);
 		Assert.DoesNotContain(exceptions, e => e.Contains("GuildRaid"));
 	}
+
+	// ---- the rules the guild's jobs rest on ----
+
+	// The account as the game keeps it, without the tables (AccountModelTests').
+	static Account NewAccount()
+	{
+		AccountInfo.ForceDelete();
+		return new GameObject("AccountInfo").AddComponent<AccountInfo>().Account;
+	}
+
+	// The guild raid's time, Sunday and Monday's first half hour: a member may neither leave nor be kicked; the game
+	// says so and asks nothing. After it the leave asks.
+	[Fact]
+	public void GuildLeaveAndKick_AreRefusedInTheRaidsTime()
+	{
+		NewAccount().Guild_MyGrade = GuildUserInfo.EGrade.Normal;
+		PopupUI_GuildInfo info = Singleton_PrefabUI<PopupUI_GuildInfo>.instance;
+		foreach (string time in new[] { "2026-12-13 12:00:00", "2026-12-14 00:10:00" })
+		{
+			Singleton<AccountInfo>.instance.SetServerTime(time);
+			Frames.MessageText = "";
+			info.OnClickGuildOut();
+			Assert.Equal("ErrorRaidTimeNotOut", Frames.MessageText);
+			Frames.MessageText = "";
+			info.OnClickBanGuild();
+			Assert.Equal("ErrorRaidTimeNotOut", Frames.MessageText);
+		}
+		Singleton<AccountInfo>.instance.SetServerTime("2026-12-14 00:40:00");
+		info.OnClickGuildOut();
+		Assert.Equal("GuildOutMessage", Frames.MessageText);
+	}
+
+	// A guild's join: refused under level 5, to an account in a guild, and by a guild full of members that lets members
+	// in at once; a full guild that waits for its master's answer takes the request.
+	[Fact]
+	public void GuildJoin_IsRefusedUnderLevelFive_InAGuild_AndByAFullAutoJoiningGuild()
+	{
+		Account account = NewAccount();
+		PopupUI_GuildInfo info = Singleton_PrefabUI<PopupUI_GuildInfo>.instance;
+		GuildInfo full = new GuildInfo();
+		full.UID = "200501";
+		full.GuildMaxUserCount = 1;
+		full.userList.Add("101", new GuildUserInfo());
+		full.AutoJoinFlag = true;
+		info.OpenWindow(full);
+
+		account.Level = "4";
+		account.Guild_ID = "0";
+		info.OnClickSendJoin();
+		Assert.Equal("ErrorGuildRequest", Frames.MessageText);
+		account.Level = "10";
+		account.Guild_ID = "500";
+		info.OnClickSendJoin();
+		Assert.Equal("ErrorGuildIn", Frames.MessageText);
+		account.Guild_ID = "0";
+		info.OnClickSendJoin();
+		Assert.Equal("ErrorGuildFullNoJoin", Frames.MessageText);
+		full.AutoJoinFlag = false;
+		using (WebServer web = new WebServer())
+		{
+			web.Start();
+			WebProtocol.url2 = web.WebUrl;
+			info.OnClickSendJoin();
+			Frames.RunUntil(() => Frames.MessageText == "GuildSnedJoinMsg");
+			Assert.Equal(new[] { "200501" }, Sent(web.Received, "35").Select(f => f["guild_seq"]));
+		}
+	}
 }
