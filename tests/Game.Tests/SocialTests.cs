@@ -13,9 +13,8 @@ using Xunit;
 // "box KEY" the message box showing the key's text, "closed" no message box, "sent N" / "sent N xK" K posts of packet N
 // received, "idle" no request waiting for its answer, "shows PATH" an active object at the path, "count PATH N" N active
 // objects of the path's last name under its parent, "ready" the buttons answering again (a screen's fade over), "left"
-// the lobby's level left; "click PATH" clicks the button at the path once it is there and the buttons answer, a "[n]"
-// after a name picking the n-th active object of that name (a list's second row, which a path of names does not reach).
-// A list's rows are its pool's objects: after the list is made again, its first object may show another row's data.
+// the lobby's level left. A list's rows share one name: "Row[1]" is the second (the Player's paths); they are its pool's
+// objects, so after the list is made again its first object may show another row's data.
 public class SocialTests : IDisposable
 {
 	const string Begin = "[SocialTests] the script begins";
@@ -118,9 +117,8 @@ public class SocialTests : IDisposable
 				case "closed": until = () => Hierarchy.Find("PopupMessageBox") == null; break;
 				case "box": until = () => BoxSays(Localization.Get(w[1])); break;
 				case "sent": until = () => Sent(s_Web.Received, w[1]).Count >= (w.Length > 2 ? int.Parse(w[2].Substring(1)) : 1); break;
-				case "shows": until = () => Find(w[1]) != null; break;
+				case "shows": until = () => Hierarchy.Find(w[1]) != null; break;
 				case "count": until = () => Count(w[1]) == int.Parse(w[2]); break;
-				case "click": until = () => { GameObject go = UIButton.DisableAll ? null : Find(w[1]); if (go != null) go.SendMessage("OnClick"); return go != null; }; break;
 				case "left": until = () => { bool left = Application.loadedLevel != SceneTable.Lobby; if (left) Console.Error.WriteLine(End); return left; }; break;
 				default: throw new ArgumentException(name);
 			}
@@ -149,37 +147,10 @@ public class SocialTests : IDisposable
 		return label != null && label.GetComponent<UILabel>().text == text;
 	}
 
-	// The active object at the path ("Name[n]": the n-th active child of that name).
-	static GameObject Find(string path)
-	{
-		string[] parts = path.Split('/');
-		GameObject go = Hierarchy.Find(parts[0]);
-		for (int i = 1; i < parts.Length && go != null; i++)
-		{
-			string part = parts[i];
-			int nth = 1;
-			int bracket = part.IndexOf('[');
-			if (bracket > 0)
-			{
-				nth = int.Parse(part.Substring(bracket + 1, part.Length - bracket - 2));
-				part = part.Substring(0, bracket);
-			}
-			GameObject next = null;
-			for (int c = 0; c < go.transform.childCount && next == null; c++)
-			{
-				Transform child = go.transform.GetChild(c);
-				if (child.name == part && child.gameObject.activeSelf && --nth == 0)
-					next = child.gameObject;
-			}
-			go = next;
-		}
-		return go;
-	}
-
 	static int Count(string path)
 	{
 		int slash = path.LastIndexOf('/');
-		GameObject parent = Find(path.Substring(0, slash));
+		GameObject parent = Hierarchy.Find(path.Substring(0, slash));
 		string name = path.Substring(slash + 1);
 		int n = 0;
 		for (int c = 0; parent != null && c < parent.transform.childCount; c++)
@@ -215,7 +186,7 @@ public class SocialTests : IDisposable
 
 	const string OpenFriends = "send MainLobbyController OnClickFriendMng\n#until count GridFriendList/FriendGameItem(Clone) 3\n#until ready\n";
 	const string OpenGuild = "send MainLobbyController OnClickGuildUI\n";
-	const string MyGuild = "#until count GuildUserListGrid/UIGuildUserItem(Clone) 3\n";
+	const string MyGuild = "#until count GuildUserListGrid/UIGuildUserItem(Clone) 3\n#until ready\n";
 
 	static void At(JObject answer, string time)
 	{
@@ -303,7 +274,7 @@ public class SocialTests : IDisposable
 			"send FriendTabs/Tab_FindFriend OnClick\n" +
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 2\n" +
 			"show RecomendFrGrid\n" +
-			"#until click RecomendFrGrid/FriendRecomendItem(Clone)[2]/BT_FriendRec\n" +
+			"send RecomendFrGrid/FriendRecomendItem(Clone)[1]/BT_FriendRec OnClick\n" +
 			"#until box FriendRecMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 1\n" +
@@ -325,7 +296,7 @@ public class SocialTests : IDisposable
 		Run(OpenFriends +
 			"send FriendTabs/Tab_FindFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 2\n" +
-			"#until click WaitAcceptFrGrid/FriendWaitItem(Clone)[2]/BT_AcceptFriend\n" +
+			"send WaitAcceptFrGrid/FriendWaitItem(Clone)[1]/BT_AcceptFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 1\n" +
 			"send WaitAcceptFrGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 0\n" +
@@ -347,7 +318,7 @@ public class SocialTests : IDisposable
 		Run(OpenFriends +
 			"send FriendTabs/Tab_FindFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 2\n" +
-			"#until click WaitAcceptFrGrid/FriendWaitItem(Clone)[2]/BT_DenyFriend\n" +
+			"send WaitAcceptFrGrid/FriendWaitItem(Clone)[1]/BT_DenyFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 1\n" +
 			"send WaitAcceptFrGrid/FriendWaitItem(Clone)/BT_DenyFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 0\n" +
@@ -363,7 +334,7 @@ public class SocialTests : IDisposable
 	public void RemoveFriend_SendsEachRowsFriend()
 	{
 		Run(OpenFriends +
-			"#until click GridFriendList/FriendGameItem(Clone)[3]/BT_DeleteFriend\n" +
+			"send GridFriendList/FriendGameItem(Clone)[2]/BT_DeleteFriend OnClick\n" +
 			"#until box FriendRemoveMsg\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GridFriendList/FriendGameItem(Clone) 2\n" +
@@ -388,11 +359,11 @@ public class SocialTests : IDisposable
 			"#until box SendHeartNoFriendsMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until closed\n" +
-			"#until click GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_GiveFriendHeart\n" +
+			"send GridFriendList/FriendGameItem(Clone)[1]/Buttons/BT_GiveFriendHeart OnClick\n" +
 			"#until box DoSendHeart\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 62\n" +
-			"#until click GridFriendList/FriendGameItem(Clone)[3]/BT_SendHeartChkBox\n" +
+			"send GridFriendList/FriendGameItem(Clone)[2]/BT_SendHeartChkBox OnClick\n" +
 			"send PN_FriendMngBody/BT_SendHeartFriends OnClick\n" +
 			"#until box SendHeartGameFriendsMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -415,7 +386,7 @@ public class SocialTests : IDisposable
 	public void FriendBattle_FromARow_SendsThatFriend()
 	{
 		Run(OpenFriends +
-			"#until click GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_FriendBattle\n" +
+			"send GridFriendList/FriendGameItem(Clone)[1]/Buttons/BT_FriendBattle OnClick\n" +
 			"#until shows PopupMessageBox_FriendBattle\n" +
 			"send PopupMessageBox_FriendBattle OnClick_FriendBattle4vs4\n" +
 			"#until sent 63\n" +
@@ -437,7 +408,7 @@ public class SocialTests : IDisposable
 	public void Visit_FromEachFriendRow_AsksForThatFriend()
 	{
 		Run(OpenFriends +
-			"#until click GridFriendList/FriendGameItem(Clone)[2]/BT_VisitFriend\n" +
+			"send GridFriendList/FriendGameItem(Clone)[1]/BT_VisitFriend OnClick\n" +
 			"#until box NoticeWinBodyMsg\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until shows FriendVisitUI/FriendVisitMain\n" +
@@ -500,7 +471,7 @@ public class SocialTests : IDisposable
 	{
 		Run(OpenFriends + OpenMentees +
 			"#until count MenteeGrid/MenteeItem(Clone) 2\n" +
-			"#until click MenteeGrid/MenteeItem(Clone)[2]/BT_DeleteFriend\n" +
+			"send MenteeGrid/MenteeItem(Clone)[1]/BT_DeleteFriend OnClick\n" +
 			"#until box MenteeRemoveMsg\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count MenteeGrid/MenteeItem(Clone) 1\n" +
@@ -535,7 +506,7 @@ public class SocialTests : IDisposable
 	public void Applicants_AcceptSendsEachRowsApplicant_WhoBecomesAMentee()
 	{
 		Run(OpenFriends + OpenMentees + OpenApplicants +
-			"#until click ApplicantGrid/FriendWaitItem(Clone)[2]/BT_AcceptFriend\n" +
+			"send ApplicantGrid/FriendWaitItem(Clone)[1]/BT_AcceptFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 1\n" +
 			"send ApplicantGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
@@ -553,7 +524,7 @@ public class SocialTests : IDisposable
 	public void Applicants_DenySendsEachRowsApplicant()
 	{
 		Run(OpenFriends + OpenMentees + OpenApplicants +
-			"#until click ApplicantGrid/FriendWaitItem(Clone)[2]/BT_DenyFriend\n" +
+			"send ApplicantGrid/FriendWaitItem(Clone)[1]/BT_DenyFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 1\n" +
 			"send ApplicantGrid/FriendWaitItem(Clone)/BT_DenyFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
@@ -639,7 +610,7 @@ public class SocialTests : IDisposable
 	public void GuildInfo_OfAFoundGuild_AndOfTheAccounts()
 	{
 		Run(OpenGuild + MyGuild + FindGuilds +
-			"#until click GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild\n" +
+			"send GuildFindGrid/UIGuildInfoItem(Clone)[1]/BT_VisitGuild OnClick\n" +
 			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
 			"show " + GuildInfoPath + "\n" +
 			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
@@ -669,7 +640,7 @@ public class SocialTests : IDisposable
 			"#until shows Pn_MyGuild_None/BT_OpenMakeGuild\n" +
 			"#until ready\n" +
 			FindGuilds +
-			"#until click GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild\n" +
+			"send GuildFindGrid/UIGuildInfoItem(Clone)[1]/BT_VisitGuild OnClick\n" +
 			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
 			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
 			"#until box GuildSnedJoinMsg\n", NoGuild);
@@ -707,7 +678,7 @@ public class SocialTests : IDisposable
 	{
 		Run(OpenGuild + MyGuild + ManageGuild +
 			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 2\n" +
-			"#until click GuildWaitGrid/GuildApplyWaitItem(Clone)[2]/BT_DenyJoin\n" +
+			"send GuildWaitGrid/GuildApplyWaitItem(Clone)[1]/BT_DenyJoin OnClick\n" +
 			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 1\n" +
 			"send GuildWaitGrid/GuildApplyWaitItem(Clone)/BT_DenyJoin OnClick\n" +
 			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 0\n");
@@ -723,7 +694,7 @@ public class SocialTests : IDisposable
 		Run(OpenGuild + MyGuild + ManageGuild +
 			"type GuildMngBaseLeft/Input_GuildDesc \"Raid at nine\"\n" +
 			"send GuildMngBaseLeft/BT_FindMark OnClick\n" +
-			"#until click MarkTable/GuildMarkItem(Clone)[3]\n" +
+			"send MarkTable/GuildMarkItem(Clone)[2] OnClick\n" +
 			"send GuildTabSet/Tab_MyGuild OnClick\n" +
 			"#until sent 38\n" +
 			"#until idle\n" +
@@ -746,16 +717,16 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void GuildMembers_ARowsBoxSendsItsMember()
 	{
-		Run(OpenGuild + MyGuild + "#until ready\n" +
+		Run(OpenGuild + MyGuild +
 			"show GuildUserListGrid\n" +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" +
 			"#until shows Popup_VisitUser\n" +
 			"show Popup_VisitUser\n" +
 			"send BaseButtonSet/BtFriendReq OnClick\n" +
 			"#until box FriendRecMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 67\n" +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" +
 			"#until shows Popup_VisitUser\n" +
 			"send BaseButtonSet/BtVisit OnClick\n" +
 			"#until box NoticeWinBodyMsg\n" +
@@ -780,8 +751,8 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void GuildKick_SendsEachKickedMember()
 	{
-		Run(OpenGuild + MyGuild + "#until ready\n" +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" + MemberBox +
+		Run(OpenGuild + MyGuild +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
 			"#until box GuildBanMessage2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -789,7 +760,7 @@ public class SocialTests : IDisposable
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 2\n" +
 			"#until closed\n" +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
 			"#until box GuildBanMessage2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -808,15 +779,15 @@ public class SocialTests : IDisposable
 	{
 		const string confirmed = "#until box GuildSetGradeMessage2\nsend PopupMessageBox OnClick_Confirm\n";
 		const string done = "#until box GuildSetGradeMessage\nsend PopupMessageBox OnClick_Confirm\n#until closed\n";
-		Run(OpenGuild + MyGuild + "#until ready\n" +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" + MemberBox +
+		Run(OpenGuild + MyGuild +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
 			"#until box ErrorGuildNotElder\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 31\n" + done +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[1]\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 32\n" + done +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" + confirmed + "#until sent 30\n" + done +
 			"show GuildUserListGrid\n");
 
@@ -834,7 +805,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void GuildHearts_SendTheGiftsKind()
 	{
-		Run(OpenGuild + MyGuild + "#until ready\n" +
+		Run(OpenGuild + MyGuild +
 			"send GuildSendHeart/BT_SendHeart20 OnClick\n" +
 			"#until box ErrorLowHeart\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -878,11 +849,11 @@ public class SocialTests : IDisposable
 	{
 		Dictionary<string, Action<JObject>> answers = new Dictionary<string, Action<JObject>>(OnAWeekday);
 		answers["98"] = NoGuild["98"];
-		Run(OpenGuild + MyGuild + "#until ready\n" +
+		Run(OpenGuild + MyGuild +
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box ErrorGuildMasterOut\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until click GuildUserListGrid/UIGuildUserItem(Clone)[2]\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
 			"#until box GuildSetGradeMessage2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
