@@ -41,6 +41,7 @@ public class SocialTests : IDisposable
 	public void Dispose()
 	{
 		PlayerLoop.Reset();
+		UIButton.DisableAll = false;
 		WebProtocol.url2 = string.Empty;
 		VersionChecker.PatchUrl = previousPatchUrl;
 		GameClient.ServerIP = string.Empty;
