@@ -18,10 +18,8 @@ public static class Hierarchy
 		return roots;
 	}
 
-	// The active object at the path, as GameObject.Find reads it ("Name", "A/B/C", "/Root/B"), without making
-	// the blank objects that the engine stand-in makes for the game's missing scene content. A part below the first
-	// may end in [N]: the active child of that name at place N (from 0) among those of the same name, for lists
-	// whose items share one name ("Grid/ShopItem(Clone)[1]").
+	// The active object at the path, as GameObject.Find reads it ("Name", "A/B/C", "/Root/B"; "A/B[2]" the second B), without making
+	// the blank objects that the engine stand-in makes for the game's missing scene content.
 	public static GameObject Find(string path)
 	{
 		bool fromRoot = path.StartsWith("/");
@@ -40,15 +38,19 @@ public static class Hierarchy
 		return null;
 	}
 
+	// "Name", or "Name[n]": the n-th (from 1) active child of that name, where a list holds several.
 	static Transform ActiveChild(Transform parent, string name)
 	{
-		int place = 0, open = name.LastIndexOf('[');
-		if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out place))
+		int nth = 1, n, open = name.LastIndexOf('[');
+		if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n) && n > 0)
+		{
+			nth = n;
 			name = name.Substring(0, open);
+		}
 		for (int i = 0; i < parent.childCount; i++)
 		{
 			Transform child = parent.GetChild(i);
-			if (child.name == name && child.gameObject.activeSelf && place-- == 0)
+			if (child.name == name && child.gameObject.activeSelf && --nth == 0)
 				return child;
 		}
 		return null;

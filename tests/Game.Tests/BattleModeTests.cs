@@ -124,7 +124,7 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal(SceneController.EBattleMode.HeroVS, SceneController.Mode);
 		Assert.Equal("1001", SceneController.GetMapInfo().sindex);
 		Assert.Equal("1001", Sent("50")["map_index"]);
-		Assert.Equal(new[] { "1001", "1002", "1003", "1006" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
+		Assert.Equal(new[] { "1001", "1002", "1003", "1013" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
 		Assert.Equal(2, gc.Enemies.Count);                      // the rival's two heroes
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
@@ -153,7 +153,7 @@ public class BattleModeTests : BattleFixture
 		GameController_Arena7 gc = EnterMap<GameController_Arena7>(typeof(VersusScene));
 		Assert.Equal(SceneController.EBattleMode.Arena7, SceneController.Mode);
 		Assert.Equal("1002", Sent("133")["map_index"]);
-		Assert.Equal(new[] { "1001", "1002", "1003", "1006", "1007", "1008", "1009" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
+		Assert.Equal(new[] { "1001", "1002", "1003", "1013", "1014", "1015", "1016" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
 		Assert.Equal(2, gc.Enemies.Count);
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
@@ -178,19 +178,19 @@ public class BattleModeTests : BattleFixture
 		Click("MainLobbyController/UICamera/AntiqueUI/Anchor_Center/PnMapList/UIAntiqueMapInfo01/BtMap01");
 		PopupUI_AntiqueSelectParty popup = Singleton_PrefabUI<PopupUI_AntiqueSelectParty>.instance;
 		Assert.Equal(5001, popup.SelectedMapIndex);
-		Assert.Equal("1009", popup.SelectedHeroUID);
+		Assert.Equal("1016", popup.SelectedHeroUID);
 		popup.OnClickViewParty();
 		RunUntilAnswered(() => Singleton<AccountInfo>.instance.battleFriends.Count > 0);
 		popup.OnClickEnter();
 		GameController_Antiq gc = EnterMap<GameController_Antiq>(typeof(AntiqueScene));
 		Assert.Equal(SceneController.EBattleMode.Antique, SceneController.Mode);
-		Assert.Equal("1009", gc.MyUnits[0].heroInfo.UID);
+		Assert.Equal("1016", gc.MyUnits[0].heroInfo.UID);
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		RunUntilAnswered(() => Sent("124") != null && ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName") != "");
-		Assert.Equal("1009", Sent("124")["hero_seq"]);
+		Assert.Equal("1016", Sent("124")["hero_seq"]);
 		Assert.Equal("1", Sent("124")["is_clear"]);
 		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.Relic_CurrentStep);     // the next map opens
 		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
