@@ -13,7 +13,7 @@ using Xunit;
 // "box KEY" the message box showing the key's text, "closed" no message box, "sent N" / "sent N xK" K posts of packet N
 // received, "idle" no request waiting for its answer, "shows PATH" an active object at the path, "count PATH N" N active
 // objects of the path's last name under its parent, "ready" the buttons answering again (a screen's fade over), "left"
-// the lobby's level left. A list's rows share one name: "Row[1]" is the second (the Player's paths); they are its pool's
+// the lobby's level left. A list's rows share one name: "Row[2]" is the second (the Player's paths); they are its pool's
 // objects, so after the list is made again its first object may show another row's data.
 public class SocialTests : IDisposable
 {
@@ -275,7 +275,7 @@ public class SocialTests : IDisposable
 			"send FriendTabs/Tab_FindFriend OnClick\n" +
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 2\n" +
 			"show RecomendFrGrid\n" +
-			"send RecomendFrGrid/FriendRecomendItem(Clone)[1]/BT_FriendRec OnClick\n" +
+			"send RecomendFrGrid/FriendRecomendItem(Clone)[2]/BT_FriendRec OnClick\n" +
 			"#until box FriendRecMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 1\n" +
@@ -297,7 +297,7 @@ public class SocialTests : IDisposable
 		Run(OpenFriends +
 			"send FriendTabs/Tab_FindFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 2\n" +
-			"send WaitAcceptFrGrid/FriendWaitItem(Clone)[1]/BT_AcceptFriend OnClick\n" +
+			"send WaitAcceptFrGrid/FriendWaitItem(Clone)[2]/BT_AcceptFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 1\n" +
 			"send WaitAcceptFrGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 0\n" +
@@ -319,7 +319,7 @@ public class SocialTests : IDisposable
 		Run(OpenFriends +
 			"send FriendTabs/Tab_FindFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 2\n" +
-			"send WaitAcceptFrGrid/FriendWaitItem(Clone)[1]/BT_DenyFriend OnClick\n" +
+			"send WaitAcceptFrGrid/FriendWaitItem(Clone)[2]/BT_DenyFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 1\n" +
 			"send WaitAcceptFrGrid/FriendWaitItem(Clone)/BT_DenyFriend OnClick\n" +
 			"#until count WaitAcceptFrGrid/FriendWaitItem(Clone) 0\n" +
@@ -335,7 +335,7 @@ public class SocialTests : IDisposable
 	public void RemoveFriend_SendsEachRowsFriend()
 	{
 		Run(OpenFriends +
-			"send GridFriendList/FriendGameItem(Clone)[2]/BT_DeleteFriend OnClick\n" +
+			"send GridFriendList/FriendGameItem(Clone)[3]/BT_DeleteFriend OnClick\n" +
 			"#until box FriendRemoveMsg\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GridFriendList/FriendGameItem(Clone) 2\n" +
@@ -360,11 +360,11 @@ public class SocialTests : IDisposable
 			"#until box SendHeartNoFriendsMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until closed\n" +
-			"send GridFriendList/FriendGameItem(Clone)[1]/Buttons/BT_GiveFriendHeart OnClick\n" +
+			"send GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_GiveFriendHeart OnClick\n" +
 			"#until box DoSendHeart\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 62\n" +
-			"send GridFriendList/FriendGameItem(Clone)[2]/BT_SendHeartChkBox OnClick\n" +
+			"send GridFriendList/FriendGameItem(Clone)[3]/BT_SendHeartChkBox OnClick\n" +
 			"send PN_FriendMngBody/BT_SendHeartFriends OnClick\n" +
 			"#until box SendHeartGameFriendsMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -387,7 +387,7 @@ public class SocialTests : IDisposable
 	public void FriendBattle_FromARow_SendsThatFriend()
 	{
 		Run(OpenFriends +
-			"send GridFriendList/FriendGameItem(Clone)[1]/Buttons/BT_FriendBattle OnClick\n" +
+			"send GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_FriendBattle OnClick\n" +
 			"#until shows PopupMessageBox_FriendBattle\n" +
 			"send PopupMessageBox_FriendBattle OnClick_FriendBattle4vs4\n" +
 			"#until sent 63\n" +
@@ -409,7 +409,7 @@ public class SocialTests : IDisposable
 	public void Visit_FromEachFriendRow_AsksForThatFriend()
 	{
 		Run(OpenFriends +
-			"send GridFriendList/FriendGameItem(Clone)[1]/BT_VisitFriend OnClick\n" +
+			"send GridFriendList/FriendGameItem(Clone)[2]/BT_VisitFriend OnClick\n" +
 			"#until box NoticeWinBodyMsg\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until shows FriendVisitUI/FriendVisitMain\n" +
@@ -472,7 +472,7 @@ public class SocialTests : IDisposable
 	{
 		Run(OpenFriends + OpenMentees +
 			"#until count MenteeGrid/MenteeItem(Clone) 2\n" +
-			"send MenteeGrid/MenteeItem(Clone)[1]/BT_DeleteFriend OnClick\n" +
+			"send MenteeGrid/MenteeItem(Clone)[2]/BT_DeleteFriend OnClick\n" +
 			"#until box MenteeRemoveMsg\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count MenteeGrid/MenteeItem(Clone) 1\n" +
@@ -507,7 +507,7 @@ public class SocialTests : IDisposable
 	public void Applicants_AcceptSendsEachRowsApplicant_WhoBecomesAMentee()
 	{
 		Run(OpenFriends + OpenMentees + OpenApplicants +
-			"send ApplicantGrid/FriendWaitItem(Clone)[1]/BT_AcceptFriend OnClick\n" +
+			"send ApplicantGrid/FriendWaitItem(Clone)[2]/BT_AcceptFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 1\n" +
 			"send ApplicantGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
@@ -525,7 +525,7 @@ public class SocialTests : IDisposable
 	public void Applicants_DenySendsEachRowsApplicant()
 	{
 		Run(OpenFriends + OpenMentees + OpenApplicants +
-			"send ApplicantGrid/FriendWaitItem(Clone)[1]/BT_DenyFriend OnClick\n" +
+			"send ApplicantGrid/FriendWaitItem(Clone)[2]/BT_DenyFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 1\n" +
 			"send ApplicantGrid/FriendWaitItem(Clone)/BT_DenyFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
@@ -611,7 +611,7 @@ public class SocialTests : IDisposable
 	public void GuildInfo_OfAFoundGuild_AndOfTheAccounts()
 	{
 		Run(OpenGuild + MyGuild + FindGuilds +
-			"send GuildFindGrid/UIGuildInfoItem(Clone)[1]/BT_VisitGuild OnClick\n" +
+			"send GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild OnClick\n" +
 			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
 			"show " + GuildInfoPath + "\n" +
 			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
@@ -641,7 +641,7 @@ public class SocialTests : IDisposable
 			"#until shows Pn_MyGuild_None/BT_OpenMakeGuild\n" +
 			"#until ready\n" +
 			FindGuilds +
-			"send GuildFindGrid/UIGuildInfoItem(Clone)[1]/BT_VisitGuild OnClick\n" +
+			"send GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild OnClick\n" +
 			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
 			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
 			"#until box GuildSnedJoinMsg\n", NoGuild);
@@ -679,7 +679,7 @@ public class SocialTests : IDisposable
 	{
 		Run(OpenGuild + MyGuild + ManageGuild +
 			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 2\n" +
-			"send GuildWaitGrid/GuildApplyWaitItem(Clone)[1]/BT_DenyJoin OnClick\n" +
+			"send GuildWaitGrid/GuildApplyWaitItem(Clone)[2]/BT_DenyJoin OnClick\n" +
 			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 1\n" +
 			"send GuildWaitGrid/GuildApplyWaitItem(Clone)/BT_DenyJoin OnClick\n" +
 			"#until count GuildWaitGrid/GuildApplyWaitItem(Clone) 0\n");
@@ -695,7 +695,7 @@ public class SocialTests : IDisposable
 		Run(OpenGuild + MyGuild + ManageGuild +
 			"type GuildMngBaseLeft/Input_GuildDesc \"Raid at nine\"\n" +
 			"send GuildMngBaseLeft/BT_FindMark OnClick\n" +
-			"send MarkTable/GuildMarkItem(Clone)[2] OnClick\n" +
+			"send MarkTable/GuildMarkItem(Clone)[3] OnClick\n" +
 			"send GuildTabSet/Tab_MyGuild OnClick\n" +
 			"#until sent 38\n" +
 			"#until idle\n" +
@@ -720,14 +720,14 @@ public class SocialTests : IDisposable
 	{
 		Run(OpenGuild + MyGuild +
 			"show GuildUserListGrid\n" +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" +
 			"#until shows Popup_VisitUser\n" +
 			"show Popup_VisitUser\n" +
 			"send BaseButtonSet/BtFriendReq OnClick\n" +
 			"#until box FriendRecMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 67\n" +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" +
 			"#until shows Popup_VisitUser\n" +
 			"send BaseButtonSet/BtVisit OnClick\n" +
 			"#until box NoticeWinBodyMsg\n" +
@@ -753,7 +753,7 @@ public class SocialTests : IDisposable
 	public void GuildKick_SendsEachKickedMember()
 	{
 		Run(OpenGuild + MyGuild +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
 			"#until box GuildBanMessage2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -761,7 +761,7 @@ public class SocialTests : IDisposable
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 2\n" +
 			"#until closed\n" +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
 			"#until box GuildBanMessage2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -781,14 +781,14 @@ public class SocialTests : IDisposable
 		const string confirmed = "#until box GuildSetGradeMessage2\nsend PopupMessageBox OnClick_Confirm\n";
 		const string done = "#until box GuildSetGradeMessage\nsend PopupMessageBox OnClick_Confirm\n#until closed\n";
 		Run(OpenGuild + MyGuild +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
 			"#until box ErrorGuildNotElder\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 31\n" + done +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[0] OnClick\n" + MemberBox +
-			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 32\n" + done +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 32\n" + done +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" + confirmed + "#until sent 30\n" + done +
 			"show GuildUserListGrid\n");
 
@@ -854,7 +854,7 @@ public class SocialTests : IDisposable
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box ErrorGuildMasterOut\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
 			"#until box GuildSetGradeMessage2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
