@@ -37,6 +37,7 @@ public abstract class BattleFixture : IDisposable
 		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
 		ScreenChanger.StackFunc.Clear();
 		MainLobbyController.iRetryMapIndex = 0;
+		PopupUI_Tutorial.bStartTutorial = false;
 		PlayerLoop.Reset();
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
