@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -69,6 +72,51 @@ static class Frames
 		PatchedTitle title = StartPatch(server);
 		RunUntil(() => title.Completed);
 		return title;
+	}
+}
+
+// The tests that run the Player to the lobby: each test with a data folder of its own (UNITY_DATA_PATH) and a fresh engine,
+// and after it what the try behind the app check leaves put back: the servers' addresses, the tables, the lobby's chat and
+// the buttons that a screen's fade held.
+public abstract class PlayerFixture : IDisposable
+{
+	protected readonly string dataPath;
+	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+	readonly string previousPatchUrl = VersionChecker.PatchUrl;
+
+	protected PlayerFixture(string name)
+	{
+		dataPath = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+		PlayerLoop.Reset();
+	}
+
+	public virtual void Dispose()
+	{
+		PlayerLoop.Reset();
+		UIButton.DisableAll = false;
+		WebProtocol.url2 = string.Empty;
+		VersionChecker.PatchUrl = previousPatchUrl;
+		GameClient.ServerIP = string.Empty;
+		ResouceManager.ForceDelete();
+		AssetBundleManager.instance.Clear();
+		PopupUI_Chat.SavedChats.Clear();
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
+		if (Directory.Exists(dataPath))
+			Directory.Delete(dataPath, true);
+	}
+
+	// Whether the message box is open with the text.
+	internal static bool MessageBoxSays(string text)
+	{
+		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
+		return label != null && label.activeInHierarchy && label.GetComponent<UILabel>().text == text;
+	}
+
+	// The forms of the packet type that the web server received, in order.
+	internal static List<Dictionary<string, string>> Sent(IEnumerable<Dictionary<string, string>> received, string packetType)
+	{
+		return received.Where(f => f.TryGetValue("packet_type", out string type) && type == packetType).ToList();
 	}
 }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -8,7 +7,7 @@ using Xunit;
 // The hero and item screens, run from the lobby as a user runs them (PlayerTests.RunBehindTheAppCheck): a hero or an item
 // picked from the lists, each job's checks, its request with the user's choice (the web server's Received forms) and what
 // the game shows from the stand-in's answer.
-public class HeroScreenTests : IDisposable
+public class HeroScreenTests : PlayerFixture
 {
 	const string Heroes = "MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)";
 	const string Enchant = "MainLobbyController/UICamera/HeroEnchantMgrUI/Anchor_Center/Panel_EnchantMgrUI";
@@ -20,10 +19,6 @@ public class HeroScreenTests : IDisposable
 	const string HeroRow = Items + "/RootHeroList/PN_HeroList/HeroListGrid/ItemHeroList(Clone)";
 	const string ItemEnchant = "MainLobbyController/UICamera/ItemEnchantUI/Item_AnchorCenter";
 	const string EnchantRow = ItemEnchant + "/RootItemList/PN_EnchantDragItemList/ItemListGrid/ItemSet(Clone)";
-
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "hero-screen-tests-" + Guid.NewGuid().ToString("N"));
-	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	// What the scripts wait for (PlayerTests' "#until NAME"): each holds only once its step took effect, as the lines after it
 	// are read ahead of the frames that run the lines before it: a screen up and its fade done, a box with its text, the
@@ -46,7 +41,7 @@ public class HeroScreenTests : IDisposable
 			"EquipItemNotSell", "MaxEnchant", "NoticeEnchant", "NoticeItemDivide", "NoticeSmelt", "ItemNotDivide", "ItemNotEvolution2" })
 		{
 			string text = Localization.Get(key);
-			PlayerTests.Until["Box " + key] = () => Says("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc", text);
+			PlayerTests.Until["Box " + key] = () => MessageBoxSays(text);
 		}
 		PlayerTests.Until["SharedChanged"] = () => Singleton<AccountInfo>.instance.Account.SharedHeroUID == "1002";
 		PlayerTests.Until["HeroEnchanted"] = () => Hierarchy.Find("PopupMessageBox_HeroEnchant") != null;
@@ -77,26 +72,8 @@ public class HeroScreenTests : IDisposable
 		return label != null && label.GetComponent<UILabel>().text == text;
 	}
 
-	public HeroScreenTests()
+	public HeroScreenTests() : base("hero-screen-tests")
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
-		PlayerLoop.Reset();
-		UIButton.DisableAll = false;
-	}
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		UIButton.DisableAll = false;
-		WebProtocol.url2 = string.Empty;
-		VersionChecker.PatchUrl = previousPatchUrl;
-		GameClient.ServerIP = string.Empty;
-		ResouceManager.ForceDelete();
-		AssetBundleManager.instance.Clear();
-		PopupUI_Chat.SavedChats.Clear();
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
-		if (Directory.Exists(dataPath))
-			Directory.Delete(dataPath, true);
 	}
 
 	static HeroInfo Hero(string uid)
@@ -118,12 +95,9 @@ public class HeroScreenTests : IDisposable
 	// The last form the game posted with the packet type.
 	static Dictionary<string, string> Sent(GameServers servers, string packetType)
 	{
-		Dictionary<string, string> last = null;
-		foreach (Dictionary<string, string> form in servers.Web.Received)
-			if (form.ContainsKey("packet_type") && form["packet_type"] == packetType)
-				last = form;
-		Assert.True(last != null, "no packet " + packetType);
-		return last;
+		List<Dictionary<string, string>> forms = Sent(servers.Web.Received, packetType);
+		Assert.True(forms.Count > 0, "no packet " + packetType);
+		return forms[forms.Count - 1];
 	}
 
 	// The hero list (Prefabs/UI/HeroItemButton): a hero outside the party opens in the hero window, and the shared hero is

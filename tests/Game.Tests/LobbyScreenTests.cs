@@ -8,16 +8,12 @@ using Xunit;
 // The lobby's screens run from the lobby as a user would (PlayerTests.RunBehindTheAppCheck): the shop and the gacha, the
 // month event with its grow and cash plans, quests, messages, the daily check, the notices and the event code. Each sends
 // its request with the user's choice (what the web server stand-in received) and shows what the game made of the answer.
-public class LobbyScreenTests : IDisposable
+public class LobbyScreenTests : PlayerFixture
 {
 	const string Shop = "MainLobbyController/UICamera/ShopUI/ShopAnchor_Center/";
 	const string Gacha = "MainLobbyController/UICamera/GachaUI/GachaAnchor_Center/";
 	const string Plan = "PopupUI_MonthEvent/Anchor_Center/PnGrowPlan/";
 	const string Message = "PopupUI_MessageBox/Anchor_Center/PnRoot/PN_DragMessage/MessageGrid/MessageItem(Clone)";
-
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "lobby-screen-tests-" + Guid.NewGuid().ToString("N"));
-	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	// The scripts' "#until" conditions: an object shown and the buttons answering (not during a screen's change), the
 	// message box's text.
@@ -33,40 +29,8 @@ public class LobbyScreenTests : IDisposable
 		PlayerTests.Until["HeartsTaken"] = () => Hierarchy.Find("PopupUI_MessageBox/Anchor_Center/PnRoot/ButtonTab02/SpNew") == null;
 	}
 
-	public LobbyScreenTests()
+	public LobbyScreenTests() : base("lobby-screen-tests")
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
-		PlayerLoop.Reset();
-	}
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		WebProtocol.url2 = string.Empty;
-		VersionChecker.PatchUrl = previousPatchUrl;
-		GameClient.ServerIP = string.Empty;
-		ResouceManager.ForceDelete();
-		AssetBundleManager.instance.Clear();
-		PopupUI_Chat.SavedChats.Clear();
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
-		if (Directory.Exists(dataPath))
-			Directory.Delete(dataPath, true);
-	}
-
-	static bool MessageBoxSays(string text)
-	{
-		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
-		return label != null && label.activeInHierarchy && label.GetComponent<UILabel>().text == text;
-	}
-
-	// The forms of the packet type that the web server received, in order.
-	static List<Dictionary<string, string>> Sent(GameServers servers, string packetType)
-	{
-		List<Dictionary<string, string>> forms = new List<Dictionary<string, string>>();
-		foreach (Dictionary<string, string> form in servers.Web.Received)
-			if (form.TryGetValue("packet_type", out string type) && type == packetType)
-				forms.Add(form);
-		return forms;
 	}
 
 	static string Product(Dictionary<string, string> form)
@@ -107,7 +71,7 @@ public class LobbyScreenTests : IDisposable
 				"send " + Gacha + "PN_GachaList/GachaGrid/GachaItem(Clone)/BtOpen OnClick\n" +
 				"show PopupMessageBox\n");
 
-			List<Dictionary<string, string>> buys = Sent(servers, "77");
+			List<Dictionary<string, string>> buys = Sent(servers.Web.Received, "77");
 			Assert.Equal(new[] { "2", "7" }, buys.ConvertAll(Product));
 			Assert.Contains("LB_HeroName  label \"" + ResouceManager.instance.GetRes(6).Name + "\"", output);
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("ErrorLowJewel") + "\"", output);
@@ -136,7 +100,7 @@ public class LobbyScreenTests : IDisposable
 				"#until PopupMessageBox_Take\n");
 
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("ExistNickName") + "\"", output);
-			Dictionary<string, string> sent = Assert.Single(Sent(servers, "77"));
+			Dictionary<string, string> sent = Assert.Single(Sent(servers.Web.Received, "77"));
 			Assert.Equal("5", sent["product_index"]);
 			Assert.Equal("NewHero", sent["nickname"]);
 		}
@@ -168,8 +132,8 @@ public class LobbyScreenTests : IDisposable
 			DateTime month = Singleton<AccountInfo>.instance.serverTime;
 			Assert.Contains("Label  label \"" + DateTime.DaysInMonth(month.Year, month.Month) + "\"", output);
 			Assert.Contains("Lb04  label \"1,000\"", output);
-			Assert.Single(Sent(servers, "165"));
-			Assert.Equal(new[] { "5", "10" }, Sent(servers, "162").ConvertAll(f => f["recv"]));
+			Assert.Single(Sent(servers.Web.Received, "165"));
+			Assert.Equal(new[] { "5", "10" }, Sent(servers.Web.Received, "162").ConvertAll(f => f["recv"]));
 			Assert.Contains("Lb02  label \"LV10\"", output);
 		}
 	}
@@ -221,7 +185,7 @@ public class LobbyScreenTests : IDisposable
 				"show " + grid + "\n");
 
 			Assert.Contains("LB_Message  label \"Friend1さんからハートが届きました。\"", output);
-			Assert.Equal("1", Assert.Single(Sent(servers, "76"))["all_type"]);
+			Assert.Equal("1", Assert.Single(Sent(servers.Web.Received, "76"))["all_type"]);
 			Assert.DoesNotContain("MessageItem", output.Substring(output.LastIndexOf("> show ")));
 		}
 	}
@@ -286,7 +250,7 @@ public class LobbyScreenTests : IDisposable
 				"#until Complete\n" +
 				"show PopupMessageBox\n");
 
-			Assert.Equal("EVENTNICK1", Assert.Single(Sent(servers, "129"))["event_id"]);
+			Assert.Equal("EVENTNICK1", Assert.Single(Sent(servers.Web.Received, "129"))["event_id"]);
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("Complete") + "\"", output);
 		}
 	}

@@ -7,31 +7,10 @@ using UnityEngine;
 using Xunit;
 
 // The Player's command loop in this process, on a scripted input, with the frames in real time.
-public class PlayerTests : IDisposable
+public class PlayerTests : PlayerFixture
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
-	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-	readonly string previousPatchUrl = VersionChecker.PatchUrl;
-
-	public PlayerTests()
+	public PlayerTests() : base("player-tests")
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
-		PlayerLoop.Reset();
-	}
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		// What the try behind the app check leaves: the servers' addresses, the tables and the lobby's chat.
-		WebProtocol.url2 = string.Empty;
-		VersionChecker.PatchUrl = previousPatchUrl;
-		GameClient.ServerIP = string.Empty;
-		ResouceManager.ForceDelete();
-		AssetBundleManager.instance.Clear();
-		PopupUI_Chat.SavedChats.Clear();
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
-		if (Directory.Exists(dataPath))
-			Directory.Delete(dataPath, true);
 	}
 
 	// Runs the script through the player. A line "#until NAME" (a comment to the player) holds the lines after it back
@@ -104,13 +83,6 @@ public class PlayerTests : IDisposable
 			if (condition != null && condition())
 				met.Set();
 		}
-	}
-
-	// Whether the message box is open with the text.
-	static bool MessageBoxSays(string text)
-	{
-		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
-		return label != null && label.activeInHierarchy && label.GetComponent<UILabel>().text == text;
 	}
 
 	// The title's terms popup (what TitleController.LoginCallback opens for a new user): shown with its labels;

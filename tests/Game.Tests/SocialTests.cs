@@ -15,43 +15,28 @@ using Xunit;
 // objects of the path's last name under its parent, "ready" the buttons answering again (a screen's fade over), "left"
 // the lobby's level left. A list's rows share one name: "Row[2]" is the second (the Player's paths); they are its pool's
 // objects, so after the list is made again its first object may show another row's data.
-public class SocialTests : IDisposable
+public class SocialTests : PlayerFixture
 {
 	const string Begin = "[SocialTests] the script begins";
 	const string End = "[SocialTests] the lobby is left";
 	// A Wednesday, out of the guild raid's day (Sunday) and hour (Monday 0:00-0:30), which refuse a kick and a leave.
 	const string Weekday = "2026-12-09 12:00:00";
 
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
-	readonly string previousDataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
 	readonly string previousAnswers = Environment.GetEnvironmentVariable(WebServer.DataSetting);
-	readonly string previousPatchUrl = VersionChecker.PatchUrl;
 
 	static WebServer s_Web;
 	List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
 	string output;
 	List<string> exceptions = new List<string>();
 
-	public SocialTests()
+	public SocialTests() : base("social-tests")
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(dataPath, "player"));
-		PlayerLoop.Reset();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		PlayerLoop.Reset();
-		UIButton.DisableAll = false;
-		WebProtocol.url2 = string.Empty;
-		VersionChecker.PatchUrl = previousPatchUrl;
-		GameClient.ServerIP = string.Empty;
-		ResouceManager.ForceDelete();
-		AssetBundleManager.instance.Clear();
-		PopupUI_Chat.SavedChats.Clear();
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
+		base.Dispose();
 		Environment.SetEnvironmentVariable(WebServer.DataSetting, previousAnswers);
-		if (Directory.Exists(dataPath))
-			Directory.Delete(dataPath, true);
 	}
 
 	// The lobby, then the script. answers: packet files of this run in place of the shipped ones (each made from the
@@ -116,7 +101,7 @@ public class SocialTests : IDisposable
 				case "idle": until = () => Settled(false); break;
 				case "ready": until = () => !UIButton.DisableAll; break;
 				case "closed": until = () => Hierarchy.Find("PopupMessageBox") == null; break;
-				case "box": until = () => BoxSays(Localization.Get(w[1])); break;
+				case "box": until = () => MessageBoxSays(Localization.Get(w[1])); break;
 				case "sent": until = () => Sent(s_Web.Received, w[1]).Count >= (w.Length > 2 ? int.Parse(w[2].Substring(1)) : 1); break;
 				case "shows": until = () => Hierarchy.Find(w[1]) != null; break;
 				case "count": until = () => Count(w[1]) == int.Parse(w[2]); break;
@@ -142,12 +127,6 @@ public class SocialTests : IDisposable
 		return true;
 	}
 
-	static bool BoxSays(string text)
-	{
-		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
-		return label != null && label.GetComponent<UILabel>().text == text;
-	}
-
 	static int Count(string path)
 	{
 		int slash = path.LastIndexOf('/');
@@ -158,11 +137,6 @@ public class SocialTests : IDisposable
 			if (parent.transform.GetChild(c).name == name && parent.transform.GetChild(c).gameObject.activeSelf)
 				n++;
 		return n;
-	}
-
-	static List<Dictionary<string, string>> Sent(IEnumerable<Dictionary<string, string>> received, string packet)
-	{
-		return received.Where(f => f.ContainsKey("packet_type") && f["packet_type"] == packet).ToList();
 	}
 
 	// The values of the field in the posts of the packet, in the order they were sent.
