@@ -198,16 +198,21 @@ namespace GameServer
 			return sb.ToString();
 		}
 
-		// The answer to a web protocol POST: data/<packet_type>.json, with this machine's addresses filled in.
+		// The answer to a web protocol POST: the answer chosen by the request (ChosenAnswer), else data/<packet_type>.json,
+		// with this machine's addresses filled in.
 		public string PacketAnswer(Dictionary<string, string> form)
 		{
 			string packetType;
 			if (!form.TryGetValue("packet_type", out packetType) || !IsNumber(packetType))
 				return "{\"result\":" + UnknownPacketCode + "}";
 
-			string file = Path.Combine(AccountPath ?? DataPath, packetType + ".json");
-			if (!File.Exists(file))
-				file = Path.Combine(DataPath, packetType + ".json");
+			string file = null;
+			foreach (string folder in AccountPath == null ? new[] { DataPath } : new[] { AccountPath, DataPath })
+			{
+				file = ChosenAnswer(Path.Combine(folder, packetType), form) ?? Path.Combine(folder, packetType + ".json");
+				if (File.Exists(file))
+					break;
+			}
 			if (!File.Exists(file))
 				return "{\"result\":" + UnknownPacketCode + "}";
 
@@ -216,6 +221,34 @@ namespace GameServer
 				.Replace("{PATCH_URL}", PatchUrl)
 				.Replace("{CHAT_ADDRESS}", ChatAddress)
 				.Replace("{NOW}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+		}
+
+		// Where one packet type serves several kinds of request: data/<packet_type>/<field>=<value>[&<field>=<value>...].json,
+		// the one whose fields the request's form all holds, the most fields first; null when none does.
+		static string ChosenAnswer(string folder, Dictionary<string, string> form)
+		{
+			if (!Directory.Exists(folder))
+				return null;
+			string chosen = null;
+			int chosenCount = 0;
+			foreach (string file in Directory.GetFiles(folder, "*.json"))
+			{
+				string[] conditions = Path.GetFileNameWithoutExtension(file).Split('&');
+				bool holds = true;
+				foreach (string condition in conditions)
+				{
+					int equals = condition.IndexOf('=');
+					string value;
+					if (equals < 0 || !form.TryGetValue(condition.Substring(0, equals), out value) || value != condition.Substring(equals + 1))
+						holds = false;
+				}
+				if (holds && (conditions.Length > chosenCount || (conditions.Length == chosenCount && string.CompareOrdinal(file, chosen) < 0)))
+				{
+					chosen = file;
+					chosenCount = conditions.Length;
+				}
+			}
+			return chosen;
 		}
 
 		static bool IsNumber(string s)
