@@ -14,14 +14,16 @@ using static Frames;
 public class BattleModeTests : BattleFixture
 {
 	// A versus map's scene (hero battle, arena): the party's start points (area 0), leading to the area's points, and the
-	// other side's start points in area 1, whose trigger counts the party in; the camera's places.
+	// other side's start points in area 1, whose trigger counts the party in; the camera's places. The party's points are
+	// numbered by their slot, as the arena numbers its heroes once the battle begins (a hero that waits turns to its
+	// point's facing); the arena moves the first five of each side to its formation's places.
 	sealed class VersusScene : MonoBehaviour
 	{
 		void Awake()
 		{
 			for (int slot = 0; slot < 7; slot++)
 			{
-				Spawn(10 + slot, 0, 0, new Vector3(-66f, 0f, -12f + slot * 4f), slot, 20 + slot);
+				Spawn(slot, 0, 0, new Vector3(-66f, 0f, -12f + slot * 4f), slot, 20 + slot);
 				Spawn(20 + slot, 1, 0, new Vector3(-6f, 0f, -12f + slot * 4f));
 				Spawn(30 + slot, 1, 1, new Vector3(6f, 0f, -12f + slot * 4f), slot);
 			}
@@ -137,31 +139,38 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("[FFFF00]" + string.Format(Localization.Get("HeroModeWin"), 1010) + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
 	}
 
-	// The arena: the arena screen's start (what its button sends) checks the arena party of seven and opens the party
-	// formation, whose enter (what its button sends) sends the start (WebProtocol_ArenaStart, map 1002); on map 1002 the
-	// party's first five meet the rival's heroes; the battle runs to its end, whose request (WebProtocol_ArenaEnd) answers
-	// the new point that the result screen shows.
+	// The arena: the arena screen's start button checks the arena party of seven and opens the party formation, which
+	// shows the formations and the party's first five; a formation picked there (its item: Charge) and its enter button
+	// send the start (WebProtocol_ArenaStart, map 1002) with the formation; on map 1002 the party's first five stand in
+	// that formation and meet the rival's heroes, who all fall; the end request (WebProtocol_ArenaEnd) carries the win,
+	// and the result screen shows the new point that the end answered.
 	[Fact]
 	public void Arena_FromItsScreen_RunsToItsEnd_AndItsResult()
 	{
 		LoadAccount();
 		OpenMode("OnClickArenaUI", "ModeArenaUI");
-		Hierarchy.Find("MainLobbyController/UICamera/ModeArenaUI").SendMessage("OnClickModeArenaStart");
-		GameObject formation = Hierarchy.Find("MainLobbyController/UICamera/ModeArenaUI/ModeHero_Anchor_Center/PnFormation");
-		Assert.NotNull(formation);
-		formation.SendMessage("EnterArenaMap");
+		const string screen = "MainLobbyController/UICamera/ModeArenaUI/ModeHero_Anchor_Center/";
+		Click(screen + "ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
+		Click(screen + "PnFormation/PnList/Table/ArenaPartyForm02");
+		Assert.NotNull(Hierarchy.Find(screen + "PnFormation/PnList/Table/ArenaPartyForm02/SpSelect"));
+		Click(screen + "PnFormation/BtEnter");
 		GameController_Arena7 gc = EnterMap<GameController_Arena7>(typeof(VersusScene));
 		Assert.Equal(SceneController.EBattleMode.Arena7, SceneController.Mode);
 		Assert.Equal("1002", Sent("133")["map_index"]);
+		Assert.Equal("2", Sent("133")["formation"]);
 		Assert.Equal(new[] { "1001", "1002", "1003", "1013", "1014", "1015", "1016" }, gc.MyUnits.ConvertAll(u => u.heroInfo.UID).ToArray());
+		// Charge's back corners (its places (0,0) and (0,4)) for the fourth and the fifth.
+		Assert.Equal(new Vector3(-7f, 0f, 22f), gc.MyUnits[3].transform.position);
+		Assert.Equal(new Vector3(-7f, 0f, 78f), gc.MyUnits[4].transform.position);
 		Assert.Equal(2, gc.Enemies.Count);
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
+		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		RunUntilAnswered(() => Sent("134") != null && ResultLabel<UIBattleMsg_Arena>("ArenaResultInfo/LB_ResultMsg") != "");
 		Assert.Equal("201", Sent("134")["match_user_seq"]);
-		// The start's point and a win's 7 against the point that the end answered (won or not, the arena's result shows
-		// the points: the battle ends as the rival's heroes fall or as its five minutes run out).
+		Assert.InRange(int.Parse(Sent("134")["get_point"]), 11, 17);      // a win: 10 and 7 less the party's heroes fallen (1 at least)
+		// The start's point and a win's 7 against the point that the end answered.
 		Assert.Equal("[FFFF00]" + Localization.Get("ArenaModeWin") + "!!!", ResultLabel<UIBattleMsg_Arena>("ArenaResultInfo/LB_ResultMsg"));
 	}
 
