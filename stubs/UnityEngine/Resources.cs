@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine: Resources (assets by path) and TextAsset. A path reads its shipped data file
-// (<root>/<path>.json: a prefab, see PrefabJson; <root>/<path>.txt or .bytes: a TextAsset); a path that
+// (<root>/<path>.json: a prefab, see PrefabJson; <root>/<path>.txt or .bytes: a TextAsset; <root>/<path>.png:
+// an image, a Texture2D that is never drawn); a path that
 // ships no data gives a blank object of the asked type (a placeholder GameObject, an empty TextAsset, ...).
 // The roots: the UNITY_RESOURCES setting (folders separated by ':'), else src/Assets/Resources found
 // by walking up from the current folder and from the program's folder.
@@ -30,6 +31,8 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Type type = systemTypeInstance;
+			if ((type == typeof(Object) || typeof(Texture).IsAssignableFrom(type)) && DataFile(path, ".png") != null)
+				return Cached("image|" + path, path, p => new Texture2D());
 			bool wantsPrefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
 			if (wantsPrefab && (type != typeof(Object) || DataFile(path, ".json") != null || TextFile(path, false) == null))
 			{

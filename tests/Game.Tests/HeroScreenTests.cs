@@ -212,7 +212,8 @@ public class HeroScreenTests : PlayerFixture
 
 	// The second transcend, which content version 1.3 opens (the account's client_ver; at 1.2 and below the hero window
 	// answers HeroTranscendState): hero 1010 (grade 6, +8, transcended once) with the hero of its kind, HeroTranscend2nd
-	// from its confirm popup, and the list shows its second name.
+	// from its confirm popup, and the list and the hero window show its second name (the window's model with the
+	// transcend's texture, Effect/Textures/Transcend).
 	[Fact]
 	public void SecondTranscend_AtContentVersion13_SendsBothHeroes_AndShowsTheSecondName()
 	{
@@ -226,13 +227,18 @@ public class HeroScreenTests : PlayerFixture
 				"send \"" + Transcend + "/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)0\" OnClick\n" +
 				"send " + Transcend + "/Panel_Transcend/Button_Transcend OnClick\n" +
 				"send PopupUI_Hero2ndTranscend OnClick_Transcend2ndReq\n#until Transcended2nd\n" +
-				"show \"" + Heroes + "[8]\"\n");
+				"show \"" + Heroes + "[8]\"\n" +
+				"send \"" + Heroes + "[8]\" OnClick\n" +
+				"show HeroWindow/Anchor_Center/Panel/Panel_Center\n");
 
 			Assert.Contains("Label_TranscendTitle  label \"" + Localization.Get("NormalTranscend2nd") + "\"", output);
 			Dictionary<string, string> sent = Sent(servers, "140");
 			Assert.Equal("1010", sent["hero_seq"]);
 			Assert.Equal("1011", sent["material_seq"]);
-			Assert.Contains("LB_HeroName  label \"祈祷師シャーマン\"", output.Substring(output.LastIndexOf("> show")));
+			string list = output.Substring(output.LastIndexOf("> show \"" + Heroes));
+			Assert.Contains("LB_HeroName  label \"祈祷師シャーマン\"", list);
+			Assert.Contains("Label_HeroName  label \"祈祷師シャーマン\"", list.Substring(list.IndexOf("> show HeroWindow")));
+			Assert.DoesNotContain(servers.Web.Received, form => form.ContainsKey("dump"));
 		}
 	}
 
