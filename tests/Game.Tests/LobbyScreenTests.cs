@@ -107,7 +107,7 @@ public class LobbyScreenTests : PlayerFixture
 	}
 
 	// The month event opens at the lobby's start on this month's days; its cash plan tab takes the first reward (165),
-	// its grow plan the level 5 and level 10 rewards (162, each level sent).
+	// its grow plan the level 5 and level 10 rewards (162, each level sent); its deny-today, checked, is saved by its confirm.
 	[Fact]
 	public void MonthEvent_ShowsTheMonth_AndItsCashAndGrowPlansTakeTheChosenRewards()
 	{
@@ -116,6 +116,8 @@ public class LobbyScreenTests : PlayerFixture
 			string output = PlayerTests.RunBehindTheAppCheck(servers,
 				"#until PopupUI_MonthEvent\n" +
 				"show PopupUI_MonthEvent/Anchor_Center/PnMonthEventBox/LeftParent/PnMonth/GridsParent\n" +
+				"send PopupUI_MonthEvent/Anchor_Center/PnMain/LeftButtons/BtDenyToday OnClick\n" +
+				"show PopupUI_MonthEvent/Anchor_Center/PnMain/LeftButtons\n" +
 				"send PopupUI_MonthEvent/Anchor_Center/PnMain/Tabs/Bt02 OnClick\n" +
 				"send " + Plan + "PnCenter/Top/Items/UIGrowPlanItem00/Button OnClick\n" +
 				"send PopupMessageBox OnClick_Confirm\n" +
@@ -127,8 +129,11 @@ public class LobbyScreenTests : PlayerFixture
 				"send PopupMessageBox OnClick_Confirm\n" +
 				"send " + Plan + "PnCenter/Top/Items/UIGrowPlanItem01/Button OnClick\n" +
 				"#until BuyJewel\n" +
-				"show " + Plan + "PnCenter/Top/Progress\n");
+				"show " + Plan + "PnCenter/Top/Progress\n" +
+				"send PopupUI_MonthEvent OnClickConfirm\n");
 
+			Assert.Contains("BtDenyToday  sprite check\n", output);
+			Assert.Equal(9999, PlayerPrefs.GetInt("Notice11"));
 			DateTime month = Singleton<AccountInfo>.instance.serverTime;
 			Assert.Contains("Label  label \"" + DateTime.DaysInMonth(month.Year, month.Month) + "\"", output);
 			Assert.Contains("Lb04  label \"1,000\"", output);
