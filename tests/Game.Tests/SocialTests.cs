@@ -518,8 +518,8 @@ public class SocialTests : PlayerFixture
 		"type Input_FindGuildName Guild\nsend PN_GuildFind/BT_FindGuild OnClick\n#until count GuildFindGrid/UIGuildInfoItem(Clone) 2\n";
 	const string GuildInfoPath = "PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo";
 
-	// Create, for an account without a guild: the name is checked (empty, too short) before the typed one is sent; the
-	// guild of the answer is shown with the account as its master.
+	// Create, for an account without a guild: the name is checked (empty, too short) before the typed one is sent, with
+	// the popup's own mark (the first) when none is picked; the guild of the answer is shown with the account as its master.
 	[Fact]
 	public void GuildCreate_ChecksTheName_ThenSendsIt()
 	{
@@ -542,6 +542,7 @@ public class SocialTests : PlayerFixture
 			"show " + GuildInfoPath + "\n", NoGuild);
 
 		Assert.Equal(new[] { "Knights77" }, SentValues("28", "guild_name"));
+		Assert.Equal(new[] { "Icon_guildmark_01" }, SentValues("28", "guild_mark"));
 		string info = Shown(GuildInfoPath);
 		Assert.Contains("LB_GuildName  label \"TestGuild\"", info);
 		Assert.Contains("LB_UserName  label \"Tester\"", info);
