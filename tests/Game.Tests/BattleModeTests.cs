@@ -167,9 +167,11 @@ public class BattleModeTests : BattleFixture
 
 	// The antique: the antique screen's first map button (its UIButtonMessage to UIAntiqueMapInfo.OnClickMap) opens the
 	// party popup on map 5001 with the account's first antique hero picked (of level 30 and above grade 3, the highest
-	// grade first: 1010, of grade 6); its party view asks for the friends' heroes (WebProtocol_AntiqueFriendInfo) and its
-	// enter sends the start (WebProtocol_AntiqueStart); on map 5001 the hero and the friend's hero clear both areas; the
-	// end (WebProtocol_AntiqueEnd) answers the result.
+	// grade first: 1010, of grade 6); its friend tab lists the friends whose shared hero passes the same check (Friend3's,
+	// of level 30 and grade 4; not Friend1's and Friend2's, of level 12 and grade 3), one of which is picked; its party
+	// view asks for the picked friend's hero (WebProtocol_AntiqueFriendInfo) and its enter sends the start
+	// (WebProtocol_AntiqueStart) with the friend; on map 5001 the hero and the friend's hero clear both areas; the end
+	// (WebProtocol_AntiqueEnd) answers the result.
 	[Fact]
 	public void Antique_FromItsMapButton_RunsToItsEnd_AndItsResult()
 	{
@@ -180,19 +182,28 @@ public class BattleModeTests : BattleFixture
 		PopupUI_AntiqueSelectParty popup = Singleton_PrefabUI<PopupUI_AntiqueSelectParty>.instance;
 		Assert.Equal(5001, popup.SelectedMapIndex);
 		Assert.Equal("1010", popup.SelectedHeroUID);
+		Click("PopupUI_AntiqueSelectParty/Anchor_Center/PnRoot/Panel_Right/ButtonTabs/BtFriend");
+		string friends = "PopupUI_AntiqueSelectParty/Anchor_Center/PnRoot/Panel_Right/Panel_FriendList/Grid/FriendElement_SelectPartyAndFriend(Clone)";
+		Assert.Null(Hierarchy.Find(friends + "[2]"));
+		Hierarchy.Find(friends).SendMessage("OnClick_Friend");
+		Assert.Equal("103", popup.SelectedFriend[0]);
 		popup.OnClickViewParty();
 		RunUntilAnswered(() => Singleton<AccountInfo>.instance.battleFriends.Count > 0);
+		Assert.Equal("103", Sent("122")["friend_seq1"]);
 		popup.OnClickEnter();
 		GameController_Antiq gc = EnterMap<GameController_Antiq>(typeof(AntiqueScene));
 		Assert.Equal(SceneController.EBattleMode.Antique, SceneController.Mode);
+		Assert.Equal("103", Sent("123")["friend_seq1"]);
 		Assert.Equal("1010", gc.MyUnits[0].heroInfo.UID);
+		Assert.Contains(gc.ListUnits, u => u.heroInfo != null && u.heroInfo.UID == "1103");     // the friend's hero
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		RunUntilAnswered(() => Sent("124") != null && ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName") != "");
 		Assert.Equal("1010", Sent("124")["hero_seq"]);
-		Assert.Equal("1", Sent("124")["is_clear"]);
+		Assert.Equal("2", Sent("124")["is_clear"]);                 // cleared with one friend
+		Assert.Equal("103", Sent("124")["friend_seq1"]);
 		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.Relic_CurrentStep);     // the next map opens
 		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
 	}
