@@ -100,6 +100,15 @@ public class BattleModeTests : BattleFixture
 		}
 	}
 
+	// A weekly map's boss list (UIMonsterListView) for melee, easy: the orc king, marked the boss, then the goblin.
+	static void AssertBossList(string path)
+	{
+		Assert.Equal("Icon_OrcKing", Hierarchy.Find(path + "/MonsterElement1/SP_Face").GetComponent<UISprite>().spriteName);
+		Assert.NotNull(Hierarchy.Find(path + "/MonsterElement1/LB_Boss"));
+		Assert.Equal("Icon_Goblin", Hierarchy.Find(path + "/MonsterElement2/SP_Face").GetComponent<UISprite>().spriteName);
+		Assert.Null(Hierarchy.Find(path + "/MonsterElement3/SP_Face"));
+	}
+
 	// The lobby's VS menu and the mode's button there, once the mode's screen is open.
 	static MainLobbyController OpenMode(string button, string screen)
 	{
@@ -234,10 +243,12 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("+100", ResultLabel<UIBattleMsg_InfiniteTower>("HeroGetInfo/LB_HeroName"));     // the gold the end answered
 	}
 
-	// The weekly dungeon: on its screen a boss type and a difficulty (what their buttons send), its enter opens the party
-	// popup, whose enter asks and, confirmed, sends the dungeon's start (WebProtocol_WeeklyDungeon, DungeonStart) with the
-	// party; the answer names the map (1), whose areas the party clears; the end (DungeonEnd) answers the stones and gold
-	// that the weekly dungeon's result shows.
+	// The weekly dungeon: on its screen a boss type and a difficulty (what their buttons send) pick the weekly map (3100 +
+	// boss type x 5 + difficulty: melee, easy, 3109), whose monsters the screen's boss list shows, its boss first (the orc
+	// king, then the melee type's goblin); its enter opens the party popup with the same list, whose enter asks and,
+	// confirmed, sends the dungeon's start (WebProtocol_WeeklyDungeon, DungeonStart) with the party and the pick; the
+	// answer names the picked map, whose areas the party clears (map 1's scene: a goblin on 101 and 201, the orc king on
+	// 301); the end (DungeonEnd) answers the stones and gold that the weekly dungeon's result shows.
 	[Fact]
 	public void WeeklyDungeon_FromItsScreen_RunsToItsEnd_AndItsResult()
 	{
@@ -246,7 +257,9 @@ public class BattleModeTests : BattleFixture
 		GameObject screen = Hierarchy.Find("MainLobbyController/UICamera/ModeWeeklyDungeonUI");
 		screen.SendMessage("OnClick_MeleeBoss");
 		screen.SendMessage("OnClick_Easy");
+		AssertBossList("MainLobbyController/UICamera/ModeWeeklyDungeonUI/PnDungeonMain/WeeklyMonsterList/MonsterViewGroup");
 		screen.SendMessage("OnClick_Enter");
+		AssertBossList("PopupUI_SelectPartyAndBoss/Anchor_Center/Panel_Root/Panel_Right/MonsterViewGroup");
 		Singleton_PrefabUI<PopupUI_SelectPartyAndBoss>.instance.OnClick_Enter();
 		MessageBox.OnClick_Confirm();
 		GameController_WeeklyDungeon gc = EnterMap<GameController_WeeklyDungeon>(typeof(Map1Scene));
@@ -255,7 +268,11 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("1", start["type"]);                                   // DungeonStart
 		Assert.Equal("0", start["party"]);
 		Assert.Equal("5", start["boss_type"]);                              // melee
+		Assert.Equal("4", start["difficulty"]);                             // easy
+		Assert.Equal("3109", SceneController.GetMapInfo().sindex);
 		Assert.Equal(4, gc.MyUnits.Count);
+		Assert.Equal(new[] { 101, 101, 201 }, gc.Enemies.ConvertAll(e => e.Res_Creature.Index).ToArray());
+		Assert.True(gc.Enemies.TrueForAll(e => e.Level == 3));
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
