@@ -282,10 +282,12 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("100", ResultLabel<UIBattleMsg_WeeklyDungeon>("GoldSumInfo/LB_GoldSum"));
 	}
 
-	// The guild tower: the guild tower screen's start button opens the guild party popup (its guild members' list), whose
-	// confirm sends the start (WebProtocol_TowerGuildStart) with the party; the answer names the map (1), where the
-	// towers (the tower creature 11913) stand; the party and the towers fight its waves to the end, whose result shows
-	// the guild boss's fate and whose OK sends the end (WebProtocol_TowerDefenceEnd) and goes back to the lobby.
+	// The guild tower: the guild tower screen's start button opens the guild party popup (its guild members' list), where
+	// the two members are picked (20 guild hearts each, of the guild's 40), whose confirm sends the start
+	// (WebProtocol_TowerGuildStart) with the party and the members; the answer names the map (1), where the towers (the
+	// tower creature 11913) stand, and the members' heroes; the party and the towers fight its waves to the end, whose
+	// result shows the guild boss's fate and whose OK sends the end (WebProtocol_TowerDefenceEnd) and goes back to the
+	// lobby.
 	[Fact]
 	public void GuildTower_FromItsScreen_RunsToItsEnd_AndItsResult()
 	{
@@ -293,12 +295,22 @@ public class BattleModeTests : BattleFixture
 		OpenMode("OnClickModeGuildTowerUI", "ModeHeroUI");
 		RunUntilAnswered(() => Singleton<AccountInfo>.instance.Account.Guild_TowerDefensePlayNum != null);      // the screen's guild tower info
 		Click("MainLobbyController/UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
-		Singleton_PrefabUI<PopupUI_GuildTowerSelectParty>.instance.OnClick_Confirm();
+		PopupUI_GuildTowerSelectParty popup = Singleton_PrefabUI<PopupUI_GuildTowerSelectParty>.instance;
+		string members = "PopupUI_GuildTowerSelectParty/Anchor_Center/Panel_Root/Panel_Right/Panel_FriendList/Grid/FriendElement_SelectPartyAndFriend(Clone)";
+		RunUntilAnswered(() => Hierarchy.Find(members + "[2]") != null);
+		Hierarchy.Find(members + "[1]").SendMessage("OnClick_Friend");
+		Hierarchy.Find(members + "[2]").SendMessage("OnClick_Friend");
+		string[] picked = { popup.SelectedFriend[0].UID, popup.SelectedFriend[1].UID };
+		popup.OnClick_Confirm();
 		GameController_TowerDefence gc = EnterMap<GameController_TowerDefence>(typeof(TowerScene));
 		Assert.Equal(SceneController.EBattleMode.GuildTowerDefence, SceneController.Mode);
 		Assert.True(gc.bIsGuildTower);
-		Assert.NotNull(Sent("73"));
+		Dictionary<string, string> start = Sent("73");
+		Assert.Equal(picked, new[] { start["member1"], start["member2"] });
+		Assert.Equal("0", start["member3"]);
+		Assert.Equal(new[] { "101", "102" }, new SortedSet<string>(picked));
 		Assert.Equal(4, gc.MyUnits.Count);
+		Assert.Equal(picked, gc.MyFriends.ConvertAll(u => u.friendInfo.FriendUID).ToArray());     // the members' heroes, for the battle's calls
 
 		Run(900f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);

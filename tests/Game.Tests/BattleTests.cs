@@ -47,7 +47,7 @@ public abstract class BattleFixture : IDisposable
 	}
 
 	// The title's part: the patch (LoadBundlesScene downloads the bundles from the patch server), then the account the
-	// web server holds (its heroes, items and friends) as the title loads it.
+	// web server holds (its user, heroes, items, guild members and friends) as the title loads it.
 	protected void LoadAccount()
 	{
 		SceneTable.Register();
@@ -56,9 +56,14 @@ public abstract class BattleFixture : IDisposable
 		WebProtocol.url2 = server.WebUrl;
 		UnityEngine.Object.Destroy(LoadTables(server).gameObject);
 
+		Assert.Equal(0, Send(Protocol<WebProtocol_AccountAuth>()));
 		Assert.Equal(0, Send(Protocol<WebProtocol_StartLoadInfo>()));
 		Assert.Equal(0, Send(Protocol<WebProtocol_LoadHeroInventory>()));
 		Assert.Equal(0, Send(Protocol<WebProtocol_LoadItemInventory>()));
+		WebProtocol_GuildMemberInfo members = Protocol<WebProtocol_GuildMemberInfo>();
+		members.RefGInfo = Singleton<AccountInfo>.instance.Guild;
+		members.MemberSeqs = Protocol<WebProtocol_StartLoadInfo>().GuildMembers;
+		Assert.Equal(0, Send(members));
 		Assert.Equal(0, Send(Protocol<WebProtocol_FriendGetInfo>()));
 	}
 
