@@ -791,7 +791,7 @@ public class SocialTests : PlayerFixture
 
 		Assert.Equal(new[] { ((int)WebProtocol_GuildGiveHeart.EDonationType.HeartNew50).ToString() }, SentValues("29", "donation_type"));
 		string info = Shown(GuildInfoPath + "/GuildInfo");
-		Assert.Contains("LB_GuildHeartCount  label \"60\"", info);
+		Assert.Contains("LB_GuildHeartCount  label \"90\"", info);
 		Assert.Contains("LB_GuildHeartTime  label \"GuildHeartTime\"", info);
 		AssertNoException();
 	}
