@@ -102,6 +102,15 @@ public class BattleModeTests : BattleFixture
 		}
 	}
 
+	// A weekly map's boss list (UIMonsterListView) for melee, easy: the orc king, marked the boss, then the goblin.
+	static void AssertBossList(string path)
+	{
+		Assert.Equal("Icon_OrcKing", Hierarchy.Find(path + "/MonsterElement1/SP_Face").GetComponent<UISprite>().spriteName);
+		Assert.NotNull(Hierarchy.Find(path + "/MonsterElement1/LB_Boss"));
+		Assert.Equal("Icon_Goblin", Hierarchy.Find(path + "/MonsterElement2/SP_Face").GetComponent<UISprite>().spriteName);
+		Assert.Null(Hierarchy.Find(path + "/MonsterElement3/SP_Face"));
+	}
+
 	// The lobby's VS menu and the mode's button there, once the mode's screen is open.
 	static MainLobbyController OpenMode(string button, string screen)
 	{
@@ -176,9 +185,11 @@ public class BattleModeTests : BattleFixture
 
 	// The antique: the antique screen's first map button (its UIButtonMessage to UIAntiqueMapInfo.OnClickMap) opens the
 	// party popup on map 5001 with the account's first antique hero picked (of level 30 and above grade 3, the highest
-	// grade first: 1010, of grade 6); its party view asks for the friends' heroes (WebProtocol_AntiqueFriendInfo) and its
-	// enter sends the start (WebProtocol_AntiqueStart); on map 5001 the hero and the friend's hero clear both areas; the
-	// end (WebProtocol_AntiqueEnd) answers the result.
+	// grade first: 1010, of grade 6); its friend tab lists the friends whose shared hero passes the same check (Friend3's,
+	// of level 30 and grade 4; not Friend1's and Friend2's, of level 12 and grade 3), one of which is picked; its party
+	// view asks for the picked friend's hero (WebProtocol_AntiqueFriendInfo) and its enter sends the start
+	// (WebProtocol_AntiqueStart) with the friend; on map 5001 the hero and the friend's hero clear both areas; the end
+	// (WebProtocol_AntiqueEnd) answers the result.
 	[Fact]
 	public void Antique_FromItsMapButton_RunsToItsEnd_AndItsResult()
 	{
@@ -189,19 +200,28 @@ public class BattleModeTests : BattleFixture
 		PopupUI_AntiqueSelectParty popup = Singleton_PrefabUI<PopupUI_AntiqueSelectParty>.instance;
 		Assert.Equal(5001, popup.SelectedMapIndex);
 		Assert.Equal("1010", popup.SelectedHeroUID);
+		Click("PopupUI_AntiqueSelectParty/Anchor_Center/PnRoot/Panel_Right/ButtonTabs/BtFriend");
+		string friends = "PopupUI_AntiqueSelectParty/Anchor_Center/PnRoot/Panel_Right/Panel_FriendList/Grid/FriendElement_SelectPartyAndFriend(Clone)";
+		Assert.Null(Hierarchy.Find(friends + "[2]"));
+		Hierarchy.Find(friends).SendMessage("OnClick_Friend");
+		Assert.Equal("103", popup.SelectedFriend[0]);
 		popup.OnClickViewParty();
 		RunUntilAnswered(() => Singleton<AccountInfo>.instance.battleFriends.Count > 0);
+		Assert.Equal("103", Sent("122")["friend_seq1"]);
 		popup.OnClickEnter();
 		GameController_Antiq gc = EnterMap<GameController_Antiq>(typeof(AntiqueScene));
 		Assert.Equal(SceneController.EBattleMode.Antique, SceneController.Mode);
+		Assert.Equal("103", Sent("123")["friend_seq1"]);
 		Assert.Equal("1010", gc.MyUnits[0].heroInfo.UID);
+		Assert.Contains(gc.ListUnits, u => u.heroInfo != null && u.heroInfo.UID == "1103");     // the friend's hero
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
 		RunUntilAnswered(() => Sent("124") != null && ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName") != "");
 		Assert.Equal("1010", Sent("124")["hero_seq"]);
-		Assert.Equal("1", Sent("124")["is_clear"]);
+		Assert.Equal("2", Sent("124")["is_clear"]);                 // cleared with one friend
+		Assert.Equal("103", Sent("124")["friend_seq1"]);
 		Assert.Equal(1, Singleton<AccountInfo>.instance.Account.Relic_CurrentStep);     // the next map opens
 		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
 	}
@@ -232,10 +252,12 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("+100", ResultLabel<UIBattleMsg_InfiniteTower>("HeroGetInfo/LB_HeroName"));     // the gold the end answered
 	}
 
-	// The weekly dungeon: on its screen a boss type and a difficulty (what their buttons send), its enter opens the party
-	// popup, whose enter asks and, confirmed, sends the dungeon's start (WebProtocol_WeeklyDungeon, DungeonStart) with the
-	// party; the answer names the map (1), whose areas the party clears; the end (DungeonEnd) answers the stones and gold
-	// that the weekly dungeon's result shows.
+	// The weekly dungeon: on its screen a boss type and a difficulty (what their buttons send) pick the weekly map (3100 +
+	// boss type x 5 + difficulty: melee, easy, 3109), whose monsters the screen's boss list shows, its boss first (the orc
+	// king, then the melee type's goblin); its enter opens the party popup with the same list, whose enter asks and,
+	// confirmed, sends the dungeon's start (WebProtocol_WeeklyDungeon, DungeonStart) with the party and the pick; the
+	// answer names the picked map, whose areas the party clears (map 1's scene: a goblin on 101 and 201, the orc king on
+	// 301); the end (DungeonEnd) answers the stones and gold that the weekly dungeon's result shows.
 	[Fact]
 	public void WeeklyDungeon_FromItsScreen_RunsToItsEnd_AndItsResult()
 	{
@@ -244,7 +266,9 @@ public class BattleModeTests : BattleFixture
 		GameObject screen = Hierarchy.Find("MainLobbyController/UICamera/ModeWeeklyDungeonUI");
 		screen.SendMessage("OnClick_MeleeBoss");
 		screen.SendMessage("OnClick_Easy");
+		AssertBossList("MainLobbyController/UICamera/ModeWeeklyDungeonUI/PnDungeonMain/WeeklyMonsterList/MonsterViewGroup");
 		screen.SendMessage("OnClick_Enter");
+		AssertBossList("PopupUI_SelectPartyAndBoss/Anchor_Center/Panel_Root/Panel_Right/MonsterViewGroup");
 		Singleton_PrefabUI<PopupUI_SelectPartyAndBoss>.instance.OnClick_Enter();
 		MessageBox.OnClick_Confirm();
 		GameController_WeeklyDungeon gc = EnterMap<GameController_WeeklyDungeon>(typeof(Map1Scene));
@@ -253,7 +277,11 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("1", start["type"]);                                   // DungeonStart
 		Assert.Equal("0", start["party"]);
 		Assert.Equal("5", start["boss_type"]);                              // melee
+		Assert.Equal("4", start["difficulty"]);                             // easy
+		Assert.Equal("3109", SceneController.GetMapInfo().sindex);
 		Assert.Equal(4, gc.MyUnits.Count);
+		Assert.Equal(new[] { 101, 101, 201 }, gc.Enemies.ConvertAll(e => e.Res_Creature.Index).ToArray());
+		Assert.True(gc.Enemies.TrueForAll(e => e.Level == 3));
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
@@ -263,10 +291,12 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("100", ResultLabel<UIBattleMsg_WeeklyDungeon>("GoldSumInfo/LB_GoldSum"));
 	}
 
-	// The guild tower: the guild tower screen's start button opens the guild party popup (its guild members' list), whose
-	// confirm sends the start (WebProtocol_TowerGuildStart) with the party; the answer names the map (1), where the
-	// towers (the tower creature 11913) stand; the party and the towers fight its waves to the end, whose result shows
-	// the guild boss's fate and whose OK sends the end (WebProtocol_TowerDefenceEnd) and goes back to the lobby.
+	// The guild tower: the guild tower screen's start button opens the guild party popup (its guild members' list), where
+	// the two members are picked (20 guild hearts each, of the guild's 40), whose confirm sends the start
+	// (WebProtocol_TowerGuildStart) with the party and the members; the answer names the map (1), where the towers (the
+	// tower creature 11913) stand, and the members' heroes; the party and the towers fight its waves to the end, whose
+	// result shows the guild boss's fate and whose OK sends the end (WebProtocol_TowerDefenceEnd) and goes back to the
+	// lobby.
 	[Fact]
 	public void GuildTower_FromItsScreen_RunsToItsEnd_AndItsResult()
 	{
@@ -274,12 +304,22 @@ public class BattleModeTests : BattleFixture
 		OpenMode("OnClickModeGuildTowerUI", "ModeHeroUI");
 		RunUntilAnswered(() => Singleton<AccountInfo>.instance.Account.Guild_TowerDefensePlayNum != null);      // the screen's guild tower info
 		Click("MainLobbyController/UICamera/ModeHeroUI/ModeHero_Anchor_Center/ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
-		Singleton_PrefabUI<PopupUI_GuildTowerSelectParty>.instance.OnClick_Confirm();
+		PopupUI_GuildTowerSelectParty popup = Singleton_PrefabUI<PopupUI_GuildTowerSelectParty>.instance;
+		string members = "PopupUI_GuildTowerSelectParty/Anchor_Center/Panel_Root/Panel_Right/Panel_FriendList/Grid/FriendElement_SelectPartyAndFriend(Clone)";
+		RunUntilAnswered(() => Hierarchy.Find(members + "[2]") != null);
+		Hierarchy.Find(members + "[1]").SendMessage("OnClick_Friend");
+		Hierarchy.Find(members + "[2]").SendMessage("OnClick_Friend");
+		string[] picked = { popup.SelectedFriend[0].UID, popup.SelectedFriend[1].UID };
+		popup.OnClick_Confirm();
 		GameController_TowerDefence gc = EnterMap<GameController_TowerDefence>(typeof(TowerScene));
 		Assert.Equal(SceneController.EBattleMode.GuildTowerDefence, SceneController.Mode);
 		Assert.True(gc.bIsGuildTower);
-		Assert.NotNull(Sent("73"));
+		Dictionary<string, string> start = Sent("73");
+		Assert.Equal(picked, new[] { start["member1"], start["member2"] });
+		Assert.Equal("0", start["member3"]);
+		Assert.Equal(new[] { "101", "102" }, new SortedSet<string>(picked));
 		Assert.Equal(4, gc.MyUnits.Count);
+		Assert.Equal(picked, gc.MyFriends.ConvertAll(u => u.friendInfo.FriendUID).ToArray());     // the members' heroes, for the battle's calls
 
 		Run(900f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
