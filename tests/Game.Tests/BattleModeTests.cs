@@ -197,8 +197,8 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal("+1000", ResultLabel<UIBattleMsg_Antique>("HeroGetInfo/LB_HeroName"));     // the answer's gold
 	}
 
-	// The infinite tower: the tower screen's floor list (its item template) shows the floors from the top one (4), the
-	// account's floor; its click (the floor's UIButtonMessage to UITowerLayerItem.OnClickLayer) opens the tower's start
+	// The infinite tower: the tower screen's floor list (its item template) shows the floors, numbered, from the top one (4),
+	// the account's floor; its click (the floor's UIButtonMessage to UITowerLayerItem.OnClickLayer) opens the tower's start
 	// popup, whose confirm sends the enter (WebProtocol_InfiniteTowerEnter) and the floor's map (InfiniteData: map 1)
 	// loads; the party clears its areas and the end (WebProtocol_InfiniteTowerEnd) answers the next floor and the gold
 	// that the result shows.
@@ -207,6 +207,7 @@ public class BattleModeTests : BattleFixture
 	{
 		LoadAccount();
 		OpenMode("OnClickInfiniteTowerUI", "ModeInfiniteTower");
+		Assert.Contains("4", Hierarchy.Find("MainLobbyController/UICamera/ModeInfiniteTower/Anchor/TowerPanel/DragTower/TowerGrid/UITowerLayerItem(Clone)/LbLayer").GetComponent<UILabel>().text);
 		Click("MainLobbyController/UICamera/ModeInfiniteTower/Anchor/TowerPanel/DragTower/TowerGrid/UITowerLayerItem(Clone)");
 		Singleton_PrefabUI<PopupUI_InfiniteTowerStart>.instance.OnClick_Confirm();
 		GameController_InfiniteTower gc = EnterMap<GameController_InfiniteTower>(typeof(Map1Scene));

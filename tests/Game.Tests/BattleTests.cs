@@ -38,6 +38,7 @@ public abstract class BattleFixture : IDisposable
 		ScreenChanger.StackFunc.Clear();
 		MainLobbyController.iRetryMapIndex = 0;
 		PopupUI_Tutorial.bStartTutorial = false;
+		Localization.language = null;
 		PlayerLoop.Reset();
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
@@ -46,10 +47,11 @@ public abstract class BattleFixture : IDisposable
 			Directory.Delete(dataPath, true);
 	}
 
-	// The title's part: the patch (LoadBundlesScene downloads the bundles from the patch server), then the account the
-	// web server holds (its heroes, items and friends) as the title loads it.
+	// The title's part: its language, the patch (LoadBundlesScene downloads the bundles from the patch server), then the
+	// account the web server holds (its heroes, items and friends) as the title loads it.
 	protected void LoadAccount()
 	{
+		Localization.language = "Japan";
 		SceneTable.Register();
 		server = new WebServer(FreePort());
 		server.Start();

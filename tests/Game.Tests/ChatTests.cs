@@ -42,6 +42,7 @@ public class ChatTests : IDisposable
 		WebProtocol.url2 = string.Empty;
 		// What a run to the lobby and the tables leave.
 		VersionChecker.PatchUrl = previousPatchUrl;
+		Localization.language = null;
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
@@ -248,11 +249,13 @@ public class ChatTests : IDisposable
 		}
 	}
 
-	// The channel button opens the device's number keyboard; a channel typed into it moves the chat there, one the
-	// server does not have shows the game's notice and keeps the channel.
+	// The channel button opens the device's number keyboard; a channel typed into it moves the chat there (the button
+	// shows it, in the language that the title picks), one the server does not have shows the game's notice and keeps
+	// the channel.
 	[Fact]
 	public void AChannelTypedIntoTheDeviceKeyboard_MovesTheChat_AnInvalidOneShowsTheNotice()
 	{
+		Localization.language = "Japan";
 		GameClient bob = NewGame();
 		LogIn(bob, "1002", "Bob", 1);
 		Screen.OpenWindow();
@@ -265,6 +268,7 @@ public class ChatTests : IDisposable
 		RunUntil(() => ShowsLast(Localization.Get("UIChatListNotice") + Localization.Get("UINoticeNotValidChannelMsg")));
 
 		Assert.Equal(5, bob.NowEnterChannel);
+		Assert.Contains("5", Screen.transform.FindChild("ChatPanel/BT_MoveChannel/Label").GetComponent<UILabel>().text);
 		Assert.Equal(5, Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel)[Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel).Count - 1].EventLoc);
 	}
 

@@ -76,8 +76,8 @@ static class Frames
 }
 
 // The tests that run the Player to the lobby: each test with a data folder of its own (UNITY_DATA_PATH) and a fresh engine,
-// and after it what the try behind the app check leaves put back: the servers' addresses, the tables, the lobby's chat and
-// the buttons that a screen's fade held.
+// and after it what the try behind the app check leaves put back: the servers' addresses, the tables, the lobby's chat,
+// the buttons that a screen's fade held and the language that the title picked.
 public abstract class PlayerFixture : IDisposable
 {
 	protected readonly string dataPath;
@@ -101,6 +101,7 @@ public abstract class PlayerFixture : IDisposable
 		ResouceManager.ForceDelete();
 		AssetBundleManager.instance.Clear();
 		PopupUI_Chat.SavedChats.Clear();
+		Localization.language = null;
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", previousDataPath);
 		if (Directory.Exists(dataPath))
 			Directory.Delete(dataPath, true);

@@ -36,13 +36,15 @@ public class HeroScreenTests : PlayerFixture
 		Screen("ItemDivideScreen", ItemEnchant + "/RootItemDivide");
 		Screen("EvolutionScreen", ItemEnchant + "/RootItemEvolution/PN_EvolutionBody");
 		Screen("SmeltScreen", "MainLobbyController/UICamera/ItemSmeltUI/Item_AnchorCenter/RootItemSmelt");
-		foreach (string key in new[] { "NoSelectedMaterial", "NotifyShareHero", "NotifyEnchantHero", "NotifyCantEnchantMaxLevel", "ExpChangePopupDesc",
+		foreach (string key in new[] { "NoSelectedMaterial", "NotifyCantEnchantMaxLevel",
 			"NotifyCantTranscendInParty", "NotifyCanTranscendCondition", "NotifyCantCombine6Grade", "NotifyCantDivideInParty", "NotifyCantDivide1Grade",
-			"EquipItemNotSell", "MaxEnchant", "NoticeEnchant", "NoticeItemDivide", "NoticeSmelt", "ItemNotDivide", "ItemNotEvolution2" })
-		{
-			string text = Localization.Get(key);
-			PlayerTests.Until["Box " + key] = () => MessageBoxSays(text);
-		}
+			"EquipItemNotSell", "MaxEnchant", "NoticeItemDivide", "ItemNotDivide", "ItemNotEvolution2" })
+			Box(key);
+		Box("NotifyShareHero", 4, "プリースト");
+		Box("NotifyEnchantHero", 2000);
+		Box("ExpChangePopupDesc", "メイジ", "メイジ");
+		Box("NoticeEnchant", 900);
+		Box("NoticeSmelt", 6);
 		PlayerTests.Until["SharedChanged"] = () => Singleton<AccountInfo>.instance.Account.SharedHeroUID == "1002";
 		PlayerTests.Until["HeroEnchanted"] = () => Hierarchy.Find("PopupMessageBox_HeroEnchant") != null;
 		PlayerTests.Until["ExpChanged"] = () => Hierarchy.Find(ChangeExp + "/PnResult") != null;
@@ -64,6 +66,13 @@ public class HeroScreenTests : PlayerFixture
 	static void Screen(string name, string path)
 	{
 		PlayerTests.Until[name] = () => Hierarchy.Find(path) != null && !UIButton.DisableAll;
+	}
+
+	// The message box with the key's text, filled with the values (the hero's grade and name, the price) as the check
+	// fills it, in the language that the title picked.
+	static void Box(string key, params object[] values)
+	{
+		PlayerTests.Until["Box " + key] = () => MessageBoxSays(string.Format(Localization.Get(key), values));
 	}
 
 	static bool Says(string path, string text)
@@ -100,8 +109,9 @@ public class HeroScreenTests : PlayerFixture
 		return forms[forms.Count - 1];
 	}
 
-	// The hero list (Prefabs/UI/HeroItemButton): a hero outside the party opens in the hero window, and the shared hero is
-	// chosen from the list (HERO_CHANGE_SHARE with the hero picked); the list shows the answer's shared hero first.
+	// The hero list (Prefabs/UI/HeroItemButton): a hero outside the party opens in the hero window with its level, and the
+	// shared hero is chosen from the list (HERO_CHANGE_SHARE with the hero picked); the list shows the answer's shared hero
+	// first, with its level and enchant.
 	[Fact]
 	public void HeroList_OpensAHeroOutsideTheParty_AndChoosesTheSharedHero()
 	{
@@ -118,9 +128,10 @@ public class HeroScreenTests : PlayerFixture
 				"show \"" + Heroes + "\"\n");
 
 			Assert.Contains("Label_HeroName  label \"シャーマン\"", output);
+			Assert.Matches("Label_Level  label \"[^\"]*30", output);
 			Assert.Equal("1008", Sent(servers, "88")["hero_seq"]);
 			string list = output.Substring(output.LastIndexOf("> show"));
-			Assert.Contains("LB_HeroName  label \"ガーディアン\"", list);
+			Assert.Matches("LB_HeroLevel  label \"[^\"]*10[^\"]*\"\n  LB_HeroEnchant  label \"[^\"]*0[^\"]*\"\n  LB_HeroName  label \"ガーディアン\"", list);
 			Assert.Contains("Label  label \"" + Localization.Get("HeroShare") + "\"", list);
 		}
 	}

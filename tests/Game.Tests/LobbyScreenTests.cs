@@ -234,7 +234,8 @@ public class LobbyScreenTests : PlayerFixture
 		}
 	}
 
-	// The event code: an empty one sends nothing; a typed one, submitted into the box (OnSubmitInput), is registered (129).
+	// The options' game info (the account's level, nickname and ID), then the event code: an empty one sends nothing; a
+	// typed one, submitted into the box (OnSubmitInput), is registered (129).
 	[Fact]
 	public void EventCode_EmptySendsNothing_AndATypedOneIsRegistered()
 	{
@@ -243,6 +244,8 @@ public class LobbyScreenTests : PlayerFixture
 			string box = "PopupMessageBox_EventInput/Anchor_Center/Panel/Foreground/InputBox";
 			string output = PlayerTests.RunBehindTheAppCheck(servers,
 				"send MainLobbyController OnClickConfiguration\n" +
+				"send PopupUI_Configuration OnClick_Tab3\n" +
+				"show PopupUI_Configuration/Anchor_Center/Panel_Root/Center/GameInfo\n" +
 				"send PopupUI_Configuration OnClick_Event\n" +
 				"send PopupMessageBox_EventInput OnConfirm\n" +
 				"type " + box + " \"EVENTNICK1\"\n" +
@@ -250,6 +253,9 @@ public class LobbyScreenTests : PlayerFixture
 				"#until Complete\n" +
 				"show PopupMessageBox\n");
 
+			Assert.Matches("Label_AccountLevel  label \"[^\"]*10", output);
+			Assert.Matches("Label_NickName  label \"[^\"]*Tester", output);
+			Assert.Matches("Line2\n *Label  label \"[^\"]*0200001", output);
 			Assert.Equal("EVENTNICK1", Assert.Single(Sent(servers.Web.Received, "129"))["event_id"]);
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("Complete") + "\"", output);
 		}

@@ -85,7 +85,7 @@ public class PlayerTests : PlayerFixture
 		}
 	}
 
-	// The title's terms popup (what TitleController.LoginCallback opens for a new user): shown with its labels;
+	// The title's terms popup (what TitleController.LoginCallback opens for a new user): shown with its three texts;
 	// its exit asks through PopupMessageBox, whose confirm quits the game (Application.Quit) and so ends the loop.
 	[Fact]
 	public void Commands_ShowTheTermsPopup_AndItsExitConfirmedThroughTheMessageBoxQuits()
@@ -103,6 +103,9 @@ public class PlayerTests : PlayerFixture
 			"show\n");
 
 		Assert.Contains("PopupUI_Provision\n  Anchor_Center\n    Panel\n", output.Replace("\r", ""));
+		Assert.Contains("PnLabel01\n            Label  label \"Terms and Conditions of Use\\n", output.Replace("\r", ""));
+		Assert.Contains("PnLabel02\n            Label  label \"We may change", output.Replace("\r", ""));
+		Assert.Contains("Panel2\n        Label  label \"Privacy Policy\\n", output.Replace("\r", ""));
 		Assert.Contains("Label_Desc  label \"" + Localization.Get("NoticeWantExitGame") + "\"", output);
 		Assert.Contains("Button_Cancel", output);
 		Assert.True(PlayerLoop.HasQuit);

@@ -10,10 +10,10 @@ using Xunit;
 // Friends, mentees and guild, each job run from the lobby as a user runs it (behind the app check, through the player's
 // commands): the request that the web server stand-in received with the user or guild chosen on the screen, and what the
 // game showed from its answer. A script's "#until" lines hold it back until what they name holds in a frame:
-// "box KEY" the message box showing the key's text, "closed" no message box, "sent N" / "sent N xK" K posts of packet N
-// received, "idle" no request waiting for its answer, "shows PATH" an active object at the path, "count PATH N" N active
-// objects of the path's last name under its parent, "ready" the buttons answering again (a screen's fade over), "left"
-// the lobby's level left. A list's rows share one name: "Row[2]" is the second (the Player's paths); they are its pool's
+// "box KEY [VALUE...]" the message box showing the key's text filled with the values (each a text's key or itself),
+// "closed" no message box, "sent N" / "sent N xK" K posts of packet N received, "idle" no request waiting for its answer,
+// "shows PATH" an active object at the path, "count PATH N" N active objects of the path's last name under its parent,
+// "ready" the buttons answering again (a screen's fade over), "left" the lobby's level left. A list's rows share one name: "Row[2]" is the second (the Player's paths); they are its pool's
 // objects, so after the list is made again its first object may show another row's data.
 public class SocialTests : PlayerFixture
 {
@@ -101,7 +101,7 @@ public class SocialTests : PlayerFixture
 				case "idle": until = () => Settled(false); break;
 				case "ready": until = () => !UIButton.DisableAll; break;
 				case "closed": until = () => Hierarchy.Find("PopupMessageBox") == null; break;
-				case "box": until = () => MessageBoxSays(Localization.Get(w[1])); break;
+				case "box": until = () => MessageBoxSays(string.Format(Localization.Get(w[1]), w.Skip(2).Select(Localization.Get).ToArray())); break;
 				case "sent": until = () => Sent(s_Web.Received, w[1]).Count >= (w.Length > 2 ? int.Parse(w[2].Substring(1)) : 1); break;
 				case "shows": until = () => Hierarchy.Find(w[1]) != null; break;
 				case "count": until = () => Count(w[1]) == int.Parse(w[2]); break;
@@ -177,8 +177,8 @@ public class SocialTests : PlayerFixture
 
 	// ---- friends ----
 
-	// The friend button: the game list's rows show the friends of the answer, each with its hero and its heart and
-	// battle buttons ready (a day since the last heart).
+	// The friend button: the game list's rows show the friends of the answer, each with its level and name, its hero and
+	// its heart and battle buttons ready (a day since the last heart), and their count.
 	[Fact]
 	public void FriendList_ShowsTheAnswersFriends()
 	{
@@ -188,6 +188,8 @@ public class SocialTests : PlayerFixture
 		Assert.Equal(3, Occurrences(list, "FriendGameItem(Clone)"));
 		Assert.True(list.IndexOf("sprite Icon_Mage") < list.IndexOf("sprite Icon_Priest") && list.IndexOf("sprite Icon_Priest") < list.IndexOf("sprite Icon_Shaman"), list);
 		Assert.Equal(3, Occurrences(list, "LbGiveFriendHeart  label \"FriendSend\""));
+		Assert.Matches("LBFriendName  label \"[^\"]*12[^\"]*Friend1", list);
+		Assert.Matches("LB_FriendCount  label \"[^\"]*3", list);
 		AssertNoException();
 	}
 
@@ -250,11 +252,11 @@ public class SocialTests : PlayerFixture
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 2\n" +
 			"show RecomendFrGrid\n" +
 			"send RecomendFrGrid/FriendRecomendItem(Clone)[2]/BT_FriendRec OnClick\n" +
-			"#until box FriendRecMessage\n" +
+			"#until box FriendRecMessage Rookie\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 1\n" +
 			"send RecomendFrGrid/FriendRecomendItem(Clone)/BT_FriendRec OnClick\n" +
-			"#until box FriendRecMessage\n" +
+			"#until box FriendRecMessage Stranger\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count RecomendFrGrid/FriendRecomendItem(Clone) 0\n");
 
@@ -310,11 +312,11 @@ public class SocialTests : PlayerFixture
 	{
 		Run(OpenFriends +
 			"send GridFriendList/FriendGameItem(Clone)[3]/BT_DeleteFriend OnClick\n" +
-			"#until box FriendRemoveMsg\n" +
+			"#until box FriendRemoveMsg Friend3\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GridFriendList/FriendGameItem(Clone) 2\n" +
 			"send GridFriendList/FriendGameItem(Clone)/BT_DeleteFriend OnClick\n" +
-			"#until box FriendRemoveMsg\n" +
+			"#until box FriendRemoveMsg Friend1\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GridFriendList/FriendGameItem(Clone) 1\n" +
 			"show GridFriendList\n");
@@ -335,7 +337,7 @@ public class SocialTests : PlayerFixture
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until closed\n" +
 			"send GridFriendList/FriendGameItem(Clone)[2]/Buttons/BT_GiveFriendHeart OnClick\n" +
-			"#until box DoSendHeart\n" +
+			"#until box DoSendHeart Friend2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 62\n" +
 			"send GridFriendList/FriendGameItem(Clone)[3]/BT_SendHeartChkBox OnClick\n" +
@@ -374,8 +376,11 @@ public class SocialTests : PlayerFixture
 
 	// ---- the visit ----
 
-	const string VisitFirstRow = "send GridFriendList/FriendGameItem(Clone)/BT_VisitFriend OnClick\n" +
-		"#until box NoticeWinBodyMsg\nsend PopupMessageBox OnClick_Confirm\n#until shows FriendVisitUI/FriendVisitMain\n#until ready\n";
+	static string VisitFirstRow(string nickName)
+	{
+		return "send GridFriendList/FriendGameItem(Clone)/BT_VisitFriend OnClick\n" +
+			"#until box NoticeWinBodyMsg " + nickName + "\nsend PopupMessageBox OnClick_Confirm\n#until shows FriendVisitUI/FriendVisitMain\n#until ready\n";
+	}
 
 	// A friend row's visit hands its user to the visit: each row's visit asks for its friend, and the screen shows the
 	// user of the answer (name, level's bar, hero, guild, the party's hero).
@@ -384,14 +389,14 @@ public class SocialTests : PlayerFixture
 	{
 		Run(OpenFriends +
 			"send GridFriendList/FriendGameItem(Clone)[2]/BT_VisitFriend OnClick\n" +
-			"#until box NoticeWinBodyMsg\n" +
+			"#until box NoticeWinBodyMsg Friend2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until shows FriendVisitUI/FriendVisitMain\n" +
 			"#until ready\n" +
 			"send MainLobbyController ReturnLobby\n" +
 			"#until count GridFriendList/FriendGameItem(Clone) 3\n" +
 			"#until ready\n" +
-			VisitFirstRow +
+			VisitFirstRow("Friend3") +
 			"show FriendVisitUI/FriendVisitMain\n");
 
 		// The list made again on the way back hands its rows out anew: the first row is now Friend3's.
@@ -408,9 +413,9 @@ public class SocialTests : PlayerFixture
 	[Fact]
 	public void Visit_FriendRequestHeroListAndGuildVisit_AskForTheVisitedUser()
 	{
-		Run(OpenFriends + VisitFirstRow +
+		Run(OpenFriends + VisitFirstRow("Friend1") +
 			"send Panel_Bottom_Menu/BtFriendReq OnClick\n" +
-			"#until box FriendRecMessage\n" +
+			"#until box FriendRecMessage Friend1\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 67\n" +
 			"send Panel_Bottom_Menu/BtFriendHeroList OnClick\n" +
@@ -447,11 +452,11 @@ public class SocialTests : PlayerFixture
 		Run(OpenFriends + OpenMentees +
 			"#until count MenteeGrid/MenteeItem(Clone) 2\n" +
 			"send MenteeGrid/MenteeItem(Clone)[2]/BT_DeleteFriend OnClick\n" +
-			"#until box MenteeRemoveMsg\n" +
+			"#until box MenteeRemoveMsg Mentee\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count MenteeGrid/MenteeItem(Clone) 1\n" +
 			"send MenteeGrid/MenteeItem(Clone)/BT_DeleteFriend OnClick\n" +
-			"#until box MenteeRemoveMsg\n" +
+			"#until box MenteeRemoveMsg Pupil\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count MenteeGrid/MenteeItem(Clone) 0\n");
 
@@ -698,13 +703,13 @@ public class SocialTests : PlayerFixture
 			"#until shows Popup_VisitUser\n" +
 			"show Popup_VisitUser\n" +
 			"send BaseButtonSet/BtFriendReq OnClick\n" +
-			"#until box FriendRecMessage\n" +
+			"#until box FriendRecMessage Friend2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 67\n" +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" +
 			"#until shows Popup_VisitUser\n" +
 			"send BaseButtonSet/BtVisit OnClick\n" +
-			"#until box NoticeWinBodyMsg\n" +
+			"#until box NoticeWinBodyMsg Friend1\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until sent 90\n" +
 			"#until shows FriendVisitUI/FriendVisitMain\n");
@@ -729,15 +734,15 @@ public class SocialTests : PlayerFixture
 		Run(OpenGuild + MyGuild +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
-			"#until box GuildBanMessage2\n" +
+			"#until box GuildBanMessage2 Friend2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until box GuildBanMessage\n" +
+			"#until box GuildBanMessage Friend2\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 2\n" +
 			"#until closed\n" +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
-			"#until box GuildBanMessage2\n" +
+			"#until box GuildBanMessage2 Friend1\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 1\n" +
 			"show GuildUserListGrid\n", OnAWeekday);
@@ -752,18 +757,18 @@ public class SocialTests : PlayerFixture
 	[Fact]
 	public void GuildGrades_ElderMemberAndMaster_SendTheirMember()
 	{
-		const string confirmed = "#until box GuildSetGradeMessage2\nsend PopupMessageBox OnClick_Confirm\n";
-		const string done = "#until box GuildSetGradeMessage\nsend PopupMessageBox OnClick_Confirm\n#until closed\n";
+		Func<string, string> confirmed = values => "#until box GuildSetGradeMessage2 " + values + "\nsend PopupMessageBox OnClick_Confirm\n";
+		Func<string, string> done = values => "#until box GuildSetGradeMessage " + values + "\nsend PopupMessageBox OnClick_Confirm\n#until closed\n";
 		Run(OpenGuild + MyGuild +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
 			"#until box ErrorGuildNotElder\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 31\n" + done +
+			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed("Friend1 GuildGradeElderBt") + "#until sent 31\n" + done("Friend1 GuildGradeElderBt") +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[1] OnClick\n" + MemberBox +
-			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed + "#until sent 32\n" + done +
+			"send GuildButtonSet/BtChangeGrade02 OnClick\n" + confirmed("Friend1 GuildGradeMember") + "#until sent 32\n" + done("Friend1 GuildGradeMember") +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
-			"send GuildButtonSet/BtChangeGrade01 OnClick\n" + confirmed + "#until sent 30\n" + done +
+			"send GuildButtonSet/BtChangeGrade01 OnClick\n" + confirmed("Friend2 GuildGradeMasterBt") + "#until sent 30\n" + done("Friend2 GuildGradeMasterBt") +
 			"show GuildUserListGrid\n");
 
 		Assert.Equal(new[] { "101" }, SentValues("31", "select_user_seq"));
@@ -792,7 +797,7 @@ public class SocialTests : PlayerFixture
 		Assert.Equal(new[] { ((int)WebProtocol_GuildGiveHeart.EDonationType.HeartNew50).ToString() }, SentValues("29", "donation_type"));
 		string info = Shown(GuildInfoPath + "/GuildInfo");
 		Assert.Contains("LB_GuildHeartCount  label \"60\"", info);
-		Assert.Contains("LB_GuildHeartTime  label \"GuildHeartTime\"", info);
+		Assert.Matches("LB_GuildHeartTime  label \"[^\"]*[0-9]", info);
 		AssertNoException();
 	}
 
@@ -805,7 +810,7 @@ public class SocialTests : PlayerFixture
 			"send GuildSendMsg/BT_SendGuild OnClick\n" +
 			"#until box GuildSendMsgWarning\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until box MessageLengOver\n" +
+			"#until box MessageLengOver 30\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"type GuildSendMsg/Input_GuildSend \"Raid tonight\"\n" +
 			"send GuildSendMsg/BT_SendGuild OnClick\n" +
@@ -830,9 +835,9 @@ public class SocialTests : PlayerFixture
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
-			"#until box GuildSetGradeMessage2\n" +
+			"#until box GuildSetGradeMessage2 Friend2 GuildGradeMasterBt\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until box GuildSetGradeMessage\n" +
+			"#until box GuildSetGradeMessage Friend2 GuildGradeMasterBt\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box GuildOutMessage\n" +
@@ -896,6 +901,7 @@ public class SocialTests : PlayerFixture
 	[Fact]
 	public void GuildJoin_IsRefusedUnderLevelFive_InAGuild_AndByAFullAutoJoiningGuild()
 	{
+		Localization.language = "Japan";     // as the title picks it
 		Account account = NewAccount();
 		PopupUI_GuildInfo info = Singleton_PrefabUI<PopupUI_GuildInfo>.instance;
 		GuildInfo full = new GuildInfo();
@@ -915,7 +921,7 @@ public class SocialTests : PlayerFixture
 		Assert.Equal("ErrorGuildIn", Frames.MessageText);
 		account.Guild_ID = "0";
 		info.OnClickSendJoin();
-		Assert.Equal("ErrorGuildFullNoJoin", Frames.MessageText);
+		Assert.Equal(string.Format(Localization.Get("ErrorGuildFullNoJoin"), 1), Frames.MessageText);
 		full.AutoJoinFlag = false;
 		using (WebServer web = new WebServer())
 		{
