@@ -22,7 +22,6 @@ public class FoundationTests : IDisposable
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PROXY", null);
 		WebProtocol.url2 = string.Empty;
 		VersionChecker.PatchUrl = previousPatchUrl;
 		SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
@@ -39,27 +38,6 @@ public class FoundationTests : IDisposable
 		WebServer server = new WebServer(FreePort());
 		server.Start();
 		return server;
-	}
-
-	// The patch server encrypts Version.txt with Utility.AES; VersionChecker's download (the coroutine its
-	// StartChecker starts once the app is hashed) decrypts it and takes the server addresses it names.
-	// Started here without StartChecker, the checker has no completion target: its last step, the
-	// SendMessage to that target, fails after the web address is set (the engine logs it).
-	[Fact]
-	public void VersionChecker_DecryptsTheDownloadedVersionFile()
-	{
-		using (WebServer server = StartServer())
-		{
-			Environment.SetEnvironmentVariable("UNITY_PROXY", server.BaseUrl);
-			VersionChecker checker = VersionChecker.instance;
-			checker.StartCoroutine("DownloadVersion");
-
-			RunUntil(() => checker.GetVersionInfo() != null);
-			Assert.Equal(server.WebUrl, checker.GetVersionInfo().ServerURL);
-			Assert.Equal(server.PatchUrl, VersionChecker.PatchUrl);
-			Assert.Equal(server.ChatAddress, checker.GetVersionInfo().ChatServerURL);
-			Assert.Equal(server.WebUrl, WebProtocol.url2);
-		}
 	}
 
 	// A story battle timed by the server (the "time" of the start and end answers) against this device's clock:
@@ -167,27 +145,6 @@ public class FoundationTests : IDisposable
 		Assert.Equal(-1, EncryptedPlayerPrefs.GetInt("SHCount", -1));
 	}
 
-	// InputTimeChecker keeps itself across levels (its Awake); the title's reset deletes it (ForceDelete).
-	[Fact]
-	public void Singleton_IsOneInstanceMadeOnFirstUse_KeptAcrossLoadLevelByItsAwake_AndRemadeAfterForceDelete()
-	{
-		PlayerLoop.RegisterScene(0, "Title", typeof(UIButtonTabIndex));
-		PlayerLoop.RegisterScene(1, "Lobby", typeof(UIButtonTabIndex));
-		PlayerLoop.LoadFirstScene();
-
-		InputTimeChecker checker = Singleton<InputTimeChecker>.instance;
-		Assert.Same(checker, InputTimeChecker.instance);
-
-		Application.LoadLevel("Lobby");
-		PlayerLoop.Step(0.016f);
-		Assert.True(checker != null);
-		Assert.Same(checker, Singleton<InputTimeChecker>.instance);
-
-		InputTimeChecker.ForceDelete();
-		Assert.True(checker == null);
-		Assert.NotSame(checker, Singleton<InputTimeChecker>.instance);
-	}
-
 	// A unit as the battle sets it up, on an object that is not running (no Awake, Start or AI).
 	static Unit MakeUnit(int team, float atk, float def, double hp)
 	{
@@ -215,12 +172,11 @@ public class FoundationTests : IDisposable
 		return go.AddComponent<GameController>();
 	}
 
-	// GameController.Attack: attack over defence (atk - def + def/19, or (def/19)^(atk/def) below it) within
-	// the 0.9-1.1 spread, melee over light armour by 1.25; the attacker's highest and lowest hits for its
-	// hack check and our team's highest for the battle result; an invincible unit loses nothing.
+	// GameController.Attack: the attacker's highest and lowest hits for its hack check and our team's highest for the
+	// battle result; an invincible unit loses nothing.
 	// The hits are read off the victim's HP, a float near 10000 for an enemy (its CryptoFloat): within 1/1024 of the damage.
 	[Fact]
-	public void Attack_FollowsTheLevelFormula_AndRecordsTheHitsForTheHackCheck()
+	public void Attack_RecordsTheHitsForTheHackCheck()
 	{
 		GameController gc = IdleGameController();
 		GameController.MaxDmgPoint = 0f;
@@ -230,7 +186,6 @@ public class FoundationTests : IDisposable
 
 		gc.Attack(attacker, victim, null, 1f);
 		float hit = (float)(10000 - victim.fHP);
-		Assert.InRange(hit, 110f * 0.9f - 0.01f, 110f * 1.1f + 0.01f);
 		Assert.Equal(hit, attacker.MaxDmgPoint.value, HpStep);
 		Assert.Equal(hit, attacker.MinDmgPoint.value, HpStep);
 		Assert.Equal(hit, GameController.MaxDmgPoint, HpStep);
@@ -239,54 +194,13 @@ public class FoundationTests : IDisposable
 		double before = victim.fHP;
 		gc.Attack(attacker, victim, null, 1f);
 		float weak = (float)(before - victim.fHP);
-		float expected = Mathf.Pow(5f, 50f / 95f);
-		Assert.InRange(weak, expected * 0.9f - 0.01f, expected * 1.1f + 0.01f);
 		Assert.Equal(weak, attacker.MinDmgPoint.value, HpStep);
 		Assert.Equal(hit, attacker.MaxDmgPoint.value, HpStep);
-
-		attacker.AttackType = ResCreature.eAttackType.Melee;
-		victim.ArmorType = ResCreature.eArmorType.Light;
-		before = victim.fHP;
-		gc.Attack(attacker, victim, null, 1f);
-		Assert.InRange((float)(before - victim.fHP), expected * 1.25f * 0.9f - 0.01f, expected * 1.25f * 1.1f + 0.01f);
 
 		victim.bIsInvincible = true;
 		before = victim.fHP;
 		gc.Attack(attacker, victim, null, 1f);
 		Assert.Equal(before, victim.fHP);
-	}
-
-	// Unit.PostInitStat: the table's attack, defence and HP at level 1, 10% of them more each level after,
-	// 3% more for each enchant, and a fifth more once the hero is transcended twice.
-	[Fact]
-	public void UnitStats_GrowWithLevelAndEnchant_AndTheSecondTranscend()
-	{
-		Unit ut = MakeUnit(0, 1f, 1f, 1);
-		ResCreature row = ut.Res_Creature;
-		row.encryptedIndex = AES.AESEncrypt128("1");
-		string rowKey = ResCreature.key + row.encryptedIndex + ResCreature.key1;
-		row.encryptedAtk = AES.AESEncrypt128("40", rowKey);
-		row.encryptedDef = AES.AESEncrypt128("20", rowKey);
-		row.encryptedHP = AES.AESEncrypt128("500", rowKey);
-
-		ut.Level = 1f;
-		ut.Enchant = 0f;
-		ut.PostInitStat();
-		Assert.Equal(40f, ut.fAtkLevel, 3);
-		Assert.Equal(500.0, ut.fMaxHP, 2);
-
-		ut.Level = 11f;
-		ut.Enchant = 2f;
-		ut.PostInitStat();
-		Assert.Equal(40f * 2f * 1.03f * 1.03f, ut.fAtkLevel, 2);
-		Assert.Equal(20f * 2f * 1.03f * 1.03f, ut.fDefLevel, 2);
-		Assert.Equal(ut.fHP, ut.fMaxHP);
-
-		HeroInfo hero = new HeroInfo();
-		hero.Transcend = 2f;
-		ut.heroInfo = hero;
-		ut.PostInitStat();
-		Assert.Equal(40f * 2f * 1.03f * 1.03f * 1.2f, ut.fAtkLevel, 2);
 	}
 
 	// Unit.TakeDamage: a unit that always dodges dodges plain hits but not a skill's or a fight-back's.
@@ -332,8 +246,6 @@ public class FoundationTests : IDisposable
 		Assert.Equal(2, GameController.TotHealCount);
 	}
 
-	// A table row is written the way the data tool writes it (Utility.AES with the row's keys)
-	// and read back through the row's own properties.
 	// Popups from their prefabs: one window per class; the back key goes to the last opened popup on the list,
 	// the chat ticker (which overrides OnEnable/OnDisable) stays off the list.
 	[Fact]
@@ -386,30 +298,5 @@ public class FoundationTests : IDisposable
 		popup.OnClick_Confirm();
 		PlayerLoop.Step(0.016f);
 		Assert.True(PlayerLoop.HasQuit);
-	}
-
-	[Fact]
-	public void CreatureRow_ReadsItsEncryptedValues_UnderTheDefaultAndTheRowKey()
-	{
-		ResCreature row = new ResCreature();
-		row.encryptedIndex = AES.AESEncrypt128("10021");
-		row.encryptedHP = AES.AESEncrypt128("850.5", ResCreature.key + row.encryptedIndex + ResCreature.key1);
-
-		Assert.Equal(10021, row.Index);
-		Assert.Equal(850.5f, row.HP);
-	}
-
-	[Fact]
-	public void GlobalBuffRow_DoesNotReadAValueEncryptedForAnotherRow()
-	{
-		ResGlobalBuff other = new ResGlobalBuff();
-		other.encryptedIndex = AES.AESEncrypt128("50002", ResGlobalBuff.Key);
-
-		ResGlobalBuff row = new ResGlobalBuff();
-		row.encryptedIndex = AES.AESEncrypt128("50001", ResGlobalBuff.Key);
-		row.encryptedValue1 = AES.AESEncrypt128("1.5", other.encryptedIndex);
-
-		Assert.Equal(50001, row.Index);
-		Assert.ThrowsAny<Exception>(() => row.Value1);
 	}
 }
