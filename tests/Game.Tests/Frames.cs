@@ -9,6 +9,9 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
+// The engine stand-in keeps one scene for the whole process: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // What the tests that wait on the stand-in servers share: a free port, the Player's frames run until a condition holds,
 // a web protocol sent and waited for, the message box that tells its failure, and the title's patch step.
 static class Frames

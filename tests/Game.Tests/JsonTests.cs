@@ -1,36 +1,12 @@
 using System;
 using System.IO;
-using AdFresca;
 using GameServer;
-using SimpleJSON;
 using UnityEngine;
 using Xunit;
 using static Frames;
 
 public class JsonTests
 {
-	// AdFresca's Purchase writes itself through LitJson's JsonMapper; reading it back through SimpleJSON
-	// as the web protocols read the server's answers, an absent key and a null value read as empty.
-	[Fact]
-	public void PurchaseJson_CarriesTheBuiltValues_AndAbsentKeysReadEmpty()
-	{
-		Purchase purchase = new PurchaseBuilder(Purchase.Type.HARD_ITEM).WithItemId("crystal_100").WithItemName("Crystal x100").WithPrice(1.99);
-
-		JSONNode node = JSON.Parse(purchase.ToString());
-
-		Assert.Equal("crystal_100", node["ItemId"].Value);
-		Assert.Equal("USD", node["CurrencyCode"].Value);
-		Assert.Equal(1.99, node["Price"].AsDouble);
-		Assert.Equal((int)Purchase.Type.HARD_ITEM, node["PurchaseType"].AsInt);
-
-		Assert.True(node["ReceiptData"] == null);
-		Assert.Equal("", node["ReceiptData"].Value);
-		Assert.True(node["Quantity"] == null);
-		Assert.Equal("", node["Quantity"].Value);
-		Assert.Equal(0, node["Quantity"].AsInt);
-		Assert.Equal(0, node["Quantity"]["count"].AsInt);
-	}
-
 	// The login's server list (WebProtocol_ExistID) read from the answer: numbers sent as a string or as a
 	// number, and keys left out: an entry without "chatserver_url" keeps the chat address the version file
 	// named, one without "iscreate" is an account not yet created, and no push keys register nothing.

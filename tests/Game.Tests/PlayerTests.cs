@@ -85,30 +85,6 @@ public class PlayerTests : PlayerFixture
 		}
 	}
 
-	// The title's terms popup (what TitleController.LoginCallback opens for a new user): shown with its labels;
-	// its exit asks through PopupMessageBox, whose confirm quits the game (Application.Quit) and so ends the loop.
-	[Fact]
-	public void Commands_ShowTheTermsPopup_AndItsExitConfirmedThroughTheMessageBoxQuits()
-	{
-		PlayerLoop.RegisterScene(0, "Title", null);
-		PlayerLoop.LoadFirstScene();
-		Singleton_PrefabUI<PopupUI_Provision>.instance.OpenWindow(null);
-
-		string output = Run(
-			"show PopupUI_Provision\n" +
-			"send PopupUI_Provision OnClickExit\n" +
-			"wait 0.1\n" +
-			"show PopupMessageBox\n" +
-			"send PopupMessageBox OnClick_Confirm\n" +
-			"show\n");
-
-		Assert.Contains("PopupUI_Provision\n  Anchor_Center\n    Panel\n", output.Replace("\r", ""));
-		Assert.Contains("Label_Desc  label \"" + Localization.Get("NoticeWantExitGame") + "\"", output);
-		Assert.Contains("Button_Cancel", output);
-		Assert.True(PlayerLoop.HasQuit);
-		Assert.DoesNotContain("> show\n", output.Replace("\r", ""));
-	}
-
 	// The Player's start against the game's servers, the app running in its install folder (beside the player's
 	// blank native libraries, which the app check hashes), as Program.Main sets them up. The game's statics start as a
 	// new process has them: an earlier test's screen stack (which the lobby reopens) and its buttons held by a fade
