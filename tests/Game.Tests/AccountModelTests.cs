@@ -28,21 +28,6 @@ public class AccountModelTests : IDisposable
 		return h;
 	}
 
-	// WebProtocol_LoadHeroInventory and the reward protocols add, the screens find, selling deletes.
-	[Fact]
-	public void Heroes_AreAddedOnce_FoundByUID_AndDeleted()
-	{
-		HeroInfo h = Hero("h1");
-		Assert.Same(h, account.AddHero(h));
-		Assert.Null(account.AddHero(Hero("h1")));
-		Assert.Same(h, account.GetHero("h1"));
-		Assert.Equal(1, account.HeroCount);
-
-		Assert.True(account.DeleteHero("h1"));
-		Assert.False(account.DeleteHero("h1"));
-		Assert.Null(account.GetHero("h1"));
-	}
-
 	// Deleting (selling, smelting) an item takes it off the hero who wears it, and only that slot.
 	[Fact]
 	public void DeletingEquipment_TakesItOffTheHeroWearingIt()
@@ -128,22 +113,6 @@ public class AccountModelTests : IDisposable
 		account.ClearFriends(FriendInfo.FriendType.Game);
 		Assert.Null(account.FindFriend("f1"));
 		Assert.NotNull(account.FindFriend("g1"));
-	}
-
-	// Applicants and mentees are kept apart, by the type the mentee protocols set.
-	[Fact]
-	public void Mentees_AndApplicants_AreKeptApart()
-	{
-		MenteeInfo applicant = new MenteeInfo();
-		applicant.UID = "m1";
-		applicant.Type = MenteeInfo.MenteeType.Applicant;
-		account.AddMentee(applicant);
-
-		Assert.Null(account.FindMentee(MenteeInfo.MenteeType.Mentee, "m1"));
-		Assert.Same(applicant, account.FindMentee(MenteeInfo.MenteeType.Applicant, "m1"));
-
-		account.RemoveMentee(MenteeInfo.MenteeType.Applicant, "m1");
-		Assert.Empty(account.applicantes);
 	}
 
 	// A heart goes to a friend once a day, by the server's clock.

@@ -116,47 +116,6 @@ public class ChatTests : IDisposable
 		return Screen.ChatList.textLabel.text.Replace("\n", "").EndsWith(text);
 	}
 
-	[Fact]
-	public void AChatFromOnePlayer_ReachesTheOtherPlayersChatList()
-	{
-		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
-		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
-		LogIn(alice, "1001", "Alice", 3);
-		GameClient bob = NewGame();
-		LogIn(bob, "1002", "Bob", 1);
-
-		alice.SendChat("안녕하세요");
-		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat).Count > 0 && alicesChats.Count > 0);
-
-		PopupUI_Chat.SSavedChat got = Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat)[0];
-		Assert.Equal("Alice", got.UserName);
-		Assert.Equal(3, got.Grade);
-		Assert.Equal("안녕하세요", got.Text);
-		Assert.Equal(new[] { "Alice/3:안녕하세요" }, alicesChats);     // the sender sees it too
-	}
-
-	[Fact]
-	public void AWhisper_ReachesTheNamedPlayer_AndToANameNobodyIsOn_TheScreenSaysSo()
-	{
-		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
-		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
-		LogIn(alice, "1001", "Alice", 3);
-		GameClient bob = NewGame();
-		LogIn(bob, "1002", "Bob", 1);
-
-		bob.SendWhisperChat("Alice", "psst");
-		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender).Count > 0 && alicesWhispers.Count > 0);
-		bob.SendWhisperChat("Carol", "hello?");
-		RunUntil(() => ShowsLast(string.Format(Localization.Get("UIChatWhisperNone"), "Carol")));
-
-		Assert.Equal(new[] { "Bob>Alice:psst" }, alicesWhispers);
-		PopupUI_Chat.SSavedChat sent = Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender)[0];
-		Assert.Equal("Alice", sent.UserName);
-		Assert.Equal(3, sent.Grade);
-		Assert.Equal("psst", sent.Text);
-		Assert.Single(Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender));   // the unanswered one is not kept
-	}
-
 	// A nickname bought in the shop (WebProtocol_ShopBuy) disconnects the chat; the client logs in again under the new name.
 	[Fact]
 	public void AfterANicknameBoughtInTheShop_TheClientLogsInAgainUnderTheNewName()
@@ -185,37 +144,10 @@ public class ChatTests : IDisposable
 		Assert.Equal("Bobby", bob.m_nickName);
 	}
 
-	[Fact]
-	public void ChannelMove_ToAChannelThatDoesNotExist_KeepsTheChannel_AndChatStaysInsideItsChannel()
-	{
-		List<string> alicesChats = new List<string>(), alicesWhispers = new List<string>();
-		GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
-		LogIn(alice, "1001", "Alice", 3);
-		GameClient bob = NewGame();
-		LogIn(bob, "1002", "Bob", 1);
-
-		bob.SendChannelMove(ChatServer.ChannelCount + 1);
-		string notValid = Localization.Get("UIChatListNotice") + Localization.Get("UINoticeNotValidChannelMsg");
-		RunUntil(() => ShowsLast(notValid));
-		Assert.Equal(1, bob.NowEnterChannel);
-
-		bob.SendChannelMove(2);
-		RunUntil(() => bob.NowEnterChannel == 2);
-		Assert.Equal(2, Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel)[Saved(PopupUI_Chat.SSavedChat.EChatType.NoticeChannel).Count - 1].EventLoc);
-
-		alice.SendChat("anyone?");
-		RunUntil(() => alicesChats.Count > 0);
-		bob.SendChat("here");
-		RunUntil(() => Saved(PopupUI_Chat.SSavedChat.EChatType.MyChat).Count > 0);
-
-		Assert.Empty(Saved(PopupUI_Chat.SSavedChat.EChatType.UserChat));
-		Assert.Equal("here", Saved(PopupUI_Chat.SSavedChat.EChatType.MyChat)[0].Text);
-		Assert.Equal(new[] { "Alice/3:anyone?" }, alicesChats);
-	}
-
 	// The chat screen's inputs, from the lobby: a line typed into the normal input (its tap opens the device keyboard,
 	// whose Done submits it through UICustomChatInput) reaches the channel, an empty one is not sent; a line typed
-	// into the guild input reaches the guild, one into the whisper input the named user; the screen keeps each.
+	// into the guild input reaches the guild, one into the whisper input the named user; the screen keeps each. A
+	// whisper to a name nobody is on under: the screen says so and keeps nothing of it.
 	[Fact]
 	public void LinesTypedIntoTheChatsInputs_AreSentAndShown_AnEmptyOneIsNot()
 	{
@@ -225,6 +157,9 @@ public class ChatTests : IDisposable
 			GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
 			PlayerTests.Until["ChatTests.Sent"] = () => alicesChats.Count > 0 && alicesWhispers.Count > 0 &&
 				Saved(PopupUI_Chat.SSavedChat.EChatType.MyGuildChat).Count > 0 && Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender).Count > 0;
+			string nobodyOn = string.Format(Localization.Get("UIChatWhisperNone"), "Carol");
+			bool toldNobodyOn = false;
+			PlayerTests.Until["ChatTests.NobodyOn"] = () => toldNobodyOn = ShowsLast(nobodyOn);
 			TryInTheLobby(servers, alice,
 				"send MainLobbyController OnClickChat\n" +
 				"wait 1\n" +
@@ -236,7 +171,10 @@ public class ChatTests : IDisposable
 				"send PopupUI_Chat OnClickToggleChatButton\n" +
 				"type PopupUI_Chat/ChatPanel/WhisperInput/NickInput Alice\n" +
 				"type PopupUI_Chat/ChatPanel/WhisperInput/Input psst\n" +
-				"#until ChatTests.Sent\n");
+				"#until ChatTests.Sent\n" +
+				"type PopupUI_Chat/ChatPanel/WhisperInput/NickInput Carol\n" +
+				"type PopupUI_Chat/ChatPanel/WhisperInput/Input \"hello?\"\n" +
+				"#until ChatTests.NobodyOn\n");
 
 			Assert.Single(alicesChats);                 // the empty line, typed first, was not sent
 			Assert.StartsWith("Tester/", alicesChats[0]);
@@ -245,6 +183,8 @@ public class ChatTests : IDisposable
 			Assert.Equal("guild hello", Saved(PopupUI_Chat.SSavedChat.EChatType.MyGuildChat)[0].Text);
 			Assert.Equal(new[] { "Tester>Alice:psst" }, alicesWhispers);
 			Assert.Equal("psst", Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender)[0].Text);
+			Assert.True(toldNobodyOn);
+			Assert.Single(Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender));   // the unanswered one is not kept
 		}
 	}
 

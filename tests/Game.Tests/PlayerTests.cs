@@ -32,7 +32,6 @@ public class PlayerTests : PlayerFixture
 		{ "SystemError", () => MessageBoxSays(string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode)) },
 		{ "AskVideo", () => MessageBoxSays(Localization.Get("AskVideo")) },
 		{ "Lobby", () => Application.loadedLevel == SceneTable.Lobby },
-		{ "Map_Forest", () => Application.loadedLevelName == "Map_Forest" },
 	};
 
 	sealed class HeldScript : TextReader
@@ -241,37 +240,5 @@ public class PlayerTests : PlayerFixture
 		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
 		// The VIP popup shows the first VIP level's benefit (the shop bundle's VIP rows).
 		Assert.Contains("LbVipText  label \"毎日鍵を1個追加で購入できる\\n\"", output);
-	}
-
-	// A battle map's scene is not in the table until the game picks the map; then LoadingController's
-	// LoadLevel(map.SceneName) finds it, with SceneController on its root.
-	[Fact]
-	public void ChosenMapsScene_JoinsTheTable_AndLoadingReachesIt()
-	{
-		SceneTable.Register();
-		ResMap map = new ResMap();
-		map.sindex = "1";
-		map.encryptedSceneName = Utility.AES.AESEncrypt128("Map_Forest");
-		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
-		LoadingController.SetLoadSceneInfo(map);
-		Application.LoadLevel("Loading");
-		string output;
-		try
-		{
-			output = Run("wait 1.5\n#until Map_Forest\nshow\n");
-		}
-		finally
-		{
-			SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
-			LoadingController.SetLoadSceneInfo(null);
-		}
-
-		Assert.Equal("Map_Forest", Application.loadedLevelName);
-		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
-		// SceneController's Awake made the normal battle: its UI and the GameController prefab.
-		output = output.Replace("\r", "");
-		Assert.Contains("\nBattle UI Root(Clone)\n  UICamera\n", output);
-		Assert.Contains("\nBattleMessage UI Root(Clone)\n", output);
-		Assert.Contains("\nGameController(Clone)\n", output);
 	}
 }

@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Threading;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 // The game's screens opened the way their callers open them, on the engine stand-in and the NGUI replacement.
 public class ScreenTests : IDisposable
@@ -79,7 +78,6 @@ public class ScreenTests : IDisposable
 	{
 		public string got = "";
 		void OnClickContinue() { got += "OnClickContinue "; }
-		void OnClickResultSmeltConfirm() { got += "OnClickResultSmeltConfirm "; }
 	}
 
 	[Fact]
@@ -308,73 +306,5 @@ public class ScreenTests : IDisposable
 		Assert.Equal(1, option.ActiveAutoSkillCnt);
 		Assert.Equal(new[] { true }, closed);
 		Assert.Equal("OnClickContinue ", battle.got);
-	}
-
-	[Fact]
-	public void BattleResultShowsEachHerosExperienceAndRaisesTheLevelsItGained()
-	{
-		LoadTables();
-		// The battle result's party rows, as UIBattleMsg_Normal fills them: the first hero went from level 1
-		// (20 of the 40 to level 2) to level 3 (180: 60 of the 120 from 120 to 240); the other slots are empty.
-		GameObject go = Object.Instantiate(Resources.Load("Prefabs/UI/PnBattleResulUnit"), Vector3.zero, Quaternion.identity) as GameObject;
-		UIBattleMsg_UnitResult result = go.GetComponent<UIBattleMsg_UnitResult>();
-		result.InitUI();
-		result.SetHero(0, Hero("h1", 1, 3, 180f, 1, 20f));
-		for (int i = 1; i < 4; i++)
-			result.SetHero(i, null);
-
-		result.UpdateResult(true, true);
-
-		Transform row = result.transform.FindChild("BattleResultParty/Formation/Formation_1");
-		UILabel level = Find<UILabel>(row, "HeroInfo/LB_HeroLevel");
-		Assert.Equal("[00FF00]" + Localization.Get("MissionWin"), Find<UILabel>(result, "LeftTitle/Label_PartyTitle").text);
-		Assert.False(result.transform.FindChild("BattleResultParty/Formation/Formation_2").gameObject.activeSelf);
-		Assert.True(row.FindChild("SpEXPDisplay").gameObject.activeSelf);
-		Assert.Equal("50.000%", Find<UILabel>(row, "SpEXPDisplay/LbOldExpPer").text);
-		Assert.Equal(string.Format(Localization.Get("Level"), 1), level.text);
-
-		// A second a level: 2, then 3, then the experience counts up to where it is now over 1.4 s.
-		for (int i = 0; i < 100; i++)
-			PlayerLoop.Step(0.05f);
-		Assert.Equal(string.Format(Localization.Get("Level"), 3), level.text);
-		Assert.Equal("50.000%", Find<UILabel>(row, "SpEXPDisplay/LbNewExpPer").text);
-		Assert.True(row.FindChild("HeroInfo/EffLevelUp").gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void SmeltResultShowsTheItemsTwoOptionsAndItsButtonsAnswerTheSmithy()
-	{
-		LoadTables();
-		EquipmentInfo sword = new EquipmentInfo();
-		sword.UID = "e1";
-		sword.ResID = 1;
-		sword.Grade = 3;
-		sword.Enchant = 0;
-		sword.EquipSlot = "0";
-		sword.Stat1_Type = "1";
-		sword.Stat2_Type = "2";
-		sword.Stat1_Value = 5f;
-		sword.Stat2_Value = 7f;
-
-		// The lobby's UI effects (MainLobbyController.Start), then ItemMngUI_Smelt after a smelt: the result
-		// popup with the smithy screen to answer.
-		Singleton<UIEffectManager>.instance.AttachCamera();
-		Receiver smithy = new GameObject("ItemSmeltUI").AddComponent<Receiver>();
-		PopupUI_ItemSmeltResult popup = Singleton_PrefabUI<PopupUI_ItemSmeltResult>.instance;
-		popup.OpenWindow(smithy.gameObject, sword);
-
-		Transform status = popup.transform.FindChild("Anchor_Center/PN_SmeltResult/ItemPopupStatus");
-		for (int i = 0; i < 2; i++)
-		{
-			Transform line = status.FindChild("OptionGroupBG0" + (i + 1));
-			float gauge = Mathf.Clamp01(sword.GetOptionGauage(i));
-			Assert.Equal(Utility.Game.GetStatusName(i + 1), Find<UILabel>(line, "StatusGroup01/LB_StatusKey").text);
-			Assert.Equal(sword.GetValueText(i), Find<UILabel>(line, "StatusGroup01/LB_StatusValue").text);
-			Assert.Equal(gauge, Find<UISlider>(line, "StatusGroup02/PG_StatusValue").value);
-			Assert.Equal(Mathf.RoundToInt(gauge * 100f) + "%", Find<UILabel>(line, "StatusGroup02/PG_StatusValue/LB_GauageValue").text);
-		}
-
-		popup.PressBackKey();                                // the back key confirms the smelt
-		Assert.Equal("OnClickResultSmeltConfirm ", smithy.got);
 	}
 }

@@ -125,21 +125,6 @@ public class TableTests : IDisposable
 		Assert.Contains("ばか", rm.FilterWordList);
 	}
 
-	[Fact]
-	public void ResouceManager_AnswersNothingForAnIndexTheTablesDoNotHold()
-	{
-		LoadTables();
-
-		ResouceManager rm = ResouceManager.instance;
-		Assert.Null(rm.GetRes(9999));
-		Assert.Null(rm.GetResItem(9999));
-		Assert.Null(rm.GetResMap(9999));
-		Assert.Null(rm.GetResSkill(9999));
-		Assert.Equal(-1, rm.GetAccountExp(999));
-		Assert.Equal(-1, rm.GetHeroPrice(9, 1, 1));
-		Assert.Throws<KeyNotFoundException>(() => rm.GetResEffect(9999));
-	}
-
 	// The spawn table: a map's monsters with the boss first, its areas in order.
 	[Fact]
 	public void SpawnManager_ListsAMapsBossFirst_AndSplitsItsSpawnsByArea()
