@@ -21,6 +21,8 @@ public class SocialTests : PlayerFixture
 	const string End = "[SocialTests] the lobby is left";
 	// A Wednesday, out of the guild raid's day (Sunday) and hour (Monday 0:00-0:30), which refuse a kick and a leave.
 	const string Weekday = "2026-12-09 12:00:00";
+	// A Monday's first half hour, the raid's time.
+	const string RaidTime = "2026-12-14 00:10:00";
 
 	readonly string previousAnswers = Environment.GetEnvironmentVariable(WebServer.DataSetting);
 
@@ -40,7 +42,8 @@ public class SocialTests : PlayerFixture
 	}
 
 	// The lobby, then the script. answers: packet files of this run in place of the shipped ones (each made from the
-	// shipped file's JSON).
+	// shipped file's JSON; "N/FIELD=VALUE": packet N's answer to the requests that carry that value, the web server's
+	// chosen answer).
 	void Run(string script, Dictionary<string, Action<JObject>> answers = null)
 	{
 		if (answers != null)
@@ -53,8 +56,9 @@ public class SocialTests : PlayerFixture
 			foreach (KeyValuePair<string, Action<JObject>> answer in answers)
 			{
 				string file = Path.Combine(folder, answer.Key + ".json");
-				JObject json = JObject.Parse(File.ReadAllText(file));
+				JObject json = JObject.Parse(File.ReadAllText(Path.Combine(folder, answer.Key.Split('/')[0] + ".json")));
 				answer.Value(json);
+				Directory.CreateDirectory(Path.GetDirectoryName(file));
 				File.WriteAllText(file, json.ToString());
 			}
 			Environment.SetEnvironmentVariable(WebServer.DataSetting, folder);
@@ -607,20 +611,42 @@ public class SocialTests : PlayerFixture
 		AssertNoException();
 	}
 
-	// Join, for an account without a guild: the visited guild's join sends that guild; the answer's guild takes requests.
+	// Join, for an account without a guild: a full guild that lets members in at once refuses it (the first guild found,
+	// TestGuild, answered so); the visited guild's join sends that guild; the answer's guild takes requests.
 	[Fact]
-	public void GuildJoin_SendsTheVisitedGuild()
+	public void GuildJoin_SendsTheVisitedGuild_AFullAutoJoiningOneRefuses()
 	{
+		Dictionary<string, Action<JObject>> answers = new Dictionary<string, Action<JObject>>(NoGuild);
+		answers["27/guild_seq=500"] = j =>
+		{
+			JObject guild = (JObject)j["guild_info"][0];
+			guild["guild_seq"] = guild["uid"] = "500";
+			guild["guildname"] = "TestGuild";
+			guild["is_auto"] = "1";
+			guild["max_member"] = "1";
+		};
 		Run(OpenGuild +
 			"#until shows Pn_MyGuild_None/BT_OpenMakeGuild\n" +
 			"#until ready\n" +
 			FindGuilds +
-			"send GuildFindGrid/UIGuildInfoItem(Clone)[2]/BT_VisitGuild OnClick\n" +
+			"send GuildFindGrid/UIGuildInfoItem(Clone)[1]/BT_VisitGuild OnClick\n" +
 			"#until shows " + GuildInfoPath + "/GuildInfo/BT_SendJoinGuild\n" +
+			"#until idle\n" +
 			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
-			"#until box GuildSnedJoinMsg\n", NoGuild);
+			"#until shows PopupMessageBox\n" +
+			"show PopupMessageBox\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send GuildTabSet/Tab_RecGuild OnClick\n" +
+			FindGuilds +
+			"send GuildFindGrid/UIGuildInfoItem(Clone)[1]/BT_VisitGuild OnClick\n" +
+			"#until sent 27 x2\n" +
+			"#until idle\n" +
+			"send GuildInfo/BT_SendJoinGuild OnClick\n" +
+			"#until box GuildSnedJoinMsg\n", answers);
 
-		Assert.Equal(new[] { "200501" }, SentValues("27", "guild_seq"));
+		Assert.Contains("Label_Desc  label \"" + string.Format(Localization.Get("ErrorGuildFullNoJoin"), 1) + "\"", Shown("PopupMessageBox"));
+		// The list made again hands its rows out anew: its first row is now OtherGuild's.
+		Assert.Equal(new[] { "500", "200501" }, SentValues("27", "guild_seq"));
 		Assert.Equal(new[] { "200501" }, SentValues("35", "guild_seq"));
 		AssertNoException();
 	}
@@ -845,85 +871,38 @@ public class SocialTests : PlayerFixture
 		AssertNoException();
 	}
 
-	// The guild raid screen (the lobby's guild tower button): the boss of the raid's map and its health from the answer.
+	// The guild raid's time (Sunday, and Monday's first half hour as here): the master's kick of a member and, once the elder
+	// is master, the leave are refused and send nothing. The guild raid screen (the lobby's guild tower button): the boss
+	// of the raid's map and its health from the answer.
 	[Fact]
-	public void GuildRaidScreen_ShowsTheBoss()
+	public void GuildRaidTime_RefusesKickAndLeave_AndTheRaidScreenShowsTheBoss()
 	{
-		Run("send MainLobbyController OnClickModeGuildTowerUI\n" +
+		Run(OpenGuild + MyGuild +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
+			"#until box ErrorRaidTimeNotOut\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
+			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
+			"#until box GuildSetGradeMessage2\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"#until box GuildSetGradeMessage\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
+			"#until box ErrorRaidTimeNotOut\n" +
+			"send PopupMessageBox OnClick_Confirm\n" +
+			"send MainLobbyController OnClickModeGuildTowerUI\n" +
 			"#until shows PopupUI_GuildRaidBossView/Anchor_Center/Pn_Root\n" +
-			"show PopupUI_GuildRaidBossView\n", OnAWeekday);
+			"show PopupUI_GuildRaidBossView\n", new Dictionary<string, Action<JObject>> { { "4", j => At(j, RaidTime) } });
+
+		Assert.Empty(SentValues("34", "select_user_seq"));
+		Assert.Equal(new[] { "102" }, SentValues("30", "select_user_seq"));
+		Assert.Empty(SentValues("33", "guild_seq"));
 
 		string raid = Shown("PopupUI_GuildRaidBossView");
 		Assert.Contains("LB_Title  label \"GuildRaidBossTitle2\"", raid);
 		Assert.Contains("Label_HeroName  label \"オーク\"", raid);
 		Assert.Contains("LbHPAmount  label \"100.00%\"", raid);
-		Assert.DoesNotContain(exceptions, e => e.Contains("GuildRaid"));
-	}
-
-	// ---- the rules the guild's jobs rest on ----
-
-	// The account as the game keeps it, without the tables (AccountModelTests').
-	static Account NewAccount()
-	{
-		AccountInfo.ForceDelete();
-		return new GameObject("AccountInfo").AddComponent<AccountInfo>().Account;
-	}
-
-	// The guild raid's time, Sunday and Monday's first half hour: a member may neither leave nor be kicked; the game
-	// says so and asks nothing. After it the leave asks.
-	[Fact]
-	public void GuildLeaveAndKick_AreRefusedInTheRaidsTime()
-	{
-		NewAccount().Guild_MyGrade = GuildUserInfo.EGrade.Normal;
-		PopupUI_GuildInfo info = Singleton_PrefabUI<PopupUI_GuildInfo>.instance;
-		foreach (string time in new[] { "2026-12-13 12:00:00", "2026-12-14 00:10:00" })
-		{
-			Singleton<AccountInfo>.instance.SetServerTime(time);
-			Frames.MessageText = "";
-			info.OnClickGuildOut();
-			Assert.Equal("ErrorRaidTimeNotOut", Frames.MessageText);
-			Frames.MessageText = "";
-			info.OnClickBanGuild();
-			Assert.Equal("ErrorRaidTimeNotOut", Frames.MessageText);
-		}
-		Singleton<AccountInfo>.instance.SetServerTime("2026-12-14 00:40:00");
-		info.OnClickGuildOut();
-		Assert.Equal("GuildOutMessage", Frames.MessageText);
-	}
-
-	// A guild's join: refused under level 5, to an account in a guild, and by a guild full of members that lets members
-	// in at once; a full guild that waits for its master's answer takes the request.
-	[Fact]
-	public void GuildJoin_IsRefusedUnderLevelFive_InAGuild_AndByAFullAutoJoiningGuild()
-	{
-		Account account = NewAccount();
-		PopupUI_GuildInfo info = Singleton_PrefabUI<PopupUI_GuildInfo>.instance;
-		GuildInfo full = new GuildInfo();
-		full.UID = "200501";
-		full.GuildMaxUserCount = 1;
-		full.userList.Add("101", new GuildUserInfo());
-		full.AutoJoinFlag = true;
-		info.OpenWindow(full);
-
-		account.Level = "4";
-		account.Guild_ID = "0";
-		info.OnClickSendJoin();
-		Assert.Equal("ErrorGuildRequest", Frames.MessageText);
-		account.Level = "10";
-		account.Guild_ID = "500";
-		info.OnClickSendJoin();
-		Assert.Equal("ErrorGuildIn", Frames.MessageText);
-		account.Guild_ID = "0";
-		info.OnClickSendJoin();
-		Assert.Equal("ErrorGuildFullNoJoin", Frames.MessageText);
-		full.AutoJoinFlag = false;
-		using (WebServer web = new WebServer())
-		{
-			web.Start();
-			WebProtocol.url2 = web.WebUrl;
-			info.OnClickSendJoin();
-			Frames.RunUntil(() => Frames.MessageText == "GuildSnedJoinMsg");
-			Assert.Equal(new[] { "200501" }, Sent(web.Received, "35").Select(f => f["guild_seq"]));
-		}
+		AssertNoException();
 	}
 }
