@@ -203,8 +203,6 @@ public class PlayerTests : PlayerFixture
 	}
 
 	// The try to the lobby, then the lobby's daily check, VIP and reward buttons, logs no exception of the game's own.
-	// The only ones left are the tab bars' (UIButton_Tab.ForceClickTab): their Buttons are links to the tabs' UIButtons
-	// that only the screens' prefabs hold (the shop's and the month event's, blank here).
 	[Fact]
 	public void TryToTheLobby_AndItsDailyVipAndRewardButtons_LogNoException()
 	{
@@ -234,7 +232,7 @@ public class PlayerTests : PlayerFixture
 		List<string> exceptions = new List<string>();
 		string[] lines = log.ToString().Replace("\r", "").Split('\n');
 		for (int i = 0; i < lines.Length; i++)
-			if (lines[i].StartsWith("[Exception]") && !(i + 1 < lines.Length && lines[i + 1].StartsWith("   at UIButton_Tab.ForceClickTab(")))
+			if (lines[i].StartsWith("[Exception]"))
 				exceptions.Add(lines[i] + (i + 1 < lines.Length ? "\n" + lines[i + 1] : ""));
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
