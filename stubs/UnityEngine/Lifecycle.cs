@@ -205,7 +205,6 @@ namespace UnityEngine
 				return;
 			s_Behaviours.Remove(mb);
 			StopCoroutines(mb);
-			CancelInvoke(mb, null);
 		}
 	}
 }

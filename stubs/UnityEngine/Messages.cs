@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: calling a script's methods by name (messages, SendMessage, Invoke,
+// Stand-in for Unity's engine: calling a script's methods by name (messages, SendMessage,
 // StartCoroutine by name), public or not, declared in the script's class or a base class, as Unity does.
 using System;
 using System.Collections;

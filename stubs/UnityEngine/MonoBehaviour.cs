@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: MonoBehaviour, the base of the game's scripts: coroutines and Invoke.
+// Stand-in for Unity's engine: MonoBehaviour, the base of the game's scripts: coroutines.
 // Its messages (Awake, OnEnable, Start, Update, ...) are called by name by PlayerLoop.
 using System.Collections;
 
@@ -41,21 +41,5 @@ namespace UnityEngine
 		{
 			PlayerLoop.StopCoroutines(this);
 		}
-
-		// Calls the method after time seconds (scaled time).
-		public void Invoke(string methodName, float time)
-		{
-			PlayerLoop.AddInvoke(this, methodName, time, -1f);
-		}
-
-		// Calls the method after time seconds, then every repeatRate seconds.
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-
-		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: the frame loop that the Player drives, Invoke timers, the scene table and scene loading.
+// Stand-in for Unity's engine: the frame loop that the Player drives, the scene table and scene loading.
 using System;
 using System.Collections.Generic;
 
@@ -6,16 +6,6 @@ namespace UnityEngine
 {
 	public static partial class PlayerLoop
 	{
-		sealed class Invocation
-		{
-			public MonoBehaviour owner;
-			public string method;
-			public float at;
-			public float repeat;
-			public int frame;
-		}
-
-		static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		// A level of the build settings: its name, the script on its root object, and the view its root is built
 		// from (a prefab's Resources path; null: an empty root).
 		sealed class Scene
@@ -34,7 +24,7 @@ namespace UnityEngine
 		// Application.Quit has run its course (OnApplicationQuit sent, the scene torn down).
 		public static bool HasQuit { get; private set; }
 
-		// One frame: pending Start calls, FixedUpdate steps (with triggers), Update, invokes and coroutines, animations, LateUpdate,
+		// One frame: pending Start calls, FixedUpdate steps (with triggers), Update, coroutines, animations, LateUpdate,
 		// end-of-frame coroutines, pending destroys, then a level load or quit asked for during the frame.
 		public static void Step(float deltaTime)
 		{
@@ -49,7 +39,6 @@ namespace UnityEngine
 					finally { Time.inFixedTimeStep = false; }
 				}
 			CallAll("Update");
-			RunInvokes();
 			RunCoroutines();
 			Animation.AdvanceAll(Time.deltaTime);
 			CallAll("LateUpdate");
@@ -114,33 +103,6 @@ namespace UnityEngine
 			foreach (GameObject go in s_Objects.ToArray())
 				if (go.IsAlive && (object)go.m_Transform.m_Parent == null)
 					DestroyNow(go);
-		}
-
-		// ---- Invoke ----
-
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			s_Invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat, frame = Time.frameCount });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		}
-
-		static void RunInvokes()
-		{
-			foreach (Invocation i in s_Invokes.ToArray())
-			{
-				if (!s_Invokes.Contains(i) || i.frame >= Time.frameCount || Time.time < i.at)
-					continue;
-				if (i.repeat > 0f)
-					i.at += i.repeat;
-				else
-					s_Invokes.Remove(i);
-				if (i.owner.IsAlive)
-					Messages.Call(i.owner, i.method, null);
-			}
 		}
 
 		// ---- scenes ----
@@ -229,7 +191,6 @@ namespace UnityEngine
 			s_PendingStart.Clear();
 			s_PendingDestroy.Clear();
 			s_Coroutines.Clear();
-			s_Invokes.Clear();
 			s_Touching.Clear();
 			s_Scenes.Clear();
 			s_SceneRoot = null;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 // A paid purchase as the store reports it: the order, the payload the game sent and the token the server checks.
 public class IABPurchase
 {
-	public string productId;
 	public string orderId;
 	public string developerPayload;
 	public string purchaseToken;
@@ -38,7 +37,6 @@ public static class GoogleIAB
 
 		orderCount++;
 		IABPurchase purchase = new IABPurchase();
-		purchase.productId = productId;
 		purchase.developerPayload = developerPayload;
 		purchase.orderId = "TEST." + orderCount;
 		purchase.purchaseToken = "test-token-" + orderCount;
