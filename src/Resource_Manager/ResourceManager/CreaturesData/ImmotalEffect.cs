@@ -4,34 +4,34 @@ using UnityEngine;
 // ResouceManager.Create3DModel 이 이 컴포넌트를 가진 모델을 만들 때 유닛을 알려준다 (Init). 유닛이 없으면 (로비) 그대로 둔다.
 public class ImmotalEffect : MonoBehaviour
 {
-	public GameObject[] Effects;
+    public GameObject[] Effects;
 
-	Unit Owner;
+    Unit Owner;
 
-	public void Init(Unit ut)
-	{
-		Owner = ut;
-		if (Owner != null)
-			Show(Owner.bIsInvincible);
-	}
+    public void Init(Unit ut)
+    {
+        Owner = ut;
+        if (Owner != null)
+            Show(Owner.bIsInvincible);
+    }
 
-	void Update()
-	{
-		if (Owner == null)
-			return;
+    void Update()
+    {
+        if (Owner == null)
+            return;
 
-		Show(Owner.bIsInvincible && Owner.bIsDied == false);
-	}
+        Show(Owner.bIsInvincible && Owner.bIsDied == false);
+    }
 
-	void Show(bool b)
-	{
-		if (Effects == null)
-			return;
+    void Show(bool b)
+    {
+        if (Effects == null)
+            return;
 
-		for (int i = 0; i < Effects.Length; i++)
-		{
-			if (Effects[i] != null && Effects[i].activeSelf != b)
-				Effects[i].SetActive(b);
-		}
-	}
+        for (int i = 0; i < Effects.Length; i++)
+        {
+            if (Effects[i] != null && Effects[i].activeSelf != b)
+                Effects[i].SetActive(b);
+        }
+    }
 }

@@ -5,22 +5,22 @@ using System.Collections.Generic;
 /// </summary>
 public class DynamicAtlasManager
 {
-	static DynamicAtlasManager s_Instance = null;
+    static DynamicAtlasManager s_Instance = null;
 
-	List<string> AssetNames = new List<string>();
+    List<string> AssetNames = new List<string>();
 
-	public static DynamicAtlasManager Instance
-	{
-		get
-		{
-			if (s_Instance == null)
-				s_Instance = new DynamicAtlasManager();
-			return s_Instance;
-		}
-	}
+    public static DynamicAtlasManager Instance
+    {
+        get
+        {
+            if (s_Instance == null)
+                s_Instance = new DynamicAtlasManager();
+            return s_Instance;
+        }
+    }
 
-	public void ClearAssetNames()
-	{
-		AssetNames.Clear();
-	}
+    public void ClearAssetNames()
+    {
+        AssetNames.Clear();
+    }
 }

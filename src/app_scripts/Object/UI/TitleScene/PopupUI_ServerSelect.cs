@@ -6,38 +6,38 @@ using UnityEngine;
 /// </summary>
 public class PopupUI_ServerSelect : Singleton_PrefabUI<PopupUI_ServerSelect>
 {
-	private UILabel LbServerName;
+    private UILabel LbServerName;
 
-	public override void Init()
-	{
-		LbServerName = transform.FindChild("Anchor_Center/Panel/BtServer/LbServerName").GetComponent<UILabel>();
+    public override void Init()
+    {
+        LbServerName = transform.FindChild("Anchor_Center/Panel/BtServer/LbServerName").GetComponent<UILabel>();
 
-		UIButtonMessage[] buttons = gameObject.GetComponentsInChildren<UIButtonMessage>();
-		for (int i = 0; i < buttons.Length; i++)
-		{
-			buttons[i].target = gameObject;
-		}
+        UIButtonMessage[] buttons = gameObject.GetComponentsInChildren<UIButtonMessage>();
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            buttons[i].target = gameObject;
+        }
 
-		gameObject.SetActive(false);
-	}
+        gameObject.SetActive(false);
+    }
 
-	public override void OpenWindow(ResultDelegate resultDele = null)
-	{
-		base.OpenWindow(resultDele);
+    public override void OpenWindow(ResultDelegate resultDele = null)
+    {
+        base.OpenWindow(resultDele);
 
-		LbServerName.text = WebProtocol.ServerName;
-	}
+        LbServerName.text = WebProtocol.ServerName;
+    }
 
-	// 서버를 고르지 않고는 타이틀로 돌아갈 수 없으니, 뒤로가기도 보여준 서버로 들어간다.
-	public override void PressBackKey()
-	{
-		OnClick_Server();
-	}
+    // 서버를 고르지 않고는 타이틀로 돌아갈 수 없으니, 뒤로가기도 보여준 서버로 들어간다.
+    public override void PressBackKey()
+    {
+        OnClick_Server();
+    }
 
-	public void OnClick_Server()
-	{
-		WebProtocol_ExistID protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ExistID)) as WebProtocol_ExistID;
+    public void OnClick_Server()
+    {
+        WebProtocol_ExistID protocol = Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ExistID)) as WebProtocol_ExistID;
 
-		CloseWindow(protocol != null && protocol.bIsCreated);
-	}
+        CloseWindow(protocol != null && protocol.bIsCreated);
+    }
 }

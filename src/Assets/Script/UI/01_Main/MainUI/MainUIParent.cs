@@ -6,9 +6,9 @@ using UnityEngine;
 /// </summary>
 public class MainUIParent : MonoBehaviour
 {
-	// 화면을 닫는다. 화면마다 정리할 것을 정리한 뒤 스스로를 끈다.
-	public virtual void OnCloseUI()
-	{
-		gameObject.SetActive(false);
-	}
+    // 화면을 닫는다. 화면마다 정리할 것을 정리한 뒤 스스로를 끈다.
+    public virtual void OnCloseUI()
+    {
+        gameObject.SetActive(false);
+    }
 }
