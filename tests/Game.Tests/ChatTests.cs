@@ -147,7 +147,7 @@ public class ChatTests : IDisposable
 	// The chat screen's inputs, from the lobby: a line typed into the normal input (its tap opens the device keyboard,
 	// whose Done submits it through UICustomChatInput) reaches the channel, an empty one is not sent; a line typed
 	// into the guild input reaches the guild, one into the whisper input the named user; the screen keeps each. A
-	// whisper to a name nobody is on under: the screen says so and keeps nothing of it.
+	// whisper to a name nobody is on: the screen says so and keeps nothing of it.
 	[Fact]
 	public void LinesTypedIntoTheChatsInputs_AreSentAndShown_AnEmptyOneIsNot()
 	{
