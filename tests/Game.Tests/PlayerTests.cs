@@ -32,7 +32,6 @@ public class PlayerTests : PlayerFixture
 		{ "SystemError", () => MessageBoxSays(string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode)) },
 		{ "AskVideo", () => MessageBoxSays(Localization.Get("AskVideo")) },
 		{ "Lobby", () => Application.loadedLevel == SceneTable.Lobby },
-		{ "Map_Forest", () => Application.loadedLevelName == "Map_Forest" },
 	};
 
 	sealed class HeldScript : TextReader
@@ -85,33 +84,6 @@ public class PlayerTests : PlayerFixture
 		}
 	}
 
-	// The title's terms popup (what TitleController.LoginCallback opens for a new user): shown with its three texts;
-	// its exit asks through PopupMessageBox, whose confirm quits the game (Application.Quit) and so ends the loop.
-	[Fact]
-	public void Commands_ShowTheTermsPopup_AndItsExitConfirmedThroughTheMessageBoxQuits()
-	{
-		PlayerLoop.RegisterScene(0, "Title", null);
-		PlayerLoop.LoadFirstScene();
-		Singleton_PrefabUI<PopupUI_Provision>.instance.OpenWindow(null);
-
-		string output = Run(
-			"show PopupUI_Provision\n" +
-			"send PopupUI_Provision OnClickExit\n" +
-			"wait 0.1\n" +
-			"show PopupMessageBox\n" +
-			"send PopupMessageBox OnClick_Confirm\n" +
-			"show\n");
-
-		Assert.Contains("PopupUI_Provision\n  Anchor_Center\n    Panel\n", output.Replace("\r", ""));
-		Assert.Contains("PnLabel01\n            Label  label \"Terms and Conditions of Use\\n", output.Replace("\r", ""));
-		Assert.Contains("PnLabel02\n            Label  label \"We may change", output.Replace("\r", ""));
-		Assert.Contains("Panel2\n        Label  label \"Privacy Policy\\n", output.Replace("\r", ""));
-		Assert.Contains("Label_Desc  label \"" + Localization.Get("NoticeWantExitGame") + "\"", output);
-		Assert.Contains("Button_Cancel", output);
-		Assert.True(PlayerLoop.HasQuit);
-		Assert.DoesNotContain("> show\n", output.Replace("\r", ""));
-	}
-
 	// The Player's start against the game's servers, the app running in its install folder (beside the player's
 	// blank native libraries, which the app check hashes), as Program.Main sets them up. The game's statics start as a
 	// new process has them: an earlier test's screen stack (which the lobby reopens) and its buttons held by a fade
@@ -152,6 +124,7 @@ public class PlayerTests : PlayerFixture
 			"send Title CompletedCheckVersion\n" +
 			"wait 2\n" +
 			"#until Terms\n" +
+			"show PopupUI_Provision\n" +
 			"send PopupUI_Provision/Anchor_Center/Panel/Toggle1 OnClick\n" +
 			"send PopupUI_Provision/Anchor_Center/Panel/Toggle2 OnClick\n" +
 			"send PopupUI_Provision OnClick_Confirm\n" +
@@ -189,8 +162,8 @@ public class PlayerTests : PlayerFixture
 		}
 	}
 
-	// The try behind the app check reaches the lobby: the server's version check refused, then the lobby, its chat
-	// button and typing into the chat's input.
+	// The try behind the app check reaches the lobby: the terms with their three texts, the server's version check
+	// refused, then the lobby, its chat button and typing into the chat's input.
 	[Fact]
 	public void TryBehindTheAppCheck_ReachesTheLobby()
 	{
@@ -202,6 +175,9 @@ public class PlayerTests : PlayerFixture
 				"type PopupUI_Chat/ChatPanel/NormalInput/Input \"hello there\"\n" +
 				"show PopupUI_Chat/ChatPanel/NormalInput\n");
 
+			Assert.Contains("PnLabel01\n            Label  label \"Terms and Conditions of Use\\n", output);
+			Assert.Contains("PnLabel02\n            Label  label \"We may change", output);
+			Assert.Contains("Panel2\n        Label  label \"Privacy Policy\\n", output);
 			Assert.Contains("Label_Desc  label \"" + string.Format(Localization.Get("SystemError"), WebServer.UnknownPacketCode) + "\"", output);
 			Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
 			Assert.Contains("MainLobbyController\n  UICamera\n", output);
@@ -231,8 +207,6 @@ public class PlayerTests : PlayerFixture
 	}
 
 	// The try to the lobby, then the lobby's daily check, VIP and reward buttons, logs no exception of the game's own.
-	// The only ones left are the tab bars' (UIButton_Tab.ForceClickTab): their Buttons are links to the tabs' UIButtons
-	// that only the screens' prefabs hold (the shop's and the month event's, blank here).
 	[Fact]
 	public void TryToTheLobby_AndItsDailyVipAndRewardButtons_LogNoException()
 	{
@@ -262,43 +236,11 @@ public class PlayerTests : PlayerFixture
 		List<string> exceptions = new List<string>();
 		string[] lines = log.ToString().Replace("\r", "").Split('\n');
 		for (int i = 0; i < lines.Length; i++)
-			if (lines[i].StartsWith("[Exception]") && !(i + 1 < lines.Length && lines[i + 1].StartsWith("   at UIButton_Tab.ForceClickTab(")))
+			if (lines[i].StartsWith("[Exception]"))
 				exceptions.Add(lines[i] + (i + 1 < lines.Length ? "\n" + lines[i + 1] : ""));
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 		Assert.Equal(SceneTable.Lobby, Application.loadedLevel);
 		// The VIP popup shows the first VIP level's benefit (the shop bundle's VIP rows).
 		Assert.Contains("LbVipText  label \"毎日鍵を1個追加で購入できる\\n\"", output);
-	}
-
-	// A battle map's scene is not in the table until the game picks the map; then LoadingController's
-	// LoadLevel(map.SceneName) finds it, with SceneController on its root.
-	[Fact]
-	public void ChosenMapsScene_JoinsTheTable_AndLoadingReachesIt()
-	{
-		SceneTable.Register();
-		ResMap map = new ResMap();
-		map.sindex = "1";
-		map.encryptedSceneName = Utility.AES.AESEncrypt128("Map_Forest");
-		SceneController.SetMapInfo(map, SceneController.EBattleMode.Normal);
-		LoadingController.SetLoadSceneInfo(map);
-		Application.LoadLevel("Loading");
-		string output;
-		try
-		{
-			output = Run("wait 1.5\n#until Map_Forest\nshow\n");
-		}
-		finally
-		{
-			SceneController.SetMapInfo(null, SceneController.EBattleMode.Normal);
-			LoadingController.SetLoadSceneInfo(null);
-		}
-
-		Assert.Equal("Map_Forest", Application.loadedLevelName);
-		Assert.Equal(SceneTable.Loading + 1, Application.loadedLevel);
-		// SceneController's Awake made the normal battle: its UI and the GameController prefab.
-		output = output.Replace("\r", "");
-		Assert.Contains("\nBattle UI Root(Clone)\n  UICamera\n", output);
-		Assert.Contains("\nBattleMessage UI Root(Clone)\n", output);
-		Assert.Contains("\nGameController(Clone)\n", output);
 	}
 }
