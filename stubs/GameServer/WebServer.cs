@@ -1,4 +1,4 @@
-// Stand-in for the game's patch and web servers: Version.txt, the asset bundles and the web protocol's POSTs, on 127.0.0.1.
+// Stand-in for the game's patch and web servers: Version.txt, the asset bundles, the answers' pictures (blank) and the web protocol's POSTs, on 127.0.0.1.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,6 +25,9 @@ namespace GameServer
 
 		// The answer to a packet that has no file in the data folder.
 		public const int UnknownPacketCode = 9999;
+
+		// A picture that the answers name (the sign-in answer's promotion image): a blank placeholder, one transparent pixel.
+		static readonly byte[] BlankPicture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
 
 		TcpListener listener;
 		readonly string chatAddress;
@@ -124,6 +127,11 @@ namespace GameServer
 					if (bundle != null)
 					{
 						WriteResponse(stream, 200, "application/octet-stream", bundle);
+						return;
+					}
+					if (method == "GET" && path.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+					{
+						WriteResponse(stream, 200, "image/png", BlankPicture);
 						return;
 					}
 					int status;
