@@ -221,7 +221,7 @@ public class PlayerTests : PlayerFixture
 				"show MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList\n");
 
 			Assert.Contains("  Bt_Gold\n    Label_Count  label \"100,000\"\n", output);
-			Assert.Contains("  Bt_Gem\n    Label_Count  label \"500\"\n", output);
+			Assert.Contains("  Bt_Gem\n    Label_Count  label \"1,000\"\n", output);
 			Assert.Contains("Label_HeroCount  label \"16/50\"", output);
 			Assert.Contains("    HeroTable\n      HeroMngDirectShop\n      HeroItemButton(Clone)\n", output);
 		}
