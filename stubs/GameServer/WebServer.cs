@@ -1,4 +1,4 @@
-// Stand-in for the game's patch and web servers: Version.txt, the asset bundles and the web protocol's POSTs, on 127.0.0.1.
+// Stand-in for the game's patch and web servers: Version.txt, the asset bundles, the answers' pictures (blank) and the web protocol's POSTs, on 127.0.0.1.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,8 +7,10 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace GameServer
 {
@@ -25,6 +27,9 @@ namespace GameServer
 
 		// The answer to a packet that has no file in the data folder.
 		public const int UnknownPacketCode = 9999;
+
+		// A picture that the answers name (the sign-in answer's promotion image): a blank placeholder, one transparent pixel.
+		static readonly byte[] BlankPicture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
 
 		TcpListener listener;
 		readonly string chatAddress;
@@ -126,6 +131,11 @@ namespace GameServer
 						WriteResponse(stream, 200, "application/octet-stream", bundle);
 						return;
 					}
+					if (method == "GET" && path.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+					{
+						WriteResponse(stream, 200, "image/png", BlankPicture);
+						return;
+					}
 					int status;
 					string contentType;
 					string answer = Answer(method, path, headers, body, out status, out contentType);
@@ -199,7 +209,7 @@ namespace GameServer
 		}
 
 		// The answer to a web protocol POST: the answer chosen by the request (ChosenAnswer), else data/<packet_type>.json,
-		// with this machine's addresses filled in.
+		// with this machine's addresses filled in, and each {FORM:field} with the request's value of that field.
 		public string PacketAnswer(Dictionary<string, string> form)
 		{
 			string packetType;
@@ -216,11 +226,17 @@ namespace GameServer
 			if (!File.Exists(file))
 				return "{\"result\":" + UnknownPacketCode + "}";
 
-			return File.ReadAllText(file)
+			string answer = File.ReadAllText(file)
 				.Replace("{WEB_URL}", WebUrl)
 				.Replace("{PATCH_URL}", PatchUrl)
 				.Replace("{CHAT_ADDRESS}", ChatAddress)
 				.Replace("{NOW}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+			return Regex.Replace(answer, @"\{FORM:([^}]*)\}", m =>
+			{
+				string value;
+				form.TryGetValue(m.Groups[1].Value, out value);
+				return JsonConvert.ToString(value ?? "").Trim('"');
+			});
 		}
 
 		// Where one packet type serves several kinds of request: data/<packet_type>/<field>=<value>[&<field>=<value>...].json,
