@@ -890,9 +890,9 @@ public class SocialTests : PlayerFixture
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
 			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
-			"#until box GuildSetGradeMessage2\n" +
+			"#until box GuildSetGradeMessage2 Friend2 GuildGradeMasterBt\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until box GuildSetGradeMessage\n" +
+			"#until box GuildSetGradeMessage Friend2 GuildGradeMasterBt\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box ErrorRaidTimeNotOut\n" +
