@@ -111,10 +111,10 @@ public class ChatTests : IDisposable
 		return PopupUI_Chat.SavedChats.FindAll(c => c.type == type);
 	}
 
-	// Whether the chat list shows the text last (its label wraps lines at its width).
+	// Whether the chat list shows the text last (its label wraps lines at its width, at a space or within a word).
 	static bool ShowsLast(string text)
 	{
-		return Screen.ChatList.textLabel.text.Replace("\n", "").EndsWith(text);
+		return Screen.ChatList.textLabel.text.Replace("\n", "").Replace(" ", "").EndsWith(text.Replace(" ", ""));
 	}
 
 	// A nickname bought in the shop (WebProtocol_ShopBuy) disconnects the chat; the client logs in again under the new name.
@@ -158,9 +158,8 @@ public class ChatTests : IDisposable
 			GameClient alice = OtherPlayersGame(alicesChats, alicesWhispers);
 			PlayerTests.Until["ChatTests.Sent"] = () => alicesChats.Count > 0 && alicesWhispers.Count > 0 &&
 				Saved(PopupUI_Chat.SSavedChat.EChatType.MyGuildChat).Count > 0 && Saved(PopupUI_Chat.SSavedChat.EChatType.WhisperSender).Count > 0;
-			string nobodyOn = string.Format(Localization.Get("UIChatWhisperNone"), "Carol");
 			bool toldNobodyOn = false;
-			PlayerTests.Until["ChatTests.NobodyOn"] = () => toldNobodyOn = ShowsLast(nobodyOn);
+			PlayerTests.Until["ChatTests.NobodyOn"] = () => toldNobodyOn = ShowsLast(string.Format(Localization.Get("UIChatWhisperNone"), "Carol"));
 			TryInTheLobby(servers, alice,
 				"send MainLobbyController OnClickChat\n" +
 				"wait 1\n" +
