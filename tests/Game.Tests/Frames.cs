@@ -110,6 +110,13 @@ public abstract class PlayerFixture : IDisposable
 			Directory.Delete(dataPath, true);
 	}
 
+	// Whether the label at the path shows the text.
+	internal static bool Says(string path, string text)
+	{
+		GameObject label = Hierarchy.Find(path);
+		return label != null && label.GetComponent<UILabel>().text == text;
+	}
+
 	// Whether the message box is open with the text.
 	internal static bool MessageBoxSays(string text)
 	{

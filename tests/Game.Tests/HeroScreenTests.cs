@@ -75,12 +75,6 @@ public class HeroScreenTests : PlayerFixture
 		PlayerTests.Until["Box " + key] = () => MessageBoxSays(string.Format(Localization.Get(key), values));
 	}
 
-	static bool Says(string path, string text)
-	{
-		GameObject label = Hierarchy.Find(path);
-		return label != null && label.GetComponent<UILabel>().text == text;
-	}
-
 	public HeroScreenTests() : base("hero-screen-tests")
 	{
 	}

@@ -30,10 +30,10 @@ public class LobbyScreenTests : PlayerFixture
 		PlayerTests.Until["BuyKey"] = () => MessageBoxSays(string.Format(Localization.Get("BuyKey"), 5));
 		PlayerTests.Until["SuccessNickName"] = () => MessageBoxSays(Localization.Get("SuccessNickName"));
 		PlayerTests.Until["GrowPlanBought"] = () => MessageBoxSays(Localization.Get("GrowPlan") + Localization.Get("BuyItemSuccess"));
-		PlayerTests.Until["TakeShopHero"] = () => Shows("PopupMessageBox_TakeShop/Anchor_Center/ResultGet/PN_Hero3DView/HeroInfo/LB_HeroName", ResouceManager.instance.GetRes(9).Name);
-		PlayerTests.Until["TakeItem"] = () => Shows("PopupMessageBox_TakeItem/Anchor_Center/ResultGet/EqItem/LB_EqItemName", ResouceManager.instance.GetResItem(4).ItemName);
-		PlayerTests.Until["Joined"] = () => Shows(Formation + "Formation_1/HeroInfo/LB_HeroName", ResouceManager.instance.GetRes(3).Name);
-		PlayerTests.Until["TakeHero"] = () => Shows("PopupMessageBox_Take/Anchor_Center/ResultGet/PN_Hero3DView/LB_HeroName", ResouceManager.instance.GetRes(6).Name);
+		PlayerTests.Until["TakeShopHero"] = () => Says("PopupMessageBox_TakeShop/Anchor_Center/ResultGet/PN_Hero3DView/HeroInfo/LB_HeroName", ResouceManager.instance.GetRes(9).Name);
+		PlayerTests.Until["TakeItem"] = () => Says("PopupMessageBox_TakeItem/Anchor_Center/ResultGet/EqItem/LB_EqItemName", ResouceManager.instance.GetResItem(4).ItemName);
+		PlayerTests.Until["Joined"] = () => Says(Formation + "Formation_1/HeroInfo/LB_HeroName", ResouceManager.instance.GetRes(3).Name);
+		PlayerTests.Until["TakeHero"] = () => Says("PopupMessageBox_Take/Anchor_Center/ResultGet/PN_Hero3DView/LB_HeroName", ResouceManager.instance.GetRes(6).Name);
 		PlayerTests.Until["Complete"] = () => MessageBoxSays(Localization.Get("Complete"));
 		PlayerTests.Until["HeartsTaken"] = () => Hierarchy.Find("PopupUI_MessageBox/Anchor_Center/PnRoot/ButtonTab02/SpNew") == null;
 	}
@@ -45,13 +45,6 @@ public class LobbyScreenTests : PlayerFixture
 	static string Product(Dictionary<string, string> form)
 	{
 		return form["product_index"];
-	}
-
-	// Whether the label at the path is shown with the text.
-	static bool Shows(string path, string text)
-	{
-		GameObject label = Hierarchy.Find(path);
-		return label != null && label.GetComponent<UILabel>().text == text;
 	}
 
 	// Each product shows its own result: the keys' count (the shop's key tab); in the gacha, the hero paid with gold in the

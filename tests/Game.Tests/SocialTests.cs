@@ -752,6 +752,11 @@ public class SocialTests : PlayerFixture
 	}
 
 	const string MemberBox = "#until shows Popup_VisitUser/GuildButtonSet\n";
+	// The master makes the second member (Friend2, the elder) master, confirmed and done.
+	const string SecondMemberMadeMaster = "send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
+		"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
+		"#until box GuildSetGradeMessage2 Friend2 GuildGradeMasterBt\nsend PopupMessageBox OnClick_Confirm\n" +
+		"#until box GuildSetGradeMessage Friend2 GuildGradeMasterBt\nsend PopupMessageBox OnClick_Confirm\n";
 	static readonly Dictionary<string, Action<JObject>> OnAWeekday = new Dictionary<string, Action<JObject>> { { "4", j => At(j, Weekday) } };
 
 	// Kick: the master's kick of a member asks, sends that member, and the list loses the row.
@@ -860,12 +865,7 @@ public class SocialTests : PlayerFixture
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box ErrorGuildMasterOut\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
-			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
-			"#until box GuildSetGradeMessage2 Friend2 GuildGradeMasterBt\n" +
-			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until box GuildSetGradeMessage Friend2 GuildGradeMasterBt\n" +
-			"send PopupMessageBox OnClick_Confirm\n" +
+			SecondMemberMadeMaster +
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box GuildOutMessage\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
@@ -888,12 +888,7 @@ public class SocialTests : PlayerFixture
 			"send GuildButtonSet/BtChangeGrade03 OnClick\n" +
 			"#until box ErrorRaidTimeNotOut\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
-			"send GuildUserListGrid/UIGuildUserItem(Clone)[2] OnClick\n" + MemberBox +
-			"send GuildButtonSet/BtChangeGrade01 OnClick\n" +
-			"#until box GuildSetGradeMessage2 Friend2 GuildGradeMasterBt\n" +
-			"send PopupMessageBox OnClick_Confirm\n" +
-			"#until box GuildSetGradeMessage Friend2 GuildGradeMasterBt\n" +
-			"send PopupMessageBox OnClick_Confirm\n" +
+			SecondMemberMadeMaster +
 			"send " + GuildInfoPath + "/BT_GuildOut OnClick\n" +
 			"#until box ErrorRaidTimeNotOut\n" +
 			"send PopupMessageBox OnClick_Confirm\n" +
