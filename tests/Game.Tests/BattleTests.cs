@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using GameServer;
 using UnityEngine;
@@ -95,11 +96,7 @@ public abstract class BattleFixture : IDisposable
 	// The last form that the game posted to the web server with this packet type.
 	protected Dictionary<string, string> Sent(string packetType)
 	{
-		Dictionary<string, string> last = null;
-		foreach (Dictionary<string, string> form in server.Received)
-			if (form.ContainsKey("packet_type") && form["packet_type"] == packetType)
-				last = form;
-		return last;
+		return PlayerFixture.Sent(server.Received, packetType).LastOrDefault();
 	}
 
 	// The result screen of the battle (its script, under the battle message UI) and a label of it.

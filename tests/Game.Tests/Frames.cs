@@ -120,8 +120,8 @@ public abstract class PlayerFixture : IDisposable
 	// Whether the message box is open with the text.
 	internal static bool MessageBoxSays(string text)
 	{
-		GameObject label = Hierarchy.Find("PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc");
-		return label != null && label.activeInHierarchy && label.GetComponent<UILabel>().text == text;
+		const string path = "PopupMessageBox/Anchor_Center/Panel/Foreground/Label_Desc";
+		return Says(path, text) && Hierarchy.Find(path).activeInHierarchy;
 	}
 
 	// The forms of the packet type that the web server received, in order.
