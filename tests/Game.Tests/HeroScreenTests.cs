@@ -53,6 +53,7 @@ public class HeroScreenTests : PlayerFixture
 		PlayerTests.Until["CombineRewards"] = () => Hierarchy.Find("PopupMessageBox_CombineSelect") != null;
 		PlayerTests.Until["CombineChosen"] = () => Hero("1102") != null;
 		PlayerTests.Until["Divided"] = () => Says("PopupMessageBox_WithHero/Anchor_Center/Panel/Foreground/Label_Desc", Localization.Get("HeroDivideSuccessTip"));
+		PlayerTests.Until["HeroSold"] = () => Hero("1004") == null && !UIButton.DisableAll;
 		PlayerTests.Until["ItemSold"] = () => Item("2007") == null;
 		PlayerTests.Until["ItemEquipped"] = () => Hero("1002") != null && Hero("1002").WeaponID == "2004";
 		PlayerTests.Until["ItemUnequipped"] = () => Hero("1001") != null && Hero("1001").WeaponID == "";
@@ -300,6 +301,27 @@ public class HeroScreenTests : PlayerFixture
 		}
 	}
 
+	// Sell: the archer picked (row 14, in no party), its warning box's confirm sends HeroSell with that hero, which leaves the
+	// hero list; the gunner beside it stays.
+	[Fact]
+	public void HeroSell_SendsTheHeroPicked_WhichLeavesTheList()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			string output = Run(servers,
+				"send MainLobbyController ButtonClick_Hero\n#until HeroList\n" +
+				"send \"" + Heroes + "[14]\" OnClick\n" +
+				"send HeroWindow OnClick_Sell\n" +
+				"send PopupMessageBox_WithHero OnClick_Confirm\n#until HeroSold\n" +
+				"show MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList\n");
+
+			Assert.Equal("1004", Sent(servers, "17")["hero_seq"]);
+			string list = output.Substring(output.LastIndexOf("> show"));
+			Assert.DoesNotContain("アーチャー", list);
+			Assert.Contains("LB_HeroName  label \"ガンナー\"", list);
+		}
+	}
+
 	// The hero book (HeroBookUI.Start at the lobby's load): opens on the first hero of its grade-1 set, and a click on the
 	// second hero of the set (HeroBookItem sends OnClick_HeroItem) shows it.
 	[Fact]
@@ -320,7 +342,7 @@ public class HeroScreenTests : PlayerFixture
 	}
 
 	// The item screen: its item list (the template Prefabs/UI/ItemSet) and hero list (Prefabs/UI/ItemHeroList); an item the
-	// first hero wears can't be sold (EquipItemNotSell); the ring sells with ItemSell and leaves the list.
+	// first hero wears can't be sold (EquipItemNotSell); the ring sells with ItemSell and leaves the list, the armour stays.
 	[Fact]
 	public void ItemSell_ChecksAWornItem_ThenSellsTheItemPicked()
 	{
@@ -340,7 +362,9 @@ public class HeroScreenTests : PlayerFixture
 			Assert.Contains("EqItem2\n            SP_EqItem  sprite Item_Ring02\n            LB_EqItemName  label \"金の指輪\"", output);
 			Assert.Contains("LB_HeroName  label \"ナイト\"", output);
 			Assert.Equal("2007", Sent(servers, "22")["item_seq"]);
-			Assert.DoesNotContain("金の指輪", output.Substring(output.LastIndexOf("> show")));
+			string list = output.Substring(output.LastIndexOf("> show"));
+			Assert.DoesNotContain("金の指輪", list);
+			Assert.Contains("LB_EqItemName  label \"鋼の鎧\"", list);
 		}
 	}
 
@@ -375,7 +399,8 @@ public class HeroScreenTests : PlayerFixture
 	}
 
 	// Item enchant: a +7 item shows MaxEnchant; the iron sword with nothing chosen shows NoSelectedMaterial, then with the
-	// armour picked sends ItemEnchant with both, the effect (EffectData 7014) and the result panel.
+	// steel sword picked sends ItemEnchant with both, the effect (EffectData 7014) and the result panel; the material leaves
+	// the list, the armour stays.
 	[Fact]
 	public void ItemEnchant_ChecksThenSendsBothItems_AndShowsTheResult()
 	{
@@ -389,17 +414,22 @@ public class HeroScreenTests : PlayerFixture
 				"send MainLobbyController OnClickItemEnchantMng\n#until ItemEnchantScreen\n" +
 				"send MainLobbyController/UICamera/ItemEnchantUI OnClickNoticEnchant\n#until Box NoSelectedMaterial\n" +
 				"send PopupMessageBox OnClick_Confirm\n" +
-				"send \"" + EnchantRow + "/EqItem4\" OnClick\n" +
+				"send \"" + EnchantRow + "/EqItem3\" OnClick\n" +
 				"send MainLobbyController/UICamera/ItemEnchantUI OnClickNoticEnchant\n#until Box NoticeEnchant\n" +
 				"send PopupMessageBox OnClick_Confirm\n#until ItemEnchanted\n" +
-				"show " + ItemEnchant + "/PN_EnchantResult\n");
+				"show " + ItemEnchant + "/PN_EnchantResult\n" +
+				"send MainLobbyController/UICamera/ItemEnchantUI OnCloseEnchantResult\n" +
+				"show " + ItemEnchant + "/RootItemList\n");
 
 			Dictionary<string, string> sent = Sent(servers, "20");
 			Assert.Equal("2009", sent["item_seq"]);
-			Assert.Equal("2005", sent["material_seq"]);
-			string result = output.Substring(output.LastIndexOf("> show"));
+			Assert.Equal("2004", sent["material_seq"]);
+			string result = output.Substring(output.IndexOf("> show " + ItemEnchant + "/PN_EnchantResult"));
 			Assert.Contains("LB_Title  label \"" + Localization.Get("EnchantSuccess") + "\"", result);
 			Assert.Contains("LB_EqItemName  label \"鉄の剣\"", result);
+			string list = output.Substring(output.LastIndexOf("> show"));
+			Assert.DoesNotContain("鋼の剣", list);
+			Assert.Contains("LB_EqItemName  label \"鋼の鎧\"", list);
 		}
 	}
 
