@@ -106,7 +106,7 @@ public class LobbyScreenTests : PlayerFixture
 	}
 
 	// The nickname change asks for the new name: an empty one is refused by the game's check, a typed one goes with ShopBuy,
-	// whose answer (type 7) renames the account.
+	// whose answer (type 7) renames the account: the options' game info shows the new name beside the account's level and ID.
 	[Fact]
 	public void ShopNicknameChange_RefusesAnEmptyName_AndRenamesTheAccountToTheTypedOne()
 	{
@@ -128,13 +128,15 @@ public class LobbyScreenTests : PlayerFixture
 				"send PopupMessageBox OnClick_Confirm\n" +
 				"send MainLobbyController OnClickConfiguration\n" +
 				"send PopupUI_Configuration OnClick_Tab3\n" +
-				"show PopupUI_Configuration/Anchor_Center/Panel_Root/Center/GameInfo/Line1\n");
+				"show PopupUI_Configuration/Anchor_Center/Panel_Root/Center/GameInfo\n");
 
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("ExistNickName") + "\"", output);
 			Dictionary<string, string> sent = Assert.Single(Sent(servers.Web.Received, "77"));
 			Assert.Equal("5", sent["product_index"]);
 			Assert.Equal("Knight77", sent["nickname"]);
 			Assert.Contains("Label_NickName  label \"" + string.Format(Localization.Get("Config_NickName"), "Knight77") + "\"", output);
+			Assert.Matches("Label_AccountLevel  label \"[^\"]*10", output);
+			Assert.Matches("Line2\n *Label  label \"[^\"]*0200001", output);
 		}
 	}
 
@@ -238,7 +240,8 @@ public class LobbyScreenTests : PlayerFixture
 		}
 	}
 
-	// The heart tab lists the two heart messages; its take-all sends the hearts' request (76, type 1) and empties the list.
+	// The heart tab lists the two heart messages with the time left to take them (the answer's receive time, ahead of the
+	// server's); its take-all sends the hearts' request (76, type 1) and empties the list.
 	[Fact]
 	public void Messages_HeartTabsTakeAll_EmptiesTheHeartList()
 	{
@@ -256,6 +259,8 @@ public class LobbyScreenTests : PlayerFixture
 
 			Assert.Contains("LB_Message  label \"Friend1さんからハートが届きました。\"", output);
 			Assert.Contains("LB_Message  label \"Friend2さんからハートが届きました。\"", output);
+			Assert.Contains("LB_MessageTime  label \"", output);
+			Assert.DoesNotContain("LB_MessageTime  label \"-", output);
 			Assert.Equal("1", Assert.Single(Sent(servers.Web.Received, "76"))["all_type"]);
 			Assert.DoesNotContain("MessageItem", output.Substring(output.LastIndexOf("> show ")));
 		}
@@ -306,8 +311,8 @@ public class LobbyScreenTests : PlayerFixture
 		}
 	}
 
-	// The options' game info (the account's level, nickname and ID), then the event code: an empty one sends nothing; a
-	// typed one, submitted into the box (OnSubmitInput), is registered (129).
+	// The event code in the options: an empty one sends nothing; a typed one, submitted into the box (OnSubmitInput), is
+	// registered (129).
 	[Fact]
 	public void EventCode_EmptySendsNothing_AndATypedOneIsRegistered()
 	{
@@ -317,7 +322,6 @@ public class LobbyScreenTests : PlayerFixture
 			string output = PlayerTests.RunBehindTheAppCheck(servers,
 				"send MainLobbyController OnClickConfiguration\n" +
 				"send PopupUI_Configuration OnClick_Tab3\n" +
-				"show PopupUI_Configuration/Anchor_Center/Panel_Root/Center/GameInfo\n" +
 				"send PopupUI_Configuration OnClick_Event\n" +
 				"send PopupMessageBox_EventInput OnConfirm\n" +
 				"type " + box + " \"EVENTNICK1\"\n" +
@@ -325,9 +329,6 @@ public class LobbyScreenTests : PlayerFixture
 				"#until Complete\n" +
 				"show PopupMessageBox\n");
 
-			Assert.Matches("Label_AccountLevel  label \"[^\"]*10", output);
-			Assert.Matches("Label_NickName  label \"[^\"]*Tester", output);
-			Assert.Matches("Line2\n *Label  label \"[^\"]*0200001", output);
 			Assert.Equal("EVENTNICK1", Assert.Single(Sent(servers.Web.Received, "129"))["event_id"]);
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("Complete") + "\"", output);
 		}
