@@ -235,7 +235,8 @@ namespace GameServer
 			{
 				string value;
 				form.TryGetValue(m.Groups[1].Value, out value);
-				return JsonConvert.ToString(value ?? "").Trim('"');
+				string quoted = JsonConvert.ToString(value ?? "");
+				return quoted.Substring(1, quoted.Length - 2);
 			});
 		}
 

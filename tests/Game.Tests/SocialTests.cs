@@ -43,7 +43,7 @@ public class SocialTests : PlayerFixture
 
 	// The lobby, then the script. answers: packet files of this run in place of the shipped ones (each made from the
 	// shipped file's JSON; "N/FIELD=VALUE": packet N's answer to the requests that carry that value, the web server's
-	// chosen answer).
+	// chosen answer), in a copy of the shipped answers' tree, with their own chosen answers.
 	void Run(string script, Dictionary<string, Action<JObject>> answers = null)
 	{
 		if (answers != null)
@@ -51,8 +51,12 @@ public class SocialTests : PlayerFixture
 			string shipped = Path.Combine(AppContext.BaseDirectory, "GameServerData");
 			string folder = Path.Combine(dataPath, "answers");
 			Directory.CreateDirectory(folder);
-			foreach (string file in Directory.GetFiles(shipped))
-				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+			foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(folder, Path.GetRelativePath(shipped, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
 			foreach (KeyValuePair<string, Action<JObject>> answer in answers)
 			{
 				string file = Path.Combine(folder, answer.Key + ".json");
@@ -386,8 +390,8 @@ public class SocialTests : PlayerFixture
 			"#until box NoticeWinBodyMsg " + nickName + "\nsend PopupMessageBox OnClick_Confirm\n#until shows FriendVisitUI/FriendVisitMain\n#until ready\n";
 	}
 
-	// A friend row's visit hands its user to the visit: each row's visit asks for its friend, and the screen shows the
-	// user of the answer (name, level's bar, hero, guild, the party's hero).
+	// A friend row's visit hands its user to the visit: each row's visit asks for its friend, and the screen shows that
+	// friend (name, hero, guild, the party's hero).
 	[Fact]
 	public void Visit_FromEachFriendRow_AsksForThatFriend()
 	{
@@ -397,6 +401,7 @@ public class SocialTests : PlayerFixture
 			"send PopupMessageBox OnClick_Confirm\n" +
 			"#until shows FriendVisitUI/FriendVisitMain\n" +
 			"#until ready\n" +
+			"show FriendVisitUI/FriendVisitMain/Anchor_Top\n" +
 			"send MainLobbyController ReturnLobby\n" +
 			"#until count GridFriendList/FriendGameItem(Clone) 3\n" +
 			"#until ready\n" +
@@ -405,15 +410,18 @@ public class SocialTests : PlayerFixture
 
 		// The list made again on the way back hands its rows out anew: the first row is now Friend3's.
 		Assert.Equal(new[] { "102", "103" }, SentValues("90", "friend_seq"));
+		Assert.Contains("Label_Name  label \"Friend2\"", Shown("FriendVisitUI/FriendVisitMain/Anchor_Top"));
 		string visit = Shown("FriendVisitUI/FriendVisitMain");
-		Assert.Contains("Label_Name  label \"Friend1\"", visit);
-		Assert.Contains("Photo  sprite Icon_Mage", visit);
-		Assert.Contains("Label_Name  label \"メイジ\"", visit);
+		Assert.Contains("Label_Name  label \"Friend3\"", visit);
+		Assert.Contains("Photo  sprite Icon_Shaman", visit);
+		Assert.Contains("Label_Guild  label \"" + string.Format(Localization.Get("ProfileGuild"), "OtherGuild") + "\"", visit);
+		Assert.Contains("Label_Name  label \"シャーマン\"", visit);
 		AssertNoException();
 	}
 
 	// The visit's friend request, hero list and guild visit ask for the visited user (and the hero list for its first
-	// hero's items) and show the answers: the user's heroes, its guild (another one, which the account may ask to join).
+	// hero's items) and show the answers: the user's heroes, its guild (another one, which the account may ask to join)
+	// with that guild's members.
 	[Fact]
 	public void Visit_FriendRequestHeroListAndGuildVisit_AskForTheVisitedUser()
 	{
@@ -432,8 +440,9 @@ public class SocialTests : PlayerFixture
 			"#until ready\n" +
 			"send Panel_Bottom_Menu/BtGuildVisit OnClick\n" +
 			"#until shows PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo/BT_SendJoinGuild\n" +
+			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 2\n" +
 			"#until ready\n" +
-			"show PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo\n");
+			"show PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo\n");
 
 		Assert.Equal(new[] { "101" }, SentValues("67", "friend_seq"));
 		Assert.Equal(new[] { "101" }, SentValues("91", "friend_seq"));
@@ -441,7 +450,11 @@ public class SocialTests : PlayerFixture
 		Assert.Equal(new[] { "1101" }, SentValues("92", "hero_seq"));
 		Assert.Equal(new[] { "200501" }, SentValues("27", "guild_seq"));
 		Assert.Contains("LB_HeroName  label \"メイジ\"", Shown("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList"));
-		Assert.Contains("LB_GuildName  label \"OtherGuild\"", Shown("PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo"));
+		string guild = Shown("PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo");
+		Assert.Contains("LB_GuildName  label \"OtherGuild\"", guild);
+		Assert.Contains("LB_UserName  label \"Friend1\"", guild);
+		Assert.Contains("LB_UserName  label \"Friend3\"", guild);
+		Assert.DoesNotContain("Tester", guild);
 		AssertNoException();
 	}
 
@@ -468,24 +481,9 @@ public class SocialTests : PlayerFixture
 		AssertNoException();
 	}
 
-	// An account with two applicants (the answers to the applicant list: mentee_type 0).
-	static readonly Dictionary<string, Action<JObject>> Applicants = new Dictionary<string, Action<JObject>>
-	{
-		{ "150", j => { j["mentee_type"] = "0"; j["mentee_list"] = new JArray(); j["applicant_list"] = JArray.Parse("[{\"user_seq\":\"111\"},{\"user_seq\":\"112\"}]"); } },
-		{ "151", j =>
-			{
-				JObject first = (JObject)j["mentee_info"][0];
-				JObject second = (JObject)first.DeepClone();
-				first["user_seq"] = "111"; first["nickname"] = "Apprentice"; first["hero_index"] = "4";
-				second["user_seq"] = "112"; second["nickname"] = "Novice"; second["hero_index"] = "5";
-				j["mentee_type"] = "0";
-				j["mentee_info"] = new JArray(first, second);
-			} },
-	};
-
 	const string OpenApplicants = "send PN_RecomendFriend/Button_WaitFriendList OnClick\n#until count ApplicantGrid/FriendWaitItem(Clone) 2\n";
 
-	// Accept: each applicant row's accept sends its applicant, who becomes a mentee.
+	// Accept: each applicant row's accept sends its applicant (of the shipped two), who becomes a mentee beside the two.
 	[Fact]
 	public void Applicants_AcceptSendsEachRowsApplicant_WhoBecomesAMentee()
 	{
@@ -495,15 +493,15 @@ public class SocialTests : PlayerFixture
 			"send ApplicantGrid/FriendWaitItem(Clone)/BT_AcceptFriend OnClick\n" +
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
 			"send PN_RecomendFriend/Button_RecFriendList OnClick\n" +
-			"#until count MenteeGrid/MenteeItem(Clone) 2\n" +
-			"show MenteeGrid\n", Applicants);
+			"#until count MenteeGrid/MenteeItem(Clone) 4\n" +
+			"show MenteeGrid\n");
 
-		Assert.Equal(new[] { "112", "111" }, SentValues("148", "mentee_seq"));
-		Assert.Equal(2, Occurrences(Shown("MenteeGrid"), "MenteeItem(Clone)"));
+		Assert.Equal(new[] { "108", "107" }, SentValues("148", "mentee_seq"));
+		Assert.Equal(4, Occurrences(Shown("MenteeGrid"), "MenteeItem(Clone)"));
 		AssertNoException();
 	}
 
-	// Deny: each applicant row's deny sends its applicant; no mentee comes of it.
+	// Deny: each applicant row's deny sends its applicant; no mentee comes of it (the account's two stay).
 	[Fact]
 	public void Applicants_DenySendsEachRowsApplicant()
 	{
@@ -514,10 +512,10 @@ public class SocialTests : PlayerFixture
 			"#until count ApplicantGrid/FriendWaitItem(Clone) 0\n" +
 			"send PN_RecomendFriend/Button_RecFriendList OnClick\n" +
 			"#until shows PN_RecomendFriend/PN_RecFriendList\n" +
-			"show PN_RecomendFriend/PN_RecFriendList\n", Applicants);
+			"show PN_RecomendFriend/PN_RecFriendList\n");
 
-		Assert.Equal(new[] { "112", "111" }, SentValues("149", "mentee_seq"));
-		Assert.DoesNotContain("MenteeItem(Clone)", Shown("PN_RecomendFriend/PN_RecFriendList"));
+		Assert.Equal(new[] { "108", "107" }, SentValues("149", "mentee_seq"));
+		Assert.Equal(2, Occurrences(Shown("PN_RecomendFriend/PN_RecFriendList"), "MenteeItem(Clone)"));
 		AssertNoException();
 	}
 
@@ -528,7 +526,8 @@ public class SocialTests : PlayerFixture
 	const string GuildInfoPath = "PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo";
 
 	// Create, for an account without a guild: the name is checked (empty, too short) before the typed one is sent, with
-	// the popup's own mark (the first) when none is picked; the guild of the answer is shown with the account as its master.
+	// the popup's own mark (the first) when none is picked; the new guild is shown with that name and mark and the account
+	// as its master.
 	[Fact]
 	public void GuildCreate_ChecksTheName_ThenSendsIt()
 	{
@@ -553,7 +552,8 @@ public class SocialTests : PlayerFixture
 		Assert.Equal(new[] { "Knights77" }, SentValues("28", "guild_name"));
 		Assert.Equal(new[] { "Icon_guildmark_01" }, SentValues("28", "guild_mark"));
 		string info = Shown(GuildInfoPath);
-		Assert.Contains("LB_GuildName  label \"TestGuild\"", info);
+		Assert.Contains("LB_GuildName  label \"Knights77\"", info);
+		Assert.Contains("SP_GuildIcon  sprite Icon_guildmark_01", info);
 		Assert.Contains("LB_UserName  label \"Tester\"", info);
 		Assert.Contains("SP_Grademark  sprite GuildMaster", info);
 		AssertNoException();
