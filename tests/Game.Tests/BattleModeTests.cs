@@ -162,6 +162,11 @@ public class BattleModeTests : BattleFixture
 		Click(screen + "ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
 		Click(screen + "PnFormation/PnList/Table/ArenaPartyForm02");
 		Assert.NotNull(Hierarchy.Find(screen + "PnFormation/PnList/Table/ArenaPartyForm02/SpSelect"));
+		// The item shows its formation skill's (Charge's 50003) attack, defence and HP rates, as the language file fills them.
+		string item = screen + "PnFormation/PnList/Table/ArenaPartyForm02/";
+		Assert.Equal(string.Format(Localization.Get("ArenaAtkValue"), 15), Hierarchy.Find(item + "LbValue01").GetComponent<UILabel>().text);
+		Assert.Equal(string.Format(Localization.Get("ArenaDefValue"), 5), Hierarchy.Find(item + "LbValue02").GetComponent<UILabel>().text);
+		Assert.Equal(string.Format(Localization.Get("ArenaHPValue"), 10), Hierarchy.Find(item + "LbValue03").GetComponent<UILabel>().text);
 		Click(screen + "PnFormation/BtEnter");
 		GameController_Arena7 gc = EnterMap<GameController_Arena7>(typeof(VersusScene));
 		Assert.Equal(SceneController.EBattleMode.Arena7, SceneController.Mode);
@@ -172,6 +177,10 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal(new Vector3(-7f, 0f, 22f), gc.MyUnits[3].transform.position);
 		Assert.Equal(new Vector3(-7f, 0f, 78f), gc.MyUnits[4].transform.position);
 		Assert.Equal(2, gc.Enemies.Count);
+		// Each side's heroes hold their formation's skill: the party Charge's, the rival the one its start answer names (Normal).
+		Assert.True(gc.MyUnits.TrueForAll(u => u.AutoSkills.Exists(s => s.Res_Skill.Index == 50003)));
+		Assert.Equal(ArenaFormationTable.EFormationType.Normal, Protocol<WebProtocol_ArenaStart>().EnemyFormation);
+		Assert.True(gc.Enemies.TrueForAll(e => e.AutoSkills.Exists(s => s.Res_Skill.Index == 50001)));
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
