@@ -141,11 +141,15 @@ public class BattleModeTests : BattleFixture
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
+		// The end's banner (LastWinMesssage) shows the win's text as it is: a text with no point to fill.
+		string banner = ResultLabel<UIBattleMsg_Base>("SP_BattleStart/LB_BattleStart");
+		Assert.Equal(Localization.Get("HeroModeWin"), banner);
+		Assert.DoesNotContain("{0}", banner);
 		RunUntilAnswered(() => Sent("48") != null && ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg") != "");
 		Assert.Equal("1", Sent("48")["b_is_win"]);
 		Assert.Equal("201", Sent("48")["match_user_seq"]);
 		// The start's point and the win's 3 against the point that the end answered.
-		Assert.Equal("[FFFF00]" + string.Format(Localization.Get("HeroModeWin"), 1010) + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
+		Assert.Equal("[FFFF00]" + Localization.Get("HeroModeWin") + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
 	}
 
 	// The arena: the arena screen's start button checks the arena party of seven and opens the party formation, which
