@@ -141,11 +141,15 @@ public class BattleModeTests : BattleFixture
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
 		Assert.True(gc.Enemies.TrueForAll(e => e.bIsDied));
+		// The end's banner (LastWinMesssage) shows the win's text as it is: a text with no point to fill.
+		string banner = ResultLabel<UIBattleMsg_Base>("SP_BattleStart/LB_BattleStart");
+		Assert.Equal(Localization.Get("HeroModeWin"), banner);
+		Assert.DoesNotContain("{0}", banner);
 		RunUntilAnswered(() => Sent("48") != null && ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg") != "");
 		Assert.Equal("1", Sent("48")["b_is_win"]);
 		Assert.Equal("201", Sent("48")["match_user_seq"]);
 		// The start's point and the win's 3 against the point that the end answered.
-		Assert.Equal("[FFFF00]" + string.Format(Localization.Get("HeroModeWin"), 1010) + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
+		Assert.Equal("[FFFF00]" + Localization.Get("HeroModeWin") + "!!!", ResultLabel<UIBattleMsg_BattleHero>("HeroBattleResultInfo/LB_ResultMsg"));
 	}
 
 	// The arena: the arena screen's start button checks the arena party of seven and opens the party formation, which
@@ -162,6 +166,11 @@ public class BattleModeTests : BattleFixture
 		Click(screen + "ModeHeroRootPanel/PN_ModeHeroPartyFormation/SharedHero_Desc/BT_ModeStartButton");
 		Click(screen + "PnFormation/PnList/Table/ArenaPartyForm02");
 		Assert.NotNull(Hierarchy.Find(screen + "PnFormation/PnList/Table/ArenaPartyForm02/SpSelect"));
+		// The item shows its formation skill's (Charge's 50003) attack, defence and HP rates, as the language file fills them.
+		string item = screen + "PnFormation/PnList/Table/ArenaPartyForm02/";
+		Assert.Equal(string.Format(Localization.Get("ArenaAtkValue"), 15), Hierarchy.Find(item + "LbValue01").GetComponent<UILabel>().text);
+		Assert.Equal(string.Format(Localization.Get("ArenaDefValue"), 5), Hierarchy.Find(item + "LbValue02").GetComponent<UILabel>().text);
+		Assert.Equal(string.Format(Localization.Get("ArenaHPValue"), 10), Hierarchy.Find(item + "LbValue03").GetComponent<UILabel>().text);
 		Click(screen + "PnFormation/BtEnter");
 		GameController_Arena7 gc = EnterMap<GameController_Arena7>(typeof(VersusScene));
 		Assert.Equal(SceneController.EBattleMode.Arena7, SceneController.Mode);
@@ -172,6 +181,10 @@ public class BattleModeTests : BattleFixture
 		Assert.Equal(new Vector3(-7f, 0f, 22f), gc.MyUnits[3].transform.position);
 		Assert.Equal(new Vector3(-7f, 0f, 78f), gc.MyUnits[4].transform.position);
 		Assert.Equal(2, gc.Enemies.Count);
+		// Each side's heroes hold their formation's skill: the party Charge's, the rival the one its start answer names (Normal).
+		Assert.True(gc.MyUnits.TrueForAll(u => u.AutoSkills.Exists(s => s.Res_Skill.Index == 50003)));
+		Assert.Equal(ArenaFormationTable.EFormationType.Normal, Protocol<WebProtocol_ArenaStart>().EnemyFormation);
+		Assert.True(gc.Enemies.TrueForAll(e => e.AutoSkills.Exists(s => s.Res_Skill.Index == 50001)));
 
 		Run(600f, () => gc.battleState == GameController.BattleState.BattleExit);
 		Assert.Equal(GameController.BattleState.BattleExit, gc.battleState);
