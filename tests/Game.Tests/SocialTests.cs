@@ -442,7 +442,7 @@ public class SocialTests : PlayerFixture
 			"#until shows PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo/GuildInfo/BT_SendJoinGuild\n" +
 			"#until count GuildUserListGrid/UIGuildUserItem(Clone) 2\n" +
 			"#until ready\n" +
-			"show PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo\n");
+			"show " + GuildInfoPath + "\n");
 
 		Assert.Equal(new[] { "101" }, SentValues("67", "friend_seq"));
 		Assert.Equal(new[] { "101" }, SentValues("91", "friend_seq"));
@@ -450,7 +450,7 @@ public class SocialTests : PlayerFixture
 		Assert.Equal(new[] { "1101" }, SentValues("92", "hero_seq"));
 		Assert.Equal(new[] { "200501" }, SentValues("27", "guild_seq"));
 		Assert.Contains("LB_HeroName  label \"メイジ\"", Shown("PopupUI_FriendHeroView/Anchor_Center/PnHeroView/HeroList"));
-		string guild = Shown("PopupUI_GuildInfo/Anchor_Center/PN_GuildInfo");
+		string guild = Shown(GuildInfoPath);
 		Assert.Contains("LB_GuildName  label \"OtherGuild\"", guild);
 		Assert.Contains("LB_UserName  label \"Friend1\"", guild);
 		Assert.Contains("LB_UserName  label \"Friend3\"", guild);
