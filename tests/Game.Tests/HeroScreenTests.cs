@@ -9,7 +9,8 @@ using Xunit;
 // the game shows from the stand-in's answer.
 public class HeroScreenTests : PlayerFixture
 {
-	const string Heroes = "MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList/Panel_HeroTable/HeroTable/HeroItemButton(Clone)";
+	const string HeroList = "MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList";
+	const string Heroes = HeroList + "/Panel_HeroTable/HeroTable/HeroItemButton(Clone)";
 	const string Enchant = "MainLobbyController/UICamera/HeroEnchantMgrUI/Anchor_Center/Panel_EnchantMgrUI";
 	const string ChangeExp = "MainLobbyController/UICamera/HeroChangeExpUI/Anchor_Center/PnChangeExpMng";
 	const string Transcend = "MainLobbyController/UICamera/HeroTranscendMgrUI/Anchor_Center/Panel_TranscendMgrUI";
@@ -313,7 +314,7 @@ public class HeroScreenTests : PlayerFixture
 				"send \"" + Heroes + "[14]\" OnClick\n" +
 				"send HeroWindow OnClick_Sell\n" +
 				"send PopupMessageBox_WithHero OnClick_Confirm\n#until HeroSold\n" +
-				"show MainLobbyController/UICamera/DeckMgrUI/Anchor_Center/Panel_DeckMgrUI/Panel_HeroList\n");
+				"show " + HeroList + "\n");
 
 			Assert.Equal("1004", Sent(servers, "17")["hero_seq"]);
 			string list = output.Substring(output.LastIndexOf("> show"));
