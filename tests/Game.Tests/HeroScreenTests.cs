@@ -425,10 +425,11 @@ public class HeroScreenTests : PlayerFixture
 			Dictionary<string, string> sent = Sent(servers, "20");
 			Assert.Equal("2009", sent["item_seq"]);
 			Assert.Equal("2004", sent["material_seq"]);
-			string result = output.Substring(output.IndexOf("> show " + ItemEnchant + "/PN_EnchantResult"));
+			int resultShown = output.IndexOf("> show " + ItemEnchant + "/PN_EnchantResult"), listShown = output.LastIndexOf("> show");
+			string result = output.Substring(resultShown, listShown - resultShown);
 			Assert.Contains("LB_Title  label \"" + Localization.Get("EnchantSuccess") + "\"", result);
 			Assert.Contains("LB_EqItemName  label \"鉄の剣\"", result);
-			string list = output.Substring(output.LastIndexOf("> show"));
+			string list = output.Substring(listShown);
 			Assert.DoesNotContain("鋼の剣", list);
 			Assert.Contains("LB_EqItemName  label \"鋼の鎧\"", list);
 		}
