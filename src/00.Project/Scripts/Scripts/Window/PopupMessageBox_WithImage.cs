@@ -11,6 +11,8 @@ public class PopupMessageBox_WithImage : Singleton_PrefabUI<PopupMessageBox_With
     private UILabel Desc;
     private GameObject Button_Cancel;
     private GameObject Button_Confirm;
+    private Vector3 ButtonCancelOriginPos;
+    private Vector3 ButtonConfirmOriginPos;
 
     // Type에 따라 버튼을 재조정.
     MessageBoxType Type;
@@ -23,6 +25,8 @@ public class PopupMessageBox_WithImage : Singleton_PrefabUI<PopupMessageBox_With
 
         Button_Cancel = transform.FindChild("Anchor_Center/Panel/Button_Cancel").gameObject;
         Button_Confirm = transform.FindChild("Anchor_Center/Panel/Button_Confirm").gameObject;
+        ButtonCancelOriginPos = Button_Cancel.transform.localPosition;
+        ButtonConfirmOriginPos = Button_Confirm.transform.localPosition;
     }
 
     public override void PressBackKey()
@@ -57,8 +61,8 @@ public class PopupMessageBox_WithImage : Singleton_PrefabUI<PopupMessageBox_With
     // ingame_back참照
     void FitWindow()
     {
-        Vector3 ButtonCanelPos = Button_Cancel.transform.localPosition;
-        Vector3 ButtonConfirmPos = Button_Confirm.transform.localPosition;
+        Vector3 ButtonCanelPos = ButtonCancelOriginPos;
+        Vector3 ButtonConfirmPos = ButtonConfirmOriginPos;
 
         switch (Type)
         {
