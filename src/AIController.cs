@@ -132,6 +132,7 @@ public class AIController : MonoBehaviour
             yield return StartCoroutine(state.ToString());
         }
 
+        state = State.BattleExit;
         Owner.MoveStop();
         yield break;
     }
