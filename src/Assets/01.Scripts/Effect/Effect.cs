@@ -66,6 +66,7 @@ public class Effect : MonoBehaviour
 
 		// 스케일링 조정.
 		cachedTransform.localScale = Vector3.one;
+		UnitOwner = null;
 
 		if( Owner != null && bUpdateScale )
 		{
