@@ -50,7 +50,7 @@ public class EffectPool : Singleton<EffectPool>
 			GameObject go = Instantiate( 	Resources.Load(ResouceManager.instance.GetResEffect( mIndex ).ResEffectPath), Vector3.zero, Quaternion.identity) as GameObject;
 			Effect eft = go.AddComponent<Effect>();
 			eft.init();
-			eft.SetEffectInfo(mOwner, bUpdatePos, fUpPos, bUpdateRot, true);
+			eft.SetEffectInfo(mOwner, bUpdatePos, fUpPos, bUpdateRot, bUpdateScale);
 			eft.transform.parent = transform;
 			DicEffect[mIndex].Add( eft );
 			DicEffect[mIndex][i].bExistOwner = true;
