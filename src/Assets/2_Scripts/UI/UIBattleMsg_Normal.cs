@@ -518,6 +518,12 @@ public class UIBattleMsg_Normal : MonoBehaviour, IUIBattleResult
 	
     private void NetworkCallBack_StartStoryMode(int iErrorCode)
     {
+        if (iErrorCode != 0)
+        {
+            Singleton<AutoStartBattleController>.instance.bLock = false;
+            return;
+        }
+
         ResMap resMap = SceneController.GetMapInfo();
         if (resMap == null)
         {
