@@ -844,7 +844,7 @@ public class AccountInfo : Singleton<AccountInfo>
 	public bool IsRefreshTimeWeekyDungeon()
 	{
 		// 매일 아침
-		if(RefreshWeeklyDungeonTime.Day != DateTime.Now.Day)
+		if(RefreshWeeklyDungeonTime.Date != DateTime.Now.Date)
 		{
 			return true;
 		}
