@@ -91,7 +91,7 @@ namespace Pathfinding
         public override void CalculateStep(long targetTick)
         {
             int counter = 0;
-            while (CompleteState == PathCompleteState.Partial)
+            while (CompleteState == PathCompleteState.NotCalculated)
             {
                 if (MaxSearchedNodes < searchedNodes)
                 {
