@@ -198,8 +198,7 @@ public class SpawnManager : Singleton<SpawnManager>
 
     public int GetMaxArea()
     {
-        if (iCurrentIndex < 0)
-            iCurrentIndex = 0;
+        int iMaxIndex = iCurrentIndex < 0 ? 0 : iCurrentIndex;
 
         SpawnDataStorage sdStorage = GameData.GetComponent<SpawnDataStorage>();
 
@@ -207,7 +206,7 @@ public class SpawnManager : Singleton<SpawnManager>
 
         for( int i = 0; i < sdStorage.data.Length; i++ )
         {
-            if( sdStorage.data[ i ].Index != iCurrentIndex )
+            if( sdStorage.data[ i ].Index != iMaxIndex )
                 continue;
 
             if( sdStorage.data[ i ].AreaIndex > iAreaIndex )
