@@ -169,7 +169,7 @@ public class PopupUI_RetryAntiqueSelectParty : Singleton_PrefabUI<PopupUI_RetryA
 			{
 				return 1;
 			}
-			return -1;
+			return (timeSpan.TotalHours < timeSpan2.TotalHours) ? -1 : 0;
 		}
 		else
 		{
