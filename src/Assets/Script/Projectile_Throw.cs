@@ -51,7 +51,7 @@ public class Projectile_Throw : Projectile {
 		if ( null != EffProjectile )
 			EffProjectile.transform.rotation = Quaternion.LookRotation(normalvect);
 		
-		if ( totalT / 0.5f < UseT )
+		if ( totalT * 0.5f < UseT )
 		{
 			tr.position += normalvect.normalized * Speed * Time.fixedDeltaTime;
 		}
