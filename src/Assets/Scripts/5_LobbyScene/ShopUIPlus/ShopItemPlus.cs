@@ -347,7 +347,7 @@ public class ShopItemPlus : MonoBehaviour
 	{
 		Singleton<AccountInfo>.instance.RefreshMessageTime = System.DateTime.MinValue;
 		bGetData = false;
-		if (ShopSelectIndex == 2)
+		if (ShopSelectIndex == 2 && iErrorCode == 0)
 		{
 			if (bFreeState)
 			{
