@@ -257,10 +257,7 @@ public class PopupUI_GuildTowerSelectParty : Singleton_PrefabUI<PopupUI_GuildTow
 		// 쿨타임비교
 		if (h1CoolTime.TotalHours > 0 && h2CoolTime.TotalHours > 0)
 		{
-			if (h1CoolTime.TotalHours > h2CoolTime.TotalHours)
-				return 1;
-			else
-				return -1;
+			return h1CoolTime.CompareTo(h2CoolTime);
 		}
 		else if (h1CoolTime.TotalHours > 0)
 		{
