@@ -1543,9 +1543,9 @@ public class GameController : MonoBehaviour
         }
 
         ut.SetOwner(InOwner);
-        ut.Init(UnitIndex++, iResID, InOwner.Level
-            , InOwner.Grade
-            , InOwner.Enchant, iTeamIndex, iAreaIndex, -1, vPos, qRot, this, iWave, 0.0f);
+        ut.Init(UnitIndex++, iResID, (InOwner != null) ? InOwner.Level : 1
+            , (InOwner != null) ? InOwner.Grade : res.Grade
+            , (InOwner != null) ? InOwner.Enchant : res.Enchant, iTeamIndex, iAreaIndex, -1, vPos, qRot, this, iWave, 0.0f);
 
         ListUnits.Add(ut);
         if (iTeamIndex != 0)
@@ -1592,9 +1592,9 @@ public class GameController : MonoBehaviour
 
         ut.SetOwner(InOwner);
         vPos.y += 2000;
-        ut.Init(UnitIndex++, iResID, InOwner.Level
+        ut.Init(UnitIndex++, iResID, (InOwner != null) ? InOwner.Level : 1
             , res.Grade
-            , InOwner.Enchant, iTeamIndex, iAreaIndex, -1, vPos, qRot, this, iWave, 0.0f);
+            , (InOwner != null) ? InOwner.Enchant : res.Enchant, iTeamIndex, iAreaIndex, -1, vPos, qRot, this, iWave, 0.0f);
 
         ListUnits.Add(ut);
         if (iTeamIndex != 0)
