@@ -101,7 +101,7 @@ public class HeroBookWindow : MonoBehaviour
 		
 		// 내가 이 종족이면 효과내용 보여줌.
 		ResSkill resSkill = null;
-		int		 iSkillIndex = resUnit.GetSkill( (int)ResSkill.eSlotTypes.Passive );
+		int		 iSkillIndex = resUnit.GetSkill( (int)ResSkill.eSlotTypes.Passive_Race );
 
 		if( resUnit != null )
 		{
@@ -135,7 +135,7 @@ public class HeroBookWindow : MonoBehaviour
 		
 		// 패시브 스킬
 		resSkill	= null;
-		iSkillIndex = resUnit.GetSkill( (int)ResSkill.eSlotTypes.Passive_Race );
+		iSkillIndex = resUnit.GetSkill( (int)ResSkill.eSlotTypes.Passive );
 
 		if( resUnit != null )
 		{
