@@ -63,7 +63,7 @@ public class Projectile : MonoBehaviour
 		GC = InGC;
 		
 		tr = gameObject.transform;
-		tr.localScale = Vector3.one * Owner.Res_Creature.Scale;
+		tr.localScale = Vector3.one * (Owner != null ? Owner.Res_Creature.Scale : 1.0f);
 		
 		bNoneAttack = InNoneAttack;
 		TargetPoint = InTarget.GetFeetPosition();
