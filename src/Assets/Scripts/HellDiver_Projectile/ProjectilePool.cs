@@ -84,6 +84,9 @@ public class ProjectilePool : Singleton< ProjectilePool >
 				case ResProj.eProjType.Skyfall:
 				    proj = obj.AddComponent<Projectile_Skyfall>();
 					break;
+				case ResProj.eProjType.Gun:
+				    proj = obj.AddComponent<Projectile_Bullet>();
+					break;
 				case ResProj.eProjType.Grenade:
 				case ResProj.eProjType.MissileThrow:
 					proj = obj.AddComponent<Projectile_Throw>();
