@@ -21,7 +21,7 @@ public class FriendMng_RecomendUI : MonoBehaviour
 	#endregion
 
 	#region UI 레이어
-	private UILevelRewardItem[]		RewardItemList;
+	private UILevelRewardItem[]		RewardItemList		= new UILevelRewardItem[0];
 
 	private UISprite[]				SpTabMeMenuBG		= new UISprite[2];
 	private UILabel					LbMeeteeCnt;
