@@ -87,6 +87,8 @@ public class Skill_Sacrifice : Skill {
 		{
 			fSkillDamage = (float)(Owner.GetMaxHP() * fHPDecRate); // 스킬값 = 최대체력 * 제물로제공되는체력
 			
+			Owner.fHP -= fSkillDamage; // 제물로 제공한 체력만큼 자신의 체력 감소
+			
 			LowHelathUnit.HealHP(Owner, fSkillDamage * fHealAmountRate, false, this);
 			
 			Effect effTarget1 = Singleton<EffectPool>.instance.GetEffect(1014, LowHelathUnit.gameObject, true, 0, false, true); // 펄스 이펙트
