@@ -1054,7 +1054,6 @@ public class ModeHeroUI : MainUIParent
         {
             return;
         }
-        ClearRankItemInfo();
         
         if (UIType == EModeUIType.GuildTowerDefence && CurrentTabIndex == 1)
         {
@@ -1072,12 +1071,14 @@ public class ModeHeroUI : MainUIParent
             if (RankRange + packetRange - 1 < GuildMemberList.Count)
             {
                 RankRange += packetRange;
+                ClearRankItemInfo();
                 ClearGuildRank();
                 SetGuildUserRank();
             }
             return;
         }
 
+        ClearRankItemInfo();
         bNext = bInNext;
         if (bNext == true)
         {
