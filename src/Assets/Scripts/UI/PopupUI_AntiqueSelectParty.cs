@@ -413,9 +413,10 @@ public class PopupUI_AntiqueSelectParty : Singleton_PrefabUI<PopupUI_AntiqueSele
 			if (lastRelicElapsedTime1.TotalHours > lastRelicElapsedTime2.TotalHours) {
 				return 1;
 			}
-			else {
+			else if (lastRelicElapsedTime1.TotalHours < lastRelicElapsedTime2.TotalHours) {
 				return -1;
 			}
+			return 0;
 		}
 		else if (lastRelicElapsedTime1.TotalHours > 0) {
 			return 1;
@@ -573,6 +574,7 @@ public class PopupUI_AntiqueSelectParty : Singleton_PrefabUI<PopupUI_AntiqueSele
 			ResSkill Res = ResouceManager.instance.GetResSkill(int.Parse(Utility.AES.AESDecrypt128(SkillIndex[i])));
 			
 			if (Res == null) {
+				SkillSet[i].gameObject.SetActive(false);
 				continue;
 			}
 
@@ -580,8 +582,8 @@ public class PopupUI_AntiqueSelectParty : Singleton_PrefabUI<PopupUI_AntiqueSele
 				SkillSet[i].gameObject.SetActive(true);
 			}
 
-			SkillSet[SkillCount].spriteName = Res.IconName;
-			SkillCount++;
+			SkillSet[i].spriteName = Res.IconName;
+			SkillCount = i + 1;
 		}
 
 		for (int i = SkillCount; i < SkillSet.Length; i++) {
