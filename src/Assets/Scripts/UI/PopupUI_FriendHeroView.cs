@@ -124,7 +124,7 @@ public class PopupUI_FriendHeroView : Singleton_PrefabUI<PopupUI_FriendHeroView>
         base.CloseWindow(true);
     }
 
-    public void PressBackKey()
+    public override void PressBackKey()
     {
         if (MainCtrl != null)
             MainCtrl.ReturnLobby();
