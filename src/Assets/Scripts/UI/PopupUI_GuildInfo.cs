@@ -745,6 +745,23 @@ public class PopupUI_GuildInfo : Singleton_PrefabUI<PopupUI_GuildInfo>
                 }
             }
 
+            for (int i = 0; i < SortMemberList.Count; ++i)
+            {
+                var tMember = SortMemberList[i];
+                if (tMember.fInfo.UID == SelectedUserInfo.gUserInfo.fInfo.UID)
+                {
+                    tMember.GuildGrade = GuildUserInfo.EGrade.Master;
+                }
+                else if (tMember.GuildGrade == GuildUserInfo.EGrade.Master)
+                {
+                    if (tMember.fInfo.UID == Singleton<AccountInfo>.instance.Account.UID)
+                    {
+                        Singleton<AccountInfo>.instance.Account.Guild_MyGrade   = GuildUserInfo.EGrade.Normal;
+                    }
+                    tMember.GuildGrade = GuildUserInfo.EGrade.Normal;
+                }
+            }
+
             sb.AppendFormat(Localization.Get("GuildSetGradeMessage"), SelectedUserInfo.gUserInfo.fInfo.NickName, Localization.Get("GuildGradeMasterBt"));
             Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox(MessageBoxType.MBT_Confirm, sb.ToString(), null, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
             sb.Length = 0;
