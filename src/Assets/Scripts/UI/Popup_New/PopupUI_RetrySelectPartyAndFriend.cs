@@ -162,8 +162,10 @@ public class PopupUI_RetrySelectParty : Singleton_PrefabUI<PopupUI_RetrySelectPa
 		{
 			if (ts1.TotalHours > ts2.TotalHours)
 				return 1;
-			else
+			else if (ts1.TotalHours < ts2.TotalHours)
 				return -1;
+			else
+				return 0;
 		}
 		else if (ts1.TotalHours > 0)
 		{
