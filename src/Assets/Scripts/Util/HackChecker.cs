@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 /// <summary>
 /// 스피드핵 검사. 전투 시작과 끝에 서버 시간을 받아 두고,
@@ -29,7 +30,7 @@ public class HackChecker
             return;
 
         float fMulti;
-        if (!float.TryParse(strExtraMulti, out fMulti) || fMulti <= 0f)
+        if (!float.TryParse(strExtraMulti, NumberStyles.Float, CultureInfo.InvariantCulture, out fMulti) || fMulti <= 0f)
             return;
 
         double serverSeconds = (endServerTime - StartServerTime).TotalSeconds;
