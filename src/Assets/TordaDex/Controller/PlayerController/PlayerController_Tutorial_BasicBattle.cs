@@ -145,7 +145,7 @@ public class PlayerController_Tutorial_BasicBattle : PlayerController
 
 		if (bIsOwnerMoving)
 		{
-			if (Owner.bIsTargetReached && Vector3.Distance(Owner.GetDestination(),Owner.GetFeetPosition()) < 2f)
+			if (Owner != null && Owner.bIsTargetReached && Vector3.Distance(Owner.GetDestination(),Owner.GetFeetPosition()) < 2f)
 			{
 				bIsOwnerMoving = false;
 				Singleton_PrefabUI<PopupUI_Tutorial>.instance.ProcessStep();
@@ -199,7 +199,7 @@ public class PlayerController_Tutorial_BasicBattle : PlayerController
 	{
 		if (bIsOwnerMoving)
 		{
-			if (Owner.bIsTargetReached && Vector3.Distance(Owner.GetDestination(), Owner.GetFeetPosition()) < 2f)
+			if (Owner != null && Owner.bIsTargetReached && Vector3.Distance(Owner.GetDestination(), Owner.GetFeetPosition()) < 2f)
 			{
 				bIsOwnerMoving = false;
 				Singleton_PrefabUI<PopupUI_Tutorial>.instance.ProcessStep();
@@ -377,7 +377,7 @@ public class PlayerController_Tutorial_BasicBattle : PlayerController
 	void Update_DragTargetHeal()
 	{
 		DragUpdate();
-		if (Owner.GetTarget() != null)
+		if (Owner != null && Owner.GetTarget() != null)
 		{
 			//치유했으면..
 			Singleton_PrefabUI<PopupUI_Tutorial>.instance.ShowIndicator(false);
@@ -456,7 +456,7 @@ public class PlayerController_Tutorial_BasicBattle : PlayerController
 	void Update_DragSelfHeal()
 	{
 		DragUpdate();
-		if (Owner.GetTargetUnit() == Owner)
+		if (Owner != null && Owner.GetTargetUnit() == Owner)
 		{
 			Singleton_PrefabUI<PopupUI_Tutorial>.instance.ShowIndicator(false);
 			return;
