@@ -272,6 +272,7 @@ public class PopupMessageBox_TakeItem : Singleton_PrefabUI<PopupMessageBox_TakeI
 			Singleton<UIEffectManager>.instance.PlayLight();
 
 			ETCSkipCount--;
+			GetETC.SetActive( true );
 
 			LbName.text = ETCs[ETCSkipCount].Name;
 			LbAmount.text = ETCs[ETCSkipCount].Amount;
