@@ -120,6 +120,7 @@ public class UIEffectManager : Singleton<UIEffectManager>
 
         for (int i = 0; i < DicEffect[mIndex].Count; i++)
         {
+            if (DicEffect[mIndex][i] == null) continue;
             DicEffect[mIndex][i].transform.parent = null;
             DicEffect[mIndex][i].SetActive(false);
         }
