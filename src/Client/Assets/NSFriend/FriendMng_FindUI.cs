@@ -175,6 +175,7 @@ public class FriendMng_FindUI : MonoBehaviour
                 }
                 else
                 {
+                    LBFriendNotFound.gameObject.SetActive(false);
 				    RecDragPanel.Init(RecFrDateList.Count, NotifyUpdateRecFriend, NotifyCreateRecFriend);
                     return;
                 }
