@@ -13,6 +13,8 @@ public class DeckResurrectionUI : MainUIParent {
 
         OnClosePopup();
         bInitUI = true;
+        if (TargetHero != null)
+            OnEnable();
     }
 
     private void OnEnable() {
