@@ -60,7 +60,7 @@ public class UIButton_Tab : MonoBehaviour {
 			OldSelectedIndex = StartIndex;
 		}
 		if ( bForceClick ) {
-			ForceClickTab( 0 );
+			ForceClickTab( StartIndex );
 		}
 	}
 
