@@ -161,7 +161,7 @@ public class UIMapListInAct : MonoBehaviour
                         }
                         else
                         {
-                            break;
+                            continue;
                         }
                     }
                 }
