@@ -43,7 +43,7 @@ public class Skill_Aroundarmordown : Skill
 		{
 			Unit ut = GC.GetUnit(i);
 
-			if (ut.GetTeamIndex() != Owner.GetTeamIndex() || ut.bIsDied || Vector3.Distance(ut.transform.position, Owner.transform.position) > fActiveRadius)
+			if (ut.GetTeamIndex() == Owner.GetTeamIndex() || ut.bIsDied || Vector3.Distance(ut.transform.position, Owner.transform.position) > fActiveRadius)
 			{
 				continue;
 			}
