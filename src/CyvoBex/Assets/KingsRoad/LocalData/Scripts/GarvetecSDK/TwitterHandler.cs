@@ -113,6 +113,9 @@ public class TwitterHandler : Singleton<TwitterHandler> {
         }
         else
         {
+            IsLogined = false;
+            EncryptedPlayerPrefs.DeleteKey("UniqueIdentifier");
+            EncryptedPlayerPrefs.DeleteKey("AuthType");
             FailedLogin("9999");
         }
     }
