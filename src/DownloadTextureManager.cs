@@ -91,7 +91,9 @@ public class DownloadTextureManager : Singleton<DownloadTextureManager>
 			Texture texture = null;
 			if (bytes != null)
 			{
-				texture = new Texture2D();
+				Texture2D tex2d = new Texture2D(2, 2);
+				tex2d.LoadImage(bytes);
+				texture = tex2d;
 				texture.name = url;
 				Textures[url] = texture;
 			}

@@ -7,6 +7,19 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
+		public Texture2D()
+		{
+		}
+
+		public Texture2D(int width, int height)
+		{
+		}
+
+		// The image's bytes are taken as they come: nothing is drawn.
+		public bool LoadImage(byte[] data)
+		{
+			return data != null && data.Length > 0;
+		}
 	}
 
 	public sealed class Font : Object
