@@ -259,11 +259,10 @@ public class EventGrowPlan : MonoBehaviour
 				LbButton[i].text = Localization.Get("ArenaGiftMng");
 			}
 			
+			BtTakes[i].isEnabled = bCanTakeItem && !bCanTake;
+			
 			if (bCanTakeItem)
 				bCanTake = true;
-			
-			if (!bCanTake)
-				BtTakes[i].isEnabled = bCanTakeItem;
 			
 			SpComplete[i].SetActive(bComplete);
 			
