@@ -339,8 +339,10 @@ public class PopupUI_SelectPartyAndFriend : Singleton_PrefabUI<PopupUI_SelectPar
         {
             if (h1RestSTime.TotalHours > h2RestSTime.TotalHours)
                 return 1;
-            else
+            else if (h1RestSTime.TotalHours < h2RestSTime.TotalHours)
                 return -1;
+            else
+                return 0;
         }
         else if (h1RestSTime.TotalHours > 0)
         {
