@@ -43,7 +43,9 @@ public class WebProtocol_FriendAccept : WebProtocol
 
 	private void AckAcceptFriend(bool bError, string result)
 	{
-		Ack(bError, result);
+		int nAck = Ack(bError, result);
+		if (nAck != 0 && nAck != ErrorCode_HandledException)
+			return;
 
 		{
 			SimpleJSON.JSONNode FriendsJson	= JsonData_Ack["friends_info"];
