@@ -25,7 +25,8 @@ public class WebProtocol_FriendRecommendInfo : WebProtocol
 
 	private void AckRecommendInfo(bool bError, string result)
 	{
-		Ack(bError, result);
+		if (ERROR_OK != Ack(bError, result))
+			return;
 
 		RecommendedCount			= JsonData_Ack["friend_recommended_count"].AsInt;
 		bIsRecommend				= JsonData_Ack["is_friend_recommend"].AsInt > 0 ? true : false;
