@@ -11,6 +11,8 @@ public class Skill_Assassinationshot : Skill
 
 	private bool bAction;
 
+	private bool bProjectileAction;
+
 	private CryptoFloat encryptedDamageRate = new CryptoFloat("Skill_Assassinationshot_DamageRate");
 
 	private float fDamageRate
@@ -102,6 +104,7 @@ public class Skill_Assassinationshot : Skill
 		if (this.Res_Skill.BulletResID > 0)
 		{
 			Projectile projectile = ProjectilePool.instance.GetProjectile(this.Res_Skill.BulletResID);
+			this.bProjectileAction = this.bAction;
 			projectile.SetTargetAndPlay(this.TargetEnemy, this.Owner, this.Owner.transform.localPosition, this.GC, this, 0, false, 1f);
 		}
 		else
@@ -123,9 +126,10 @@ public class Skill_Assassinationshot : Skill
 
 	public override bool CalcSkillDamage(Unit Attacker, Unit Victim, ref float fDamage, ref bool IsCritical)
 	{
-		if (this.bAction)
+		if (this.bAction || this.bProjectileAction)
 		{
 			fDamage *= this.fDamageRate;
+			this.bProjectileAction = false;
 		}
 		return true;
 	}
