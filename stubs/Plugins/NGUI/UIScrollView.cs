@@ -3,6 +3,15 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
+	// The axis along which the content scrolls.
+	public enum Movement
+	{
+		Horizontal,
+		Vertical,
+	}
+
+	public Movement movement = Movement.Horizontal;
+
 	protected Transform mTrans;
 	protected UIPanel mPanel;
 	protected Bounds mBounds;

@@ -57,7 +57,7 @@ public class ScrollGridsView : MonoBehaviour {
 		UIScrollView uiScrollView = gameObject.GetComponent<UIScrollView>();
 
 		// 가로 
-		Horisontal = uiScrollView.transform.localScale.x > 0;
+		Horisontal = uiScrollView.movement == UIScrollView.Movement.Horizontal;
 
 		_panel = this.gameObject.GetComponent<UIPanel> ();
 		_startingPosition = this.transform.localPosition + new Vector3(_panel.clipRange.x, _panel.clipRange.y, 0);
@@ -241,6 +241,7 @@ public class ScrollGridsView : MonoBehaviour {
 		}
         
 		_grids.Clear ();
+		firstGridExists = false;
 
 		this.transform.localPosition = PanelDefaultPos;
 		_panel.clipRange = PanelDefaultClipPos;
