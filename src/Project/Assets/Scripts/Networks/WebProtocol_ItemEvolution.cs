@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 
 using UnityEngine;
@@ -75,14 +76,14 @@ public class WebProtocol_ItemEvolution : WebProtocol {
 		
 		item.UID		= JsonData_Ack["insert_item_seq"].Value;
 		item.ResID		= int.Parse(	JsonData_Ack["insert_item_index"].Value);
-		item.Grade		= float.Parse(	JsonData_Ack["insert_item_grade"].Value);
-		item.Enchant 	= float.Parse(	JsonData_Ack["insert_item_enchant"].Value);
+		item.Grade		= float.Parse(	JsonData_Ack["insert_item_grade"].Value, CultureInfo.InvariantCulture);
+		item.Enchant 	= float.Parse(	JsonData_Ack["insert_item_enchant"].Value, CultureInfo.InvariantCulture);
 		item.Enchant_Point = 0;
 		item.EquipSlot	= JsonData_Ack["insert_item_slot"].Value;
 		item.Stat1_Type = JsonData_Ack["insert_item_stat1_type"].Value;
-		item.Stat1_Value = float.Parse(	JsonData_Ack["insert_item_stat1_value"].Value);
+		item.Stat1_Value = float.Parse(	JsonData_Ack["insert_item_stat1_value"].Value, CultureInfo.InvariantCulture);
 		item.Stat2_Type = JsonData_Ack["insert_item_stat2_type"].Value;
-		item.Stat2_Value = float.Parse(	JsonData_Ack["insert_item_stat2_value"].Value);
+		item.Stat2_Value = float.Parse(	JsonData_Ack["insert_item_stat2_value"].Value, CultureInfo.InvariantCulture);
 		item.isEquip	= int.Parse(JsonData_Ack[	"insert_item_isequip"].Value);
 		item.bIsNew		= true;
 		Singleton<AccountInfo>.instance.AddEquipment(item);
