@@ -192,7 +192,8 @@ public class UIActiveSkillSet : MonoBehaviour
 		
 		float RemainTime = 0;
 		float CoolTime = 0;
-		for (int i = 0; i < SkillPtrList.Count; ++i)
+		int NumShown = Mathf.Min(SkillPtrList.Count, fOldRemainTime.Length);
+		for (int i = 0; i < NumShown; ++i)
 		{
 			GetSkill_CoolTime(i, ref RemainTime, ref CoolTime);
 
