@@ -69,7 +69,7 @@ public partial class ResouceManager : MonoBehaviour
     private Dictionary<int, List<string>> DicVIPReward = new Dictionary<int, List<string>>();
     private Dictionary<int, ResVipExp> DicVIPExp = new Dictionary<int, ResVipExp>();
 
-    public ResouceManager() { Init(); }
+    public ResouceManager() { }
     private static ResouceManager s_Instance = null;
     public static bool IsInit
     {
@@ -134,6 +134,7 @@ public partial class ResouceManager : MonoBehaviour
 	void Awake () 
     {
         DontDestroyOnLoad(this.transform.gameObject);
+        Init();
     }
 
     void Start()
