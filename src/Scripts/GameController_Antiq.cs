@@ -107,6 +107,7 @@ public class GameController_Antiq : GameController
 		if (this.MyUnits.Count == 0)
 		{
 			this.ReturnLobby();
+			return;
 		}
 		GameController_Antiq.SAntiqFriendInfo item = new GameController_Antiq.SAntiqFriendInfo();
 		switch (this.MyUnits[0].ClassType)
