@@ -56,7 +56,7 @@ public class PopupMessageBox_Coupon : Singleton_PrefabUI<PopupMessageBox_Coupon>
 
         if (Coupon.Length > 3) Coupon = Coupon.Insert(4, "-");
         if (Coupon.Length > 7) Coupon = Coupon.Insert(9, "-");
-        if (Coupon.Length > 13) Coupon = Coupon.Insert(14, "-");
+        if (Coupon.Length > 14) Coupon = Coupon.Insert(14, "-");
 
         CouponPtc.CouponSeq = Coupon;
         CouponPtc.Request(AckCouponUse, AckCouponUse);
