@@ -31,6 +31,7 @@ public class PopupUI_Promotion : Singleton_PrefabUI<PopupUI_Promotion> {
 		WebProtocol_StartLoadInfo Ptc = (WebProtocol_StartLoadInfo)Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_StartLoadInfo));
 		Promotions = Ptc.URLs;
 		iCurrentIndex = 0;
+		ShowList.Clear();
 		ClearDontShowPromotionList();
 		for (int i=0; i < Promotions.Count; i++)
 		{
