@@ -213,7 +213,8 @@ public class PlayerController_Arena7 : PlayerController
 
     public void SetKillCountEnemy( int KillCount )
     {
-        LbEnemyKillCount.text = KillCount.ToString();
+        if (LbEnemyKillCount != null)
+            LbEnemyKillCount.text = KillCount.ToString();
     }
 
     protected override void Update_PartyUI()
