@@ -49,7 +49,7 @@ public class PopupUI_MonsterInfoView : Singleton_PrefabUI<PopupUI_MonsterInfoVie
 
 		if (MapIdx == TOWER_MAP_IDX) {
 			WeekTabs.gameObject.SetActive(true);
-			WeekTabs.ForceClickTab((int)Singleton<AccountInfo>.instance.serverTime.DayOfWeek - 1);
+			WeekTabs.ForceClickTab(((int)Singleton<AccountInfo>.instance.serverTime.DayOfWeek + 6) % 7);
 		} else if (MapIdx > 0) {
 			WeekTabs.gameObject.SetActive(false);
 			UpdateMosterInfo(MapIdx);
@@ -68,7 +68,7 @@ public class PopupUI_MonsterInfoView : Singleton_PrefabUI<PopupUI_MonsterInfoVie
 			bool alreadyhad = false;
 
 			for(int k = 0; k < ActiveItemCount; k++) {
-				if(bookItems[k].ResUnit.Index == unitList[i]) {
+				if(bookItems[k].ResUnit.Index == unitList[i] / 1000) {
 					alreadyhad = true; break;
 				}
 			}
