@@ -55,6 +55,7 @@ public class WebProtocol_StartLoadInfo : WebProtocol
 		base.Reset();
 		GuildMembers.Clear();	
 		URLs.Clear();
+		Notices.Clear();
 	}
 	
 	public override bool Request(OnAckDelegate InOnSucceed = null, OnAckDelegate InOnFailed = null)
@@ -294,11 +295,11 @@ public class WebProtocol_StartLoadInfo : WebProtocol
 		Utility.Game.ArenaHeroRangeSeconds = data["arena_range_changed_seconds"].AsInt;
 		
 		// Client - Server 간 정보로 수치 검사
-		Unit.checkMinMulti.value = float.Parse(data["mindmg_multiply"].Value);
-		Unit.checkMaxLevel10.value = float.Parse(data["lv_10_maxdmg"].Value);
-		Unit.checkMaxLevel20.value = float.Parse(data["lv_20_maxdmg"].Value);
-		Unit.checkMaxLevel33.value = float.Parse(data["lv_33_maxdmg"].Value);
-		Unit.checkCriticalMulti.value = float.Parse(data["cri_thing_multiply"].Value);
+		Unit.checkMinMulti.value = float.Parse(data["mindmg_multiply"].Value, System.Globalization.CultureInfo.InvariantCulture);
+		Unit.checkMaxLevel10.value = float.Parse(data["lv_10_maxdmg"].Value, System.Globalization.CultureInfo.InvariantCulture);
+		Unit.checkMaxLevel20.value = float.Parse(data["lv_20_maxdmg"].Value, System.Globalization.CultureInfo.InvariantCulture);
+		Unit.checkMaxLevel33.value = float.Parse(data["lv_33_maxdmg"].Value, System.Globalization.CultureInfo.InvariantCulture);
+		Unit.checkCriticalMulti.value = float.Parse(data["cri_thing_multiply"].Value, System.Globalization.CultureInfo.InvariantCulture);
 		HackChecker.strExtraMulti = data["speed_hack_multiply"].Value;
 		
 		//자동 진행 스테이지 설정
@@ -306,7 +307,7 @@ public class WebProtocol_StartLoadInfo : WebProtocol
 
 		Utility.Game.GuideLastStage = data["guide_last_stage"].AsInt;
 		
-		float speedMulti = float.Parse(HackChecker.strExtraMulti);
+		float speedMulti = float.Parse(HackChecker.strExtraMulti, System.Globalization.CultureInfo.InvariantCulture);
 		if(Unit.checkMinMulti.value < 0.1 || Unit.checkMaxLevel10.value < 0.1 || Unit.checkMaxLevel20.value < 0.1 || 
 			Unit.checkMaxLevel33.value < 0.1 || Unit.checkCriticalMulti.value < 0.1 || speedMulti < 0.1)
 		{
