@@ -613,16 +613,16 @@ public class SummonPageUI : MainUIParent
             {
                 InCount = (int)(fMaxSummonStoneCnt - fCurSummonStoneCnt);
             }
-            else if (iMySummonStoneCnt[(int)InType] < InCount)
+            if (iMySummonStoneCnt[(int)InType] < InCount)
             {
                 InCount = iMySummonStoneCnt[(int)InType];
             }
         }
         else if (InCount < 0)
         {
-            if (((float)fCurSummonStoneCnt + InCount) < 0)
+            if ((fCurSummonStat[(int)InType] + InCount) < 0)
             {
-                InCount = (int)(-1 * fCurSummonStoneCnt);
+                InCount = (int)(-1 * fCurSummonStat[(int)InType]);
             }
         }
 
