@@ -126,6 +126,8 @@ public class Tower : Unit
 
         if (InHp == 0)
             fHP = GetMaxHP();
+        else
+            fHP = InHp;
 
         if (Owner != null)
         {
@@ -154,7 +156,7 @@ public class Tower : Unit
 
         Vector3 vec;
         vec = new Vector3();
-        if (NearTarget != null)
+        if (NearTarget != null && Owner != null)
         {
             Vector3 OwnerPos = Owner.GetFeetPosition();
             SetPosition(OwnerPos); // NO NavMesh Move!
