@@ -856,8 +856,19 @@ public class Unit : AIPath
 		Effect eff = Singleton<EffectPool>.instance.GetEffect(17, gameObject, true);
 		eff.PlayEffect(this.transform.position);
 
+		double fPrevHP = fHP;
 		Level += IncreaseLevel;
 		InitStats();
+		if(equipments != null)
+		{
+			fAtkLevel       += equipments.AtkLevel;
+			fAttackSpeed    += equipments.AtkSpeed;
+			fMaxHP			= fHP + equipments.HP;
+			fDefLevel       += equipments.DefLevel;
+			iCriticalRate   += equipments.CriticalRate;
+			fCriticalDamageRate += equipments.Critical;
+		}
+		fHP = fPrevHP;
 
 		Singleton<UnitInfoHUDManager>.instance.Active(this);
 	}
