@@ -987,8 +987,17 @@ public class ItemMngUI_Enchant : MainUIParent {
 			LbItemCount.text = string.Format( Localization.Get("ItemStorageCount"), SortItemInfoList.Count, (int)Singleton<AccountInfo>.instance.Account.MaxItemInvenCount );
 		}
 		else {
+			for( int i = 0; i < DivideMaterialList.Count; i++ ) {
+				TargetDivideItemList[i].gameObject.transform.localScale = TargetDivideItemScale;
+				TargetDivideItemList[i].gameObject.transform.localRotation = Quaternion.identity;
+			}
+			
 			if( iErrorCode == 960 ) {
 				Singleton_PrefabUI<PopupMessageBox>.instance.MessageBox( MessageBoxType.MBT_Confirm, Localization.Get("ErrorNotExistUser"), ErrorMessageBoxCallback_Confirm, null, null, null, TextAlignment.Center, "Sound_Ui_lobby_button_click");
+			}
+			else {
+				PnGradation.SetActive( false );
+				SpGradationBG.fillCenter = true;
 			}
 			
 			UIButton.DisableAll = false;
@@ -1142,14 +1151,16 @@ public class ItemMngUI_Enchant : MainUIParent {
 		}
 		
 		OldSelectImage.SetActive(false);
-		RemoveItemInSortedList(ConsumeItem);
+		if( bResult ) {
+			RemoveItemInSortedList(ConsumeItem);
+		}
 		ConsumeItem = null;
 		PnItemDisplay.gameObject.SetActive(false);
 		
 		ItemEnchantObject.transform.localScale = Vector3.one;
 		ItemEnchantObject.transform.localRotation = Quaternion.identity;
 		
-		PnGradation.SetActive( true );
+		PnGradation.SetActive( bResult );
 		UIButton.DisableAll = false;
 		bIsEffecting = false;
 	}
