@@ -30,6 +30,7 @@ public class WebProtocol_AccountRegister : WebProtocol
 
 		List<WebProtocol.Parameter> Params = new List<WebProtocol.Parameter>();
 		Params.Add(new WebProtocol.Parameter("user_seq", Singleton<AccountInfo>.instance.Account.UID));
+		Params.Add(new WebProtocol.Parameter("auth_seq", AccountInfo.UniqueIdentifier));
 		Params.Add(new WebProtocol.Parameter("auth_type", ((int)AccountInfo.AuthType).ToString()));
 		Params.Add(new WebProtocol.Parameter("packet_type", "7"));
 
