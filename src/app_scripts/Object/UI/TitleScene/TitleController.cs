@@ -340,7 +340,10 @@ public class TitleController : MonoBehaviour
     {
         if (!FacebookHandler.IsUsable && !TwitterHandler.IsUsable)
         {
-            GameCenterLoginOK();
+            if (bActive)
+            {
+                GameCenterLoginOK();
+            }
             return;
         }
 
