@@ -156,6 +156,13 @@ public class HeroCombineManager_Tut : MainUIParent
 	
 	private void AckCombine(int iErrorCode)
 	{
+		// 네트워크 처리 이상 바로 게임 씬 로딩
+		if(iErrorCode != 0)
+		{
+			Application.LoadLevel(0);
+			return;
+		}
+
 		Singleton_PrefabUI<PopupUI_Tutorial2>.instance.ProcessStep();
 		
 		#region 용사만 나오게로 변경
