@@ -97,7 +97,10 @@ public class WebProtocol_TutorialUpdate : WebProtocol
 			return;
 		}
 
-		currentStep++;
+		if( AccountInfo.instance.Account.tutorialStep != PopupUI_Tutorial.eTutorialStep.MAX )
+		{
+			currentStep++;
+		}
 		AccountInfo.instance.Account.tutorialStep = (PopupUI_Tutorial.eTutorialStep)currentStep;
 
         JSONNode packetRewardInfo = JsonData_Ack["reward_info"];
