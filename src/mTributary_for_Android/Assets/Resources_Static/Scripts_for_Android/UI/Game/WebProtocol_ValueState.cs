@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Nettention.Proud;
 
@@ -45,16 +46,16 @@ public class WebProtocol_ValueState : WebProtocol
         Utility.Game.ArenaHeroMeleeSeconds = JsonData_Ack["arena_melee_changed_seconds"].AsInt;
         Utility.Game.ArenaHeroRangeSeconds = JsonData_Ack["arena_range_changed_seconds"].AsInt;
 
-        Unit.checkMinMulti.value = float.Parse( JsonData_Ack["mindmg_multiply"].Value );
-        Unit.checkMaxLevel10.value = float.Parse( JsonData_Ack["lv_10_maxdmg"].Value );
-        Unit.checkMaxLevel20.value = float.Parse( JsonData_Ack["lv_20_maxdmg"].Value );
-        Unit.checkMaxLevel33.value = float.Parse( JsonData_Ack["lv_33_maxdmg"].Value );
-        Unit.checkCriticalMulti.value = float.Parse( JsonData_Ack["cri_thing_multiply"].Value );
+        Unit.checkMinMulti.value = float.Parse( JsonData_Ack["mindmg_multiply"].Value, CultureInfo.InvariantCulture );
+        Unit.checkMaxLevel10.value = float.Parse( JsonData_Ack["lv_10_maxdmg"].Value, CultureInfo.InvariantCulture );
+        Unit.checkMaxLevel20.value = float.Parse( JsonData_Ack["lv_20_maxdmg"].Value, CultureInfo.InvariantCulture );
+        Unit.checkMaxLevel33.value = float.Parse( JsonData_Ack["lv_33_maxdmg"].Value, CultureInfo.InvariantCulture );
+        Unit.checkCriticalMulti.value = float.Parse( JsonData_Ack["cri_thing_multiply"].Value, CultureInfo.InvariantCulture );
 
         HackChecker.strExtraMulti = JsonData_Ack["speed_hack_multiply"].Value;
         Utility.Game.AutoRestartLevel = JsonData_Ack["auto_restart_level"].AsInt;
         Utility.Game.GuideLastStage = JsonData_Ack["guide_last_stage"].AsInt;
-        float speedMulti = float.Parse( HackChecker.strExtraMulti );
+        float speedMulti = float.Parse( HackChecker.strExtraMulti, CultureInfo.InvariantCulture );
         if ( Unit.checkMinMulti.value < 0.1 ||
              Unit.checkMaxLevel10.value < 0.1 ||
              Unit.checkMaxLevel20.value < 0.1 ||
