@@ -329,9 +329,9 @@ public class WebProtocol_MessageTake : WebProtocol
 		info.Enchant_Point				= 0;
 		info.EquipSlot					= temp[ "slot" ].Value;
 		info.Stat1_Type					= temp[ "stat1_type" ].Value;
-		info.Stat1_Value				= float.Parse( temp[ "stat1_value" ].Value );
+		info.Stat1_Value				= float.Parse( temp[ "stat1_value" ].Value, System.Globalization.CultureInfo.InvariantCulture );
 		info.Stat2_Type					= temp[ "stat2_type" ].Value;
-		info.Stat2_Value				= float.Parse( temp[ "stat2_value" ].Value );
+		info.Stat2_Value				= float.Parse( temp[ "stat2_value" ].Value, System.Globalization.CultureInfo.InvariantCulture );
 		info.isEquip					= 0;
 		info.bIsNew						= true;
 		Singleton<AccountInfo>.instance.AddEquipment(info);

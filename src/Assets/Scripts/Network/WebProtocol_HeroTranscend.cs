@@ -66,7 +66,7 @@ public class WebProtocol_HeroTranscend : WebProtocol
 		HeroInfo heroInfo = Singleton<AccountInfo>.instance.GetHero(JsonData_Ack["transcend_hero_seq"].Value);
 		heroInfo.Transcend = float.Parse(JsonData_Ack["transcend_value"].Value);
 		heroInfo.Enchant = float.Parse(JsonData_Ack["transcend_hero_enchant"].Value);
-		heroInfo.EnchantPoint = float.Parse(JsonData_Ack["transcend_hero_enchant_point"].Value);
+		heroInfo.EnchantPoint = float.Parse(JsonData_Ack["transcend_hero_enchant_point"].Value, System.Globalization.CultureInfo.InvariantCulture);
 		heroInfo.EnchantScore = 0;
 
 		Singleton<AccountInfo>.instance.DeleteHero (JsonData_Ack["remove_hero_seq"].Value);

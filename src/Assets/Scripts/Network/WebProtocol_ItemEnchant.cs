@@ -77,7 +77,7 @@ public class WebProtocol_ItemEnchant : WebProtocol
 		EquipmentInfo equipmentInfo = Singleton<AccountInfo>.instance.GetEquipment(ItemUID);
 
 		equipmentInfo.Enchant = float.Parse(JsonData_Ack["item_enchant"].Value);
-		equipmentInfo.Enchant_Point = float.Parse(JsonData_Ack["item_enchant_point"].Value);
+		equipmentInfo.Enchant_Point = float.Parse(JsonData_Ack["item_enchant_point"].Value, System.Globalization.CultureInfo.InvariantCulture);
 		equipmentInfo.EnchantScore = JsonData_Ack["item_reinforce_count"].AsInt;
 
 		//퀘스트

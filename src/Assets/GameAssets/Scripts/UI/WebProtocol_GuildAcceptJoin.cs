@@ -69,7 +69,7 @@ public class WebProtocol_GuildAcceptJoin : WebProtocol
 				}
 				else
 				{
-					clsGuildUser.GtdPoint = Mathf.RoundToInt(float.Parse(gtdPoint));
+					clsGuildUser.GtdPoint = Mathf.RoundToInt(float.Parse(gtdPoint, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 				

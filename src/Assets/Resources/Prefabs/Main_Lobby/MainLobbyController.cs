@@ -510,7 +510,7 @@ public class MainLobbyController : MonoBehaviour
 
 
         float f;
-        f = float.Parse(HackChecker.strExtraMulti);
+        f = float.Parse(HackChecker.strExtraMulti, System.Globalization.CultureInfo.InvariantCulture);
 
 
         if(Unit.checkMinMulti.value < 0.1 ||

@@ -90,7 +90,7 @@ public class WebProtocol_GuildMemberInfo : WebProtocol
 					if( int.TryParse( gtdpoint, out ptTemp))
 						guser.GtdPoint = ptTemp;
 					else
-						guser.GtdPoint = Mathf.RoundToInt( float.Parse( gtdpoint));
+						guser.GtdPoint = Mathf.RoundToInt( float.Parse( gtdpoint, System.Globalization.CultureInfo.InvariantCulture));
 				}
 				guser.GuildGrade = (GuildUserInfo.EGrade) GuildMemberListData["membergrade"].AsInt;
 				guser.GuildRaidJoinCount = GuildMemberListData["guild_tower_count"].AsInt;

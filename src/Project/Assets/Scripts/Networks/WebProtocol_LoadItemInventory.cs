@@ -128,12 +128,12 @@ public class WebProtocol_LoadItemInventory : WebProtocol {
 				item.ResID				= int.Parse(ItemInfo["item_index"].Value);				
 				item.Grade				= float.Parse(ItemInfo["grade"].Value);
 				item.Enchant 			= float.Parse(ItemInfo["enchant"].Value);
-				item.Enchant_Point		= float.Parse(ItemInfo["enchant_point"].Value);				
+				item.Enchant_Point		= float.Parse(ItemInfo["enchant_point"].Value, System.Globalization.CultureInfo.InvariantCulture);				
 				item.EquipSlot			= ItemInfo["slot"].Value;				
 				item.Stat1_Type			= ItemInfo["stat1_type"].Value;				
-				item.Stat1_Value		= float.Parse(ItemInfo["stat1_value"].Value);				
+				item.Stat1_Value		= float.Parse(ItemInfo["stat1_value"].Value, System.Globalization.CultureInfo.InvariantCulture);				
 				item.Stat2_Type			= ItemInfo["stat2_type"].Value;
-				item.Stat2_Value		= float.Parse(ItemInfo["stat2_value"].Value);
+				item.Stat2_Value		= float.Parse(ItemInfo["stat2_value"].Value, System.Globalization.CultureInfo.InvariantCulture);
 				item.isEquip			= int.Parse(ItemInfo["isequip"].Value);
 				item.EnchantScore		= ItemInfo["reinforce_count"].AsInt;
 				
