@@ -25,6 +25,7 @@ public class AIController_Minion : AIController
             nextState = State.None;
             yield return StartCoroutine(state.ToString());
         }
+        state = State.BattleExit;
         Owner.MoveStop();
     }
 

@@ -28,6 +28,7 @@ public class AIController_Tower : AIController
             nextState = State.None;
             yield return StartCoroutine(state.ToString());
         }
+        state = State.BattleExit;
         Owner.MoveStop();
     }
 
