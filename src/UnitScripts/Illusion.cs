@@ -76,6 +76,8 @@ public class Illusion : Unit
 
         if (InHp == 0)
             fHP = GetMaxHP();
+        else
+            fHP = InHp;
         if (Owner != null)
         {
             FirstSpawnYPos = Owner.transform.position.y;

@@ -106,6 +106,8 @@ public class Minion : Unit
 
         if (InHp == 0)
             fHP = GetMaxHP();
+        else
+            fHP = InHp;
 
         AreaIndex = Owner.AreaIndex;
         Wave = Owner.Wave;

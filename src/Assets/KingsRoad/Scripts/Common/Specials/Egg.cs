@@ -146,6 +146,10 @@ public class Egg : Unit
         {
             fHP = GetMaxHP();
         }
+        else
+        {
+            fHP = InHp;
+        }
 		
 		FirstSpawnYPos = Owner.transform.position.y;
 		AreaIndex = Owner.AreaIndex;
