@@ -485,6 +485,7 @@ public class HeroWindow : Singleton_PrefabUI<HeroWindow>
 				uiPassiveSkill.gameObject.SetActive(false);
 		}
 		
+		resSkill = null;
 		iSkillIndex = Herojob.GetSkill(1);
 		if (iSkillIndex > 0)
 		{
