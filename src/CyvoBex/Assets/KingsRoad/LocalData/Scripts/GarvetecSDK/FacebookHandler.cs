@@ -176,6 +176,9 @@ public class FacebookHandler : Singleton<FacebookHandler> {
         }
         else
         {
+            FB.Logout();
+            EncryptedPlayerPrefs.DeleteKey("UniqueIdentifier");
+            EncryptedPlayerPrefs.DeleteKey("AuthType");
             FailedLogin();
         }
     }
