@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 프리팹으로 만드는 팝업 UI 의 싱글톤.
 /// 처음 instance 를 부를 때 Resources 의 "Prefabs/UI/클래스명" 프리팹으로 (없으면 빈 GameObject 로) 만들어
-/// UI 카메라 아래에 붙이고 Init 한 뒤 닫힌 상태로 둔다. OpenWindow 로 열고 CloseWindow 로 닫으며,
+/// UI 카메라 아래에 붙이고 Init 한 뒤 Init 이 둔 상태 그대로 둔다 (처음 닫혀 있을 팝업은 Init 에서 스스로 닫는다). OpenWindow 로 열고 CloseWindow 로 닫으며,
 /// 닫을 때 열 때 받은 결과 콜백(um)을 부른다.
 /// </summary>
 public class Singleton_PrefabUI<T> : MonoBehaviour where T : Singleton_PrefabUI<T>
