@@ -35,6 +35,7 @@ public class LobbyScreenTests : PlayerFixture
 		PlayerTests.Until["Joined"] = () => Says(Formation + "Formation_1/HeroInfo/LB_HeroName", ResouceManager.instance.GetRes(3).Name);
 		PlayerTests.Until["TakeHero"] = () => Says("PopupMessageBox_Take/Anchor_Center/ResultGet/PN_Hero3DView/LB_HeroName", ResouceManager.instance.GetRes(6).Name);
 		PlayerTests.Until["Complete"] = () => MessageBoxSays(Localization.Get("Complete"));
+		PlayerTests.Until["CouponComplete"] = () => MessageBoxSays(Localization.Get("CouponComplete"));
 		PlayerTests.Until["HeartsTaken"] = () => Hierarchy.Find("PopupUI_MessageBox/Anchor_Center/PnRoot/ButtonTab02/SpNew") == null;
 	}
 
@@ -331,6 +332,25 @@ public class LobbyScreenTests : PlayerFixture
 
 			Assert.Equal("EVENTNICK1", Assert.Single(Sent(servers.Web.Received, "129"))["event_id"]);
 			Assert.Contains("Label_Desc  label \"" + Localization.Get("Complete") + "\"", output);
+		}
+	}
+
+	// The coupon in the options: a typed 12-character one goes (109) in three dashed groups of four, without a dash after
+	// the last.
+	[Fact]
+	public void Coupon_ATypedOneGoesInDashedGroupsOfFour()
+	{
+		using (GameServers servers = GameServers.Start())
+		{
+			PlayerTests.RunBehindTheAppCheck(servers,
+				"send MainLobbyController OnClickConfiguration\n" +
+				"send PopupUI_Configuration OnClick_Tab3\n" +
+				"send PopupUI_Configuration OnClick_Coupon\n" +
+				"type PopupMessageBox_Coupon/Anchor_Center/Panel/Foreground/InputBox \"ABCDEFGHIJKL\"\n" +
+				"send PopupMessageBox_Coupon OnConfirm\n" +
+				"#until CouponComplete\n");
+
+			Assert.Equal("ABCD-EFGH-IJKL", Assert.Single(Sent(servers.Web.Received, "109"))["coupon_seq"]);
 		}
 	}
 }
