@@ -258,6 +258,7 @@ public class BattleTests : BattleFixture
 
 		// After the server has taken the end of the story (every area cleared), the result: won, on to the next mission.
 		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label")));
+		Assert.True(gc.MyUnits.TrueForAll(u => !u.AICtrl.IsSelectUnit()));     // the heroes have left the battle: none to select
 		Assert.Equal("3", Protocol<WebProtocol_StoryMode_End>().clearArea);
 		Assert.Equal(85, Singleton<AccountInfo>.instance.Account.StoryModeCurrentMap);     // the answer's last stage: the account's, far past map 1
 		Assert.Equal(Localization.Get("MissionNext"), ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label"));
@@ -289,6 +290,28 @@ public class BattleTests : BattleFixture
 		Assert.Equal(Localization.Get("MissionPrev"), ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label"));
 	}
 
+	// The result's retry that the server refuses (its start answered 1034, no key: the stand-in's no-key answers) shows
+	// why and stays on the result, its buttons unlocked, rather than loading the battle again.
+	[Fact]
+	public void StoryResult_RetryThatTheServerRefuses_StaysOnTheResult()
+	{
+		GameController gc = StartStoryBattle();
+		Run(300f, () => gc.battleState == GameController.BattleState.BattleExit);
+		RunUntilAnswered(() => !string.IsNullOrEmpty(ResultLabel<UIBattleMsg_Normal>("RightWindow/BT_NextMission/Label")));
+		server.Dispose();
+		Environment.SetEnvironmentVariable(WebServer.AccountSetting, "no-key");
+		server = new WebServer(FreePort());
+		server.Start();
+		WebProtocol.url2 = server.WebUrl;
+
+		Result<UIBattleMsg_Normal>().SendMessage("OnClickForceRetry");
+		RunUntilAnswered(() => MessageBox.gameObject.activeSelf);
+		Run(1f, () => false);
+		Assert.Same(gc, UnityEngine.Object.FindObjectOfType(typeof(GameController)));
+		Assert.Equal(Localization.Get("ErrorKeyFailed"), MessageText);
+		Assert.False(Singleton<AutoStartBattleController>.instance.bLock);
+	}
+
 	[Fact]
 	public void ActiveSkill_Armorup_RaisesItsUsersDefenceForItsDuration_ThenLetsGo()
 	{
@@ -312,6 +335,23 @@ public class BattleTests : BattleFixture
 		Assert.DoesNotContain(armorup, knight.Buffer);
 		Run(0.5f, () => false);
 		Assert.Equal(defence, knight.GetDefLevel(), 3);
+	}
+
+	// A level-up in battle (as between areas) keeps the stats of the items the knight wears (the account's) and its wounds.
+	[Fact]
+	public void LevelUp_KeepsTheEquipmentsStats_AndTheHeroesHP()
+	{
+		GameController gc = StartStoryBattle();
+		Run(60f, () => gc.battleState == GameController.BattleState.BattleBegin);
+		Unit knight = gc.MyUnits[0];
+		float attack = knight.GetAttackLevel();
+		double maxHP = knight.GetMaxHP();
+		knight.fHP = maxHP * 0.5;
+
+		knight.LevelUP(1);
+		Assert.True(knight.GetAttackLevel() >= attack);
+		Assert.True(knight.GetMaxHP() >= maxHP);
+		Assert.Equal(maxHP * 0.5, knight.fHP);
 	}
 
 	[Fact]
