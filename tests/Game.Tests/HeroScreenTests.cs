@@ -46,6 +46,7 @@ public class HeroScreenTests : PlayerFixture
 		Box("ExpChangePopupDesc", "メイジ", "メイジ");
 		Box("NoticeEnchant", 900);
 		Box("NoticeSmelt", 6);
+		Box("SystemError", 1205);
 		PlayerTests.Until["SharedChanged"] = () => Singleton<AccountInfo>.instance.Account.SharedHeroUID == "1002";
 		PlayerTests.Until["HeroEnchanted"] = () => Hierarchy.Find("PopupMessageBox_HeroEnchant") != null;
 		PlayerTests.Until["ExpChanged"] = () => Hierarchy.Find(ChangeExp + "/PnResult") != null;
@@ -323,8 +324,9 @@ public class HeroScreenTests : PlayerFixture
 		}
 	}
 
-	// The hero book (HeroBookUI.Start at the lobby's load): opens on the first hero of its grade-1 set, and a click on the
-	// second hero of the set (HeroBookItem sends OnClick_HeroItem) shows it.
+	// The hero book (HeroBookUI.Start at the lobby's load): opens on the first hero of its grade-1 set with its passive skill's
+	// icon (its skill slot 0) and no race skill's (its empty slot 1), and a click on the second hero of the set (HeroBookItem
+	// sends OnClick_HeroItem) shows it.
 	[Fact]
 	public void HeroBook_OpensOnTheGrade1Set_AndShowsTheHeroClicked()
 	{
@@ -334,11 +336,16 @@ public class HeroScreenTests : PlayerFixture
 			string output = Run(servers,
 				"send MainLobbyController OnClickHeroBookUI\n#until HeroBook\n" +
 				"show " + book + "/HeroBookWindow/Panel/Panel_Center\n" +
+				"show " + book + "/HeroBookWindow/Panel/Left/Skill\n" +
 				"send \"" + book + "/PN_HeroBookList/HeroBookTable/HeroBookMapSet(Clone)/HerosTable/HeroBookItem(Clone)[2]\" OnClick\n" +
 				"show " + book + "/HeroBookWindow/Panel/Panel_Center\n");
 
 			Assert.Contains("Label_Level  label \"LV30\"\n  Label_HeroName  label \"見習いナイト\"", output);
 			Assert.Contains("Label_HeroName  label \"見習いアーチャー\"", output.Substring(output.LastIndexOf("> show")));
+			int skillsShown = output.IndexOf("> show " + book + "/HeroBookWindow/Panel/Left/Skill");
+			string skills = output.Substring(skillsShown, output.LastIndexOf("> show") - skillsShown);
+			Assert.Contains("PassiveSkill  sprite", skills);
+			Assert.DoesNotContain("RaceSkill", skills);
 		}
 	}
 
@@ -432,6 +439,32 @@ public class HeroScreenTests : PlayerFixture
 			string list = output.Substring(listShown);
 			Assert.DoesNotContain("鋼の剣", list);
 			Assert.Contains("LB_EqItemName  label \"鋼の鎧\"", list);
+		}
+	}
+
+	// Item enchant answered with an error (packet 20's answer in the stand-in's enchant-refused answers): after the error box
+	// the armour 2005, the material, stays in the list and the dark overlay (PN_Gradation) is not left on.
+	[Fact]
+	public void ItemEnchant_AnsweredWithAnError_KeepsTheMaterial()
+	{
+		Environment.SetEnvironmentVariable(WebServer.AccountSetting, "enchant-refused");
+		using (GameServers servers = GameServers.Start())
+		{
+			Environment.SetEnvironmentVariable(WebServer.AccountSetting, null);
+			string output = Run(servers,
+				"send MainLobbyController OnClickItemMng\n#until ItemList\n" +
+				"send \"" + ItemRow + "/EqItem4\" OnClick\n" +
+				"send MainLobbyController OnClickItemEnchantMng\n#until ItemEnchantScreen\n" +
+				"send \"" + EnchantRow + "/EqItem4\" OnClick\n" +
+				"send MainLobbyController/UICamera/ItemEnchantUI OnClickNoticEnchant\n#until Box NoticeEnchant\n" +
+				"send PopupMessageBox OnClick_Confirm\n#until Box SystemError\n" +
+				"send PopupMessageBox OnClick_Confirm\n" +
+				"show " + ItemEnchant + "\n");
+
+			Assert.Equal("2005", Sent(servers, "20")["material_seq"]);
+			string screen = output.Substring(output.LastIndexOf("> show"));
+			Assert.Contains("EqItem4\n            SP_EqItem  sprite Item_Armor02\n            LB_EqItemName  label \"鋼の鎧\"", screen);
+			Assert.DoesNotContain("PN_Gradation", screen);
 		}
 	}
 
