@@ -71,9 +71,10 @@ public class MainLobby_Review : MonoBehaviour
 
 	void OnApplicationPause(bool pause)
     {
-        if (!pause)
+        if (!pause && bOpenWeb)
         {
 			bOpenWeb = false;
+			(Singleton<WebClientController>.instance.GetProtocol(typeof(WebProtocol_ReviewGift)) as WebProtocol_ReviewGift).Request(AckReview, AckReview);
         }
     }
 
